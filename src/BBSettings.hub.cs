@@ -1,0 +1,12 @@
+#pragma warning disable 1591
+
+namespace BeastBreaker {
+  using UnityEngine;
+  using Galnefen;
+
+  public partial class BBGameSettings {
+  }
+
+  public partial class BBSettings {
+  }
+}

@@ -1,0 +1,16 @@
+namespace BeastBreaker.Player.Armor
+{
+    /// <summary>
+    /// Armour effect whose listeners currently do nothing.
+    /// </summary>
+    public class IncreaseAvatarStepsEffect : ArmorEffect
+    {
+        public override void StartListeners()
+        {
+        }
+        
+        public override void StopListeners()
+        {
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace BeastBreaker.Roguelike.Prototype
+{
+    /// <summary>
+    /// Passive that scales projectile steps by multiplier itself, not 1 + multiplier; 0.5 gives
+    /// half.
+    /// </summary>
+    public class IncreaseProjectileStepsEffect : PassiveEffect
+    {
+        [UnityEngine.SerializeField]
+        private float multiplier = 0.5f;
+
+        private Data.AgnosticVariableModifier modifier;
+
+        private AvatarState avatarState => RoguelikeToolbox.I.gameState.runState.avatar;
+
+        public override void Apply()
+        {
+            // Kept so Unapply removes this exact modifier.
+            modifier = Data.AgnosticVariableModifier.Multiply(multiplier);
+            avatarState.projectileStepModifiers.Add(modifier);
+        }
+
+        public override void Unapply()
+        {
+            avatarState.projectileStepModifiers.Remove(modifier);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace BeastBreaker
+{
+public class WeightedRandomTest : MonoBehaviour
+{
+}
+}

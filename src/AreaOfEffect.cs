@@ -7,7 +7,7 @@ using UnityAsync;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Galnefen.Attributes;
-using AsyncSEvent = AsyncCallback<System.Collections.Generic.List<BeastBreaker.Entity>>;
+using AsyncSEvent = BeastBreaker.AsyncCallback<System.Collections.Generic.List<BeastBreaker.Entity>>;
 
 namespace BeastBreaker
 {
@@ -58,8 +58,8 @@ namespace BeastBreaker
 
         void Reset()
         {
-            // Editor Reset only: puts new components on the AreaOfEffect layer.
-            gameObject.layer = (int)GameLayer.AreaOfEffect;
+            // Editor Reset only: puts new components on the AvatarAttack layer.
+            gameObject.layer = (int)GameLayer.AvatarAttack;
         }
 
         public void OnEnable()

@@ -30,9 +30,9 @@ namespace BeastBreaker
         /// </summary>
         [Header("Shakes")]
 
-        public ShakeDefinition coreExplosionShake;
-        public ShakeDefinition vitalCoreExplosionShake;
-        public ShakeDefinition vitalCoreVortexShake;
+        public Galnefen.FX.ShakeDefinition coreExplosionShake;
+        public Galnefen.FX.ShakeDefinition vitalCoreExplosionShake;
+        public Galnefen.FX.ShakeDefinition vitalCoreVortexShake;
 
         /// <summary>
         /// FMOD event paths; each is picked in the inspector through the EventRef attribute.

@@ -38,6 +38,8 @@ namespace BeastBreaker
         public LinearTable renownLevelRequirementsTableNGP;
         public GameObject sparkPrefab;
         public TileModifier lootModifier;
+        public MoteDataLookup moteData;
+        public BiomeData biome;
 
         private SceneData sceneData;
         private List<StatusField> statusFields;
@@ -123,6 +125,8 @@ namespace BeastBreaker
 
         public Dictionary<SparkData, int> collectedMotes { get; private set; }
 
+        public Dictionary<Mote, GameObject> motePrefabs { get; private set; }
+
         public BattleUIView battleView { get; private set; }
 
         public bool isIntroComplete { get; private set; }
@@ -160,6 +164,7 @@ namespace BeastBreaker
             tierData = data.tierData;
             endCondition = EndCondition.None;
             collectedMotes = new Dictionary<SparkData, int>();
+            motePrefabs = data.motePrefabs;
             // The flee counter starts full at the beast's aggro, cast to int. BeastRampage lowers
             // it by one per calm round, and when it is pushed to zero OnFlee may end the fight as
             // BeastFlee.

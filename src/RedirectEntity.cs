@@ -67,23 +67,23 @@ namespace BeastBreaker
                 // filtering treat this object as that part.
                 if (targetEntity.GetComponent<BeastCore>() != null)
                 {
-                    if (gameObject.layer != (int) GameLayer.Core)
+                    if (gameObject.layer != (int) GameLayer.BeastCore)
                     {
-                        gameObject.layer = (int) GameLayer.Core;
+                        gameObject.layer = (int) GameLayer.BeastCore;
                     }
                 }
                 else if (targetEntity.GetComponent<BeastScale>() != null)
                 {
-                    if (gameObject.layer != (int) GameLayer.Scale)
+                    if (gameObject.layer != (int) GameLayer.BeastScale)
                     {
-                        gameObject.layer = (int) GameLayer.Scale;
+                        gameObject.layer = (int) GameLayer.BeastScale;
                     }
                 }
                 else if (targetEntity.GetComponent<BeastBarrier>() != null)
                 {
-                    if (gameObject.layer != (int) GameLayer.Shield)
+                    if (gameObject.layer != (int) GameLayer.BeastBarrier)
                     {
-                        gameObject.layer = (int) GameLayer.Shield;
+                        gameObject.layer = (int) GameLayer.BeastBarrier;
                     }
                 }
             }
@@ -152,7 +152,7 @@ namespace BeastBreaker
         {
             if (onAttacked != null)
             {
-                await onAttacked(record);
+                await onAttacked.Invoke(record);
             }
         }
 
@@ -160,7 +160,7 @@ namespace BeastBreaker
         {
             if (onDamaged != null)
             {
-                await onDamaged(record);
+                await onDamaged.Invoke(record);
             }
         }
 
@@ -168,7 +168,7 @@ namespace BeastBreaker
         {
             if (onDie != null)
             {
-                await onDie(record);
+                await onDie.Invoke(record);
             }
         }
 
@@ -176,7 +176,7 @@ namespace BeastBreaker
         {
             if (onResurrect != null)
             {
-                await onResurrect();
+                await onResurrect.Invoke();
             }
         }
 

@@ -157,6 +157,7 @@ namespace BeastBreaker
 				return;
 			}
 
+			log.Add(new LogEntry { text = eventId, time = Time.time });
 			RuntimeManager.PlayOneShot(eventId);
 		}
 
@@ -168,6 +169,7 @@ namespace BeastBreaker
 				return;
 			}
 			
+			log.Add(new LogEntry { text = eventId, time = Time.time });
 			// Unlike the plain overload, this builds an instance by hand so a parameter can be set
 			// before start.
 			FMOD.Studio.EventInstance instance = RuntimeManager.CreateInstance(RuntimeManager.PathToGUID(eventId));
@@ -251,6 +253,11 @@ namespace BeastBreaker
 				musicInstances.Add(track, instance);
 			}
 		}
+
+		/// <summary>
+		/// PlayMusic keeps one track at a time, so this is the tracked one, or None.
+		/// </summary>
+		public MusicTrack GetCurrentMusicTrack() => musicInstances.Count > 0 ? musicInstances.Keys.First() : MusicTrack.None;
 
 		public void StopMusic(MusicTrack track)
 		{

@@ -93,10 +93,10 @@ namespace BeastBreaker.Battle
 
             switch (endCondition)
             {
-                // Damage, fainting and fleeing all count as a loss musically.
-                case EndCondition.AvatarDamaged:
-                case EndCondition.AvatarFainted:
-                case EndCondition.Fled:
+                // Dying, quitting and the beast fleeing all count as a loss musically.
+                case EndCondition.AvatarDied:
+                case EndCondition.PlayerQuit:
+                case EndCondition.BeastFlee:
                     SoundController.I.PlayMusic(FightManager.I.tierData.loseTrack);
                     break;
 

@@ -155,7 +155,7 @@ namespace BeastBreaker.Beasts
         public class ShakeEvent
         {
             public string name;
-            public ShakeDefinition shake;
+            public Galnefen.FX.ShakeDefinition shake;
             public float magnitude = 1f;
         }
 

@@ -77,7 +77,7 @@ namespace BeastBreaker.Beasts
                     // Example: two scales alive gives true; once both die the count is 0 and the
                     // core becomes damageable.
                     core.entity.isInvulnerable = numScalesAlive > 0;
-                    core.healthDisplay.UpdateDisplay();
+                    core.healthDisplay.UpdateDisplay(null);
                     if (old != core.entity.isInvulnerable) {
                         Debug.Log($"Core with glyph {kvp.Key} isInvulnerable changed to {core.entity.isInvulnerable}");
                     }

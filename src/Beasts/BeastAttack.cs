@@ -40,7 +40,7 @@ namespace BeastBreaker.Beasts
         public int numAttackingEntitiesNecessary;
 
         [Header("Juice")]
-        public ShakeDefinition attackShake;
+        public Galnefen.FX.ShakeDefinition attackShake;
         
         public bool isActive => gameObject.activeInHierarchy;
         public bool isVisible => meshGenerator != null && meshGenerator.meshRenderer != null && meshGenerator.meshRenderer.enabled;

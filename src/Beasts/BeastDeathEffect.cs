@@ -91,7 +91,7 @@ namespace BeastBreaker.Beasts {
 				var tilePopping = createEntities();
 
 				var vortexParticles = VoSingleton<FightManager>.I.
-					effects.vitalCoreVortexPrefabPool.Spawn();
+					effects.vitalCoreVortexPrefabPool.Spawn<ParticleEffect>();
 				vortexParticles.transform.SetParent(null);
 				vortexParticles.transform.position = lastVitalCore.tile.GetCenter();
 				vortexParticles.transform.localScale = Vector3.one;
@@ -148,7 +148,7 @@ namespace BeastBreaker.Beasts {
 			VoSingleton<WorldCamera>.I.shaker.Shake(VoSingleton<FightManager>.I.
 				effects.vitalCoreExplosionShake, 1);
 
-			var explosionParticles = VoSingleton<FightManager>.I.effects.vitalCoreExplosionPrefabPool.Spawn();
+			var explosionParticles = VoSingleton<FightManager>.I.effects.vitalCoreExplosionPrefabPool.Spawn<ParticleEffect>();
 			explosionParticles.transform.SetParent(null);
 			explosionParticles.transform.position = lastVitalCore.tile.GetCenter();
 			explosionParticles.transform.localScale = Vector3.one;

@@ -125,7 +125,7 @@ namespace BeastBreaker.Beasts {
 			if (entity.isAlive) {
 				attack.Hide();
 
-				AsyncUtils.FireAndForget(() => entity.Die());
+				AsyncUtils.FireAndForget(() => entity.Die(entity, false));
 
 				// The fake thorn is moved back to the tile centre each time, because the last
 				// flight left it at the target.

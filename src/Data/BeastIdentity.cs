@@ -15,6 +15,8 @@ namespace BeastBreaker.Data
         public AssetReferenceGameObject battlePrefab;
         public AssetReferenceSprite trackingSprite;
         public BeastElement element;
+        public BeastSpecies species;
+        public bool dropsMotes;
         
         [Header("Stats")]
         public DataTableRef statTable;

@@ -143,7 +143,7 @@ namespace BeastBreaker.Dialogue
             // Set up first actor
             DialogueActor actor = actors[conversation.lines[0].actor];
             string expression = conversation.lines[0].expression;
-            await view.StartConversation(actorLeft: actor, actorLeftExpression: expression);
+            await view.StartConversation(actor, expression, null, null);
 
             // Start conversation
             await view.Open();

@@ -60,9 +60,9 @@ namespace BeastBreaker.Dialogue
 		[SerializeField][EventRef] private string soundSplash;
 
 		[Header("Effects")] 
-		[SerializeField] private ShakeDefinition shake;
-		[SerializeField] private ShakeDefinition smallShake;
-		[SerializeField] private ShakeDefinition longShake;
+		[SerializeField] private Galnefen.FX.ShakeDefinition shake;
+		[SerializeField] private Galnefen.FX.ShakeDefinition smallShake;
+		[SerializeField] private Galnefen.FX.ShakeDefinition longShake;
 
 		[Header("Tweaks")]
 		public float globalActorScale = .5f;

@@ -64,6 +64,8 @@ namespace BeastBreaker.Dialogue{
         PlaceItemToSlot,
         SelectTabAndShowModal,
         UpdateQuestSlot,
-        ProceedToNextFrame
+        ProceedToNextFrame,
+        Quest,
+        DisableButton
     }
 }

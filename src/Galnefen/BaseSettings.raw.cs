@@ -26,7 +26,7 @@ namespace Galnefen {
     public float musicLevel = 1f;
   }
 
-  public partial class BaseSettings {
+  public partial class BaseSettings : SettingsState {
     /// <summary>
     /// Both blocks are fields on the shared partial, so every game settings class that derives from
     /// it carries them.

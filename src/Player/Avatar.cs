@@ -55,8 +55,8 @@ namespace BeastBreaker.Player
         public AvatarView view;
 
         [HeaderAttribute("Polish")]
-        public ShakeDefinition damageShake;
-        public ShakeDefinition blockedShake;
+        public Galnefen.FX.ShakeDefinition damageShake;
+        public Galnefen.FX.ShakeDefinition blockedShake;
         public IndicatorView indicatorView;
 
         [HeaderAttribute("Runtime")]
@@ -408,7 +408,7 @@ namespace BeastBreaker.Player
                     $"-{record.damageRecieved}",
                     Color.red,
                     position,
-                    BBToolbox.I.visualSettings.damageStamp, onBoundsExit: VoSingleton<FightManager>.I.arena.bounds);
+                    BBToolbox.I.visualSettings.damageStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
                     VoSingleton<WorldCamera>.I.shaker.Shake(damageShake, record.damageApplied);
                 }
                 else
@@ -417,7 +417,7 @@ namespace BeastBreaker.Player
                     $"Blocked!",
                     Color.white,
                     position,
-                    BBToolbox.I.visualSettings.damageStamp, onBoundsExit: VoSingleton<FightManager>.I.arena.bounds);
+                    BBToolbox.I.visualSettings.damageStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
                     VoSingleton<WorldCamera>.I.shaker.Shake(blockedShake, record.damageApplied);
                 }
             }
@@ -440,7 +440,7 @@ namespace BeastBreaker.Player
                         $"-0",
                         Color.white,
                         position,
-                        BBToolbox.I.visualSettings.damageStamp, onBoundsExit: VoSingleton<FightManager>.I.arena.bounds);
+                        BBToolbox.I.visualSettings.damageStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
                 VoSingleton<WorldCamera>.I.shaker.Shake(damageShake, 1);
             }
         }
@@ -459,7 +459,7 @@ namespace BeastBreaker.Player
                 $"+{record.goalChangeAmount} Health",
                 Color.red,
                 transform.position,
-                BBToolbox.I.visualSettings.damageStamp, onBoundsExit: VoSingleton<FightManager>.I.arena.bounds);
+                BBToolbox.I.visualSettings.damageStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
         }
 
         private async Task OnGainActions(ResourceChangeRecord record)
@@ -479,7 +479,7 @@ namespace BeastBreaker.Player
                 record.changeAmount == 1 ? $"+1 Action" : $"+{record.changeAmount} Actions",
                 Color.yellow,
                 transform.position,
-                BBToolbox.I.visualSettings.genericStamp, onBoundsExit: VoSingleton<FightManager>.I.arena.bounds);
+                BBToolbox.I.visualSettings.genericStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
         }
 
         public async Task ResolveTurn()
@@ -542,7 +542,7 @@ namespace BeastBreaker.Player
                 $"+{shortTitle}",
                 Color.green,
                 transform.position,
-                BBToolbox.I.visualSettings.genericStamp, onBoundsExit: VoSingleton<FightManager>.I.arena.bounds);
+                BBToolbox.I.visualSettings.genericStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
 
                 return statusEffect;
             }
@@ -556,7 +556,7 @@ namespace BeastBreaker.Player
             $"-{shortTitle}",
             Color.red,
             transform.position,
-            BBToolbox.I.visualSettings.genericStamp, onBoundsExit: VoSingleton<FightManager>.I.arena.bounds);
+            BBToolbox.I.visualSettings.genericStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
 
             // Listeners are notified while the effect is still in the list and its object still
             // exists. It is destroyed only after OnRemoved.

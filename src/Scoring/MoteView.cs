@@ -17,8 +17,8 @@ namespace BeastBreaker.Scoring {
         // This is the bar we increment.
         [SerializeField] LevelUpBarView fillBar;
         // This is what we use to represent a full progress bar, like a pie chart.
-        [SerializeField] UI.Image moteCountFill;
-        [SerializeField] UI.Image icon;
+        [SerializeField] UnityEngine.UI.Image moteCountFill;
+        [SerializeField] UnityEngine.UI.Image icon;
         [SerializeField] TextView nameView;
         [SerializeField, FMODUnity.EventRef] string tickSound;
         [SerializeField, FMODUnity.EventRef] string completeSound;

@@ -123,9 +123,9 @@ namespace BeastBreaker.UI {
             beastTileModifiersView.SetBeast(fightManager.beast);
 
             beastView.SetBeastStats(
-                beastName: fightManager.beast.identity.displayName,
+                displayName: fightManager.beast.identity.displayName,
                 stats: fightManager.beast.stats,
-                showDef: fightManager.beast.identity.element != null
+                revealAll: fightManager.beast.identity.element != null
             );
 
             ramCountView.SetResource(fightManager.flee);

@@ -170,7 +170,7 @@ namespace BeastBreaker.UI
             }
                         
             beastTileModifiersView.SetBeast(fightManager.beast);
-            beastView.SetBeastStats(fightManager.beast.identity.displayName, fightManager.beast.stats, fightManager.beast.identity.element, true);
+            beastView.SetBeastStats(fightManager.beast.identity.displayName, fightManager.beast.stats, true);
             ramCountView.SetResource(fightManager.flee);
 
             fightManager.beast.onGainCondition += OnGainCondition;
@@ -193,8 +193,8 @@ namespace BeastBreaker.UI
 
             statusEffectListView.SetAvatar(fightManager.avatar);
             armorInfoListView.SetAvatar(fightManager.avatar);
-            relicListView.SetRelics(fightManager.relics);
-            resetsCountView.SetResource(fightManager.avatar.resets);
+            relicListView.SetRelics((VoList<Relic>)fightManager.relics);
+            resetsCountView.SetResource(RoguelikeToolbox.I.runState.avatar.resets);
 
             essenceView.SetAvatar(fightManager.avatar);
             

@@ -91,7 +91,7 @@ namespace BeastBreaker.Battle.Companions
           AsyncUtils.FireAndForget(() => projectileObj.Aim(VoHelp2D.GetVector(VoHelp2D.GetAngleDiff(Vector2.zero, projectileObj.transform.position), 1f), projectileData));
           projectileObj.onImpact += OnArrowImpact;
 
-          AsyncUtils.FireAndForget(() => projectileObj.Shoot());
+          AsyncUtils.FireAndForget(() => projectileObj.Shoot(null, null));
 
           // Only the first edge hit spawns a projectile, so corners never produce two arrows.
           break;
@@ -116,14 +116,14 @@ namespace BeastBreaker.Battle.Companions
         // A beast core at 1 health or less is skipped so the volley cannot finish it off.
         if (entity.isBeastCore && entity.health <= 1) { continue; }
 
-        AsyncUtils.FireAndForget(() => entity.Damage(1, this, impact));
+        AsyncUtils.FireAndForget(() => entity.AttackAndDamage(1, this, impact));
       }
 
       Instantiate(hitParticles).transform.position = impact.pos;
 
       // Each arrow is handled once: it unsubscribes and is destroyed on its first impact.
       projectile.onImpact -= OnArrowImpact;
-      projectile.QueueDestruction(immediate: true);
+      projectile.QueueDestruction(terminateMovement: true);
 
       if (aoePrefab != null)
       {
@@ -148,7 +148,7 @@ namespace BeastBreaker.Battle.Companions
           damage = entity.health - 1;
         }
 
-        await entity.Damage(damage, this);
+        await entity.AttackAndDamage(damage, this);
       }
     }
 

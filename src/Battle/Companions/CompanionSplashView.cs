@@ -160,7 +160,7 @@ namespace BeastBreaker.Battle.Companions {
             await canvasGroup.DOFade(0f, 0.15f).WaitForCompletion();
             // Brings back the narrator hidden at the start of the splash before deactivating,
             // which also destroys the sprite collection.
-            await RoguelikeToolbox.I.narrative.ShowNettle();
+            await RoguelikeToolbox.I.narrative.ShowNettle(true);
             gameObject.SetActive(false);
         }
 

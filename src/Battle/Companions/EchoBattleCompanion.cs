@@ -127,7 +127,7 @@ namespace BeastBreaker.Battle.Companions
             {
                 if (entity.isBeastScale)
                 {
-                    AsyncUtils.FireAndForget(() => entity.Die());
+                    AsyncUtils.FireAndForget(() => entity.Die(this, false));
                     continue;
                 }
 

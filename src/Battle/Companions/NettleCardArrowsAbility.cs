@@ -118,7 +118,7 @@ namespace BeastBreaker.Battle.Companions
             
             // destroy projectile
             projectile.onImpact -= OnArrowImpact;
-            projectile.QueueDestruction(delay: true);
+            projectile.QueueDestruction();
             
             // spawn aoe
             if (aoePrefab != null)

@@ -8,6 +8,7 @@ using Data.Nettle;
 using UnityAsync;
 using UnityEngine;
 using Galnefen;
+using BeastBreaker.Data;
 
 namespace BeastBreaker.Battle.Companions
 {

@@ -94,7 +94,7 @@ namespace BeastBreaker.Battle.Companions
 
           // The Shoot tasks are kept so Execute finishes only once every projectile has stopped
           // moving.
-          projTasks.Add(projectileObj.Shoot());
+          projTasks.Add(projectileObj.Shoot(null, null));
 
           break;
         }

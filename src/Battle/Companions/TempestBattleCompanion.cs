@@ -154,7 +154,7 @@ namespace BeastBreaker.Battle.Companions {
             foreach (var entity in impact.hitEntities) {
                 // Only scales are knocked off by a hit; other hit entities take no damage here.
                 if (entity.isBeastScale) {
-                    AsyncUtils.FireAndForget(() => entity.Die());
+                    AsyncUtils.FireAndForget(() => entity.Die(this, false));
                     continue;
                 }
             }
@@ -175,7 +175,7 @@ namespace BeastBreaker.Battle.Companions {
                     // vital core to zero.
                     damage = (int)entity.health - 1;
                 }
-                await entity.AttackAndDamage(damage, dealer: this);
+                await entity.AttackAndDamage(damage, this);
             }
         }
     }

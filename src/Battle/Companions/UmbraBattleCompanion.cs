@@ -31,7 +31,7 @@ namespace BeastBreaker.Battle.Companions {
         [SerializeField]
         private GameObject castEffectPrefab;
         [SerializeField]
-        private ShakeDefinition castShake;
+        private Galnefen.FX.ShakeDefinition castShake;
 
         
         public override async Task Execute() {

@@ -15,7 +15,7 @@ namespace BeastBreaker.Battle.Essences
   {
     [SerializeField] private GameObject particlesPrefab;
     [SerializeField] private float hitPause = 0.1f;
-    [SerializeField] private ShakeDefinition shake;
+    [SerializeField] private Galnefen.FX.ShakeDefinition shake;
 
     protected override async Task OnAoeOverlap(List<Entity> hitEntities)
     {
@@ -28,7 +28,7 @@ namespace BeastBreaker.Battle.Essences
           if (entity.GetComponent<BeastScale>() != null)
           {
             // dispel the modifier
-            await entity.Die();
+            await entity.Die(null, false);
 
             // Effects spawn at the tile center when there is a Tile, otherwise at the entity's
             // transform.

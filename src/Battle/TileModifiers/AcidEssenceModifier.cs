@@ -47,7 +47,7 @@ namespace BeastBreaker.Battle.TileModifiers
             if (this != null)
             {
                 SoundController.I.PlayOneShot(damageSound);
-                await beastPart.entity.AttackAndDamage(damage);
+                await beastPart.entity.AttackAndDamage(damage, null);
                 // Short pause that spaces out consecutive damage ticks across tiles.
                 await Await.Seconds(0.125f);
             }

@@ -24,7 +24,7 @@ namespace BeastBreaker.Battle.TileModifiers
                Color.yellow,
                transform.position,
                BBToolbox.I.visualSettings.genericStamp,
-               arenaLimits: FightManager.I.arena.bounds
+               bounds: FightManager.I.arena.bounds
                );
             
             await RegisterTrigger(record);

@@ -22,7 +22,7 @@ namespace BeastBreaker.Battle.TileModifiers
                 Color.white,
                 transform.position,
                 BBToolbox.I.visualSettings.genericStamp,
-                arenaLimits: FightManager.I.arena.bounds
+                bounds: FightManager.I.arena.bounds
             );
             
             await FightManager.I.avatar.entity.block.Gain(amount);

@@ -23,7 +23,7 @@ namespace BeastBreaker.Battle.TileModifiers
                 // another.
                 if (tile.entity.isAlive)
                 {
-                    await tile.entity.AttackAndDamage(damageAmount);
+                    await tile.entity.AttackAndDamage(damageAmount, this);
                 }
             }
             

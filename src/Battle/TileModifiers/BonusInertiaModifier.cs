@@ -33,7 +33,7 @@ namespace BeastBreaker.Battle.TileModifiers
                 Color.green,
                 transform.position,
                 BBToolbox.I.visualSettings.genericStamp,
-                arenaLimits: FightManager.I.arena.bounds
+                bounds: FightManager.I.arena.bounds
             );
             
             await RegisterTrigger(record);

@@ -28,7 +28,7 @@ namespace BeastBreaker.Battle.TileModifiers
                 Color.white,
                 transform.position,
                 BBToolbox.I.visualSettings.genericStamp,
-                arenaLimits: FightManager.I.arena.bounds
+                bounds: FightManager.I.arena.bounds
             );
 
             var tileShape = beastPart.tile.GetComponent<TileShape>();

@@ -46,7 +46,7 @@ namespace BeastBreaker.Battle.TileModifiers
                 Color.yellow,
                 transform.position,
                 BBToolbox.I.visualSettings.genericStamp,
-                arenaLimits: FightManager.I.arena.bounds
+                bounds: FightManager.I.arena.bounds
             );
         }
 

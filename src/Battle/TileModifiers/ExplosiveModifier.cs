@@ -59,7 +59,7 @@ namespace BeastBreaker.Battle.TileModifiers
         {
             foreach (var entity in entities)
             {
-                await entity.AttackAndDamage(damage);
+                await entity.AttackAndDamage(damage, null);
             }
         }
     }

@@ -19,7 +19,7 @@ namespace BeastBreaker.Battle.TileModifiers
     [SerializeField] private AreaOfEffect aoePrefab;
     [SerializeField][ColorUsage(true, true)] private Color flashColor;
     [SerializeField] private float flashTime = 1f;
-    [SerializeField] private ShakeDefinition explodeShake;
+    [SerializeField] private Galnefen.FX.ShakeDefinition explodeShake;
     /// <summary>
     /// Static, so every unstable modifier shares one count; chained explosions in a single turn add
     /// to it.

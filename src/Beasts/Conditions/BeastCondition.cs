@@ -34,7 +34,7 @@ namespace BeastBreaker.Beasts.Conditions
         private void Awake()
         {
             beast = GetComponent<Beast>();
-            duration = new Resource(2, showZero: false);
+            duration = new Resource(2);
 
             // Picks which beast event drives the countdown; OnDestroy must unsubscribe from the
             // same one, so this property must not change during the component's life.

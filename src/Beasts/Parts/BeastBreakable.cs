@@ -170,14 +170,14 @@ namespace BeastBreaker.Beasts.Parts {
       // A hit that deals no damage shows "Blocked!" instead of a number.
       if (record.damageRecieved > 0) {
         if (record.isCriticalHit) {
-          BBToolbox.I.stamps.Stamp($"CRIT -{record.damageApplied}", Color.white, stampPos, BBToolbox.I.visualSettings.criticalStamp, restrictionRect: VoSingleton<FightManager>.I.arena.bounds);
+          BBToolbox.I.stamps.Stamp($"CRIT -{record.damageApplied}", Color.white, stampPos, BBToolbox.I.visualSettings.criticalStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
         }
         else {
-          BBToolbox.I.stamps.Stamp($"-{record.damageApplied}", Color.red, stampPos, BBToolbox.I.visualSettings.damageStamp, restrictionRect: VoSingleton<FightManager>.I.arena.bounds);
+          BBToolbox.I.stamps.Stamp($"-{record.damageApplied}", Color.red, stampPos, BBToolbox.I.visualSettings.damageStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
         }
       }
       else {
-        BBToolbox.I.stamps.Stamp($"Blocked!", Color.white, stampPos, BBToolbox.I.visualSettings.damageStamp, restrictionRect: VoSingleton<FightManager>.I.arena.bounds);
+        BBToolbox.I.stamps.Stamp($"Blocked!", Color.white, stampPos, BBToolbox.I.visualSettings.damageStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
       }
     }
 

@@ -162,15 +162,15 @@ namespace BeastBreaker.Beasts.Parts
 				burnedEntities = burnedEntities.Where(x => x.isAlive).ToList();
 
 				var effectTasks = new List<Task>();
-				var impactRecord = new ImpactRecord(from: null, tile.GetCenter(), default, default, default, 0, false, false, true);
+				var impactRecord = new ImpactRecord(projectile: null, tile.GetCenter(), default, default, default, 0, false, false, true);
 				
 				foreach (Entity entity in burnedEntities)
 				{
-					DamageRecord damageRecord = new DamageRecord(dealer: this, victim: entity, impactRecord, DamageFlavor.PowerfulAreaOfEffect);
+					DamageRecord damageRecord = new DamageRecord(damageDealer: this, target: entity, impactRecord, DamageFlavor.PowerfulAreaOfEffect);
 					damageRecord.isDueToCoreDeath = true;
 					// Marking the damage as due to core death makes each burned part take the
 					// quiet path in OnPreDie and OnDie.
-					effectTasks.Add(entity.Die(killer: this, createDebris: false, createPuff: false, animate: true, damage: damageRecord));
+					effectTasks.Add(entity.Die(this, false, false, true, damageRecord));
 				}
 
 				await Task.WhenAll(effectTasks.ToArray());

@@ -41,12 +41,11 @@ namespace BeastBreaker.Beasts.Parts
         {
             base.Setup();
 
-            // A dead start runs through the normal Die path with reactions, shakes and activation
-            // turned off, so the beast still hears of the loss without combat feedback.
+            // A dead start runs through the normal Die path, so the beast still hears of the loss.
             if (startDead)
             {
 #pragma warning disable
-                AsyncUtils.FireAndForget(() => entity.Die(entity, doTriggerReactions: false, doDoShakes: false, doBecomeActive: false));
+                AsyncUtils.FireAndForget(() => entity.Die(entity, false));
 #pragma warning restore
             }
         }

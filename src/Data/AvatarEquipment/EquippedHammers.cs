@@ -23,7 +23,7 @@ namespace BeastBreaker.Data.AvatarEquipment
                 case LegacyHammerPart part:
                     switch (part.partType)
                     {
-                        case LegacyHammerPart.PartType.Shaft:
+                        case LegacyHammerPart.PartType.Haft:
                             weapons[3] = part;
                             weapons[2] = part;
                             break;

@@ -23,7 +23,7 @@ namespace BeastBreaker.Data.AvatarEquipment
                 case LegacySwordShieldPart part:
                     switch (part.partType)
                     {
-                        case LegacySwordShieldPart.PartType.Blade:
+                        case LegacySwordShieldPart.PartType.Sword:
                             weapons[1] = part;
                             weapons[0] = part;
                             break;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BeastBreaker;
 using Galnefen.Attributes;
 using UnityEngine;
-using SPACE = Galnefen.Attributes.HeaderAttribute;
 
 namespace Galnefen.FX
 {

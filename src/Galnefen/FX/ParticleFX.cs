@@ -1,6 +1,5 @@
 using Galnefen.Attributes;
 using UnityEngine;
-using SPACE = Galnefen.Attributes.HeaderAttribute;
 
 namespace Galnefen.FX
 {

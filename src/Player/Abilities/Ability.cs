@@ -8,8 +8,9 @@ using UnityEngine.AddressableAssets;
 using TMPro;
 using BeastBreaker.Pickups;
 using Galnefen.AssetManagement;
+using BeastBreaker.Player.Abilities;
 
-namespace BeastBreaker.Player.Abilities
+namespace BeastBreaker.Roguelike.Prototype.Abilities
 {
     /// <summary>
     /// Base for abilities: derived classes supply the resource rules, and Awake gathers variables

@@ -2,7 +2,6 @@ using UnityEngine;
 using Galnefen.Attributes;
 
 using BeastBreaker.Beasts;
-using BeastBreaker.Player.Resources;
 using BeastBreaker.Player.Weapons;
 using BeastBreaker.Player.StatusEffects;
 using BeastBreaker.Records;
@@ -101,6 +100,49 @@ namespace BeastBreaker.Player.Abilities
                     // A modifier value of 0 throws DivideByZeroException.
                     modifiedValue /= GetModifierValue();
                     break;
+            }
+        }
+
+        private int GetModifierValue()
+        {
+            Avatar targetAvatar = ability.targetAvatar;
+            switch (modifier)
+            {
+                case Modifier.Variable:
+                    return modifierVariable.currentValue;
+                case Modifier.StatusEffect:
+                    return (int)targetAvatar.GetStatusEffectOfType(modifierStatusEffectType.GetType()).value;
+                case Modifier.Health:
+                    return (int)targetAvatar.entity.health;
+                case Modifier.Block:
+                    return (int)targetAvatar.entity.block;
+                case Modifier.Inertia:
+                    // Inertia is the hammer's combo; other legacy abilities have none.
+                    return ability is LegacyHammerAbility hammer ? (int)hammer.combo : 0;
+                case Modifier.Charge:
+                    return (int)targetAvatar.charge;
+                case Modifier.BeastStat:
+                    switch (modifierBeastStat)
+                    {
+                        case BeastStat.Strength:
+                            return (int)VoSingleton<FightManager>.I.beast.stats.strength;
+                        case BeastStat.Defense:
+                            return (int)VoSingleton<FightManager>.I.beast.stats.defense;
+                        case BeastStat.Aggro:
+                            return (int)VoSingleton<FightManager>.I.beast.stats.aggro;
+                        default:
+                            throw new System.NotImplementedException();
+                    }
+                case Modifier.Ammo:
+                    return (int)targetAvatar.ammo;
+                case Modifier.Actions:
+                    return targetAvatar.actions.amount;
+                case Modifier.ActionsPlusOne:
+                    return targetAvatar.actions.amount + 1;
+                case Modifier.WeaponResource:
+                    return ability.GetWeaponResourceCount();
+                default:
+                    throw new System.NotImplementedException();
             }
         }
     }

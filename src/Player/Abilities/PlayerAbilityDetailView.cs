@@ -74,7 +74,7 @@ namespace BeastBreaker.Player.Abilities
         /// async void: callers cannot await it, and a second call can start while an earlier one is
         /// still waiting on loads or frames.
         /// </summary>
-        public async void SetData( Ability ability, bool showSteps, bool showCosts = false )
+        public async void SetData( Ability ability, bool showSteps = true, bool showCosts = false )
         {
             // SingleOrDefault throws if two owned weapons share this ability; no match means the
             // ability is shown without enhancement data.

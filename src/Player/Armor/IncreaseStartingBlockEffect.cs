@@ -11,8 +11,7 @@ namespace BeastBreaker.Player.Armor
         
         public override async void StartListeners()
         {
-            // Events are suppressed so this start bonus does not fire block-gain reactions.
-            await avatar.entity.block.Gain(amount, triggerEvents: false);
+            await avatar.entity.block.Gain(amount);
         }
 
         public override void StopListeners()

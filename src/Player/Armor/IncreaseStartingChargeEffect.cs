@@ -11,8 +11,7 @@ namespace BeastBreaker.Player.Armor
         
         public override async void StartListeners()
         {
-            // Events are suppressed so this start bonus does not fire charge-gain reactions.
-            await avatar.charge.Gain(amount, triggerEvents: false);
+            await avatar.charge.Gain(amount);
         }
 
         public override void StopListeners()

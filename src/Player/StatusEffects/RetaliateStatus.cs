@@ -41,9 +41,9 @@ namespace BeastBreaker.Player.StatusEffects
 				UnityEngine.Color.cyan,
 				FightManager.I.avatar.transform.position,
 				BBToolbox.I.visualSettings.genericStamp,
-				parent: null,
-				playerId: null,
-				arenaBounds: FightManager.I.arena.bounds);
+				worldCam: null,
+				uiCam: null,
+				bounds: FightManager.I.arena.bounds);
 			FightManager.I.avatar.view.animator.SetTrigger("TripleSwordSlash");
 			Instantiate(retaliateEffect, FightManager.I.avatar.transform);
 			SoundController.I.PlayOneShot(retaliateSound);

@@ -25,9 +25,9 @@ namespace BeastBreaker.Player.StatusEffects
 				UnityEngine.Color.cyan,
 				avatar.transform.position,
 				BBToolbox.I.visualSettings.genericStamp,
-				parent: null,
-				playerId: null,
-				arenaBounds: FightManager.I.arena.bounds);
+				worldCam: null,
+				uiCam: null,
+				bounds: FightManager.I.arena.bounds);
 		}
 
 		protected override async Task OnPlayerTurnStart() {

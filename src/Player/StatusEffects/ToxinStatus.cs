@@ -20,7 +20,7 @@ namespace BeastBreaker.Player.StatusEffects
 		/// deals 3 and then drops to 2.
 		/// </summary>
 		protected override async Task OnPlayerTurnStart() {
-			await avatar.entity.AttackAndDamage((int)value, ignoreBlock: ignoreBlock);
+			await avatar.entity.AttackAndDamage((int)value, null, ignoreBlock: ignoreBlock);
 			await base.OnPlayerTurnStart();
 		}
 	}

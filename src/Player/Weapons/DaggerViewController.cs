@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using BeastBreaker.Roguelike.Prototype.Abilities;
 using BeastBreaker.UI;
 using Galnefen;
+using BeastBreaker.Data;
 
 
 namespace BeastBreaker.Player.Weapons

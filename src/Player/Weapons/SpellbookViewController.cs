@@ -12,6 +12,11 @@ namespace BeastBreaker.Player.Weapons
         public LegacySpellbookComponent shuffleComponent;
         public LegacySpellbookComponent runComponent;
 
+        /// <summary>
+        /// Index of the first of the two abilities the book is open at; see IsAbilityInSpread.
+        /// </summary>
+        public int spread { get; private set; }
+
         public override async Task EquipTo(Avatar avatar)
         {
             // The header is hidden before the base equip runs.
@@ -39,6 +44,15 @@ namespace BeastBreaker.Player.Weapons
             if (spread < 0 || spread >= playerAbilities.Count || spread + 1 >= playerAbilities.Count)
                 return false;
             return playerAbilities[spread] == ability || playerAbilities[spread + 1] == ability;
+        }
+
+        /// <summary>
+        /// Opens the book at a new random spread. Nothing is drawn here, so animate changes nothing.
+        /// </summary>
+        public Task ShuffleSpread(bool animate)
+        {
+            spread = Random.Range(0, playerAbilities.Count - 1);
+            return Task.CompletedTask;
         }
 
         protected override bool CanAffordAbility(Ability ability)

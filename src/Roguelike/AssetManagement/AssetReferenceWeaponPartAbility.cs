@@ -1,5 +1,6 @@
 using BeastBreaker.Roguelike.Prototype.Abilities;
 using Galnefen.AssetManagement;
+using BeastBreaker.AssetManagement;
 
 namespace BeastBreaker.Roguelike.AssetManagement
 {

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Galnefen.Ext;
 using Random = UnityEngine.Random;
+using Data;
 
 namespace BeastBreaker.Roguelike.Narrative
 {

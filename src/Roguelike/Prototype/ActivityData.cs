@@ -16,7 +16,7 @@ namespace BeastBreaker.Roguelike.Prototype
         /// Beast class is only shown in the inspector for battle activities.
         /// </summary>
         [ShowIfEnum(nameof(type), nameof(ActivityType.Battle))]
-        public Data.BeastClass beastClass;
+        public BeastBreaker.Data.BeastClass beastClass;
         public string displayName;
         public Sprite icon;
         public bool skipBattle;

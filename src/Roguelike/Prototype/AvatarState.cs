@@ -37,6 +37,7 @@ namespace BeastBreaker.Roguelike.Prototype
         public Resource sparks = new Resource(0);
         public Resource coins = new Resource(0);
         public Resource lootCores = new Resource(1);
+        public Resource resets = new Resource(0);
         public VoList<NettleCard> nettleDeck;
 
         public VariableModifierGroup damageModifiers = new VariableModifierGroup();
@@ -45,7 +46,7 @@ namespace BeastBreaker.Roguelike.Prototype
         public VariableModifierGroup projectileStepModifiers = new VariableModifierGroup();
         public VariableModifierGroup pickupRadiusModifiers = new VariableModifierGroup();
 
-        public Galnefen.Deck<int> randomChanceDeck;
+        public Deck<int> randomChanceDeck;
 
         public void Heal(int healAmount = 1)
         {

@@ -14,5 +14,10 @@ namespace BeastBreaker.Roguelike.Prototype
         public BowPart(BowPartDefinition definition) : base(definition)
         {
         }
+
+        // Like hammer parts, these can't yet be saved or loaded.
+        public override void WriteTo(object saveData) => throw new System.NotImplementedException();
+        public override System.Threading.Tasks.Task LoadFrom(object saveData, GroupedAssetManager assetManager) => throw new System.NotImplementedException();
+        public override System.Type GetSaveDataType() => throw new System.NotImplementedException();
     }
 }

@@ -16,5 +16,10 @@ namespace BeastBreaker.Roguelike.Prototype
         public DaggerPart(DaggerPartDefinition definition) : base(definition)
         {
         }
+
+        // Like hammer parts, these can't yet be saved or loaded.
+        public override void WriteTo(object saveData) => throw new System.NotImplementedException();
+        public override System.Threading.Tasks.Task LoadFrom(object saveData, GroupedAssetManager assetManager) => throw new System.NotImplementedException();
+        public override System.Type GetSaveDataType() => throw new System.NotImplementedException();
     }
 }

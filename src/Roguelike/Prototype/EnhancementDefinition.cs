@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 using Galnefen.AssetManagement;
+using BeastBreaker.Player.Abilities;
 
 namespace BeastBreaker.Roguelike.Prototype
 {

@@ -8,14 +8,14 @@ namespace BeastBreaker.Roguelike.Prototype
         [UnityEngine.SerializeField]
         private float multiplier = 0.5f;
 
-        private Data.AgnosticVariableModifier modifier;
+        private BeastBreaker.Data.AgnosticVariableModifier modifier;
         
         private AvatarState avatarState => RoguelikeToolbox.I.gameState.runState.avatar;
 
         public override void Apply()
         {
             // The modifier is kept so Unapply removes this exact one.
-            modifier = Data.AgnosticVariableModifier.Multiply(1 + multiplier, 0);
+            modifier = BeastBreaker.Data.AgnosticVariableModifier.Multiply(1 + multiplier, 0);
             avatarState.avatarStepModifiers.Add(modifier);
         }
 

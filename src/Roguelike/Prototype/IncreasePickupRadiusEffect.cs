@@ -8,14 +8,14 @@ namespace BeastBreaker.Roguelike.Prototype
         [UnityEngine.SerializeField]
         private int amount = 1;
 
-        private Data.AgnosticVariableModifier modifier;
+        private BeastBreaker.Data.AgnosticVariableModifier modifier;
 
         private AvatarState avatarState => RoguelikeToolbox.I.gameState.runState.avatar;
 
         public override void Apply()
         {
             // Kept so Unapply removes this exact modifier.
-            modifier = Data.AgnosticVariableModifier.Add(amount);
+            modifier = BeastBreaker.Data.AgnosticVariableModifier.Add(amount);
             avatarState.pickupRadiusModifiers.Add(modifier);
         }
 

@@ -9,14 +9,14 @@ namespace BeastBreaker.Roguelike.Prototype
         [UnityEngine.SerializeField]
         private float multiplier = 0.5f;
 
-        private Data.AgnosticVariableModifier modifier;
+        private BeastBreaker.Data.AgnosticVariableModifier modifier;
 
         private AvatarState avatarState => RoguelikeToolbox.I.gameState.runState.avatar;
 
         public override void Apply()
         {
             // Kept so Unapply removes this exact modifier.
-            modifier = Data.AgnosticVariableModifier.Multiply(multiplier);
+            modifier = BeastBreaker.Data.AgnosticVariableModifier.Multiply(multiplier);
             avatarState.projectileStepModifiers.Add(modifier);
         }
 

@@ -97,6 +97,7 @@ namespace BeastBreaker.Roguelike.Prototype
             // Set up stats
             runState.avatar.weaponSlotCount.SetAmount(startingMainSlots);
             runState.avatar.health.SetMax(startingHealth, ResourceMaxBehaviour.FillToMax);
+            runState.avatar.resets.SetMax(startingResets, ResourceMaxBehaviour.FillToMax);
             runState.avatar.coins.SetAmount(startingCoins);
             runState.avatar.sparks.SetAmount(startingSparks);
 

@@ -13,6 +13,7 @@ using UnityEngine;
 using Galnefen;
 using Galnefen.SaveSystem;
 using Galnefen.State;
+using BeastBreaker.Resources;
 
 namespace BeastBreaker.Roguelike.Prototype
 {

@@ -2,6 +2,7 @@ using BeastBreaker.Roguelike.Narrative;
 using Data.Mindmap;
 using UnityEngine;
 using Galnefen;
+using System.Collections.Generic;
 
 namespace BeastBreaker.Roguelike.Prototype
 {
@@ -26,7 +27,7 @@ namespace BeastBreaker.Roguelike.Prototype
         [System.NonSerialized]
         public GameState gameState;
 
-        public Shared.TooltipManager tooltips {get; private set;}
+        public BeastBreaker.Shared.TooltipManager tooltips {get; private set;}
         /// <summary>
         /// Null while gameState is unset.
         /// </summary>
@@ -63,7 +64,7 @@ namespace BeastBreaker.Roguelike.Prototype
                 narrative = Instantiate(narrativeControllerPrefab);
                 narrative.name = "NarrativeController";
 
-                tooltips = new Shared.TooltipManager();
+                tooltips = new BeastBreaker.Shared.TooltipManager();
                 // Tooltip setup runs asynchronously and is not awaited, so tooltips may not be
                 // ready during the first frames.
                 AsyncUtils.FireAndForget(() => tooltips.Init());

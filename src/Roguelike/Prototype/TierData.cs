@@ -18,7 +18,7 @@ namespace BeastBreaker.Roguelike.Prototype
     [CreateAssetMenu(fileName = "TierData", menuName = "Beast Breaker/Roguelike/Prototype/TierData", order = 0)]
     public class TierData : AddressableScriptableObject
     {
-        public MapGenerator mapGenerator;
+        public RogueMovement.MapGenerator mapGenerator;
         public TilesetDefinition tileset;
 
         public BeastIdentity[] beasts;

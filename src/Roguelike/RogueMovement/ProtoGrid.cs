@@ -19,7 +19,7 @@ namespace BeastBreaker.Roguelike.RogueMovement
   [Serializable]
   public class GenerateGridOptions
   {
-    public List<TextAsset> mapTemplates = null;
+    public List<MapGenerator> mapTemplates = null;
   }
 
   /// <summary>
@@ -64,7 +64,7 @@ namespace BeastBreaker.Roguelike.RogueMovement
         this.cells.Add(new Cell()
         {
           coords = i.TwoDee(width),
-          contents = map.grid[i]
+          activity = map.grid[i]
         });
       }
 

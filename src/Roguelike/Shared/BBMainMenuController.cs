@@ -46,7 +46,7 @@ namespace BeastBreaker.Roguelike.Shared
             var save = await RoguelikeToolbox.I.saveSystem.GetMostRecentLocalSave<RoguelikePrototypeSave>(Galnefen.SaveSystem.SaveLocation.Local);
             // The sceneData returned from the load is not passed on. Only sceneID decides the
             // target scene.
-            var (sceneID, sceneData) = await Save.SaveSystem.I.Load(save);
+            var (sceneID, sceneData) = await BeastBreaker.Save.SaveSystem.I.Load(save);
             BBToolbox.I.sceneTransitioner.TransitionToScene(sceneID, new LoadOptions { startNewGame = false });
         }
 

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Galnefen.Attributes;
 using TMPro;
+using BeastBreaker.Roguelike.Prototype;
 
 namespace BeastBreaker.UI.WeaponSelection
 {

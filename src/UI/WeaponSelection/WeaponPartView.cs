@@ -6,6 +6,7 @@ using Galnefen;
 using Galnefen.Attributes;
 using UnityEngine.EventSystems;
 using TMPro;
+using BeastBreaker.Roguelike.Prototype;
 
 namespace BeastBreaker.UI.WeaponSelection
 {

@@ -20,7 +20,7 @@ namespace BeastBreaker.Battle.StatusFields.Effects
                 Color.cyan,
                 target.transform.position,
                 BBToolbox.I.visualSettings.genericStamp,
-                arenaLimits: FightManager.I.arena.bounds
+                bounds: FightManager.I.arena.bounds
             );
             
             await target.charge.Lose(amount);

@@ -97,7 +97,7 @@ namespace BeastBreaker.Player.Abilities.Effects
             // still applied.
             if(alreadyMaxConditionBuildup == false)
             {
-                BBToolbox.I.stamps.Stamp($"+{buildupAmount} {stampString}", "C61D6B".HexToColor(), stampPosition, BBToolbox.I.visualSettings.genericStamp, validArea: VoSingleton<FightManager>.I.arena.bounds);
+                BBToolbox.I.stamps.Stamp($"+{buildupAmount} {stampString}", "C61D6B".HexToColor(), stampPosition, BBToolbox.I.visualSettings.genericStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
             }
 
             await VoSingleton<FightManager>.I.beast.AddConditionBuildup(conditionType, buildupAmount);

@@ -2,6 +2,7 @@ using BeastBreaker.Esdo.Runtime;
 using BeastBreaker.Player.Abilities.Events;
 using BeastBreaker.Roguelike.Prototype.Abilities;
 using System.Threading.Tasks;
+using BeastBreaker.Records;
 
 namespace BeastBreaker.Player.Abilities.Effects
 {

@@ -32,7 +32,7 @@ namespace BeastBreaker.Player.Abilities.Effects
             if (statusEffect == null)
             {
                 if (addStatusEffectIfMissing)
-                    statusEffect = targetAvatar.AddStatusEffect(statusEffectPrefab);
+                    statusEffect = targetAvatar.AddStatusEffect(statusEffectPrefab, 0);
                 else
                     return;
             }

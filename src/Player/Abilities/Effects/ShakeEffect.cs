@@ -11,7 +11,7 @@ namespace BeastBreaker.Player.Abilities.Effects
     public class ShakeEffect : UniversalBattleAbilityEffect
     {
         public AbilityVariableReference magnitudeMultiplier = new AbilityVariableReference(1);
-        public ShakeDefinition shake;
+        public Galnefen.FX.ShakeDefinition shake;
         public float magnitude = 1;
         
         protected override async Task Execute()

@@ -36,7 +36,7 @@ namespace BeastBreaker.Player.Abilities.Effects
 
             // maxDamage caps the hits: 6 means at most six neighbouring tiles each take 1 damage.
             var remainingDamage = maxDamage.currentValue;
-            foreach (var tile in FightManager.I.beast.GetAdjacentTiles(impactedTile, maxDamage.currentValue, FilterNonScales))
+            foreach (var tile in BeastUtil.GetAdjacentTiles(FightManager.I.beast, impactedTile, maxDamage.currentValue, FilterNonScales))
             {
                 // The sound plays per damaged tile, so more neighbours mean more sounds.
                 SoundController.I.PlayOneShot(shatterSound);

@@ -5,6 +5,7 @@ using BeastBreaker.Records;
 using BeastBreaker.Roguelike.Prototype.Abilities;
 using UnityEngine;
 using Galnefen;
+using BeastBreaker.Battle;
 
 namespace BeastBreaker.Player.Abilities.Effects
 {

@@ -29,8 +29,8 @@ namespace BeastBreaker.Player.Abilities.Events {
         /// </summary>
         private async Task OnProjectileAoeOverlap(Projectile projectile, List<Entity> hitEntities) {
             foreach (Entity e in hitEntities) {
-                // The final argument is 1 because exactly one entity is added to this impact.
-                var impact = new ImpactRecord(projectile, projectile.transform.position, projectile.moveDir, projectile.moveDir, -projectile.moveDir, 1);
+                // The hit count is 1 because exactly one entity is added to this impact.
+                var impact = new ImpactRecord(projectile, projectile.transform.position, projectile.moveDir, projectile.moveDir, -projectile.moveDir, 1, false, false, true);
                 impact.AddEntity(e);
                 
                 BattleAbilityConditionData conditionData = new BattleAbilityConditionData(ability, projectile, impact);

@@ -25,7 +25,7 @@ namespace BeastBreaker.Player.Abilities.Events {
         private async Task OnProjectileAoeSpawn(Projectile projectile, AreaOfEffect areaOfEffect) {
             // One shared impact holds every entity in the area; its size argument is the entity
             // count, e.g. 4 entities gives 4.
-            var impact = new ImpactRecord(projectile, projectile.transform.position, projectile.moveDir, projectile.moveDir, -projectile.moveDir, areaOfEffect.entities.Count);
+            var impact = new ImpactRecord(projectile, projectile.transform.position, projectile.moveDir, projectile.moveDir, -projectile.moveDir, areaOfEffect.entities.Count, false, false, true);
             foreach (Entity e in areaOfEffect.entities) {
                 impact.AddEntity(e);
             }

@@ -57,7 +57,7 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities
                 case Type.Steps:
                     // Step modifiers depend on how the owning ability moves: avatar movement uses
                     // avatar step modifiers, anything else uses projectile ones.
-                    if (ability.movementType == MovementType.Avatar)
+                    if (ability.movementType == AbilityMovementType.Self)
                     {
                         modifiers.AddRange(avatar.avatarStepModifiers.GetActiveModifiers());
                     }

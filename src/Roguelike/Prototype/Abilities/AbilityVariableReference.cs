@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using BeastBreaker.Player.Abilities;
 
 namespace BeastBreaker.Roguelike.Prototype.Abilities
 {

@@ -40,7 +40,7 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities{
             Debug.Log($"Critical hit ({targetAvatar.criticalHitChance}%): {isCritical}");
             // Order matters: the attack is reported to the runner before damage is applied and
             // reported.
-            AttackRecord attack = await entity.Attack(damage, sourceEntity, impact, flavor: flavor, isCritical: isCritical);
+            AttackRecord attack = await entity.Attack(damage, sourceEntity, impact, flavor: flavor, isCriticalHit: isCritical);
             await runner.OnPerformedAttack(attack);
             DamageRecord damageRecord = await entity.Damage(attack);
             await runner.OnDealtDamage(damageRecord);

@@ -46,7 +46,7 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities
         }
 
         public PlayerAbilityProjectile projectileData;
-        public ZoomBehaviour zoomBehaviourOverride = ZoomBehaviour.None;
+        public ZoomBehaviour zoomBehaviourOverride;
         public List<Projectile> projectiles { get; } = new List<Projectile>();
         public Resource inertia = new Resource(0);
 

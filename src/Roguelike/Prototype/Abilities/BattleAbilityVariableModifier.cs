@@ -101,9 +101,9 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities
                         case BeastStat.Strength:
                             return (int)VoSingleton<FightManager>.I.beast.stats.strength;
                         case BeastStat.Defense:
-                            return (int)VoSingleton<FightManager>.I.beast.stats.strength;
+                            return (int)VoSingleton<FightManager>.I.beast.stats.defense;
                         case BeastStat.Aggro:
-                            return (int)VoSingleton<FightManager>.I.beast.stats.strength;
+                            return (int)VoSingleton<FightManager>.I.beast.stats.aggro;
                         default:
                             throw new NotImplementedException();
                     }

@@ -24,7 +24,7 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers {
 		public override async void Enter() {
 			context.dialogueController.gameObject.SetActive(true);
 			
-			await context.dialogueController.PlayConversation(data, backgroundImage: DialogueBackground.None);
+			await context.dialogueController.PlayConversation(data, null, DialogueBackground.None);
 			
 			context.dialogueController.gameObject.SetActive(false);
 			finishCallback?.Invoke();

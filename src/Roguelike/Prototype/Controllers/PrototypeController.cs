@@ -28,7 +28,7 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers
         public TierData currentTierData => tierData[this.runState.tier - 1];
 
         public BattleRewardsTable battleRewardsTable;
-        public ShakeDefinition damageShake;
+        public Galnefen.FX.ShakeDefinition damageShake;
 
         [Header("UI")]
         public Canvas mainCanvas;
@@ -276,7 +276,7 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers
 
         public async void OnNextTurn()
         {
-            await Save.SaveSystem.I.Autosave();
+            await BeastBreaker.Save.SaveSystem.I.Autosave();
             this.GoToState<ChooseLocationState>();
         }  
 

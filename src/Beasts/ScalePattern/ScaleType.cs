@@ -1,0 +1,7 @@
+namespace BeastBreaker.Beasts.ScalePattern
+{
+    public enum ScaleType
+    {
+        Scale
+    }
+}

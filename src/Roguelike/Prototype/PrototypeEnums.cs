@@ -1,0 +1,66 @@
+namespace BeastBreaker.Roguelike.Prototype
+{
+    /// <summary>
+    /// What a map cell offers; None is the value of no activity.
+    /// </summary>
+    public enum ActivityType
+    {
+        None,
+        Spawn,
+        Exit,
+        Battle,
+        BossBattle,
+        Rest,
+        Shop,
+        Smith,
+        Ability,
+        FirstAbility,
+        RareAbility,
+        Enhancement,
+        MinorRelic,
+        MajorRelic,
+        Rubble,
+        Wall,
+        Sand
+    }
+
+    /// <summary>
+    /// How the inventory menu opens: normally, only to look, or to take in new parts.
+    /// </summary>
+    public enum InventoryBehavior
+    {
+        Default,
+        ViewOnly,
+        AddParts
+    }
+
+    /// <summary>
+    /// An ObjectPool of this type never holds more objects than its capacity.
+    /// </summary>
+    public enum ObjectPoolType
+    {
+        Fixed
+    }
+
+    // The slots of each weapon start at 1: WeaponPart.slotIndex is the slot's value minus one.
+
+    public enum SwordPartSlot
+    {
+        Hilt = 1
+    }
+
+    public enum HammerPartSlot
+    {
+        Shaft = 1
+    }
+
+    public enum BowPartSlot
+    {
+        Haft = 1
+    }
+
+    public enum DaggerPartSlot
+    {
+        Dagger = 1
+    }
+}

@@ -1,0 +1,31 @@
+// Stand-in for Odin Inspector (Sirenix.OdinInspector): the inspector attributes src/ names; they only describe editor drawing.
+using System;
+
+namespace Sirenix.OdinInspector
+{
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public class PropertyOrderAttribute : Attribute
+    {
+        public float Order;
+        public PropertyOrderAttribute(float order) { Order = order; }
+    }
+
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public class PropertyTooltipAttribute : Attribute
+    {
+        public string Tooltip;
+        public PropertyTooltipAttribute(string tooltip) { Tooltip = tooltip; }
+    }
+
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public class InlineEditorAttribute : Attribute { }
+
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public class ListDrawerSettingsAttribute : Attribute
+    {
+        public bool Expanded;
+        public bool Draggable = true;
+        public string ListElementLabelName;
+        public bool DefaultExpandedState;
+    }
+}

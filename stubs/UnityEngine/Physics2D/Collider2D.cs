@@ -1,0 +1,94 @@
+// Stand-in for the Unity engine: Collider2D and the box, circle, polygon and edge colliders, placed by their transforms.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public abstract class Collider2D : Behaviour
+    {
+        /// <summary>Every collider made; the queries take those enabled on active objects.</summary>
+        internal static readonly List<Collider2D> all = new List<Collider2D>();
+
+        protected Collider2D() { all.Add(this); }
+
+        public bool isTrigger { get; set; }
+        public Vector2 offset { get; set; }
+
+        internal bool inWorld => !isDestroyed && gameObject != null && enabled && gameObject.activeInHierarchy;
+
+        internal abstract Shape2D GetShape();
+
+        /// <summary>A local point of the collider (before offset) in world space.</summary>
+        internal Vector2 ToWorld(Vector2 local) => transform.TransformPoint(new Vector3(local.x + offset.x, local.y + offset.y, 0f));
+
+        internal Shape2D WorldShape(IEnumerable<Vector2[]> localPaths, bool closed)
+        {
+            var shape = new Shape2D { closed = closed };
+            foreach (Vector2[] path in localPaths)
+            {
+                var world = new Vector2[path.Length];
+                for (int i = 0; i < path.Length; i++) world[i] = ToWorld(path[i]);
+                shape.paths.Add(world);
+            }
+            return shape;
+        }
+
+        public bool OverlapPoint(Vector2 point) => inWorld && GetShape().Overlaps(point, 0f);
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+
+        internal override Shape2D GetShape()
+        {
+            Vector2 h = size * 0.5f;
+            return WorldShape(new[] { new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y) } }, true);
+        }
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+
+        internal override Shape2D GetShape()
+        {
+            Vector3 scale = transform.lossyScale;
+            var shape = WorldShape(new[] { new[] { Vector2.zero } }, true);
+            shape.radius = radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.y));
+            return shape;
+        }
+    }
+
+    public class PolygonCollider2D : Collider2D
+    {
+        // Unity's default shape without a sprite: a pentagon.
+        private readonly List<Vector2[]> paths = new List<Vector2[]>
+        {
+            new[] { new Vector2(0f, 0.5f), new Vector2(-0.4755283f, 0.1545085f), new Vector2(-0.2938926f, -0.4045085f),
+                new Vector2(0.2938926f, -0.4045085f), new Vector2(0.4755283f, 0.1545085f) }
+        };
+
+        /// <summary>The points of the first path.</summary>
+        public Vector2[] points => paths.Count > 0 ? (Vector2[])paths[0].Clone() : new Vector2[0];
+
+        public void SetPath(int index, Vector2[] points)
+        {
+            paths[index] = (Vector2[])points.Clone();
+        }
+
+        internal override Shape2D GetShape() => WorldShape(paths, true);
+    }
+
+    public class EdgeCollider2D : Collider2D
+    {
+        private Vector2[] m_Points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
+
+        public Vector2[] points
+        {
+            get => (Vector2[])m_Points.Clone();
+            set => m_Points = (Vector2[])value.Clone();
+        }
+
+        internal override Shape2D GetShape() => WorldShape(new[] { m_Points }, false);
+    }
+}

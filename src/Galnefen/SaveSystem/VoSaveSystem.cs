@@ -79,7 +79,7 @@ namespace Galnefen.SaveSystem
         public async Task PersistSaveLocally(VoSave save)
         {
             Directory.CreateDirectory(localSaveFolder);
-            await File.WriteAllTextAsync(GetLocalSavePath(save), SerializeSave(save));
+            File.WriteAllText(GetLocalSavePath(save), SerializeSave(save));
         }
 
         public Task DeleteLocalSave(VoSave save)
@@ -99,7 +99,7 @@ namespace Galnefen.SaveSystem
             T mostRecent = null;
             foreach (var path in Directory.GetFiles(localSaveFolder, "*.json"))
             {
-                var save = DeserializeSave<T>(await File.ReadAllTextAsync(path));
+                var save = DeserializeSave<T>(File.ReadAllText(path));
                 if (mostRecent == null || save.metadata.numericDatetime > mostRecent.metadata.numericDatetime)
                     mostRecent = save;
             }

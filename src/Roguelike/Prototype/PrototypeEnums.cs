@@ -35,10 +35,12 @@ namespace BeastBreaker.Roguelike.Prototype
     }
 
     /// <summary>
-    /// An ObjectPool of this type never holds more objects than its capacity.
+    /// A Dynamic ObjectPool (the default) grows as needed; a Fixed one never holds more objects
+    /// than its capacity.
     /// </summary>
     public enum ObjectPoolType
     {
+        Dynamic,
         Fixed
     }
 

@@ -10,6 +10,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
+        readonly HashSet<Type> adding = new HashSet<Type>();
         internal SceneData sceneData;
         bool active = true;
 
@@ -100,10 +101,13 @@ namespace UnityEngine
                 ReplaceTransform(new RectTransform());
                 return transform;
             }
+            // A type being added is not required again by its own requirements (Beast and BeastDeathEffect require each other).
+            adding.Add(type);
             foreach (RequireComponent require in type.GetCustomAttributes<RequireComponent>(true))
                 foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                    if (required != null && typeof(Component).IsAssignableFrom(required) && !required.IsAbstract && GetComponent(required) == null)
+                    if (required != null && typeof(Component).IsAssignableFrom(required) && !required.IsAbstract && GetComponent(required) == null && !adding.Contains(required))
                         AddComponent(required);
+            adding.Remove(type);
             var component = (Component)Activator.CreateInstance(type, true);
             component.gameObject = this;
             components.Add(component);

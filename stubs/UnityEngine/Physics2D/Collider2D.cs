@@ -13,7 +13,7 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
 
-        internal bool inWorld => !isDestroyed && gameObject != null && enabled && gameObject.activeInHierarchy;
+        internal bool inWorld => !isDestroyed && gameObject != null && gameObject.isLive && enabled && gameObject.activeInHierarchy;
 
         internal abstract Shape2D GetShape();
 

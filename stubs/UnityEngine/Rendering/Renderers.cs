@@ -101,7 +101,8 @@ namespace UnityEngine
 
     public sealed class LineRenderer : Renderer
     {
-        Vector3[] points = new Vector3[0];
+        /// <summary>A new LineRenderer has two positions, (0,0,0) and (0,0,1), as in Unity.</summary>
+        Vector3[] points = { Vector3.zero, new Vector3(0f, 0f, 1f) };
 
         public int positionCount { get => points.Length; set => Array.Resize(ref points, Math.Max(0, value)); }
         public Color startColor { get; set; } = Color.white;

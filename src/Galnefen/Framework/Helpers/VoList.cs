@@ -3,9 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// A list that raises onListChanged when items are added, inserted, removed or cleared. Setting
-/// an item through the indexer raises nothing; call NotifyChange after such edits. Global, like
-/// the other Vo types, since its users do not all import Galnefen.
+/// A list that raises onListChanged when items are added, inserted, set, removed or cleared (the
+/// shop and a used-up consumable only set a slot). Global, like the other Vo types, since its
+/// users do not all import Galnefen.
 /// </summary>
 public class VoList<T> : IList<T>, IReadOnlyList<T>
 {
@@ -29,7 +29,11 @@ public class VoList<T> : IList<T>, IReadOnlyList<T>
     public T this[int index]
     {
         get => items[index];
-        set => items[index] = value;
+        set
+        {
+            items[index] = value;
+            NotifyChange();
+        }
     }
 
     /// <summary>Raises onListChanged, for changes the list cannot see itself.</summary>

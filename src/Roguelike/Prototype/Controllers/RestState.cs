@@ -68,12 +68,16 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers
             // This needs at least two Common cards in the pool, or the index is out of range.
             this.view.ShowCardChoice(choices[0], choices[1]);
 
+            // Entered again after a pushed state (the map inventory) pops: a choice already made
+            // keeps the choices shut and continue open.
             if (this.hasChosen)
                 this.view.SetChoicesEnabled(false);
             else
+            {
                 this.view.SetChoicesEnabled(true);
+                view.DisableContinue();
+            }
 
-            view.DisableContinue();
             view.OpenInstantly();
         }
         public override void Exit()
@@ -104,13 +108,14 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers
         }
 
         /// <summary>
-        /// This does not set hasChosen, unlike the other two choices. The cards not taken are
-        /// disposed.
+        /// The cards not taken are disposed.
         /// </summary>
         private void OnChooseGainCard(NettleCard card)
         {
             view.SetChoicesEnabled(false);
             view.EnableContinue();
+
+            this.hasChosen = true;
 
             this.runState.avatar.nettleDeck.Add(card);
 

@@ -109,6 +109,7 @@ namespace UnityEngine
                         AddComponent(required);
             adding.Remove(type);
             var component = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillSerializedDefaults(component);
             component.gameObject = this;
             components.Add(component);
             if (isLive && activeInHierarchy) PlayerLoopRunner.Activate(component);

@@ -108,6 +108,34 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Gives the serialized fields that are null the value Unity's serializer gives a new component or asset: an
+        /// empty string, array or list, a new instance of a [Serializable] class (to Unity's depth of 10).
+        /// </summary>
+        internal static void FillSerializedDefaults(object obj, int depth = 0)
+        {
+            if (obj.GetType().Assembly == engine || depth >= 10) return;
+            foreach (FieldInfo f in Fields(obj.GetType()))
+            {
+                Type type = f.FieldType;
+                object value = f.GetValue(obj);
+                if (value == null)
+                {
+                    if (type == typeof(string)) value = "";
+                    else if (type.IsArray && type.GetArrayRank() == 1) value = Array.CreateInstance(type.GetElementType(), 0);
+                    else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(type);
+                    else if (type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+                        && type.IsDefined(typeof(SerializableAttribute), false) && !(type.Namespace ?? "").StartsWith("System")
+                        && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                        value = Activator.CreateInstance(type, true);
+                    else continue;
+                    f.SetValue(obj, value);
+                }
+                if (value.GetType().IsClass && !(value is Object) && !(value is string) && value.GetType().IsDefined(typeof(SerializableAttribute), false) && !(value.GetType().Namespace ?? "").StartsWith("System"))
+                    FillSerializedDefaults(value, depth + 1);
+            }
+        }
+
         static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth)
         {
             (from as ISerializationCallbackReceiver)?.OnBeforeSerialize();

@@ -10,6 +10,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.FillSerializedDefaults(so);
             so.name = "";
             PlayerLoopRunner.SendMessage(so, "Awake");
             PlayerLoopRunner.SendMessage(so, "OnEnable");

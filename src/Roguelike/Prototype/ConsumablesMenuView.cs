@@ -161,9 +161,12 @@ namespace BeastBreaker.Roguelike.Prototype
 
     bool UseConsumable(Consumable consumable)
     {
-      // Removal happens before the checks, so the consumable leaves the inventory even when it
-      // turns out to have no ability or runner and false is returned.
-      gameState.runState.inventory.consumables.Remove(consumable);
+      // Its slot is emptied before the checks, so the consumable leaves the inventory even when it
+      // turns out to have no ability or runner and false is returned. The slot stays (as
+      // Consumable.OnUsedUp leaves it), so the run keeps its number of consumable slots.
+      var slot = gameState.runState.inventory.consumables.IndexOf(consumable);
+      if (slot != -1)
+        gameState.runState.inventory.consumables[slot] = null;
 
       if (consumable == null)
       {

@@ -42,6 +42,7 @@ namespace UnityEngine
                     if (c is Behaviour b) ((Behaviour)pair.Value).enabledFlag = b.enabled;
                 }
             clone.name = source.name + "(Clone)";
+            PlayerLoopRunner.OnInstantiated(clone);
 
             Transform t = clone.transform, from = source.transform;
             Vector3 worldPosition = position ?? from.position;

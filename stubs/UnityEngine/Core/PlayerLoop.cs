@@ -24,6 +24,11 @@ namespace UnityEngine
         /// <summary>Raised for each component right before its Awake message, as an editor-filled field would already be set.</summary>
         public static event Action<Component> beforeAwake;
 
+        /// <summary>Raised for each copy that Instantiate makes of a GameObject, once its fields are copied and before it wakes.</summary>
+        public static event Action<GameObject> instantiated;
+
+        internal static void OnInstantiated(GameObject clone) => instantiated?.Invoke(clone);
+
         /// <summary>While true, new GameObjects are prefab assets: in no scene, never sent messages, only copied by Instantiate.</summary>
         public static bool buildingPrefabs;
 

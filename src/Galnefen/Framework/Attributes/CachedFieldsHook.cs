@@ -4,9 +4,9 @@ using UnityEngine;
 namespace Galnefen.Attributes
 {
     /// <summary>
-    /// Fills the [Cached] fields of every MonoBehaviour right before its Awake, through the engine
-    /// stand-in's hook that runs before each Awake message (a Unity editor would have filled and
-    /// saved these fields ahead). Installed when the game's assembly is loaded.
+    /// Fills the [Cached] fields of every MonoBehaviour when Instantiate copies its object and right
+    /// before its Awake, through the engine stand-in's hooks (a Unity editor would have filled and
+    /// saved these fields in the prefab ahead). Installed when the game's assembly is loaded.
     /// </summary>
     static class CachedFieldsHook
     {
@@ -16,6 +16,13 @@ namespace Galnefen.Attributes
             PlayerLoopRunner.beforeAwake += component =>
             {
                 if (component is MonoBehaviour behaviour)
+                {
+                    CachedAttribute.Fill(behaviour);
+                }
+            };
+            PlayerLoopRunner.instantiated += clone =>
+            {
+                foreach (MonoBehaviour behaviour in clone.GetComponentsInChildren<MonoBehaviour>(true))
                 {
                     CachedAttribute.Fill(behaviour);
                 }

@@ -1,0 +1,822 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using BeastBreaker;
+using BeastBreaker.Data;
+using BeastBreaker.Player;
+using BeastBreaker.Player.Abilities;
+using BeastBreaker.Beasts;
+using BeastBreaker.Records;
+using DefaultNamespace;
+using DefaultNamespace.Testing;
+using Data;
+using Host;
+using UnityEngine;
+using Xunit;
+using Avatar = BeastBreaker.Player.Avatar;
+
+namespace Tests.Jobs
+{
+    /// <summary>
+    /// The battle scene's objects these jobs touch, built as the Battle scene and prefabs would hold them:
+    /// GameManager, FightManager with its arena, an avatar prefab (Entity, Projectile, Avatar) and plain walls.
+    /// </summary>
+    static class BattleRig
+    {
+        public const int WallLayer = (int)GameLayer.Wall;
+        public static FightManager fight;
+        public static Avatar avatar;
+
+        public static void Start()
+        {
+            Boot.Start(Path.Combine(Path.GetTempPath(), "jp-" + Guid.NewGuid().ToString("N")));
+            Boot.RunUntilSceneSetUp(3000);
+            var settings = BBToolbox.I.gameSettings;
+            settings.baseCollision.layers = new List<GameLayer> { GameLayer.Wall, GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBarrier };
+            settings.damageCollisionMask = Mask(GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBreakable);
+            settings.avatarCollisionMask = Mask(GameLayer.Wall, GameLayer.BeastScale, GameLayer.BeastCore);
+            settings.stepSize = 100f;
+
+            var gm = new GameObject("GameManager");
+            gm.SetActive(false);
+            gm.AddComponent<GameManager>().defaultProjectile = Behaviour();
+            gm.SetActive(true);
+
+            var fm = new GameObject("FightManager");
+            fm.SetActive(false);
+            fight = fm.AddComponent<FightManager>();
+            var scoring = new GameObject("Scoring");
+            scoring.SetActive(false);
+            fight.scoringController = scoring.AddComponent<BeastBreaker.Scoring.ScoringScreenController>();
+            fight.arena = new GameObject("Arena").AddComponent<BeastBreaker.Arenas.Arena>();
+            fight.arena.topWall = Wall(fight.arena.transform);
+            fight.arena.bottomWall = Wall(fight.arena.transform);
+            fight.arena.leftWall = Wall(fight.arena.transform);
+            fight.arena.rightWall = Wall(fight.arena.transform);
+            fight.effects = new GameObject("Effects").AddComponent<BattleEffects>();
+            fight.effects.coreVortexPrefabPool = ParticlePool(fight.effects.transform);
+            fight.effects.coreExplosionPrefabPool = ParticlePool(fight.effects.transform);
+            fight.effects.tileSparklesPrefabPool = ParticlePool(fight.effects.transform);
+            fight.effects.omnidirectionalTileSparklesPrefabPool = ParticlePool(fight.effects.transform);
+            fight.effects.tileAfterImagePrefabPool = Child(fight.effects.transform, "AfterImages").AddComponent<PrefabPool>();
+            fight.effects.tileAfterImagePrefabPool.prefab = MeshTemplate<BeastBreaker.Beasts.Tiles.TileAfterImage>(fight.effects.transform);
+            fight.effects.shatteredTileFragmentPrefabPool = Child(fight.effects.transform, "Fragments").AddComponent<PrefabPool>();
+            fight.effects.shatteredTileFragmentPrefabPool.prefab = MeshTemplate<BeastBreaker.Beasts.Tiles.ShatteredTileFragment>(fight.effects.transform);
+            fight.effects.vitalCoreVortexPrefabPool = ParticlePool(fight.effects.transform);
+            fight.effects.vitalCoreExplosionPrefabPool = ParticlePool(fight.effects.transform);
+            fight.effects.coreExplosionShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
+            fight.effects.vitalCoreVortexShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
+            fight.effects.vitalCoreExplosionShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
+            fight.sparkPrefab = SparkPrefab();
+            fight.lootModifier = LootModifierPrefab();
+            fm.SetActive(true);
+            fight.arena.SetArenaSize(2000f);
+
+            var cam = new GameObject("WorldCamera");
+            cam.SetActive(false);
+            var worldCamera = cam.AddComponent<WorldCamera>();
+            worldCamera.shaker = cam.AddComponent<Galnefen.FX.ShakeController>();
+            worldCamera.camera = cam.AddComponent<Camera>();
+            worldCamera.camera.orthographicSize = 1000f;
+            cam.transform.position = new Vector3(0, 0, -10);
+            cam.SetActive(true);
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+
+            avatar = UnityEngine.Object.Instantiate(AvatarPrefab());
+            avatar.JoinFight();
+            Set(fight, "avatar", avatar);
+        }
+
+        static BoxCollider2D Wall(Transform parent)
+        {
+            var go = Child(parent, "Wall");
+            go.layer = WallLayer;
+            go.tag = "Arena";
+            return go.AddComponent<BoxCollider2D>();
+        }
+
+        static GameObject MeshTemplate<T>(Transform parent) where T : Component
+        {
+            var go = Child(parent, typeof(T).Name, typeof(MeshFilter), typeof(MeshRenderer));
+            go.SetActive(false);
+            go.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+            go.AddComponent<T>();
+            return go;
+        }
+
+        static PrefabPool ParticlePool(Transform parent)
+        {
+            var pool = Child(parent, "Pool").AddComponent<PrefabPool>();
+            pool.prefab = Child(pool.transform, "Particles", typeof(ParticleSystem), typeof(BeastBreaker.Battle.ParticleEffect));
+            return pool;
+        }
+
+        static GameObject SparkPrefab() => Prefab(() =>
+        {
+            var go = new GameObject("Spark", typeof(CircleCollider2D)) { layer = PickupLayer };
+            go.GetComponent<CircleCollider2D>().radius = 20f;
+            var spark = go.AddComponent<BeastBreaker.Pickups.SparkPickup>();
+            spark.moveDuration = new Galnefen.FloatRange(0.1f, 0.2f);
+            spark.spriteTransform = Child(go.transform, "Sprite").transform;
+            spark.collectFxRoot = Child(go.transform, "Fx").transform;
+            return go;
+        });
+
+        static BeastBreaker.Battle.TileModifiers.TileModifier LootModifierPrefab() => Prefab(() =>
+        {
+            var go = new GameObject("Loot", typeof(MeshFilter), typeof(MeshRenderer));
+            go.AddComponent<MeshGenerator>().generateOnAwake = false;
+            return go.AddComponent<BeastBreaker.Battle.TileModifiers.SparkDropModifier>();
+        });
+
+        public const int PickupLayer = 20;
+        public static Beast beast;
+        public static BeastBreaker.Beasts.Parts.BeastScale scale;
+        public static BeastBreaker.Beasts.Parts.BeastCore sideCore, vitalCore;
+
+        /// <summary>
+        /// A beast as its prefab holds it and FightManager.StartFight sets it up: a scale at x 400 in front of a
+        /// side core at x 600 on one bone, a vital core on another bone at y 500.
+        /// </summary>
+        public static Beast SpawnBeast()
+        {
+            Beast prefab = Prefab(() =>
+            {
+                var go = new GameObject("Beast", typeof(Animator), typeof(BeastBreaker.Beasts.Brains.TestBrain), typeof(BeastBreaker.Beasts.BeastDeathEffect));
+                var beast = go.GetComponent<Beast>();
+                var table = ScriptableObject.CreateInstance<BeastStatsTable>();
+                table.SetRows(new DataTableRow[] { new BeastStatProgression { id = "test", str = new[] { 3 }, grw = new[] { 1 }, ram = new[] { 2 },
+                    vitalHealthMod = new[] { 1f }, coreHealthMod = new[] { 1f } } });
+                beast.identity = ScriptableObject.CreateInstance<BeastIdentity>();
+                beast.identity.statTable = new DataTableRef { table = table, id = "test" };
+                var bone = Bone(go.transform);
+                Part<BeastBreaker.Beasts.Parts.BeastScale>(bone, "Scale", GameLayer.BeastScale, new Vector2(400, 0), new Vector2(100, 400), 1, false);
+                Part<BeastBreaker.Beasts.Parts.BeastCore>(bone, "SideCore", GameLayer.BeastCore, new Vector2(600, 0), new Vector2(100, 100), 2, false);
+                var vital = Part<BeastBreaker.Beasts.Parts.BeastCore>(Bone(go.transform), "VitalCore", GameLayer.BeastCore, new Vector2(0, 500), new Vector2(100, 100), 2, true);
+                beast.vitals = new List<BeastBreaker.Beasts.Tiles.TileData> { vital.GetComponent<BeastBreaker.Beasts.Tiles.TileData>() };
+                return beast;
+            });
+
+            var tier = ScriptableObject.CreateInstance<BeastBreaker.Roguelike.Prototype.TierData>();
+            tier.sparkDrops.Add(new BeastBreaker.Roguelike.Prototype.SparkDropData { beastClass = BeastClass.Normal,
+                vitalCoreSparks = new Galnefen.IntRange(3, 3), sideCoreSparks = new Galnefen.IntRange(2, 2) });
+            Set(fight, "tierData", tier);
+            beast = UnityEngine.Object.Instantiate(prefab);
+            beast.stats = new BeastBreaker.Beasts.BeastStats(2, 3, 1, 2);
+            Set(fight, "beast", beast);
+            beast.Setup(BeastClass.Normal);
+            scale = beast.GetComponentsInChildren<BeastBreaker.Beasts.Parts.BeastScale>().Single();
+            var cores = beast.GetComponentsInChildren<BeastBreaker.Beasts.Parts.BeastCore>();
+            sideCore = cores.Single(c => !c.tile.data.isVital);
+            vitalCore = cores.Single(c => c.tile.data.isVital);
+            return beast;
+        }
+
+        static Transform Bone(Transform parent)
+        {
+            var bone = Child(parent, "Bone").AddComponent<BeastBreaker.Beasts.BeastBone>();
+            bone.linkedBones = new List<BeastBreaker.Beasts.BeastBone>();
+            return bone.transform;
+        }
+
+        static T Part<T>(Transform bone, string name, GameLayer layer, Vector2 at, Vector2 size, int health, bool vital) where T : BeastBreaker.Beasts.Parts.BeastPart
+        {
+            var go = Child(bone, name);
+            go.layer = (int)layer;
+            go.transform.position = at;
+            go.AddComponent<BoxCollider2D>().size = size;
+            go.AddComponent<Entity>().team = EntityTeam.BEAST_1;
+            var data = go.AddComponent<BeastBreaker.Beasts.Tiles.TileData>();
+            data.baseHealth = health;
+            data.isVital = vital;
+            go.AddComponent<BeastBreaker.Beasts.Tiles.TileShape_Polygon>().sides = 4;
+            var tile = go.AddComponent<BeastBreaker.Beasts.Tiles.Tile>();
+            var inner = Child(go.transform, "Inner", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<MeshGenerator>();
+            Vector2 h = size * 0.5f;
+            inner.outline = new List<Vector2> { new Vector2(-h.x, -h.y), new Vector2(-h.x, h.y), new Vector2(h.x, h.y), new Vector2(h.x, -h.y) };
+            tile.innerTile = inner;
+            go.AddComponent<BeastBreaker.Rendering.TileDamageEffect>();
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>An area-of-effect prefab: a circle on the avatar's attack layer with its preview and effects children.</summary>
+        public static AreaOfEffect AoePrefab(float radius, bool oneShot = true) => Prefab(() =>
+        {
+            var go = new GameObject("Aoe") { layer = (int)GameLayer.AvatarAttack };
+            var circle = go.AddComponent<CircleCollider2D>();
+            circle.radius = radius;
+            var aoe = go.AddComponent<AreaOfEffect>();
+            aoe.collider = circle;
+            aoe.isOneShot = oneShot;
+            aoe.preview = Child(go.transform, "Preview");
+            aoe.effects = Child(go.transform, "Effects");
+            return aoe;
+        });
+
+        public static T Prefab<T>(Func<T> build)
+        {
+            PlayerLoopRunner.buildingPrefabs = true;
+            try { return build(); }
+            finally { PlayerLoopRunner.buildingPrefabs = false; }
+        }
+
+        public static LayerMask Mask(params GameLayer[] layers)
+        {
+            int mask = 0;
+            foreach (GameLayer l in layers) mask |= 1 << (int)l;
+            return new LayerMask { value = mask };
+        }
+
+        public static ProjectileBehaviour Behaviour()
+        {
+            var b = ScriptableObject.CreateInstance<ProjectileBehaviour>();
+            b.postMovePause = 0f;
+            return b;
+        }
+
+        static Avatar AvatarPrefab() => Prefab(() =>
+        {
+            var go = new GameObject("Avatar");
+            go.AddComponent<Entity>().team = EntityTeam.PLAYERS;
+            var projectile = go.AddComponent<Projectile>();
+            var a = go.AddComponent<Avatar>();
+            go.AddComponent<BeastBreaker.Pickups.PickupCollector>().pickupMask = new LayerMask { value = 1 << PickupLayer };
+            a.indicatorView = new GameObject("Indicator", typeof(SpriteRenderer)).AddComponent<IndicatorView>();
+            a.indicatorView.transform.SetParent(go.transform);
+            a.damageShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
+            a.blockedShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
+            projectile.shootModifications = new Projectile.ShootModifications();
+            projectile.aimViewPrefab = AimViewPrefab();
+            return a;
+        });
+
+        /// <summary>A thrown-shot prefab: an entity that is a projectile, with a sprite.</summary>
+        public static Projectile ShotPrefab() => Prefab(() =>
+        {
+            var go = new GameObject("Shot", typeof(SpriteRenderer));
+            go.AddComponent<Entity>().team = EntityTeam.PLAYERS;
+            var shot = go.AddComponent<Projectile>();
+            shot.startRadius = 20;
+            shot.shootModifications = new Projectile.ShootModifications();
+            shot.aimViewPrefab = AimViewPrefab();
+            return shot;
+        });
+
+        static AimView AimViewPrefab()
+        {
+            var view = new GameObject("AimView").AddComponent<AimView>();
+            view.remainderLine = view.gameObject.AddComponent<LineRenderer>();
+            view.arrow = Child(view.transform, "Arrow");
+            view.noMoveDisplay = Child(view.transform, "NoMove");
+            view.noBounceDisplay = Child(view.transform, "NoBounce");
+            view.linePool = Child(view.transform, "Lines").AddComponent<PrefabPool>();
+            view.linePool.prefab = Child(view.transform, "Line");
+            view.linePool.prefab.AddComponent<LineRenderer>();
+            view.linePool.prefab.AddComponent<AimLine>();
+            return view;
+        }
+
+        static GameObject Child(Transform parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent);
+            return go;
+        }
+
+        /// <summary>A plain entity with a box collider on the given layer.</summary>
+        public static Entity Target(Vector2 center, Vector2 size, GameLayer layer)
+        {
+            var go = new GameObject("Target") { layer = (int)layer };
+            go.transform.position = center;
+            go.AddComponent<BoxCollider2D>().size = size;
+            return go.AddComponent<Entity>();
+        }
+
+        public static PlayerAbilityProjectile ProjectileData() => new PlayerAbilityProjectile { behavior = Behaviour() };
+
+        /// <summary>Runs frames until the task is done; fails the test on a timeout or a fault.</summary>
+        public static void Run(Task task, int maxFrames = 3000)
+        {
+            Assert.True(PlayerLoopRunner.RunUntil(() => task.IsCompleted, maxFrames), "timed out");
+            task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>Sets a property or field a private setter guards, as FightManager.StartFight would have.</summary>
+        public static void Set(object target, string name, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField($"<{name}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)
+                        ?? t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+    }
+
+    public class ProjectileTests
+    {
+        static void NoErrors() => Assert.True(Boot.errors.Count == 0, string.Join("\n", Boot.errors.Distinct()));
+
+        static void Shoot(Vector2 dir, int steps, PlayerAbilityProjectile data = null)
+        {
+            Projectile p = BattleRig.avatar.projectile;
+            p.stepsRemaining = steps;
+            BattleRig.Run(p.Aim(dir.normalized, data ?? BattleRig.ProjectileData()));
+            BattleRig.Run(p.Shoot(BattleRig.avatar.entity, null));
+        }
+
+        /// <summary>
+        /// J23: a shot aimed into a target bounces off it (the impact reaches the target's Impact), then off the
+        /// arena wall. The first bounce keeps the aim's unsnapped reflection, so the path matches the preview; the
+        /// later one is snapped to the 32 directions.
+        /// </summary>
+        [Fact]
+        public void ShotBouncesOffTargetThenArenaWall()
+        {
+            BattleRig.Start();
+            var target = BattleRig.Target(new Vector2(400, 0), new Vector2(100, 1000), GameLayer.BeastScale);
+            var impacts = new List<ImpactRecord>();
+            target.onImpacted += r => impacts.Add(r);
+            Vector2 dir = new Vector2(1, 0.2f).normalized;
+            Shoot(dir, 20);
+
+            Projectile p = BattleRig.avatar.projectile;
+            Assert.Same(impacts.Single(), p.movePath.impacts[0]);
+            Assert.Equal(2, p.movePath.bounceCount);
+            Assert.Equal(Vector2.left, impacts[0].normalDir);
+            Assert.Equal(Vector2.Reflect(dir, Vector2.left), impacts[0].postImpactDir);
+            Assert.True(p.movePath.impacts[1].didHitArena);
+            Assert.Equal(11.25f, Galnefen.VoHelp2D.GetAngle(p.movePath.impacts[1].postImpactDir), 2);
+            Assert.True(p.movePath.isCompleted);
+            Assert.Equal(p.movePath.end, (Vector2)p.transform.position);
+            NoErrors();
+        }
+
+        /// <summary>Bounce rule: reflection snapped to one of 32 directions; a grazing reflection is turned out of the wall by whole snap steps.</summary>
+        [Fact]
+        public void BounceSnapsTo32DirectionsAndLeavesTheWall()
+        {
+            Vector2 outDir = GameManager.BounceAndSnapVectorOffOfSurface(new Vector2(1, 0.3f).normalized, Vector2.left);
+            Assert.Equal(168.75f, Galnefen.VoHelp2D.GetAngle(outDir), 2);
+
+            Vector2 grazing = GameManager.BounceAndSnapVectorOffOfSurface(new Vector2(1, -0.02f).normalized, Vector2.up);
+            Assert.Equal(11.25f, Galnefen.VoHelp2D.GetAngle(grazing), 2);
+            Assert.True(Vector2.Dot(grazing, Vector2.up) > 0.1f);
+
+            Vector2 unsnapped = GameManager.BounceAndSnapVectorOffOfSurface(new Vector2(1, 0.3f).normalized, Vector2.left, false);
+            Assert.Equal(Vector2.Reflect(new Vector2(1, 0.3f).normalized, Vector2.left), unsnapped);
+        }
+
+        /// <summary>
+        /// Pierce vs stop: an entity on a damage layer the shot does not collide with is pierced (one impact
+        /// for the whole overlap, onPierce on the steps taken inside it, the shot keeps its line); the arena wall
+        /// behind it stops it with a bounce.
+        /// </summary>
+        [Fact]
+        public void ShotPiercesNonCollidingEntityOnceAndBouncesOffArenaWall()
+        {
+            BattleRig.Start();
+            var pierced = BattleRig.Target(new Vector2(400, 0), new Vector2(300, 300), GameLayer.BeastBreakable);
+            pierced.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(200, 200);
+            var hits = new List<ImpactRecord>();
+            pierced.onImpacted += r => hits.Add(r);
+            Projectile p = BattleRig.avatar.projectile;
+            var wallHits = new List<ImpactRecord>();
+            p.onImpact += (proj, r, path) => { if (r.didHitArena) wallHits.Add(r); };
+            var stillInside = new List<ImpactRecord>();
+            p.onPierce += (proj, r, path) => stillInside.Add(r);
+            Shoot(Vector2.right, 12);
+
+            Assert.Single(hits);
+            Assert.True(hits[0].isPierce);
+            Assert.False(hits[0].isBounce);
+            Assert.NotEmpty(stillInside);
+            Assert.All(stillInside, r => Assert.Same(pierced, r.hitEntities.Single()));
+            Assert.Single(wallHits);
+            Assert.True(wallHits[0].isBounce);
+            Assert.Equal(Vector2.left, wallHits[0].postImpactDir);
+            NoErrors();
+        }
+
+        /// <summary>
+        /// AoE rules: the area of effect flashes where its behaviour says (start, first bounce, end of the move) or
+        /// travels with the shot (constant), and reports each entity it overlaps once, even one with two colliders;
+        /// a constant one reports again an entity it left and meets again (C lies on both legs of the path).
+        /// </summary>
+        [Theory]
+        [InlineData(AoeBehavior.StartOfMove, "A")]
+        [InlineData(AoeBehavior.FirstBounce, "B")]
+        [InlineData(AoeBehavior.EndOfMove, "C")]
+        [InlineData(AoeBehavior.Constant, "ABCC")]
+        public void AreaOfEffectReportsEachEntityOnce(AoeBehavior behavior, string expected)
+        {
+            BattleRig.Start();
+            BattleRig.SpawnBeast();
+            var targets = new Dictionary<Entity, string>
+            {
+                [BattleRig.Target(new Vector2(0, 150), new Vector2(60, 60), GameLayer.BeastBreakable)] = "A",
+                [BattleRig.Target(new Vector2(-900, 120), new Vector2(60, 60), GameLayer.BeastBreakable)] = "B",
+                [BattleRig.Target(new Vector2(-400, -150), new Vector2(60, 60), GameLayer.BeastBreakable)] = "C",
+            };
+            targets.Keys.ElementAt(1).gameObject.AddComponent<BoxCollider2D>().size = new Vector2(40, 40);
+            BattleRig.avatar.transform.position = new Vector2(-100, 0);
+            Projectile p = BattleRig.avatar.projectile;
+            p.aoeData = new AoeData(BattleRig.AoePrefab(250f, behavior != AoeBehavior.Constant), behavior);
+            var overlaps = new List<Entity>();
+            p.onAoeOverlap += (proj, list) => overlaps.AddRange(list);
+            Shoot(Vector2.left, 15);
+
+            Assert.Equal(1, p.movePath.bounceCount);
+            Assert.Equal(expected, string.Concat(overlaps.Select(e => targets[e]).OrderBy(n => n)));
+            NoErrors();
+        }
+
+        /// <summary>
+        /// J24: the shot stops at the scale; the scale's death (BeastScale → Beast.OnScaleDestroyed) takes its
+        /// collider away, so the next aim reaches the core behind it; the core's death reaches Beast.OnCoreDie.
+        /// </summary>
+        [Fact]
+        public void DestroyedScaleExposesCoreAndCoreDeathReachesBeast()
+        {
+            BattleRig.Start();
+            Beast beast = BattleRig.SpawnBeast();
+            Projectile p = BattleRig.avatar.projectile;
+            var data = BattleRig.ProjectileData();
+            p.stepsRemaining = 8;
+            BattleRig.Run(p.Aim(Vector2.right, data));
+            Assert.Equal(350f - p.radius.amount - Projectile.kRaycastFudge, p.aimTargetPos.x, 2);
+            BattleRig.Run(p.StopAiming());
+
+            BattleRig.Run(BattleRig.scale.entity.AttackAndDamage(1, BattleRig.avatar.entity));
+            Assert.False(BattleRig.scale.entity.isAlive);
+            Assert.Contains(BattleRig.scale, beast.poppedScales);
+
+            BattleRig.Run(p.Aim(Vector2.right, data));
+            Assert.Equal(550f - p.radius.amount - Projectile.kRaycastFudge, p.aimTargetPos.x, 2);
+            BattleRig.Run(p.StopAiming());
+
+            var diedCores = new List<BeastBreaker.Beasts.Parts.BeastCore>();
+            beast.onCoreDie += c => diedCores.Add(c);
+            BattleRig.Run(BattleRig.sideCore.entity.AttackAndDamage(2, BattleRig.avatar.entity));
+            Assert.True(PlayerLoopRunner.RunUntil(() => diedCores.Count == 1, 600));
+            Assert.Contains(BattleRig.sideCore, beast.destroyedCores);
+            Assert.True(beast.isAlive);
+            NoErrors();
+        }
+
+        static BeastBreaker.Roguelike.Prototype.AvatarState RunAvatar => BeastBreaker.Roguelike.Prototype.RoguelikeToolbox.I.gameState.runState.avatar;
+
+        /// <summary>J30: a side core dies, its SparkDropModifier drops its sparks, and the core's death collects them into the run's sparks.</summary>
+        [Fact]
+        public void CoreDeathDropsSparksThatReachRunSparks()
+        {
+            BattleRig.Start();
+            BattleRig.SpawnBeast();
+            Assert.NotNull(BattleRig.sideCore.GetTileModifier<BeastBreaker.Battle.TileModifiers.SparkDropModifier>());
+            int before = RunAvatar.sparks;
+            BattleRig.Run(BattleRig.sideCore.entity.AttackAndDamage(2, BattleRig.avatar.entity));
+
+            Assert.True(PlayerLoopRunner.RunUntil(() => RunAvatar.sparks == before + 2, 1200), $"sparks {(int)RunAvatar.sparks}");
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<BeastBreaker.Pickups.SparkPickup>());
+            NoErrors();
+        }
+
+        /// <summary>
+        /// Pickup rules: the collector picks up sparks (into the run's sparks) and motes (into the fight's collected
+        /// motes) within its radius of the moving shot; a spark just dropped is left until the ability ends, and
+        /// one out of reach is left.
+        /// </summary>
+        [Fact]
+        public void CollectorTakesReachableSparksAndWaitsForFreshDrops()
+        {
+            BattleRig.Start();
+            var near = UnityEngine.Object.Instantiate(BattleRig.fight.sparkPrefab, new Vector3(300, 60, 0), Quaternion.identity);
+            var fresh = UnityEngine.Object.Instantiate(BattleRig.fight.sparkPrefab, new Vector3(200, -60, 0), Quaternion.identity);
+            fresh.GetComponent<BeastBreaker.Pickups.SparkPickup>().OnJustSpawned();
+            var far = UnityEngine.Object.Instantiate(BattleRig.fight.sparkPrefab, new Vector3(300, 500, 0), Quaternion.identity);
+            var mote = MotePrefab();
+            UnityEngine.Object.Instantiate(mote, new Vector3(100, -60, 0), Quaternion.identity);
+            BattleRig.Set(BattleRig.fight, "collectedMotes", new Dictionary<SparkData, int>());
+            int before = RunAvatar.sparks;
+
+            Shoot(Vector2.right, 4);
+            Assert.True(PlayerLoopRunner.RunUntil(() => near == null, 600));
+            Assert.Equal(before + 1, (int)RunAvatar.sparks);
+            Assert.True(PlayerLoopRunner.RunUntil(() => BattleRig.fight.collectedMotes.Count == 1, 600));
+            Assert.Equal(1, BattleRig.fight.collectedMotes[mote.data]);
+            Assert.False(fresh == null);
+
+            BattleRig.Run(BattleRig.avatar.EndAbility());
+            BattleRig.avatar.transform.position = Vector3.zero;
+            Shoot(Vector2.right, 4);
+            Assert.True(PlayerLoopRunner.RunUntil(() => fresh == null, 600));
+            Assert.Equal(before + 2, (int)RunAvatar.sparks);
+            Assert.False(far == null);
+            NoErrors();
+        }
+
+        static BeastBreaker.Pickups.MotePickup MotePrefab() => BattleRig.Prefab(() =>
+        {
+            var go = new GameObject("Mote", typeof(CircleCollider2D)) { layer = BattleRig.PickupLayer };
+            go.GetComponent<CircleCollider2D>().radius = 20f;
+            var mote = go.AddComponent<BeastBreaker.Pickups.MotePickup>();
+            mote.spriteTransform = new GameObject("Sprite").transform;
+            mote.spriteTransform.SetParent(go.transform);
+            mote.data = ScriptableObject.CreateInstance<SparkData>();
+            mote.data.displayName = "Mote";
+            return mote;
+        });
+
+        static T StatusPrefab<T>() where T : BeastBreaker.Player.StatusEffects.StatusEffect => BattleRig.Prefab(() =>
+        {
+            var effect = new GameObject(typeof(T).Name).AddComponent<T>();
+            effect.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
+            effect.tooltipData.details = new TooltipDetail(typeof(T).Name, "");
+            return effect;
+        });
+
+        /// <summary>
+        /// J28 status effects: Dazed stops the aim from bouncing; it keeps its value on the first turn, loses one a
+        /// player turn after, and is removed at zero, which lifts the daze. A duplicate only raises the value (Reset).
+        /// </summary>
+        [Fact]
+        public void StatusEffectTicksDownAndExpires()
+        {
+            BattleRig.Start();
+            Avatar avatar = BattleRig.avatar;
+            var prefab = StatusPrefab<BeastBreaker.Player.StatusEffects.DazedStatus>();
+            var dazed = avatar.AddStatusEffect(prefab, 2);
+            Assert.Same(dazed, avatar.AddStatusEffect(prefab, 1));
+            Assert.Equal(2, (int)dazed.value);
+            AimData aim = null;
+            avatar.projectile.onAim += d => aim = d;
+            avatar.projectile.stepsRemaining = 20;
+            BattleRig.Run(avatar.projectile.Aim(Vector2.right, BattleRig.ProjectileData()));
+            Assert.False(aim.doesBounce);
+            BattleRig.Run(avatar.projectile.StopAiming());
+
+            BattleRig.Run(BattleRig.fight.onPlayerTurnStart.Invoke());
+            Assert.Equal(2, (int)dazed.value);
+            BattleRig.Set(BattleRig.fight, "fullTurnCount", 1);
+            BattleRig.Run(BattleRig.fight.onPlayerTurnStart.Invoke());
+            Assert.Equal(1, (int)dazed.value);
+            Assert.True(avatar.isDazed);
+            BattleRig.Run(BattleRig.fight.onPlayerTurnStart.Invoke());
+            PlayerLoopRunner.RunFrames(2);
+            Assert.Null(avatar.GetStatusEffectOfType(typeof(BeastBreaker.Player.StatusEffects.DazedStatus)));
+            Assert.False(avatar.isDazed);
+            BattleRig.Run(avatar.projectile.Aim(Vector2.right, BattleRig.ProjectileData()));
+            Assert.True(aim.doesBounce);
+            NoErrors();
+        }
+
+        /// <summary>J28 beast conditions: a full buildup adds the condition and its instant effect; it fades after one tick and is removed after two, resetting the buildup.</summary>
+        [Fact]
+        public void BeastConditionAppliesFadesAndResets()
+        {
+            BattleRig.Start();
+            Beast beast = BattleRig.SpawnBeast();
+            BattleRig.Run(beast.AddConditionBuildup(BeastConditionType.Weaken, 1));
+            Assert.Null(beast.GetComponent<BeastBreaker.Beasts.Conditions.WeakCondition>());
+            BattleRig.Run(beast.AddConditionBuildup(BeastConditionType.Weaken, 1));
+            var weak = beast.GetComponent<BeastBreaker.Beasts.Conditions.WeakCondition>();
+            Assert.NotNull(weak);
+            Assert.True(beast.isWeakened);
+            Assert.Equal(2, (int)beast.stats.strength);
+
+            BattleRig.Run(beast.TickDownConditions());
+            Assert.True(weak.isFading);
+            Assert.True(beast.IsConditionFading(BeastConditionType.Weaken));
+            BattleRig.Run(beast.TickDownConditions());
+            PlayerLoopRunner.RunFrames(2);
+            Assert.Null(beast.GetComponent<BeastBreaker.Beasts.Conditions.WeakCondition>());
+            Assert.Equal(0, (int)beast.GetConditionBuildup(BeastConditionType.Weaken));
+            Assert.False(beast.isWeakened);
+            NoErrors();
+        }
+
+        /// <summary>
+        /// Launch of a projectile ability: readying spawns a cone of three shots as the avatar's loaded projectiles,
+        /// each aimed and shot along its own offset; a non-bouncing shot stops at its first impact; unreadying
+        /// hands the avatar back its own projectile and destroys the spent shots.
+        /// </summary>
+        [Fact]
+        public void ProjectileAbilityLaunchesConeThatStopsAtFirstImpact()
+        {
+            BattleRig.Start();
+            BattleRig.SpawnBeast();
+            Avatar avatar = BattleRig.avatar;
+            var def = SwordDefinition(8, AbilityMovementType.Projectile, data =>
+            {
+                data.prefab = BattleRig.ShotPrefab();
+                data.doesBounce = false;
+                data.repeatMode = ProjectileRepeatMode.Fixed;
+                data.repeatCount = 3;
+                data.angleShape = ProjectileAngleShape.Cone;
+                data.angleBetweenProjectiles = 10f;
+            });
+            var part = new BeastBreaker.Roguelike.Prototype.SwordPart(def);
+            var runner = part.ability.GetComponent<BeastBreaker.Roguelike.Prototype.Abilities.BattleAbilityRunner>();
+            runner.Initialize(avatar, part);
+
+            BattleRig.Run(avatar.ReadyAbility(part.ability));
+            var shots = avatar.loadedProjectiles.ToList();
+            Assert.Equal(3, shots.Count);
+            Assert.DoesNotContain(avatar.projectile, shots);
+            BattleRig.Run(avatar.AimProjectiles(Vector2.right));
+            BattleRig.Run(avatar.StartAbility());
+            BattleRig.Run(avatar.ResolveShoot(runner.projectileData.behavior));
+            BattleRig.Run(avatar.EndAbility());
+
+            Assert.Equal(new[] { -10f, 0f, 10f }, shots.Select(s => Mathf.Round(Galnefen.VoHelp2D.GetAngle(s.movePath.startDir))));
+            Assert.All(shots, s => Assert.Single(s.movePath.impacts));
+            Assert.All(shots, s => Assert.True(s.movePath.GetTotalDist() < 8 * 100f - 100f));
+            Assert.Equal(Vector3.zero, avatar.transform.position);
+
+            BattleRig.Run(avatar.UnreadyAbility(part.ability));
+            PlayerLoopRunner.RunFrames(2);
+            Assert.Same(avatar.projectile, avatar.loadedProjectiles.Single());
+            Assert.All(shots, s => Assert.True(s == null));
+            NoErrors();
+        }
+
+        static BeastBreaker.Roguelike.Prototype.SwordPartDefinition SwordDefinition(int steps, AbilityMovementType movement = AbilityMovementType.Self,
+            Action<PlayerAbilityProjectile> setUp = null) => BattleRig.Prefab(() =>
+        {
+            var go = new GameObject("Ability");
+            var ability = go.AddComponent<BeastBreaker.Roguelike.Prototype.Abilities.SwordAbility>();
+            ability.movementType = movement;
+            var runner = go.AddComponent<BeastBreaker.Roguelike.Prototype.Abilities.BattleAbilityRunner>();
+            runner.projectileData = BattleRig.ProjectileData();
+            runner.projectileData.doesModifyCollision = true;
+            runner.projectileData.collisionModifier = new CollisionModifier
+                { type = CollisionModifier.Type.Remove, priority = 1, layers = new List<GameLayer> { GameLayer.BeastScale } };
+            setUp?.Invoke(runner.projectileData);
+            foreach (var (name, value) in new[] { ("Steps", steps), ("ChargeCost", 0), ("Damage", 1) })
+            {
+                var variable = new GameObject(name).AddComponent<BeastBreaker.Roguelike.Prototype.Abilities.AbilityVariable>();
+                variable.baseValue = value;
+                variable.transform.SetParent(go.transform);
+            }
+            var def = ScriptableObject.CreateInstance<BeastBreaker.Roguelike.Prototype.SwordPartDefinition>();
+            def.displayName = "Test Sword";
+            def.abilityPrefab = ability;
+            return def;
+        });
+        /// <summary>
+        /// J28 status fields, through the turn: the equipped sword's ResolveTurn starts choosing an action, which
+        /// applies an active field under the avatar (its effect runs, the field goes); a preview field and a field
+        /// elsewhere stay.
+        /// </summary>
+        [Fact]
+        public void StatusFieldAppliesWhenAvatarBeginsChoosingAction()
+        {
+            BattleRig.Start();
+            BattleRig.SpawnBeast();
+            Avatar avatar = BattleRig.avatar;
+            BattleRig.Set(BattleRig.fight, "statusFields", new List<BeastBreaker.Battle.StatusFields.StatusField>());
+            var weapon = SwordView();
+            weapon.SetWeaponParts(new[] { new BeastBreaker.Roguelike.Prototype.SwordPart(SwordDefinition(5)) });
+            BattleRig.Run(weapon.EquipTo(avatar));
+            var prefab = FieldPrefab();
+            var under = UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
+            under.Init(100f);
+            under.Activate();
+            var preview = UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
+            preview.Init(100f);
+            var away = UnityEngine.Object.Instantiate(prefab, new Vector3(-500, -500, 0), Quaternion.identity);
+            away.Init(100f);
+            away.Activate();
+            Assert.Equal(2, BattleRig.fight.statusFieldCount);
+            int health = avatar.entity.health;
+
+            Task turn = avatar.ResolveTurn();
+            PlayerLoopRunner.RunFrames(5);
+            Assert.Equal(health - 1, (int)avatar.entity.health);
+            Assert.True(under == null);
+            Assert.False(preview == null);
+            Assert.False(away == null);
+            Assert.Equal(1, BattleRig.fight.statusFieldCount);
+            Assert.False(turn.IsCompleted);
+            BattleRig.Run(weapon.EndTurn());
+            BattleRig.Run(turn);
+            NoErrors();
+        }
+
+        /// <summary>
+        /// J22 through the sword's turn: hotkey 1 selects the part's ability, readying it (its collision modifier
+        /// drops scales from the shot's collision); the mouse aims it right (aim view and aiming cursor show a
+        /// bounce off the core behind the scale); Use Ability fires it (an action is paid, the shot pierces the scale
+        /// and bounces off the core, the ability is unreadied and the collision restored); End Turn ends the turn.
+        /// </summary>
+        [Fact]
+        public void SwordTurnSelectsAimsAndFiresAbility()
+        {
+            BattleRig.Start();
+            BattleRig.SpawnBeast();
+            Avatar avatar = BattleRig.avatar;
+            var part = new BeastBreaker.Roguelike.Prototype.SwordPart(SwordDefinition(6));
+            var weapon = SwordView();
+            var viewObject = new GameObject("PartView");
+            viewObject.SetActive(false);
+            var partView = viewObject.AddComponent<BeastBreaker.Player.Abilities.WeaponPartView>();
+            partView.button = viewObject.AddComponent<Galnefen.ToggleButton>();
+            partView.stepCountField = new GameObject("Steps").AddComponent<TMPro.TextMeshProUGUI>();
+            partView.stepCountString = "";
+            BattleRig.Set(partView, "weaponPart", part);
+            viewObject.SetActive(true);
+            weapon.playerHud.weaponViews.Add(partView);
+            weapon.SetWeaponParts(new[] { part });
+            BattleRig.Run(weapon.EquipTo(avatar));
+            UnityEngine.InputSystem.Mouse.current.position.SetValue(new Vector2(1500, 540));
+            var coreHits = new List<ImpactRecord>();
+            BattleRig.sideCore.entity.onImpacted += r => coreHits.Add(r);
+            var scaleHits = new List<ImpactRecord>();
+            BattleRig.scale.entity.onImpacted += r => scaleHits.Add(r);
+            int scaleBit = 1 << (int)GameLayer.BeastScale;
+            Assert.NotEqual(0, avatar.projectile.collision.layerMask.value & scaleBit);
+
+            Task turn = avatar.ResolveTurn();
+            PlayerLoopRunner.RunFrames(3);
+            Assert.Equal(2, (int)avatar.actions);
+            BBToolbox.I.input.GetAction("Battle/Ability Hotkey 1").Press();
+            PlayerLoopRunner.RunFrames(3);
+            Assert.Same(part.ability, avatar.readiedAbility);
+            Assert.Equal(0, avatar.projectile.collision.layerMask.value & scaleBit);
+            Assert.True(avatar.isAiming);
+            Assert.True(BBToolbox.I.cursor.isAiming);
+            Assert.True(avatar.projectile.aimView.arrow.activeSelf);
+            Assert.Equal(new Vector2(550f - 50f - Projectile.kRaycastFudge, 0f), (Vector2)avatar.projectile.aimView.arrow.transform.position);
+
+            BBToolbox.I.input.GetAction("Battle/Use Ability").Press();
+            Assert.True(PlayerLoopRunner.RunUntil(() => coreHits.Count == 1 && avatar.readiedAbility == null, 1200));
+            Assert.Equal(1, (int)avatar.actions);
+            Assert.True(coreHits.Single().isBounce);
+            Assert.True(scaleHits.Count >= 1 && scaleHits.All(h => h.isPierce));
+            Assert.NotEqual(0, avatar.projectile.collision.layerMask.value & scaleBit);
+            Assert.False(BBToolbox.I.cursor.isAiming);
+            Assert.False(turn.IsCompleted);
+            BBToolbox.I.input.GetAction("Battle/End Turn").Press();
+            BattleRig.Run(turn);
+            Assert.Equal(0, (int)avatar.actions);
+            Assert.Null(avatar.readiedAbility);
+            Assert.Null(avatar.projectile.aimView);
+            NoErrors();
+        }
+
+        static BeastBreaker.Player.Weapons.SwordViewController SwordView()
+        {
+            var go = new GameObject("SwordView", typeof(CanvasGroup));
+            go.SetActive(false);
+            var view = go.AddComponent<BeastBreaker.Player.Weapons.SwordViewController>();
+            view.canvasGroup = go.GetComponent<CanvasGroup>();
+            view.toggleButtonGroup = go.AddComponent<Galnefen.ToggleButtonGroup>();
+            view.endTurnButton = new GameObject("EndTurn").AddComponent<Galnefen.ToggleButton>();
+            view.playerHud = new GameObject("Hud").AddComponent<PlayerHudView>();
+            var actions = new GameObject("Actions", typeof(Galnefen.Localization.TextView)).AddComponent<BeastBreaker.Resources.ResourceTextView>();
+            actions.label = actions.GetComponent<Galnefen.Localization.TextView>();
+            view.actionsDisplay = actions;
+            go.SetActive(true);
+            return view;
+        }
+
+        static BeastBreaker.Battle.StatusFields.StatusField FieldPrefab() => BattleRig.Prefab(() =>
+        {
+            var go = new GameObject("Field", typeof(CircleCollider2D), typeof(SpriteRenderer));
+            var field = go.AddComponent<BeastBreaker.Battle.StatusFields.StatusField>();
+            field.areaCollider = go.GetComponent<CircleCollider2D>();
+            field.iconSpriteRenderer = go.GetComponent<SpriteRenderer>();
+            field.areaOutlineSprite = new GameObject("Outline").transform;
+            field.areaOutlineSprite.SetParent(go.transform);
+            new GameObject("Damage").AddComponent<BeastBreaker.Battle.StatusFields.Effects.ReduceHealthEffect>().transform.SetParent(go.transform);
+            return field;
+        });
+        /// <summary>
+        /// J24 end: the last vital core's death plays the beast's death, pops the remaining parts, fires Beast.onDie,
+        /// which (hooked as StartFight hooks it) ends the fight won; the core's sparks reach the run.
+        /// </summary>
+        [Fact]
+        public void LastVitalCoreDeathKillsBeastAndWinsFight()
+        {
+            BattleRig.Start();
+            Beast beast = BattleRig.SpawnBeast();
+            var onBeastDie = typeof(FightManager).GetMethod("OnBeastDie", BindingFlags.Instance | BindingFlags.NonPublic);
+            beast.onDie += (Func<BeastDeathRecord, Task>)onBeastDie.CreateDelegate(typeof(Func<BeastDeathRecord, Task>), BattleRig.fight);
+            int before = RunAvatar.sparks;
+
+            BattleRig.Run(BattleRig.vitalCore.entity.AttackAndDamage(5, BattleRig.avatar.entity));
+            Assert.False(beast.isAlive);
+            Assert.True(BattleRig.fight.didWinFight);
+            Assert.False(BattleRig.scale.entity.isAlive);
+            Assert.False(BattleRig.sideCore.entity.isAlive);
+            Assert.True(PlayerLoopRunner.RunUntil(() => RunAvatar.sparks == before + 3, 1200), $"sparks {(int)RunAvatar.sparks}");
+            PlayerLoopRunner.RunFrames(300);
+            Assert.Equal(before + 3, (int)RunAvatar.sparks);
+            NoErrors();
+        }
+    }
+}

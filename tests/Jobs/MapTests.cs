@@ -70,7 +70,7 @@ namespace Tests.Jobs
         static MapGenerator.SpawnRule Rule(ActivityData contents, int count, int xMin, int xMax, int yMin, int yMax)
             => new MapGenerator.SpawnRule { name = contents.name, contents = contents, count = new IntRange(count, count), xPosition = new IntRange(xMin, xMax), yPosition = new IntRange(yMin, yMax) };
 
-        void MakeActivities()
+        internal void MakeActivities()
         {
             spawnActivity = Activity(ActivityType.Spawn, false);
             exitActivity = Activity(ActivityType.Exit);
@@ -83,7 +83,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>A 6x3 tier: spawn in the first column, exit in the last, a wall, battles (one elite) and rubble between.</summary>
-        TierData Tier(string name, float sandChanceStart = 0.15f)
+        internal TierData Tier(string name, float sandChanceStart = 0.15f)
         {
             var generator = ScriptableObject.CreateInstance<MapGenerator>();
             generator.name = name;
@@ -114,7 +114,7 @@ namespace Tests.Jobs
             return tier;
         }
 
-        static BeastIdentity Beast(string name)
+        internal static BeastIdentity Beast(string name)
         {
             var b = ScriptableObject.CreateInstance<BeastIdentity>();
             b.name = name;
@@ -181,7 +181,7 @@ namespace Tests.Jobs
             typeof(ObjectPool).GetField("prefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pool, template.gameObject);
         }
 
-        void PopulateRun()
+        internal void PopulateRun()
         {
             var root = new GameObject("Run");
             var ui = Make<RunUIController>(root.transform);
@@ -199,7 +199,7 @@ namespace Tests.Jobs
             typeof(PauseState), typeof(PlayerDefeatedState), typeof(PlayerVictoryState), typeof(RubbleState),
         };
 
-        void PopulateMap(TierData[] tiers)
+        internal void PopulateMap(TierData[] tiers)
         {
             var root = new GameObject("PrototypeController");
             foreach (Type state in mapStates) Make(state, root.transform, new List<Type>());

@@ -21,11 +21,6 @@ namespace BeastBreaker.Characters
         {
             public string name;
             public AssetReferenceSprite sprite;
-            /// <summary>
-            /// Drawn for facing left where the character is not simply mirrored; when empty,
-            /// sprite is used both ways.
-            /// </summary>
-            public AssetReferenceSprite leftSprite;
         }
 
         public BBAssetGroup assetGroup = BBAssetGroup.Global;
@@ -38,7 +33,8 @@ namespace BeastBreaker.Characters
 
         /// <summary>
         /// Shows the expression. A sprite that is not loaded yet is loaded first when loadIfNeeded,
-        /// and otherwise left out with a warning.
+        /// and otherwise left out with a warning. The sprite is the same for either facing: the
+        /// actor mirrors itself.
         /// </summary>
         public void SetExpression(string expression, bool isFacingRight = true, bool loadIfNeeded = true)
         {
@@ -46,7 +42,7 @@ namespace BeastBreaker.Characters
             if (data == null)
                 return;
 
-            shownSprite = !isFacingRight && data.leftSprite != null && data.leftSprite.RuntimeKeyIsValid() ? data.leftSprite : data.sprite;
+            shownSprite = data.sprite;
             if (loadedSprites.TryGetValue(shownSprite, out var sprite))
             {
                 Show(sprite);
@@ -69,17 +65,13 @@ namespace BeastBreaker.Characters
         }
 
         /// <summary>
-        /// Loads the sprites of one expression.
+        /// Loads the sprite of one expression.
         /// </summary>
         public async Task Preload(string expression)
         {
             var data = GetExpression(expression);
-            if (data == null)
-                return;
-
-            await Load(data.sprite, expression);
-            if (data.leftSprite != null && data.leftSprite.RuntimeKeyIsValid())
-                await Load(data.leftSprite, expression);
+            if (data != null)
+                await Load(data.sprite, expression);
         }
 
         public async Task PreloadAll()

@@ -13,7 +13,7 @@ namespace BeastBreaker.Dialogue
     /// </summary>
     public class DialogueManager
     {
-        public ScriptMetadataDatabase scriptDatabase = new ScriptMetadataDatabase();
+        private readonly ScriptMetadataDatabase scriptDatabase = new ScriptMetadataDatabase();
         public StoryDatabase storyDatabase = new StoryDatabase();
 
         public List<DialogueEvent> activeEvents { get; } = new List<DialogueEvent>();

@@ -282,11 +282,12 @@ namespace Tests.Jobs
 
         Cell CellOf(ActivityData a) => runState.grid.cells.First(c => c.activity == a);
 
-        /// <summary>Puts the avatar next to the cell (to its left) and steps onto it, as the player would.</summary>
+        /// <summary>Puts the avatar next to the cell (on a side within the map) and steps onto it, as the player would.</summary>
         void WalkOnto(Cell target)
         {
-            runState.avatarCoords = target.coords + Vector2Int.left;
-            Step(Vector2.right);
+            Vector2Int side = new[] { Vector2Int.left, Vector2Int.right, Vector2Int.down, Vector2Int.up }.First(d => runState.grid.GetCell(target.coords + d) != null);
+            runState.avatarCoords = target.coords + side;
+            Step(-(Vector2)side);
         }
 
         void ConfirmPopup()
@@ -385,7 +386,9 @@ namespace Tests.Jobs
         [Fact]
         public void SteppingOntoSandBuriesAndOntoABattleOpensTheFightWithItsBeastAndLevel()
         {
-            StartRun("visit");
+            // no sand chance: the spread after the first step must not bury the elite cell
+            MakeActivities();
+            StartRun("visit", Tier("tier1", sandChanceStart: 0f));
             AddressablesCatalog.RegisterScene("Scenes/Battle", () =>
             {
                 var battle = new GameObject("Battle");
@@ -395,14 +398,15 @@ namespace Tests.Jobs
             RunIntro();
             int health = runState.avatar.health;
 
+            Cell elite = CellOf(eliteActivity);
             Vector2Int start = runState.avatarCoords;
-            runState.grid.GetCell(start + Vector2Int.right).SetActivity(sandActivity);
-            Step(Vector2.right);
+            Vector2Int toSand = new[] { Vector2Int.right, Vector2Int.up, Vector2Int.down }.First(d => runState.grid.GetCell(start + d) is Cell c && c != elite);
+            runState.grid.GetCell(start + toSand).SetActivity(sandActivity);
+            Step(toSand);
             RunUntilState<PauseState>();
             Assert.Equal(health - map.damagePerSand, runState.avatar.health);
             RunUntilState<ChooseLocationState>();
 
-            Cell elite = CellOf(eliteActivity);
             WalkOnto(elite);
             AssertReached("Battle");
             var fight = SceneReached.received.GetData<FightData>();

@@ -1,20 +1,13 @@
 namespace Galnefen.AssetManagement
 {
     /// <summary>
-    /// Identifies a companion across its assets (data, dialogue access points).
+    /// Identifies a companion across its assets (data, dialogue access points). None is 0, the
+    /// id of companion data that names no companion.
     /// </summary>
     public enum CompanionId
     {
         None,
-        Alchemilla,
         Bowscout,
-        Cinnabar,
-        Echo,
-        Mallow,
-        Nettle,
-        Noble,
-        Poppy,
-        Tempest,
-        Umbra
+        Cinnabar
     }
 }

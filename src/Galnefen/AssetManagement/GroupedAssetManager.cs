@@ -32,7 +32,7 @@ namespace Galnefen.AssetManagement
             return LoadKey<T>(address, address, group, description);
         }
 
-        public Task<T> Load<T>(AssetReference reference, Enum group = null, string description = null) where T : Object
+        public Task<T> Load<T>(AssetReference reference, Enum group, string description) where T : Object
         {
             return LoadKey<T>(reference.RuntimeKey, reference.RuntimeKey?.ToString(), group, description);
         }

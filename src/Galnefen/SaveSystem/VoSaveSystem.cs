@@ -46,7 +46,7 @@ namespace Galnefen.SaveSystem
         /// Gives the save a new id and time stamp. When it replaces toOverwrite, it continues that
         /// save's lineage, count and version history.
         /// </summary>
-        public void UpdateSaveMetadata(VoSave save, VoSave toOverwrite = null)
+        public void UpdateSaveMetadata(VoSave save, VoSave toOverwrite)
         {
             var metadata = save.metadata;
             var previous = toOverwrite?.metadata;

@@ -22,8 +22,6 @@ namespace Galnefen.State
     /// </summary>
     public class GameStateData<TSave> : BaseGameStateData<TSave>
     {
-        public GameStateData() { }
-
         public override void WriteTo(TSave saveData)
         {
             foreach (var saveField in saveData.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))

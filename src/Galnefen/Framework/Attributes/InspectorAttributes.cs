@@ -3,18 +3,15 @@ using UnityEngine;
 
 // Inspector attributes of the Galnefen framework. They sit in the global namespace because most of
 // their users (MeshGenerator.cs, RenderOrder.cs, AoeData.cs ...) do not import Galnefen.Attributes.
-// They only carry what the inspector would read: the controlling field and the values that
-// show or hide the marked field.
+// Only the inspector would read their arguments (the controlling field and the values that
+// show or hide the marked field), so they keep none.
 
 /// <summary>Shows the field only while the bool field named boolField is true.</summary>
 [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 public class ShowIfBoolAttribute : PropertyAttribute
 {
-    public readonly string boolField;
-
     public ShowIfBoolAttribute(string boolField)
     {
-        this.boolField = boolField;
     }
 }
 
@@ -22,11 +19,8 @@ public class ShowIfBoolAttribute : PropertyAttribute
 [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 public class HideIfBoolAttribute : PropertyAttribute
 {
-    public readonly string boolField;
-
     public HideIfBoolAttribute(string boolField)
     {
-        this.boolField = boolField;
     }
 }
 
@@ -34,13 +28,8 @@ public class HideIfBoolAttribute : PropertyAttribute
 [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 public class ShowIfEnumAttribute : PropertyAttribute
 {
-    public readonly string enumField;
-    public readonly string[] values;
-
     public ShowIfEnumAttribute(string enumField, params string[] values)
     {
-        this.enumField = enumField;
-        this.values = values;
     }
 }
 
@@ -48,13 +37,8 @@ public class ShowIfEnumAttribute : PropertyAttribute
 [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 public class HideIfEnumAttribute : PropertyAttribute
 {
-    public readonly string enumField;
-    public readonly string[] values;
-
     public HideIfEnumAttribute(string enumField, params string[] values)
     {
-        this.enumField = enumField;
-        this.values = values;
     }
 }
 

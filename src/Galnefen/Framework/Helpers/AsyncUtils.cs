@@ -11,33 +11,17 @@ namespace Galnefen
     /// </summary>
     public static class AsyncUtils
     {
-        /// <summary>Lets the task run on; an exception it ends with is logged, not lost.</summary>
-        public static async void FireAndForget(this Task task)
-        {
-            try
-            {
-                await task;
-            }
-            catch (Exception e)
-            {
-                HandleException(e);
-            }
-        }
-
         /// <summary>Starts the task now and lets it run on, logging an exception it ends with.</summary>
-        public static void FireAndForget(Func<Task> start)
+        public static async void FireAndForget(Func<Task> start)
         {
-            Task task;
             try
             {
-                task = start();
+                await start();
             }
             catch (Exception e)
             {
                 HandleException(e);
-                return;
             }
-            task?.FireAndForget();
         }
 
         /// <summary>Completes on the first frame update where condition is true.</summary>

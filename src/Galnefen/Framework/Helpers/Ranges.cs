@@ -78,12 +78,11 @@ namespace Galnefen
         readonly long x;
         readonly long y;
 
-        public HashVector(Vector2 vector, float? scale = null)
+        public HashVector(Vector2 vector, float scale = 1000f)
         {
             this.vector = vector;
-            float s = scale ?? 1000f;
-            x = (long)Math.Round(vector.x * s);
-            y = (long)Math.Round(vector.y * s);
+            x = (long)Math.Round(vector.x * scale);
+            y = (long)Math.Round(vector.y * scale);
         }
 
         public bool Equals(HashVector other) => x == other.x && y == other.y;

@@ -49,8 +49,6 @@ namespace Galnefen
             }
         }
 
-        public static void Shuffle<T>(ref T[] array) => Shuffle((IList<T>)array);
-
         public static void Shuffle<T>(ref List<T> list) => Shuffle((IList<T>)list);
 
         const string randomStringChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
@@ -104,7 +102,7 @@ namespace Galnefen
         public static float SmoothOutHard(this float t) => 1f - Mathf.Pow(1f - t, 4f);
 
         /// <summary>Smoothstep applied the given number of times; more is steeper in the middle.</summary>
-        public static float Smooth(float t, int iterations = 1)
+        public static float Smooth(float t, int iterations)
         {
             for (int i = 0; i < iterations; i++)
             {

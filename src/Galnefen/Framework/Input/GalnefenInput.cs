@@ -39,7 +39,6 @@ namespace Galnefen
             public Vector2 screenPosition;
             /// <summary>Where the current press began (the current position while not pressed).</summary>
             public Vector2 startScreenPosition;
-            public bool isPressed;
             /// <summary>The press began this frame.</summary>
             public bool isFirstFrame;
             /// <summary>The press ended this frame.</summary>
@@ -53,7 +52,7 @@ namespace Galnefen
         public static GalnefenInput I { get; private set; }
 
         /// <summary>Screen pixels a press moves before it counts as a drag.</summary>
-        public float dragThreshold = 10f;
+        const float dragThreshold = 10f;
 
         public PlayerInput playerInput { get; private set; }
 
@@ -165,7 +164,7 @@ namespace Galnefen
         /// True on the frame the action is pressed, and with repeat also on its repeats while held
         /// (see StartProcessingAction).
         /// </summary>
-        public bool IsActionRepeating(string path, bool repeat = false)
+        public bool IsActionRepeating(string path, bool repeat)
         {
             var action = GetAction(path);
             if (action.triggered)
@@ -206,10 +205,10 @@ namespace Galnefen
 
         public bool IsCancelButtonDown(string category = "Default") => IsActionTriggered(MapOf(category) + "/Cancel");
 
-        public bool IsUpButtonDown(string category = "Default", PlayerIndex player = PlayerIndex.Player1) => IsDirectionDown(category, Vector2.up);
-        public bool IsDownButtonDown(string category = "Default", PlayerIndex player = PlayerIndex.Player1) => IsDirectionDown(category, Vector2.down);
-        public bool IsLeftButtonDown(string category = "Default", PlayerIndex player = PlayerIndex.Player1) => IsDirectionDown(category, Vector2.left);
-        public bool IsRightButtonDown(string category = "Default", PlayerIndex player = PlayerIndex.Player1) => IsDirectionDown(category, Vector2.right);
+        public bool IsUpButtonDown(string category, PlayerIndex player = PlayerIndex.Player1) => IsDirectionDown(category, Vector2.up);
+        public bool IsDownButtonDown(string category, PlayerIndex player = PlayerIndex.Player1) => IsDirectionDown(category, Vector2.down);
+        public bool IsLeftButtonDown(string category, PlayerIndex player = PlayerIndex.Player1) => IsDirectionDown(category, Vector2.left);
+        public bool IsRightButtonDown(string category, PlayerIndex player = PlayerIndex.Player1) => IsDirectionDown(category, Vector2.right);
 
         bool IsDirectionDown(string category, Vector2 direction)
         {
@@ -218,25 +217,19 @@ namespace Galnefen
         }
 
         /// <summary>Completes on the first frame with any input: an action, a mouse click, or the button confirmed.</summary>
-        public async Task WaitForAnyInput(ToggleButton button)
-        {
-            bool confirmed = false;
-            void OnConfirm() => confirmed = true;
-            if (button != null) button.onConfirm += OnConfirm;
-            await Await.NextUpdate();
-            await Await.Until(() => confirmed || Mouse.current.leftButton.wasPressedThisFrame
-                || playerInput.actions.actionMaps.Any(m => m.actions.Any(a => a.triggered)));
-            if (button != null) button.onConfirm -= OnConfirm;
-        }
+        public Task WaitForAnyInput(ToggleButton button) => WaitFor(button, () => Mouse.current.leftButton.wasPressedThisFrame
+            || playerInput.actions.actionMaps.Any(m => m.actions.Any(a => a.triggered)));
 
         /// <summary>Completes on the first frame the confirm input is down or the button is confirmed.</summary>
-        public async Task WaitForConfirm(ToggleButton button)
+        public Task WaitForConfirm(ToggleButton button) => WaitFor(button, () => IsConfirmButtonDown());
+
+        async Task WaitFor(ToggleButton button, System.Func<bool> input)
         {
             bool confirmed = false;
             void OnConfirm() => confirmed = true;
             if (button != null) button.onConfirm += OnConfirm;
             await Await.NextUpdate();
-            await Await.Until(() => confirmed || IsConfirmButtonDown());
+            await Await.Until(() => confirmed || input());
             if (button != null) button.onConfirm -= OnConfirm;
         }
 
@@ -324,7 +317,6 @@ namespace Galnefen
             {
                 screenPosition = position,
                 startScreenPosition = pressed ? pressStart : position,
-                isPressed = mouse.leftButton.isPressed,
                 isFirstFrame = isFirstFrame,
                 isLastFrame = isLastFrame,
                 isDragging = pressed && wasDragging,

@@ -43,8 +43,7 @@ namespace Galnefen
 
         SettingsState Load()
         {
-            var fresh = GetComponent<SettingsStateInitializer>().CreateFreshSettingsFile();
-            fresh.ResetToDefaults();
+            var fresh = Fresh();
             if (File.Exists(settingsPath))
             {
                 try
@@ -55,12 +54,18 @@ namespace Galnefen
                 catch (JsonException e)
                 {
                     Debug.LogWarning($"Settings file \"{settingsPath}\" could not be read, starting from defaults: {e.Message}");
-                    fresh = GetComponent<SettingsStateInitializer>().CreateFreshSettingsFile();
-                    fresh.ResetToDefaults();
+                    fresh = Fresh();
                 }
             }
             File.WriteAllText(settingsPath, JsonConvert.SerializeObject(fresh, Formatting.Indented));
             return fresh;
+        }
+
+        SettingsState Fresh()
+        {
+            var state = GetComponent<SettingsStateInitializer>().CreateFreshSettingsFile();
+            state.ResetToDefaults();
+            return state;
         }
     }
 }

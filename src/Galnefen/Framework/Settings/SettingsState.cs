@@ -48,9 +48,6 @@ namespace Galnefen
     /// <summary>How the game window is shown.</summary>
     public enum DisplayMode
     {
-        ExclusiveFullScreen,
         FullScreenWindow,
-        MaximizedWindow,
-        Windowed,
     }
 }

@@ -7,8 +7,8 @@ using UnityEngine;
 /// </summary>
 public class CanvasPopper : MonoBehaviour
 {
-    public float popScale = 1.2f;
-    public float duration = 0.2f;
+    const float popScale = 1.2f;
+    const float duration = 0.2f;
 
     Vector3 baseScale;
     float elapsed = -1f;
@@ -29,7 +29,7 @@ public class CanvasPopper : MonoBehaviour
             return;
         }
         elapsed += Time.unscaledDeltaTime;
-        float t = duration <= 0f ? 1f : Mathf.Clamp01(elapsed / duration);
+        float t = Mathf.Clamp01(elapsed / duration);
         transform.localScale = baseScale * Galnefen.VoHelp.ReturnLerp(1f, popScale, t);
         if (t >= 1f)
         {

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class HoverPopup : MonoBehaviour
 {
-    public Transform anchor { get; private set; }
+    Transform anchor;
 
     public void AttachTo(Transform anchor)
     {

@@ -7,7 +7,7 @@ namespace Galnefen
 {
     /// <summary>
     /// A view that is opened and closed. Open activates the object and fades its CanvasGroup (if
-    /// any) in over openDuration; Close fades it out over closeDuration and then deactivates the
+    /// any) in over fadeDuration; Close fades it out over fadeDuration and then deactivates the
     /// object, so a closed view runs no Update and its OnDisable releases what OnEnable took. The
     /// fades use unscaled time, so views also open and close while the game is paused
     /// (Time.timeScale 0). A view counts as closed until it is opened, even while its object is
@@ -18,8 +18,7 @@ namespace Galnefen
     {
         enum State { Closed, Opening, Open, Closing }
 
-        public float openDuration = 0.2f;
-        public float closeDuration = 0.2f;
+        const float fadeDuration = 0.2f;
 
         /// <summary>Raised each time the view starts opening.</summary>
         public event Action onOpened;
@@ -56,10 +55,6 @@ namespace Galnefen
         {
         }
 
-        public virtual void OnCloseStart()
-        {
-        }
-
         public virtual void OnCloseFinish()
         {
         }
@@ -72,7 +67,7 @@ namespace Galnefen
                 return;
             }
             int id = BeginOpen();
-            if (await Fade(1f, openDuration, id))
+            if (await Fade(1f, fadeDuration, id))
             {
                 FinishOpen();
             }
@@ -86,7 +81,7 @@ namespace Galnefen
                 return;
             }
             int id = BeginClose();
-            if (await Fade(0f, closeDuration, id))
+            if (await Fade(0f, fadeDuration, id))
             {
                 FinishClose();
             }
@@ -147,7 +142,6 @@ namespace Galnefen
         {
             int id = ++transition;
             state = State.Closing;
-            OnCloseStart();
             return id;
         }
 

@@ -10,7 +10,7 @@ namespace Galnefen
     public class SliderToggleButton : ToggleButton
     {
         [Range(0f, 1f)] public float value = 1f;
-        public float step = 0.1f;
+        const float step = 0.1f;
 
         public event Action<float> onNewValue;
 

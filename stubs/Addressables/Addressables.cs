@@ -42,9 +42,7 @@ namespace UnityEngine.AddressableAssets
 
     public class InvalidKeyException : Exception
     {
-        public object Key { get; }
-        public Type Type { get; }
-        public InvalidKeyException(object key, Type type) : base($"No Location found for Key={key} of Type={type}") { Key = key; Type = type; }
+        public InvalidKeyException(object key, Type type) : base($"Nothing in the catalogue under {key} as {type}") { }
     }
 
     public static class Addressables
@@ -60,7 +58,7 @@ namespace UnityEngine.AddressableAssets
             else Fail(op, key);
         });
 
-        /// <summary>Every asset of type TObject under key (a label or address); callback is called with each.</summary>
+        /// <summary>Every asset of type TObject under key (a label or address); src/ passes no callback.</summary>
         public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback) => AsyncOperation<IList<TObject>>.NextFrame(op =>
         {
             List<TObject> found = AddressablesCatalog.Find<TObject>(key);
@@ -69,7 +67,6 @@ namespace UnityEngine.AddressableAssets
                 Fail(op, key);
                 return;
             }
-            foreach (TObject asset in found) callback?.Invoke(asset);
             op.Succeed(found);
         });
 
@@ -101,10 +98,11 @@ namespace UnityEngine.AddressableAssets
             return true;
         }
 
-        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) => handle.Release();
+        /// <summary>Loaded assets stay loaded here: nothing is unloaded.</summary>
+        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { }
 
         /// <summary>Loads the scene registered under key through SceneManager: Single replaces the loaded scenes, Additive adds to them.</summary>
-        public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, LoadSceneMode loadMode = LoadSceneMode.Single) => AsyncOperation<SceneInstance>.NextFrame(op =>
+        public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, LoadSceneMode loadMode) => AsyncOperation<SceneInstance>.NextFrame(op =>
         {
             if (key == null || !AddressablesCatalog.scenes.TryGetValue(key.ToString(), out Action populate))
             {
@@ -137,7 +135,6 @@ namespace UnityEngine.AddressableAssets
         public AssetReference() { }
         public AssetReference(string guid) { m_AssetGUID = guid; }
 
-        public virtual string AssetGUID => m_AssetGUID;
         public virtual object RuntimeKey => m_AssetGUID ?? "";
 
         /// <summary>As Addressables: the key is valid when it has the form of a GUID.</summary>

@@ -15,7 +15,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal TObject result;
         internal AsyncOperationStatus status;
         internal Exception exception;
-        internal bool released;
         internal event Action<AsyncOperationHandle<TObject>> completed;
         // As Addressables: a failed operation's Task does not fault, it completes with the default result.
         internal readonly TaskCompletionSource<TObject> task = new TaskCompletionSource<TObject>();
@@ -63,9 +62,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         readonly AsyncOperation<TObject> operation;
         internal AsyncOperationHandle(AsyncOperation<TObject> operation) { this.operation = operation; }
 
-        public bool IsValid() => operation != null && !operation.released;
-        public bool IsDone => operation != null && operation.status != AsyncOperationStatus.None;
-        public float PercentComplete => IsDone ? 1f : 0f;
         public AsyncOperationStatus Status => operation?.status ?? AsyncOperationStatus.None;
         public TObject Result => operation != null ? operation.result : default;
         public Exception OperationException => operation?.exception;
@@ -76,15 +72,10 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         {
             add
             {
-                if (IsDone) value(this);
+                if (Status != AsyncOperationStatus.None) value(this);
                 else operation.completed += value;
             }
             remove => operation.completed -= value;
-        }
-
-        internal void Release()
-        {
-            if (operation != null) operation.released = true;
         }
     }
 }
@@ -102,7 +93,7 @@ namespace UnityEngine.ResourceManagement
             {
                 if (dependency.Status == AsyncOperationStatus.Failed)
                 {
-                    chain.Fail(new OperationException("ChainOperation failed because dependent operation failed", dependency.OperationException));
+                    chain.Fail(new OperationException("The operation this one waits on failed", dependency.OperationException));
                     return;
                 }
                 callback(dependency).Completed += next =>

@@ -11,8 +11,8 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    /// <summary>The eases src names (numbered as DOTween's, so serialized values match); Unset eases as OutQuad, DOTween's default.</summary>
-    public enum Ease { Unset = 0, Linear = 1, InSine = 2, OutSine = 3, OutQuad = 6, InOutQuad = 7, OutQuart = 12, OutExpo = 18, OutElastic = 24 }
+    /// <summary>The eases src names (numbered as DOTween's, so serialized values match); any other value eases as OutQuad, DOTween's default.</summary>
+    public enum Ease { Linear = 1, InSine = 2, OutSine = 3, OutQuad = 6, InOutQuad = 7, OutQuart = 12, OutExpo = 18, OutElastic = 24 }
 
     public static class DOTween
     {

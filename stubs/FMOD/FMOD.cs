@@ -19,7 +19,7 @@ namespace FMOD
 
     public struct ATTRIBUTES_3D
     {
-        public VECTOR position, velocity, forward, up;
+        public VECTOR position, forward, up;
     }
 
     /// <summary>FMOD's debug settings; nothing of it is called.</summary>
@@ -28,8 +28,8 @@ namespace FMOD
 
 namespace FMOD.Studio
 {
-    public enum PLAYBACK_STATE { PLAYING, SUSTAINING, STOPPED, STARTING, STOPPING }
-    public enum STOP_MODE { ALLOWFADEOUT, IMMEDIATE }
+    public enum PLAYBACK_STATE { PLAYING, STOPPED }
+    public enum STOP_MODE { ALLOWFADEOUT }
 
     /// <summary>A handle to an event instance; copies share the same instance.</summary>
     public struct EventInstance
@@ -77,9 +77,8 @@ namespace FMOD.Studio
     /// <summary>A handle to a mixer bus; copies share the same bus.</summary>
     public struct Bus
     {
-        internal sealed class State { public string path; public float volume = 1f; }
+        internal sealed class State { public float volume = 1f; }
         internal State state;
-        internal Bus(string path) { state = new State { path = path }; }
 
         public void setVolume(float volume) => state.volume = volume;
         public void getVolume(out float volume) => volume = state.volume;
@@ -115,10 +114,9 @@ namespace FMODUnity
         public static FMOD.Studio.EventInstance CreateInstance(string path) => new FMOD.Studio.EventInstance(path);
         public static FMOD.Studio.EventInstance CreateInstance(FMOD.GUID guid) => new FMOD.Studio.EventInstance(paths.TryGetValue(guid.value, out string path) ? path : guid.ToString());
 
-        public static void PlayOneShot(string path, Vector3 position = new Vector3())
+        public static void PlayOneShot(string path)
         {
             FMOD.Studio.EventInstance instance = CreateInstance(path);
-            instance.set3DAttributes(RuntimeUtils.To3DAttributes(position));
             instance.start();
             instance.release();
         }
@@ -126,7 +124,7 @@ namespace FMODUnity
         public static FMOD.Studio.Bus GetBus(string path)
         {
             if (!buses.TryGetValue(path, out FMOD.Studio.Bus bus))
-                buses.Add(path, bus = new FMOD.Studio.Bus(path));
+                buses.Add(path, bus = new FMOD.Studio.Bus { state = new FMOD.Studio.Bus.State() });
             return bus;
         }
     }

@@ -6,8 +6,7 @@ using System.Linq;
 namespace UnityEngine.InputSystem
 {
     /// <summary>
-    /// An action. Press, Release and SetValue stand for device input: the value changes and started/performed/canceled
-    /// are raised at once, and triggered is true during the next frame the loop runs (Unity handles input at the start
+    /// An action. Press, Release and SetValue stand for device input: the value changes and performed is raised at once, and triggered is true during the next frame the loop runs (Unity handles input at the start
     /// of a frame), and only while the action is enabled.
     /// </summary>
     public class InputAction
@@ -15,16 +14,13 @@ namespace UnityEngine.InputSystem
         object value;
         int performedFrame = -1;
 
-        public InputAction(string name = null) { this.name = name; }
+        public InputAction(string name) { this.name = name; }
 
         public string name { get; }
-        public InputActionMap actionMap { get; internal set; }
         public bool enabled { get; private set; }
         public bool triggered => enabled && performedFrame == Time.frameCount;
 
-        public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
-        public event Action<CallbackContext> canceled;
 
         public void Enable() => enabled = true;
         public void Disable() => enabled = false;
@@ -35,15 +31,10 @@ namespace UnityEngine.InputSystem
         {
             if (value is float f && f >= 0.5f) return;
             value = 1f;
-            Raise(started);
             Perform();
         }
 
-        public void Release()
-        {
-            value = 0f;
-            if (enabled) canceled?.Invoke(new CallbackContext(this));
-        }
+        public void Release() => value = 0f;
 
         /// <summary>A value (a Vector2 for a stick, a float for an axis ...) arrives: performs the action.</summary>
         public void SetValue<TValue>(TValue newValue) where TValue : struct
@@ -56,10 +47,8 @@ namespace UnityEngine.InputSystem
         {
             if (!enabled) return;
             performedFrame = Time.frameCount + 1;
-            Raise(performed);
+            performed?.Invoke(new CallbackContext(this));
         }
-
-        void Raise(Action<CallbackContext> callback) => callback?.Invoke(new CallbackContext(this));
 
         public readonly struct CallbackContext
         {
@@ -73,7 +62,7 @@ namespace UnityEngine.InputSystem
     {
         readonly List<InputAction> actionList = new List<InputAction>();
 
-        public InputActionMap(string name = null) { this.name = name; }
+        public InputActionMap(string name) { this.name = name; }
 
         public string name { get; }
         public IReadOnlyList<InputAction> actions => actionList;
@@ -81,13 +70,11 @@ namespace UnityEngine.InputSystem
 
         public InputAction AddAction(string actionName)
         {
-            var action = new InputAction(actionName) { actionMap = this };
+            var action = new InputAction(actionName);
             actionList.Add(action);
             return action;
         }
 
-        public void Enable() { foreach (InputAction a in actionList) a.Enable(); }
-        public void Disable() { foreach (InputAction a in actionList) a.Disable(); }
     }
 
     /// <summary>The action maps of a game; actions are found as "Map/Action" or by their own name.</summary>
@@ -106,20 +93,15 @@ namespace UnityEngine.InputSystem
 
         public InputActionMap FindActionMap(string mapName) => maps.FirstOrDefault(m => string.Equals(m.name, mapName, StringComparison.OrdinalIgnoreCase));
 
-        public InputAction FindAction(string actionNameOrPath, bool throwIfNotFound = false)
+        public InputAction FindAction(string actionNameOrPath)
         {
             int slash = actionNameOrPath.IndexOf('/');
-            InputAction action = slash >= 0
+            return slash >= 0
                 ? FindActionMap(actionNameOrPath.Substring(0, slash))?.FindAction(actionNameOrPath.Substring(slash + 1))
                 : maps.Select(m => m.FindAction(actionNameOrPath)).FirstOrDefault(a => a != null);
-            if (action == null && throwIfNotFound) throw new ArgumentException($"No action '{actionNameOrPath}' in '{name}'");
-            return action;
         }
 
-        public InputAction this[string actionNameOrPath] => FindAction(actionNameOrPath, true);
-
-        public void Enable() { foreach (InputActionMap m in maps) m.Enable(); }
-        public void Disable() { foreach (InputActionMap m in maps) m.Disable(); }
+        public void Enable() { foreach (InputActionMap m in maps) foreach (InputAction a in m.actions) a.Enable(); }
     }
 
     /// <summary>Holds the game's actions and the control scheme in use (set by the start or a test).</summary>
@@ -171,7 +153,6 @@ namespace UnityEngine.InputSystem
         /// <summary>In screen pixels.</summary>
         public Vector2Control position { get; } = new Vector2Control();
         public ButtonControl leftButton { get; } = new ButtonControl();
-        public ButtonControl rightButton { get; } = new ButtonControl();
     }
 }
 

@@ -6,15 +6,13 @@ namespace Sirenix.OdinInspector
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public class PropertyOrderAttribute : Attribute
     {
-        public float Order;
-        public PropertyOrderAttribute(float order) { Order = order; }
+        public PropertyOrderAttribute(float order) { }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public class PropertyTooltipAttribute : Attribute
     {
-        public string Tooltip;
-        public PropertyTooltipAttribute(string tooltip) { Tooltip = tooltip; }
+        public PropertyTooltipAttribute(string tooltip) { }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
@@ -24,7 +22,7 @@ namespace Sirenix.OdinInspector
     public class ListDrawerSettingsAttribute : Attribute
     {
         public bool Expanded;
-        public bool Draggable = true;
+        public bool Draggable;
         public string ListElementLabelName;
         public bool DefaultExpandedState;
     }

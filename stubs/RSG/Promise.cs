@@ -36,7 +36,7 @@ namespace RSG
         void Settle(State newState)
         {
             if (state != State.Pending)
-                throw new InvalidOperationException($"Attempt to settle a promise that is already in state {state}, it must be pending.");
+                throw new InvalidOperationException($"The promise is already {state}; only a pending one settles.");
             state = newState;
         }
 

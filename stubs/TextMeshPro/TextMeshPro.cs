@@ -25,7 +25,6 @@ namespace TMPro
         /// <summary>The characters left once the rich-text tags are taken out.</summary>
         public int characterCount;
         public int lineCount;
-        public int linkCount;
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
     }
 
@@ -102,7 +101,7 @@ namespace TMPro
             }
             int lineCount = plain.Length == 0 ? 0 : lines.Count;
             size = new Vector2(lineCount == 0 ? 0f : lines.Max() * advance, lineCount * unitsPerEm);
-            return new TMP_TextInfo { characterCount = plain.Length, lineCount = lineCount, linkCount = links.Length, linkInfo = links };
+            return new TMP_TextInfo { characterCount = plain.Length, lineCount = lineCount, linkInfo = links };
         }
     }
 

@@ -193,7 +193,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>The run scene: its pools spawn the views their owners ask for.</summary>
-        static void PopulateRun()
+        internal static void PopulateRun()
         {
             var run = Make<RunController>();
             var hud = run.GetComponentInChildren<PlayerHudView>(true);

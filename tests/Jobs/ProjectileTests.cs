@@ -175,14 +175,14 @@ namespace Tests.Jobs
             return beast;
         }
 
-        static Transform Bone(Transform parent)
+        internal static Transform Bone(Transform parent)
         {
             var bone = Child(parent, "Bone").AddComponent<BeastBreaker.Beasts.BeastBone>();
             bone.linkedBones = new List<BeastBreaker.Beasts.BeastBone>();
             return bone.transform;
         }
 
-        static T Part<T>(Transform bone, string name, GameLayer layer, Vector2 at, Vector2 size, int health, bool vital) where T : BeastBreaker.Beasts.Parts.BeastPart
+        internal static T Part<T>(Transform bone, string name, GameLayer layer, Vector2 at, Vector2 size, int health, bool vital) where T : BeastBreaker.Beasts.Parts.BeastPart
         {
             var go = Child(bone, name);
             go.layer = (int)layer;
@@ -279,7 +279,7 @@ namespace Tests.Jobs
             return view;
         }
 
-        static GameObject Child(Transform parent, string name, params Type[] components)
+        internal static GameObject Child(Transform parent, string name, params Type[] components)
         {
             var go = new GameObject(name, components);
             go.transform.SetParent(parent);
@@ -531,7 +531,7 @@ namespace Tests.Jobs
             return mote;
         });
 
-        static T StatusPrefab<T>() where T : BeastBreaker.Player.StatusEffects.StatusEffect => BattleRig.Prefab(() =>
+        internal static T StatusPrefab<T>() where T : BeastBreaker.Player.StatusEffects.StatusEffect => BattleRig.Prefab(() =>
         {
             var effect = new GameObject(typeof(T).Name).AddComponent<T>();
             effect.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
@@ -644,7 +644,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        static BeastBreaker.Roguelike.Prototype.SwordPartDefinition SwordDefinition(int steps, AbilityMovementType movement = AbilityMovementType.Self,
+        internal static BeastBreaker.Roguelike.Prototype.SwordPartDefinition SwordDefinition(int steps, AbilityMovementType movement = AbilityMovementType.Self,
             Action<PlayerAbilityProjectile> setUp = null) => BattleRig.Prefab(() =>
         {
             var go = new GameObject("Ability");
@@ -768,7 +768,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        static BeastBreaker.Player.Weapons.SwordViewController SwordView()
+        internal static BeastBreaker.Player.Weapons.SwordViewController SwordView()
         {
             var go = new GameObject("SwordView", typeof(CanvasGroup));
             go.SetActive(false);
@@ -784,7 +784,7 @@ namespace Tests.Jobs
             return view;
         }
 
-        static BeastBreaker.Battle.StatusFields.StatusField FieldPrefab() => BattleRig.Prefab(() =>
+        internal static BeastBreaker.Battle.StatusFields.StatusField FieldPrefab() => BattleRig.Prefab(() =>
         {
             var go = new GameObject("Field", typeof(CircleCollider2D), typeof(SpriteRenderer));
             var field = go.AddComponent<BeastBreaker.Battle.StatusFields.StatusField>();

@@ -11,9 +11,6 @@ namespace UnityEngine
     {
         public string name;
         public AnimatorControllerParameterType type;
-        public float defaultFloat;
-        public int defaultInt;
-        public bool defaultBool;
         public int nameHash => Animator.StringToHash(name);
     }
 
@@ -73,12 +70,9 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        public int shortNameHash { get; internal set; }
-        public int fullPathHash { get; internal set; }
         public float length { get; internal set; }
         /// <summary>Seconds played over the clip's length; each finished loop adds one.</summary>
         public float normalizedTime { get; internal set; }
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash || Animator.StringToHash(name) == fullPathHash;
     }
 
     public struct AnimatorClipInfo
@@ -97,7 +91,6 @@ namespace UnityEngine
     {
         RuntimeAnimatorController controller;
         readonly Dictionary<int, object> values = new Dictionary<int, object>();
-        string stateName;
         int stateHash;
         float stateTime;
 
@@ -111,7 +104,6 @@ namespace UnityEngine
             {
                 controller = value;
                 values.Clear();
-                stateName = null;
                 stateHash = 0;
                 stateTime = 0f;
             }
@@ -131,35 +123,23 @@ namespace UnityEngine
             return (int)~crc;
         }
 
-        // Values only of the controller's parameters (others are ignored, as Unity does after a warning); unset ones are at their default.
+        // Values only of the controller's parameters (others are ignored, as Unity does after a warning); unset ones are at 0.
         void Set(int id, object value) { if (parameters.Any(p => p.nameHash == id)) values[id] = value; }
-        T Get<T>(int id)
-        {
-            if (values.TryGetValue(id, out object v)) return v is T t ? t : default;
-            AnimatorControllerParameter p = parameters.FirstOrDefault(q => q.nameHash == id);
-            object d = p == null ? null : p.type == AnimatorControllerParameterType.Float ? p.defaultFloat : p.type == AnimatorControllerParameterType.Int ? p.defaultInt : (object)p.defaultBool;
-            return d is T dt ? dt : default;
-        }
 
         public void SetTrigger(string name) => Set(StringToHash(name), true);
         public void SetTrigger(int id) => Set(id, true);
         public void SetBool(string name, bool value) => Set(StringToHash(name), value);
         public void SetBool(int id, bool value) => Set(id, value);
-        public bool GetBool(string name) => Get<bool>(StringToHash(name));
+        public bool GetBool(string name) => values.TryGetValue(StringToHash(name), out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => Set(StringToHash(name), value);
         public void SetFloat(int id, float value) => Set(id, value);
-        public float GetFloat(string name) => Get<float>(StringToHash(name));
+        public float GetFloat(string name) => values.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f;
         public void SetInteger(string name, int value) => Set(StringToHash(name), value);
         public void SetInteger(int id, int value) => Set(id, value);
-        public int GetInteger(string name) => Get<int>(StringToHash(name));
 
         AnimationClip clip => stateHash == 0 ? null : controller?.ClipForState(stateHash);
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
-        {
-            Play(StringToHash(stateName), layer, normalizedTime);
-            this.stateName = stateName;
-        }
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
 
         /// <summary>
         /// Hash 0 keeps the current state. Without a normalizedTime a new state starts at its beginning and the current
@@ -171,7 +151,6 @@ namespace UnityEngine
             if (!same)
             {
                 stateHash = stateNameHash;
-                stateName = controller?.animationClips.FirstOrDefault(c => c != null && StringToHash(c.name) == stateNameHash)?.name;
                 stateTime = 0f;
             }
             if (!float.IsNegativeInfinity(normalizedTime)) stateTime = normalizedTime * (clip?.length ?? 0f);
@@ -180,13 +159,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             float length = clip?.length ?? 0f;
-            return new AnimatorStateInfo
-            {
-                shortNameHash = stateHash,
-                fullPathHash = stateName != null ? StringToHash("Base Layer." + stateName) : stateHash,
-                length = length,
-                normalizedTime = length > 0f ? stateTime / length : 0f
-            };
+            return new AnimatorStateInfo { length = length, normalizedTime = length > 0f ? stateTime / length : 0f };
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>

@@ -21,11 +21,10 @@ namespace UnityEngine
         public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => owner.GetComponentInChildren(type, includeInactive);
+        public Component GetComponentInChildren(Type type, bool includeInactive) => owner.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => owner.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => owner.GetComponentInParent<T>(includeInactive);
-        public Component GetComponentInParent(Type type, bool includeInactive = false) => owner.GetComponentInParent(type, includeInactive);
+        public Component GetComponentInParent(Type type) => owner.GetComponentInParent(type);
 
         // OnDisable (if enabled), then OnDestroy (if it was ever awake).
         internal void OnBeingDestroyed()
@@ -67,7 +66,7 @@ namespace UnityEngine
         {
             if (!gameObject.activeInHierarchy || isDestroyed)
             {
-                Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
+                Debug.LogError($"No coroutine starts on '{name}': its game object is inactive.");
                 return null;
             }
             var coroutine = new Coroutine(this, routine);
@@ -77,8 +76,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
-        public void StopCoroutine(IEnumerator routine) => coroutines.Find(c => c.routine == routine)?.Stop();
         public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) c.Stop(); }
     }
 
@@ -86,7 +83,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object waitingFor;
         int waitFrame;
@@ -98,7 +94,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
             stack.Push(routine);
         }
 
@@ -107,8 +102,6 @@ namespace UnityEngine
             isDone = true;
             owner.coroutines.Remove(this);
         }
-
-        internal bool waitsForEndOfFrame => waitingFor is WaitForEndOfFrame;
 
         /// <summary>Whether what it waits for is over, looked at after Update (or at the end of the frame).</summary>
         internal bool CanResume(bool endOfFrame)

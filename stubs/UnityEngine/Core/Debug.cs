@@ -13,13 +13,13 @@ namespace UnityEngine
         public static void LogError(object message, Object context = null) => Write(LogType.Error, message);
         public static void LogException(Exception exception, Object context = null) =>
             Application.Report(exception.GetType().FullName + ": " + exception.Message, exception.ToString(), LogType.Exception);
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 
         static void Write(LogType type, object message) =>
             Application.Report(message?.ToString() ?? "Null", new System.Diagnostics.StackTrace(2, false).ToString(), type);
     }
 
-    public enum ThreadPriority { Low, BelowNormal, Normal, High = 4 }
+    public enum ThreadPriority { Normal = 2, High = 4 }
 
     public static class Application
     {
@@ -28,7 +28,7 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
+        public static ThreadPriority backgroundLoadingPriority { get; set; }
 
         static string dataPath;
         /// <summary>A folder of this machine for saved data; tests may point it elsewhere (for example under the temp folder).</summary>
@@ -59,7 +59,7 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
 
-    public enum CursorMode { Auto, ForceSoftware }
+    public enum CursorMode { Auto }
 
     public static class Cursor
     {

@@ -20,7 +20,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public Scene scene => new Scene(sceneData);
         public bool CompareTag(string tag) => this.tag == tag;
 
         public GameObject() : this("New Game Object") { }
@@ -150,12 +149,11 @@ namespace UnityEngine
                 if (includeInactive || t.gameObject.activeInHierarchy) yield return t.gameObject;
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => ChildrenFirstSelf(includeInactive).SelectMany(g => g.components).Where(type.IsInstanceOfType).ToArray();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => ChildrenFirstSelf(includeInactive).SelectMany(g => g.components).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => ChildrenFirstSelf(includeInactive).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+        public Component GetComponentInChildren(Type type, bool includeInactive) => ChildrenFirstSelf(includeInactive).SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
         public T GetComponentInParent<T>(bool includeInactive = false) => SelfAndParents(includeInactive).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
-        public Component GetComponentInParent(Type type, bool includeInactive = false) => SelfAndParents(includeInactive).SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
+        public Component GetComponentInParent(Type type) => SelfAndParents(false).SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
 
         // Called at the end of the frame (Destroy) or at once (DestroyImmediate): OnDisable, OnDestroy, then gone.
         internal void DestroyHierarchy()

@@ -17,7 +17,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
         {
-            if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (!original) throw new ArgumentException("Instantiate was given no object (null or destroyed).");
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)

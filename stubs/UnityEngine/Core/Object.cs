@@ -30,16 +30,11 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
 
         // ---- Instantiate ----
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
 
         // ---- Destroy ----
         /// <summary>Destroyed at the end of the current frame, or once t seconds (scaled) have passed.</summary>
@@ -49,7 +44,7 @@ namespace UnityEngine
             PlayerLoopRunner.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => DestroyNow(obj);
+        public static void DestroyImmediate(Object obj) => DestroyNow(obj);
 
         internal static void DestroyNow(Object obj)
         {
@@ -57,7 +52,7 @@ namespace UnityEngine
             switch (obj)
             {
                 case GameObject go: go.DestroyHierarchy(); break;
-                case Transform t: Debug.LogError("Destroying the transform component is not allowed."); break;
+                case Transform t: Debug.LogError("A Transform is not destroyed on its own: destroy its GameObject."); break;
                 case Component c:
                     c.OnBeingDestroyed();
                     c.gameObject.RemoveComponent(c);
@@ -77,7 +72,7 @@ namespace UnityEngine
             if (!go) return;
             if (go.transform.parent != null)
             {
-                Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+                Debug.LogWarning("DontDestroyOnLoad is for root objects (or their components); this one has a parent.");
                 return;
             }
             go.MoveToScene(SceneManagement.SceneManager.dontDestroyOnLoadScene);

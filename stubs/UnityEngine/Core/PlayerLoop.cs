@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -42,7 +41,6 @@ namespace UnityEngine
         public static void InstallSynchronizationContext()
         {
             if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
-            context.loopThread = Thread.CurrentThread;
         }
 
         public static void RunFrame() => RunFrame(frameStep);
@@ -81,21 +79,15 @@ namespace UnityEngine
             return condition();
         }
 
-        static readonly RuntimeInitializeLoadType[] loadOrder =
-        {
-            RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
-            RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad, RuntimeInitializeLoadType.AfterSceneLoad
-        };
-
-        /// <summary>Calls the [RuntimeInitializeOnLoadMethod] static methods of the assembly, of the given load types (all if none), in Unity's order.</summary>
-        public static void RunInitializeOnLoadMethods(Assembly assembly, params RuntimeInitializeLoadType[] loadTypes)
+        /// <summary>Calls the [RuntimeInitializeOnLoadMethod] static methods of the assembly, in Unity's order (BeforeSceneLoad first).</summary>
+        public static void RunInitializeOnLoadMethods(Assembly assembly)
         {
             InstallSynchronizationContext();
             var methods = assembly.GetTypes()
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 .Select(m => (method: m, attribute: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()))
-                .Where(x => x.attribute != null && (loadTypes.Length == 0 || loadTypes.Contains(x.attribute.loadType)))
-                .OrderBy(x => Array.IndexOf(loadOrder, x.attribute.loadType));
+                .Where(x => x.attribute != null)
+                .OrderBy(x => x.attribute.loadType == RuntimeInitializeLoadType.AfterSceneLoad);
             foreach (var (method, _) in methods)
             {
                 try { method.Invoke(null, null); }
@@ -210,23 +202,11 @@ namespace UnityEngine
         sealed class FrameSynchronizationContext : SynchronizationContext
         {
             readonly Queue<(SendOrPostCallback callback, object state)> queue = new Queue<(SendOrPostCallback, object)>();
-            internal Thread loopThread;
-
             public override SynchronizationContext CreateCopy() => this;
 
             public override void Post(SendOrPostCallback d, object state)
             {
                 lock (queue) queue.Enqueue((d, state));
-            }
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (Thread.CurrentThread == loopThread) { d(state); return; }
-                using (var done = new ManualResetEventSlim())
-                {
-                    Post(s => { try { d(s); } finally { done.Set(); } }, state);
-                    done.Wait();
-                }
             }
 
             internal void Clear() { lock (queue) queue.Clear(); }
@@ -248,8 +228,6 @@ namespace UnityEngine
 
     public static class Time
     {
-        static readonly Stopwatch clock = Stopwatch.StartNew();
-
         // Kept in double, as Unity does, so that many small steps add up without drift.
         static double timeTotal, unscaledTimeTotal;
         public static float time => (float)timeTotal;
@@ -258,7 +236,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
         internal static void BeginFrame(float step)
         {

@@ -9,31 +9,20 @@ namespace UnityEngine.SceneManagement
 
     internal sealed class SceneData
     {
-        static int nextHandle;
-        internal readonly int handle = ++nextHandle;
         internal readonly string name;
         internal readonly List<GameObject> roots = new List<GameObject>();
         internal bool isLoaded = true, isLoading;
         internal SceneData(string name) { this.name = name; }
     }
 
-    public struct Scene : IEquatable<Scene>
+    public struct Scene
     {
         internal readonly SceneData data;
         internal Scene(SceneData data) { this.data = data; }
 
         public string name => data?.name;
-        public int handle => data?.handle ?? 0;
         public bool isLoaded => data != null && data.isLoaded;
-        public int rootCount => data?.roots.Count ?? 0;
-        public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects() => data?.roots.ToArray() ?? new GameObject[0];
-
-        public bool Equals(Scene other) => data == other.data;
-        public override bool Equals(object obj) => obj is Scene s && Equals(s);
-        public override int GetHashCode() => handle;
-        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
     }
 
     public static class SceneManager
@@ -45,7 +34,6 @@ namespace UnityEngine.SceneManagement
         public static int sceneCount => loaded.Count;
         public static Scene GetActiveScene() => new Scene(ActiveScene());
         public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
-        public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(s => s.name == name));
 
         public static bool SetActiveScene(Scene scene)
         {
@@ -65,9 +53,6 @@ namespace UnityEngine.SceneManagement
 
         internal static IEnumerable<GameObject> AllRootObjects() =>
             loaded.Where(s => !s.isLoading).Append(dontDestroyOnLoadScene).SelectMany(s => s.roots).ToArray();
-
-        /// <summary>Creates an empty scene, added to the loaded ones (as Unity's CreateScene).</summary>
-        public static Scene CreateScene(string sceneName) => OpenScene(sceneName, LoadSceneMode.Additive);
 
         /// <summary>
         /// Loads a scene made by code, as a scene load does: with Single every loaded scene is unloaded first (its

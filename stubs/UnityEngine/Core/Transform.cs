@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> children = new List<Transform>();
@@ -91,7 +89,6 @@ namespace UnityEngine
             return current;
         }
 
-        public int GetSiblingIndex() => parentTransform != null ? parentTransform.children.IndexOf(this) : gameObject.sceneData?.roots.IndexOf(gameObject) ?? 0;
         public void SetSiblingIndex(int index)
         {
             if (parentTransform == null) return;
@@ -99,7 +96,6 @@ namespace UnityEngine
             siblings.Remove(this);
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public void DetachChildren() { foreach (Transform child in children.ToArray()) child.SetParent(null); }
 
@@ -115,7 +111,6 @@ namespace UnityEngine
             set => localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
@@ -133,22 +128,10 @@ namespace UnityEngine
             Vector3 q = Quaternion.Inverse(localRotation) * (p - localPosition);
             return new Vector3(Divide(q.x, localScale.x), Divide(q.y, localScale.y), Divide(q.z, localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
         public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = localRotation * Vector3.Scale(localScale, vector);
-            return parentTransform == null ? v : parentTransform.TransformVector(v);
-        }
+        /// <summary>Moves along the transform's own axes.</summary>
+        public void Translate(Vector3 translation) => position += rotation * translation;
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion delta = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = localRotation * delta;
-            else rotation = delta * rotation;
-        }
+        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
     }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public BaseRaycaster module;
         public Vector2 screenPosition;
     }
 

@@ -10,15 +10,12 @@ namespace UnityEngine
 
         protected Collider2D() { all.Add(this); }
 
-        public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
-
         internal bool inWorld => !isDestroyed && gameObject != null && gameObject.isLive && enabled && gameObject.activeInHierarchy;
 
         internal abstract Shape2D GetShape();
 
-        /// <summary>A local point of the collider (before offset) in world space.</summary>
-        internal Vector2 ToWorld(Vector2 local) => transform.TransformPoint(new Vector3(local.x + offset.x, local.y + offset.y, 0f));
+        /// <summary>A local point of the collider in world space.</summary>
+        internal Vector2 ToWorld(Vector2 local) => transform.TransformPoint(local);
 
         internal Shape2D WorldShape(IEnumerable<Vector2[]> localPaths, bool closed)
         {

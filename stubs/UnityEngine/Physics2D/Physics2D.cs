@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SimulationMode2D { FixedUpdate, Update, Script }
+    public enum SimulationMode2D { FixedUpdate, Script }
 
     public struct RaycastHit2D
     {
@@ -13,14 +13,12 @@ namespace UnityEngine
         public Vector2 normal { get; internal set; }
         public Vector2 centroid { get; internal set; }
         public float distance { get; internal set; }
-        public float fraction { get; internal set; }
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public struct ContactFilter2D
     {
-        public bool useTriggers;
         public bool useLayerMask;
         public LayerMask layerMask;
 
@@ -30,8 +28,7 @@ namespace UnityEngine
             useLayerMask = true;
         }
 
-        internal bool Accepts(Collider2D collider) =>
-            (useTriggers || !collider.isTrigger) && (!useLayerMask || (layerMask.value & (1 << collider.gameObject.layer)) != 0);
+        internal bool Accepts(Collider2D collider) => !useLayerMask || (layerMask.value & (1 << collider.gameObject.layer)) != 0;
     }
 
     public static class Physics2D
@@ -44,7 +41,7 @@ namespace UnityEngine
         /// <summary>The colliders read their transforms at each query, so they are always in sync.</summary>
         public static void SyncTransforms() { }
 
-        /// <summary>The colliders in the world, filtered by the layer mask as the plain queries are (they hit triggers).</summary>
+        /// <summary>The colliders in the world, filtered by the layer mask.</summary>
         static IEnumerable<Collider2D> InWorld(int layerMask)
         {
             Collider2D.all.RemoveAll(c => c.isDestroyed);
@@ -77,7 +74,6 @@ namespace UnityEngine
                     point = travelled == 0f ? shape.ClosestPoint(origin) : centroid - normal * radius,
                     normal = normal,
                     distance = travelled,
-                    fraction = float.IsInfinity(distance) ? 0f : travelled / distance,
                 });
             }
             // OrderBy is stable, so equal distances keep the order the colliders were made in.
@@ -91,24 +87,22 @@ namespace UnityEngine
             return count;
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             List<RaycastHit2D> hits = Cast(InWorld(layerMask), origin, 0f, direction, distance);
             return hits.Count > 0 ? hits[0] : new RaycastHit2D();
         }
 
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers)
+        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask)
         {
             List<RaycastHit2D> hits = Cast(InWorld(layerMask), origin, radius, direction, distance);
             return hits.Count > 0 ? hits[0] : new RaycastHit2D();
         }
 
-        public static int CircleCast(Vector2 origin, float radius, Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results,
-            float distance = Mathf.Infinity) =>
+        public static int CircleCast(Vector2 origin, float radius, Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results, float distance) =>
             Fill(Cast(InWorld(contactFilter), origin, radius, direction, distance), results);
 
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask)
         {
             foreach (Collider2D c in InWorld(layerMask))
                 if (c.GetShape().Overlaps(point, radius))
@@ -116,7 +110,7 @@ namespace UnityEngine
             return null;
         }
 
-        public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers)
+        public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask)
         {
             var found = new List<Collider2D>();
             foreach (Collider2D c in InWorld(layerMask))

@@ -1,13 +1,10 @@
 // Stand-in for the Unity engine: Camera (an orthographic projection from its transform, size and the screen), Canvas, CanvasGroup and RectTransformUtility.
-using System;
 using System.Linq;
 
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        float? fixedAspect;
-
         /// <summary>The first enabled camera tagged MainCamera, else the first enabled camera.</summary>
         public static Camera main
         {
@@ -23,7 +20,7 @@ namespace UnityEngine
         public RenderTexture targetTexture { get; set; }
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
         public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
-        public float aspect { get => fixedAspect ?? (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); set => fixedAspect = value; }
+        public float aspect => pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
 
         // Viewport (0..1 across the view, z = distance in front of the camera) to world and back.
         public Vector3 ViewportToWorldPoint(Vector3 v) =>
@@ -44,16 +41,13 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-    [Flags]
-    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+    /// <summary>Only copied from canvas to canvas by src/.</summary>
+    public enum AdditionalCanvasShaderChannels { None = 0 }
 
     public sealed class Canvas : Behaviour
     {
         int layerId;
 
-        public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }

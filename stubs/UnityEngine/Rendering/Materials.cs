@@ -34,13 +34,10 @@ namespace UnityEngine
     {
         internal readonly PropertySheet sheet = new PropertySheet();
 
-        public Shader shader { get; set; }
-
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             sheet.CopyFrom(source.sheet);
         }
 
@@ -57,9 +54,7 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int id, float value) => sheet.values[id] = value;
-        public float GetFloat(int id) => sheet.Get<float>(id);
         public void SetColor(int id, Color value) => sheet.values[id] = value;
-        public Color GetColor(int id) => sheet.Get<Color>(id);
         public void SetVector(string name, Vector4 value) => sheet.values[Shader.PropertyToID(name)] = value;
         public void SetTexture(string name, Texture value) => sheet.values[Shader.PropertyToID(name)] = value;
     }

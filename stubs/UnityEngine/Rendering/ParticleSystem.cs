@@ -69,7 +69,7 @@ namespace UnityEngine
             }
         }
         public bool isPlaying => !paused && (isEmitting || particleCount > 0);
-        public bool IsAlive(bool withChildren = true) => Systems(withChildren).Any(s => s.isEmitting || s.particleCount > 0);
+        public bool IsAlive() => Systems(true).Any(s => s.isEmitting || s.particleCount > 0);
 
         ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 
@@ -93,24 +93,24 @@ namespace UnityEngine
             }
         }
 
-        public void Stop(bool withChildren = true)
+        public void Stop()
         {
-            foreach (ParticleSystem s in Systems(withChildren))
+            foreach (ParticleSystem s in Systems(true))
             {
                 s.Resume();
                 s.emitEnd = Mathf.Min(s.emitEnd, Time.time);
             }
         }
 
-        public void Pause(bool withChildren = true)
+        public void Pause()
         {
-            foreach (ParticleSystem s in Systems(withChildren))
+            foreach (ParticleSystem s in Systems(true))
                 if (!s.paused) { s.paused = true; s.pausedAt = Time.time; }
         }
 
-        public void Clear(bool withChildren = true)
+        public void Clear()
         {
-            foreach (ParticleSystem s in Systems(withChildren)) s.clearedAt = s.now;
+            foreach (ParticleSystem s in Systems(true)) s.clearedAt = s.now;
         }
 
         // Systems start playing when they come alive, as with Unity's default playOnAwake.

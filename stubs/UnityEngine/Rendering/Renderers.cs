@@ -35,12 +35,6 @@ namespace UnityEngine
             block.sheet.CopyFrom(properties.sheet);
         }
 
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            if (block == null) dest.sheet.values.Clear();
-            else dest.sheet.CopyFrom(block.sheet);
-        }
-
         /// <summary>What is drawn (a mesh renderer's mesh), in local space; the world bounds enclose it as the transform places it.</summary>
         internal virtual Bounds localBounds => default;
 

@@ -9,17 +9,16 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
         public Material material { get; set; }
         public RectTransform rectTransform => transform as RectTransform;
 
-        // Hit by a ray when enabled, a target, not under a CanvasGroup that lets rays through, and the point inside its rect.
-        internal bool Hit(Vector2 screenPoint, Camera eventCamera)
+        // Hit by a ray when enabled, not under a CanvasGroup that lets rays through, and the point inside its rect.
+        internal bool Hit(Vector2 screenPoint)
         {
-            if (!isActiveAndEnabled || !raycastTarget) return false;
+            if (!isActiveAndEnabled) return false;
             for (Transform t = transform; t != null; t = t.parent)
                 if (t.GetComponents<CanvasGroup>().Any(g => g.enabled && !g.blocksRaycasts)) return false;
-            return RectTransformUtility.RectangleContainsScreenPoint(rectTransform, screenPoint, eventCamera);
+            return RectTransformUtility.RectangleContainsScreenPoint(rectTransform, screenPoint, null);
         }
     }
 
@@ -42,13 +41,12 @@ namespace UnityEngine.UI
         Canvas canvas => GetComponent<Canvas>();
         internal override int sortOrderPriority => canvas.sortingOrder;
 
-        /// <summary>The canvas's graphics under the point, the last drawn (topmost) first; an overlay canvas is in screen pixels.</summary>
+        /// <summary>The canvas's graphics under the point, the last drawn (topmost) first; canvases are overlays, in screen pixels.</summary>
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
-            Camera eventCamera = canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
             foreach (Graphic graphic in canvas.GetComponentsInChildren<Graphic>().Reverse())
-                if (graphic.Hit(eventData.position, eventCamera))
-                    resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject, module = this, screenPosition = eventData.position });
+                if (graphic.Hit(eventData.position))
+                    resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject, screenPosition = eventData.position });
         }
     }
 }

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public class RectOffset
     {
-        public int left, right, top, bottom;
+        public int left, right, top;
     }
 }
 

@@ -282,7 +282,7 @@ namespace Tests.Jobs
         internal static GameObject Child(Transform parent, string name, params Type[] components)
         {
             var go = new GameObject(name, components);
-            go.transform.SetParent(parent);
+            go.transform.SetParent(parent, false);
             return go;
         }
 
@@ -519,7 +519,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        static BeastBreaker.Pickups.MotePickup MotePrefab() => BattleRig.Prefab(() =>
+        internal static BeastBreaker.Pickups.MotePickup MotePrefab() => BattleRig.Prefab(() =>
         {
             var go = new GameObject("Mote", typeof(CircleCollider2D)) { layer = BattleRig.PickupLayer };
             go.GetComponent<CircleCollider2D>().radius = 20f;

@@ -50,7 +50,7 @@ namespace BeastBreaker.Battle.TileModifiers
         {
             if (isResolved) return;
          
-            await OnDamaged(death.damage);
+            await OnDamaged(death.damage ?? new DamageRecord(death.attacker, death.targetEntity, null));
         }
         
         protected virtual async Task OnDamaged(DamageRecord record)

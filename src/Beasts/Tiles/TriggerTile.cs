@@ -37,6 +37,8 @@ namespace BeastBreaker.Beasts.Tiles
 
         protected override void StopEvents()
         {
+            // The carrier BeastBrain.AddTrigger destroys was never set on a part, so it has no events.
+            if (entity is null) return;
             entity.onImpacted -= OnImpacted;
             entity.onAttacked -= OnAttacked;
             entity.onDamaged -= OnDamaged;

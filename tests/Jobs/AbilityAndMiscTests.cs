@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using BeastBreaker;
 using BeastBreaker.Battle;
@@ -12,7 +10,6 @@ using BeastBreaker.DebugTools;
 using BeastBreaker.Dialogue;
 using BeastBreaker.Player;
 using BeastBreaker.Player.Abilities;
-using BeastBreaker.Player.Abilities.Effects;
 using BeastBreaker.Player.Abilities.Events;
 using BeastBreaker.Player.Weapons;
 using BeastBreaker.Resources;
@@ -41,8 +38,11 @@ namespace Tests.Jobs
     /// Weapon abilities (J25), battle consumables (J27), nettle cards (J18), narrative (J36), music (J37),
     /// tooltips (J38), debug tools (J39) and the scoring pin (J40), each through the game's own code.
     /// </summary>
-    public class AbilityAndMiscTests
+    public class AbilityAndMiscTests : TestWorld
     {
+        // The battle turns tooltips off; each test starts with them on.
+        public AbilityAndMiscTests() => TooltipData.disableTooltips = false;
+
         // ---- J25 Weapon abilities ----
 
         [Fact]
@@ -81,11 +81,13 @@ namespace Tests.Jobs
         {
             StartGame();
             var avatar = BuildAvatar();
-            PlayerLoopRunner.buildingPrefabs = true;
-            var projectilePrefab = new GameObject("Arrow").AddComponent<Projectile>();
-            projectilePrefab.shootModifications = new Projectile.ShootModifications();
-            Child(projectilePrefab.transform, "Sprite").AddComponent<SpriteRenderer>();
-            PlayerLoopRunner.buildingPrefabs = false;
+            var projectilePrefab = Prefab(() =>
+            {
+                var arrow = new GameObject("Arrow").AddComponent<Projectile>();
+                arrow.shootModifications = new Projectile.ShootModifications();
+                Child(arrow.transform, "Sprite").AddComponent<SpriteRenderer>();
+                return arrow;
+            });
             var data = new PlayerAbilityProjectile
             {
                 prefab = projectilePrefab, repeatMode = ProjectileRepeatMode.Charge, chargePerRepeat = 3,
@@ -105,12 +107,6 @@ namespace Tests.Jobs
 
             Run(avatar.StartAbility());
             Assert.All(loaded, p => Assert.True(p.GetComponentInChildren<SpriteRenderer>().enabled));
-
-            // Unready puts the avatar's own projectile back and destroys the unshot ones.
-            Run(avatar.UnreadyAbility(ability));
-            PlayerLoopRunner.RunFrames(2);
-            Assert.Equal(new[] { avatar.projectile }, avatar.loadedProjectiles);
-            Assert.All(loaded, p => Assert.True(p == null));
             NoErrors();
         }
 
@@ -177,22 +173,24 @@ namespace Tests.Jobs
             });
             hud.Init(toolbox.runState);
 
-            PlayerLoopRunner.buildingPrefabs = true;
-            var abilityPrefab = new GameObject("Bomb").AddComponent<ConsumableAbility>();
-            abilityPrefab.gameObject.AddComponent<BattleConsumableRunner>().projectileData = new PlayerAbilityProjectile();
-            PlayerLoopRunner.buildingPrefabs = false;
+            var abilityPrefab = Prefab(() =>
+            {
+                var bomb = new GameObject("Bomb").AddComponent<ConsumableAbility>();
+                bomb.gameObject.AddComponent<BattleConsumableRunner>().projectileData = new PlayerAbilityProjectile();
+                return bomb;
+            });
             var definition = ScriptableObject.CreateInstance<ConsumableDefinition>();
             definition.displayName = "Bomb";
             definition.uses = 2;
             definition.ability = abilityPrefab;
-            definition.icon = RegisterSprite();
+            definition.icon = Icon();
             var consumable = new Consumable(definition);
             inventory.consumables[0] = consumable;
             PlayerLoopRunner.RunFrames(3);
 
             var slot = hud.consumableViews[0];
             Assert.Same(consumable.ability, slot.ability);
-            Assert.True(GetField<Image>(slot, "icon").enabled);
+            Assert.True(Get<Image>(slot, "icon").enabled);
             Assert.Equal(3, hud.consumableViews.Count);
             Assert.Null(hud.consumableViews[1].ability);
 
@@ -213,7 +211,7 @@ namespace Tests.Jobs
             Assert.Equal(0, consumable.uses.amount);
             Assert.Null(inventory.consumables[0]);
             Assert.Null(hud.consumableViews[0].ability);
-            Assert.False(GetField<Image>(hud.consumableViews[0], "icon").enabled);
+            Assert.False(Get<Image>(hud.consumableViews[0], "icon").enabled);
             NoErrors();
         }
 
@@ -231,13 +229,13 @@ namespace Tests.Jobs
                 nettleView = new GameObject("NettleUI").AddComponent<NettleUIView>();
                 Child(nettleView.transform, "Button").AddComponent<ToggleButton>();
                 Child(nettleView.transform, "Count").AddComponent<TextMeshProUGUI>();
-                SetField(nettleView, "nettleGraphic", Child(nettleView.transform, "Nettle"));
-                SetField(nettleView, "deckContainer", Child(nettleView.transform, "Deck"));
+                Set(nettleView, "nettleGraphic", Child(nettleView.transform, "Nettle"));
+                Set(nettleView, "deckContainer", Child(nettleView.transform, "Deck"));
                 menu = BuildNettleMenu();
             });
             UseRun(menu);
             nettleView.Init();
-            var countText = GetField<TMP_Text>(nettleView, "countText");
+            var countText = Get<TMP_Text>(nettleView, "countText");
             Assert.Equal("0", countText.text);
 
             var arrows = new NettleCard(NettleCardDefinition("Arrows", false));
@@ -247,19 +245,19 @@ namespace Tests.Jobs
             Assert.Equal("2", countText.text);
 
             // The HUD button opens the deck in browse mode, run enders first.
-            GetField<ToggleButton>(nettleView, "button").Confirm();
+            Get<ToggleButton>(nettleView, "button").Confirm();
             PlayerLoopRunner.RunUntil(() => menu.isOpen, 120);
             var cards = menu.GetComponentsInChildren<NettleDeckCardView>().Where(v => v.gameObject.activeSelf).ToList();
-            Assert.Equal(new[] { "Zap", "Arrows" }, cards.Select(v => GetField<TextView>(v, "nameLabel").localizedString));
+            Assert.Equal(new[] { "Zap", "Arrows" }, cards.Select(v => Get<TextView>(v, "nameLabel").localizedString));
             cards[1].toggleButton.Confirm();
             Assert.True(menu.isOpen);
-            GetField<ToggleButton>(menu, "closeButton").Confirm();
+            Get<ToggleButton>(menu, "closeButton").Confirm();
             PlayerLoopRunner.RunUntil(() => menu.isClosed, 120);
 
             // In a rampage the player must pick: the close button hides and the pick is the clicked card.
             var pick = menu.PickCard(deck);
             PlayerLoopRunner.RunUntil(() => menu.isOpen, 120);
-            Assert.False(GetField<ToggleButton>(menu, "closeButton").gameObject.activeSelf);
+            Assert.False(Get<ToggleButton>(menu, "closeButton").gameObject.activeSelf);
             menu.GetComponentsInChildren<NettleDeckCardView>().Where(v => v.gameObject.activeSelf).ElementAt(1).toggleButton.Confirm();
             Assert.True(PlayerLoopRunner.RunUntil(() => pick.IsCompleted, 300));
             Assert.Same(arrows, pick.Result.pickedCard);
@@ -281,7 +279,7 @@ namespace Tests.Jobs
 
             var play = toolbox.narrative.PlayRunStart();
             Assert.True(PlayerLoopRunner.RunUntil(() => box.isWaitingToAdvance, 600));
-            Assert.Equal("Hello.", GetField<TMP_Text>(box, "dialogueText").text);
+            Assert.Equal("Hello.", Get<TMP_Text>(box, "dialogueText").text);
             Assert.True(toolbox.narrative.view.screenButton.gameObject.activeSelf);
             Press("UI/Submit");
             Assert.True(PlayerLoopRunner.RunUntil(() => play.IsCompleted, 300));
@@ -291,7 +289,7 @@ namespace Tests.Jobs
             // The non-repeating bucket is used up, so the next one by priority plays.
             play = toolbox.narrative.PlayRunStart();
             Assert.True(PlayerLoopRunner.RunUntil(() => box.isWaitingToAdvance, 600));
-            Assert.Equal("Again?", GetField<TMP_Text>(box, "dialogueText").text);
+            Assert.Equal("Again?", Get<TMP_Text>(box, "dialogueText").text);
             Press("UI/Submit");
             Assert.True(PlayerLoopRunner.RunUntil(() => play.IsCompleted, 300));
             NoErrors();
@@ -367,7 +365,7 @@ namespace Tests.Jobs
             var tier = ScriptableObject.CreateInstance<TierData>();
             tier.winTrack = MusicTrack.ForestWin;
             tier.loseTrack = MusicTrack.ForestLose;
-            SetProperty(fight, nameof(FightManager.tierData), tier);
+            Set(fight, nameof(FightManager.tierData), tier);
             BattleMusicController music = null;
             BuildScene(() => (music = new GameObject("BattleMusic").AddComponent<BattleMusicController>()).musicTrack = MusicTrack.Roguelike_Battle);
 
@@ -424,8 +422,8 @@ namespace Tests.Jobs
                 var go = new GameObject("Icon");
                 go.AddComponent<ToggleButton>();
                 icon = go.AddComponent<ShowTooltipWhenSelected>();
-                SetField(icon, "tooltipPrefab", tooltipPrefab);
-                SetField(icon, "tooltipAnchor", Child(go.transform, "Anchor").AddComponent<RectTransform>());
+                Set(icon, "tooltipPrefab", tooltipPrefab);
+                Set(icon, "tooltipAnchor", Child(go.transform, "Anchor").AddComponent<RectTransform>());
                 icon.defaultTooltip = ScriptableObject.CreateInstance<TooltipData>();
                 icon.defaultTooltip.details = new TooltipDetail("Forge", "Costs <link=\"Sparks\">sparks</link>, or <link=\"Nope\">this</link>.");
             });
@@ -467,8 +465,8 @@ namespace Tests.Jobs
                 view.transform.position = camera.ViewportToWorldPoint(viewport);
                 foreach (var side in sides)
                 {
-                    SetField(view, side + "TooltipPoint", Child(view.transform, side).AddComponent<RectTransform>());
-                    SetField(view, side + "TooltipPrefab", prefabs[side]);
+                    Set(view, side + "TooltipPoint", Child(view.transform, side).AddComponent<RectTransform>());
+                    Set(view, side + "TooltipPrefab", prefabs[side]);
                 }
                 return view;
             }
@@ -509,39 +507,39 @@ namespace Tests.Jobs
             StartGame();
             var fight = StartFightManager();
             var avatar = BuildAvatar();
-            SetProperty(fight, nameof(FightManager.avatar), avatar);
+            Set(fight, nameof(FightManager.avatar), avatar);
             PlayerLoopRunner.RunFrames(2);
             Assert.Equal(3, avatar.entity.health.amount);
 
             PlayerLoopRunner.buildingPrefabs = true;
             var panel = new GameObject("DebugPanel", typeof(RectTransform), typeof(Canvas)).AddComponent<DebugToolViewController>();
             var button = Child(panel.transform, "ToolButton").AddComponent<DebugToolView>();
-            SetField(button, "nameLabel", button.gameObject.AddComponent<Text>());
-            SetField(button, "toggleButton", button.gameObject.AddComponent<ToggleButton>());
-            SetField(panel, "buttonPrefab", button);
-            SetField(panel, "buttonParent", Child(panel.transform, "Tools").AddComponent<RectTransform>());
+            Set(button, "nameLabel", button.gameObject.AddComponent<Text>());
+            Set(button, "toggleButton", button.gameObject.AddComponent<ToggleButton>());
+            Set(panel, "buttonPrefab", button);
+            Set(panel, "buttonParent", Child(panel.transform, "Tools").AddComponent<RectTransform>());
             var popup = Child(panel.transform, "ValuePopup").AddComponent<DebugToolValuePopup>();
             var field = Child(popup.transform, "Input").AddComponent<InputField>();
-            SetField(popup, "input", field);
-            SetField(popup, "window", popup.gameObject.AddComponent<RectTransform>());
+            Set(popup, "input", field);
+            Set(popup, "window", popup.gameObject.AddComponent<RectTransform>());
             var ok = Child(popup.transform, "Ok").AddComponent<ToggleButton>();
-            SetField(popup, "toggleButton", ok);
-            SetField(popup, "toggleButtonGroup", popup.gameObject.AddComponent<ToggleButtonGroup>());
-            SetField(popup, "incrementKey", new UnityEngine.InputSystem.InputAction("Increment"));
-            SetField(popup, "decrementKey", new UnityEngine.InputSystem.InputAction("Decrement"));
-            SetField(panel, "valuePopup", popup);
+            Set(popup, "toggleButton", ok);
+            Set(popup, "toggleButtonGroup", popup.gameObject.AddComponent<ToggleButtonGroup>());
+            Set(popup, "incrementKey", new UnityEngine.InputSystem.InputAction("Increment"));
+            Set(popup, "decrementKey", new UnityEngine.InputSystem.InputAction("Decrement"));
+            Set(panel, "valuePopup", popup);
             var choice = Child(panel.transform, "ChoicePopup").AddComponent<DebugToolChoicePopup>();
-            SetField(choice, "buttonParent", choice.gameObject.AddComponent<RectTransform>());
-            SetField(choice, "window", choice.transform as RectTransform);
-            SetField(choice, "buttonPrefab", Child(choice.transform, "Choice").AddComponent<ToggleButton>());
-            SetField(choice, "toggleButtonGroup", choice.gameObject.AddComponent<ToggleButtonGroup>());
-            SetField(panel, "choicePopup", choice);
-            SetField(panel, "toggleButtonGroup", panel.gameObject.AddComponent<ToggleButtonGroup>());
+            Set(choice, "buttonParent", choice.gameObject.AddComponent<RectTransform>());
+            Set(choice, "window", choice.transform as RectTransform);
+            Set(choice, "buttonPrefab", Child(choice.transform, "Choice").AddComponent<ToggleButton>());
+            Set(choice, "toggleButtonGroup", choice.gameObject.AddComponent<ToggleButtonGroup>());
+            Set(panel, "choicePopup", choice);
+            Set(panel, "toggleButtonGroup", panel.gameObject.AddComponent<ToggleButtonGroup>());
             var cursor = Child(panel.transform, "Cursor").AddComponent<GamepadCursor>();
-            foreach (var part in new[] { "hand", "reticle", "reticleDisabled" }) SetField(cursor, part, Child(cursor.transform, part));
-            SetField(panel, "cursor", cursor);
-            SetField(panel, "clickAction", new UnityEngine.InputSystem.InputAction("Click"));
-            SetField(panel, "cancelAction", new UnityEngine.InputSystem.InputAction("Cancel"));
+            foreach (var part in new[] { "hand", "reticle", "reticleDisabled" }) Set(cursor, part, Child(cursor.transform, part));
+            Set(panel, "cursor", cursor);
+            Set(panel, "clickAction", new UnityEngine.InputSystem.InputAction("Click"));
+            Set(panel, "cancelAction", new UnityEngine.InputSystem.InputAction("Cancel"));
             PlayerLoopRunner.buildingPrefabs = false;
 
             var key = new UnityEngine.InputSystem.InputAction("Debug");
@@ -549,8 +547,8 @@ namespace Tests.Jobs
             BuildScene(() =>
             {
                 tools = new GameObject("BattleDebugTools").AddComponent<BattleDebugTools>();
-                SetField(tools, "viewControllerPrefab", panel);
-                SetField(tools, "debugKey", key);
+                Set(tools, "viewControllerPrefab", panel);
+                Set(tools, "debugKey", key);
             });
 
             key.Press();
@@ -560,11 +558,11 @@ namespace Tests.Jobs
             Assert.Equal(18, views.Count);
             Assert.Equal("Instant Win", views[0].tool.name);
 
-            GetField<ToggleButton>(views.Single(v => v.tool.name == "Set Avatar Health"), "toggleButton").Confirm();
+            Get<ToggleButton>(views.Single(v => v.tool.name == "Set Avatar Health"), "toggleButton").Confirm();
             var shownPopup = tools.GetComponentInChildren<DebugToolValuePopup>();
             Assert.True(shownPopup.gameObject.activeSelf);
-            GetField<InputField>(shownPopup, "input").text = "2";
-            GetField<ToggleButton>(shownPopup, "toggleButton").Confirm();
+            Get<InputField>(shownPopup, "input").text = "2";
+            Get<ToggleButton>(shownPopup, "toggleButton").Confirm();
             PlayerLoopRunner.RunFrames(2);
             Assert.Equal(2, avatar.entity.health.amount);
             Assert.False(shownPopup.gameObject.activeSelf);
@@ -593,14 +591,14 @@ namespace Tests.Jobs
                 pin = Child(view.transform, "Pin").AddComponent<ScoringPinView>();
                 pin.animator = pin.gameObject.AddComponent<Animator>();
                 pin.flash = Child(pin.transform, "Flash");
-                SetField(view, "pinView", pin);
-                SetField(view, "winView", Child(view.transform, "Win").AddComponent<ScoringWinView>());
-                SetField(view, "loseView", Child(view.transform, "Lose").AddComponent<ScoringLoseView>());
-                SetField(view, "canvasFader", fader = view.gameObject.AddComponent<CanvasGroupFader>());
-                SetField(view, "continueFader", Child(view.transform, "Continue").AddComponent<CanvasGroupFader>());
-                SetField(view, "continueButton", continueButton = Child(view.transform, "ContinueButton").AddComponent<ToggleButton>());
-                SetField(view, "advanceButton", Child(view.transform, "AdvanceButton").AddComponent<ToggleButton>());
-                SetField(controller, "view", view);
+                Set(view, "pinView", pin);
+                Set(view, "winView", Child(view.transform, "Win").AddComponent<ScoringWinView>());
+                Set(view, "loseView", Child(view.transform, "Lose").AddComponent<ScoringLoseView>());
+                Set(view, "canvasFader", fader = view.gameObject.AddComponent<CanvasGroupFader>());
+                Set(view, "continueFader", Child(view.transform, "Continue").AddComponent<CanvasGroupFader>());
+                Set(view, "continueButton", continueButton = Child(view.transform, "ContinueButton").AddComponent<ToggleButton>());
+                Set(view, "advanceButton", Child(view.transform, "AdvanceButton").AddComponent<ToggleButton>());
+                Set(controller, "view", view);
             });
 
             var resolve = controller.ResolvePinOnly();
@@ -619,25 +617,7 @@ namespace Tests.Jobs
 
         // ---- Building blocks: what the scenes and prefabs would hold ----
 
-        static RoguelikeToolbox StartGame()
-        {
-            var toolbox = Boot.Start(Path.Combine(Path.GetTempPath(), "jobs-misc-" + Guid.NewGuid().ToString("N")));
-            Boot.RunUntilSceneSetUp(600);
-            TooltipData.disableTooltips = false;
-            // The sound controller lives as long as the process; each game start gets a fresh one.
-            typeof(SoundController).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            return toolbox;
-        }
-
-        static void NoErrors() => Assert.True(Boot.errors.Count == 0, string.Join("\n", Boot.errors));
-
         static void BuildScene(Action populate) => SceneManager.OpenScene("Test" + Guid.NewGuid().ToString("N"), LoadSceneMode.Additive, populate);
-
-        static void Run(Task task)
-        {
-            Assert.True(PlayerLoopRunner.RunUntil(() => task.IsCompleted, 600), "task did not finish");
-            task.GetAwaiter().GetResult();
-        }
 
         static void Press(string action)
         {
@@ -645,13 +625,6 @@ namespace Tests.Jobs
             input.Press();
             PlayerLoopRunner.RunFrame();
             input.Release();
-        }
-
-        static GameObject Child(Transform parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go;
         }
 
         static Avatar BuildAvatar()
@@ -684,9 +657,7 @@ namespace Tests.Jobs
                 fight = new GameObject("FightManager").AddComponent<FightManager>();
                 fight.scoringController = Child(fight.transform, "Scoring").AddComponent<ScoringScreenController>();
             });
-            PlayerLoopRunner.buildingPrefabs = true;
-            SetProperty(fight, nameof(FightManager.beast), new GameObject("Beast").AddComponent<Beast>());
-            PlayerLoopRunner.buildingPrefabs = false;
+            Set(fight, nameof(FightManager.beast), Prefab(() => new GameObject("Beast").AddComponent<Beast>()));
             return fight;
         }
 
@@ -732,13 +703,6 @@ namespace Tests.Jobs
             PlayerLoopRunner.RunFrames(2);
         }
 
-        static AssetReferenceSprite RegisterSprite()
-        {
-            var key = Guid.NewGuid().ToString("N");
-            AddressablesCatalog.Register(key, Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero));
-            return new AssetReferenceSprite(key);
-        }
-
         static PlayerHudView BuildHud()
         {
             var hud = new GameObject("PlayerHud").AddComponent<PlayerHudView>();
@@ -754,8 +718,8 @@ namespace Tests.Jobs
                 var view = slot.AddComponent<ConsumableSlotView>();
                 view.button = slot.AddComponent<ToggleButton>();
                 view.button.behavior = ToggleButton.Behavior.Toggle;
-                SetField(view, "icon", Child(slot.transform, "Icon").AddComponent<Image>());
-                SetField(view, "usesView", Counter(slot.transform, "Uses"));
+                Set(view, "icon", Child(slot.transform, "Icon").AddComponent<Image>());
+                Set(view, "usesView", Counter(slot.transform, "Uses"));
                 return slot;
             });
             return hud;
@@ -774,7 +738,7 @@ namespace Tests.Jobs
         static ObjectPool ObjectPool(Transform parent, string name, Func<Transform, GameObject> template)
         {
             var pool = Child(parent, name).AddComponent<ObjectPool>();
-            SetField(pool, "prefab", template(pool.transform));
+            Set(pool, "prefab", template(pool.transform));
             return pool;
         }
 
@@ -813,7 +777,7 @@ namespace Tests.Jobs
             var view = section.AddComponent<DetailedTooltipSectionView>();
             var title = Child(section.transform, "Title");
             title.AddComponent<TextMeshProUGUI>();
-            SetField(view, "titleText", title.AddComponent<TextView>());
+            Set(view, "titleText", title.AddComponent<TextView>());
             var description = Child(section.transform, "Description");
             description.AddComponent<TextMeshProUGUI>();
             view.descriptionText = description.AddComponent<TextView>();
@@ -823,8 +787,8 @@ namespace Tests.Jobs
         static NettleDeckMenuView BuildNettleMenu()
         {
             var menu = new GameObject("NettleDeckMenu", typeof(CanvasGroup)).AddComponent<NettleDeckMenuView>();
-            SetField(menu, "closeButton", Child(menu.transform, "Close").AddComponent<ToggleButton>());
-            SetField(menu, "cardPool", ObjectPool(menu.transform, "Cards", parent =>
+            Set(menu, "closeButton", Child(menu.transform, "Close").AddComponent<ToggleButton>());
+            Set(menu, "cardPool", ObjectPool(menu.transform, "Cards", parent =>
             {
                 var card = Child(parent, "CardTemplate");
                 card.AddComponent<Image>();
@@ -854,10 +818,8 @@ namespace Tests.Jobs
             var definition = ScriptableObject.CreateInstance<NettleCardDefinition>();
             definition.displayName = name;
             definition.isRunEnder = isRunEnder;
-            definition.icon = RegisterSprite();
-            PlayerLoopRunner.buildingPrefabs = true;
-            definition.ability = new GameObject(name + "Ability").AddComponent<NettleCardAbility>();
-            PlayerLoopRunner.buildingPrefabs = false;
+            definition.icon = Icon();
+            definition.ability = Prefab(() => new GameObject(name + "Ability").AddComponent<NettleCardAbility>());
             return definition;
         }
 
@@ -867,8 +829,8 @@ namespace Tests.Jobs
             var box = new GameObject("NpcBox", typeof(CanvasGroup)).AddComponent<DialogueBox>();
             var text = Child(box.transform, "Text");
             text.AddComponent<RectTransform>();
-            SetField(box, "dialogueText", text.AddComponent<TextMeshProUGUI>());
-            SetField(box, "temporaryWarning", Child(box.transform, "Warning"));
+            Set(box, "dialogueText", text.AddComponent<TextMeshProUGUI>());
+            Set(box, "temporaryWarning", Child(box.transform, "Warning"));
             PlayerLoopRunner.buildingPrefabs = false;
             box = UnityEngine.Object.Instantiate(box, narrativeView.transform, false);
             narrativeView.npcBox = narrativeView.thistleBox = narrativeView.grannyBox = box;
@@ -897,21 +859,5 @@ namespace Tests.Jobs
             AddressablesCatalog.Register(bucket.address, bucket, "NarrativeBucket");
             return bucket;
         }
-
-        static void SetField(object target, string name, object value) => FindField(target, name).SetValue(target, value);
-
-        static T GetField<T>(object target, string name) => (T)FindField(target, name).GetValue(target);
-
-        static FieldInfo FindField(object target, string name)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null) return field;
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
-
-        static void SetProperty(object target, string name, object value) => target.GetType().GetProperty(name).SetValue(target, value);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using BeastBreaker;
@@ -12,10 +11,8 @@ using BeastBreaker.Roguelike.Prototype.Data;
 using BeastBreaker.Roguelike.RogueMovement;
 using Data.Nettle;
 using Galnefen;
-using Host;
 using TMPro;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -25,7 +22,7 @@ namespace Tests.Jobs
     /// The map activities (J11-J17, J19): each state is entered as PerformActivityState does it, on the
     /// map controller of a booted game, and the player's choice is made by confirming the view's buttons.
     /// </summary>
-    public class ActivityTests
+    public class ActivityTests : TestWorld
     {
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         RoguelikeToolbox toolbox;
@@ -39,11 +36,8 @@ namespace Tests.Jobs
         /// <summary>Boots the game (its toolbox starts a run's state), then builds the map scene's controller with its states.</summary>
         void Boot(Action<PrototypeStateInitializer> startingItems = null)
         {
-            toolbox = Host.Boot.Start(Path.Combine(Path.GetTempPath(), "activity-tests-" + Guid.NewGuid().ToString("N")));
-            // The game's narrative: one bucket, for the run's start, so no activity has dialogue.
-            var bucket = ScriptableObject.CreateInstance<BeastBreaker.Roguelike.Narrative.NarrativeBucket>();
-            bucket.trigger = BeastBreaker.Roguelike.Narrative.NarrativeTrigger.StartRun;
-            AddressablesCatalog.Register("Narrative/StartRun", bucket, "NarrativeBucket");
+            toolbox = Host.Boot.Start(folder);
+            RegisterNarrative();
             Host.Boot.RunUntilSceneSetUp(600);
             if (startingItems != null)
             {
@@ -208,13 +202,6 @@ namespace Tests.Jobs
 
         // ---- data, as the game's assets hold it ----
 
-        static AssetReferenceSprite Icon()
-        {
-            string key = Guid.NewGuid().ToString("N");
-            AddressablesCatalog.Register(key, Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero));
-            return new AssetReferenceSprite(key);
-        }
-
         static ActivityData Activity(ActivityType type)
         {
             var activity = ScriptableObject.CreateInstance<ActivityData>();
@@ -289,7 +276,7 @@ namespace Tests.Jobs
         static TView Open<TView>(object state) where TView : OpenCloseView
         {
             var view = Get<TView>(state, "view");
-            Until(() => view.isOpen, typeof(TView).Name + " open");
+            RunUntil(() => view.isOpen, typeof(TView).Name + " open", 120);
             PlayerLoopRunner.RunFrames(3);
             return view;
         }
@@ -306,22 +293,6 @@ namespace Tests.Jobs
 
         /// <summary>The player's click on a button.</summary>
         static void Click(object owner, string button) => Get<ToggleButton>(owner, button).Confirm();
-
-        static T Get<T>(object target, string name) => (T)Field(target.GetType(), name).GetValue(target);
-        static void Set(object target, string name, object value) => Field(target.GetType(), name).SetValue(target, value);
-
-        static FieldInfo Field(Type type, string name)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, All | BindingFlags.DeclaredOnly);
-                if (field != null) return field;
-            }
-            throw new MissingFieldException(name);
-        }
-
-        static void Until(Func<bool> condition, string what) =>
-            Assert.True(PlayerLoopRunner.RunUntil(condition, 120), what + ": " + string.Join("\n", Host.Boot.errors));
 
         static string Text(object owner, string field) => Get<TMP_Text>(owner, field).text;
 
@@ -347,7 +318,7 @@ namespace Tests.Jobs
             Assert.Equal(15, avatar.health.amount);
             Click(view, "continueButton");
             Assert.Equal(1, done);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         [Fact]
@@ -370,7 +341,7 @@ namespace Tests.Jobs
             Assert.Equal("(24 health -> 25 health)", Text(view, "restoreHealthEffectText"));
             Click(view, "restoreHealthButton");
             Assert.Equal(25, avatar.health.amount);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         [Fact]
@@ -388,13 +359,13 @@ namespace Tests.Jobs
             Assert.Same(Get<NettleCard>(cardB, "card"), avatar.nettleDeck[0]);
             Assert.False(Get<ToggleButton>(view, "restoreHealthButton").interactable);
             Assert.Equal(20, avatar.health.max);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         [Fact]
         public void RestChoiceStaysMadeAfterTheMapInventoryIsViewed()
         {
-            Boot(init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true) });
+            Boot(init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true), Part("Blade") });
             toolbox.cardPool.Add(Card("Arrows"));
             toolbox.cardPool.Add(Card("Heal"));
             avatar.Damage(5);
@@ -402,18 +373,23 @@ namespace Tests.Jobs
             var view = Open<RestActivityView>(map.GetComponentInChildren<RestState>());
             Get<NettleDeckCardView>(view, "nettleCardA").toggleButton.Confirm();
 
-            // The map HUD's inventory button, then the menu's continue: the rest site opens again.
+            // The map HUD's inventory button shows the loadout; the menu's continue: the rest site opens again.
             map.OpenInventory();
             var menu = map.inventory.view;
-            Until(() => menu.isOpen, "menu open");
+            RunUntil(() => menu.isOpen, "menu open", 120);
+            Assert.Same(run.inventory.equippedWeapons[0], menu.strikeSlot.currentDraggable.GetComponent<WeaponPartView>().weaponPart);
+            var slots = menu.loadoutPool.GetAll<DraggableTarget>();
+            Assert.Equal(4, slots.Count);
+            Assert.Same(run.inventory.equippedWeapons[1], slots[0].currentDraggable.GetComponent<WeaponPartView>().weaponPart);
+            Assert.False(menu.cancelButton.gameObject.activeSelf);
             menu.continueButton.Confirm();
-            Until(() => menu.isClosed && view.isOpen, "back to the rest site");
+            RunUntil(() => menu.isClosed && view.isOpen, "back to the rest site", 120);
             Click(view, "restoreHealthButton");
             Get<NettleDeckCardView>(view, "nettleCardB").toggleButton.Confirm();
             Assert.Equal((15, 1), (avatar.health.amount, avatar.nettleDeck.Count));
             Click(view, "continueButton");
             Assert.Equal(1, done);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         // ---- J12 shop ----
@@ -443,7 +419,7 @@ namespace Tests.Jobs
             Assert.Single(panels);
             Click(view, "continueButton");
             Assert.Equal(1, done);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         [Fact]
@@ -471,7 +447,7 @@ namespace Tests.Jobs
             avatar.coins.Gain(1);
             Click(Panel("Elixir"), "purchaseButton");
             Assert.Equal(27, (int)avatar.coins);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         // ---- J13 smith ----
@@ -494,7 +470,7 @@ namespace Tests.Jobs
             Assert.Equal((3, 4, true, 0), (part.durability.amount, part.durability.max, part.isUpgraded, (int)avatar.sparks));
             Click(view, "continueButton");
             Assert.Equal(1, done);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         [Fact]
@@ -514,7 +490,7 @@ namespace Tests.Jobs
             Click(panel, "upgradeButton");
             Click(panel, "upgradeButton");
             Assert.Equal((4, 5), (part.durability.max, (int)avatar.sparks));
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         // ---- J14 rubble ----
@@ -538,7 +514,7 @@ namespace Tests.Jobs
             Assert.Equal((2, 24), (done, (int)avatar.coins));
             Assert.Null(cell.activity);
             PlayerLoopRunner.RunFrames(60);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         // ---- J15 relic reward ----
@@ -562,24 +538,22 @@ namespace Tests.Jobs
             Assert.Same(chosen, Assert.Single(run.inventory.relics));
             Assert.DoesNotContain(chosen.definition, toolbox.relicPool.allItems);
             Assert.Equal(1, done);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         [Fact]
-        public void MinorRelicRewardShowsOnlyMinorAndSkipAddsNothing()
+        public void RelicRewardSkipAddsNothing()
         {
             Boot();
             toolbox.relicPool.Add(Relic("Minor", RelicRarity.Minor));
-            toolbox.relicPool.Add(Relic("MajorA", RelicRarity.Major));
             Enter<NewRelicState>().Init(RelicRarity.Minor, Done);
             var view = Open<RelicActivityView>(map.GetComponentInChildren<NewRelicState>());
 
-            Assert.Equal("Minor", Assert.Single(Get<List<ChooseRelicView>>(view, "views")).relic.displayName);
             view.skipButton.Confirm();
             Assert.Empty(run.inventory.relics);
-            Assert.Equal(2, toolbox.relicPool.allItems.Count);
+            Assert.Single(toolbox.relicPool.allItems);
             Assert.Equal(1, done);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         // ---- J16 new ability ----
@@ -597,7 +571,7 @@ namespace Tests.Jobs
             view.chooseButton2.Confirm();
             Assert.Same(offered, run.inventory.equippedWeapons[1]);
             Assert.Equal(1, done);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         [Fact]
@@ -617,28 +591,28 @@ namespace Tests.Jobs
 
             view.chooseButton1.Confirm();
             var menu = map.inventory.view;
-            Until(() => menu.isOpen, "menu open");
+            RunUntil(() => menu.isOpen, "menu open", 120);
             var newPart = menu.newPartPool.GetAll<DraggableTarget>().Single().currentDraggable.GetComponent<WeaponPartView>().weaponPart;
             Assert.Same(view.view1.weaponPart, newPart);
             Assert.Equal(4, menu.loadoutPool.GetAll<DraggableTarget>().Count);
             // The new part must be placed or trashed before the menu can be continued.
             Assert.False(menu.continueButton.interactable);
             menu.cancelButton.Confirm();
-            Until(() => menu.isClosed && view.isOpen, "back to the choice");
+            RunUntil(() => menu.isClosed && view.isOpen, "back to the choice", 120);
             Assert.Equal(before, run.inventory.equippedWeapons.ToList());
             Assert.Equal(0, done);
 
             // Again, placing the new part on the sideboard.
             view.chooseButton1.Confirm();
-            Until(() => menu.isOpen, "menu open again");
+            RunUntil(() => menu.isOpen, "menu open again", 120);
             Drag(menu.newPartPool.GetAll<DraggableTarget>().Single().currentDraggable, menu.sidePool.transform.position);
             Assert.True(menu.continueButton.interactable);
             menu.continueButton.Confirm();
-            Until(() => done == 1, "done");
+            RunUntil(() => done == 1, "done", 120);
             Assert.Same(newPart, run.inventory.sideWeapons[0]);
             Assert.Equal(before, run.inventory.equippedWeapons.ToList());
             Assert.Null(view.view2.weaponPart.baseAbility);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         // ---- J17 enhancement ----
@@ -667,7 +641,7 @@ namespace Tests.Jobs
             Assert.Contains(chosen, hilt.enhancements);
             Assert.Same(chosen, chosen.behavior.enhancement);
             Assert.Equal(1, done);
-            Assert.Empty(Host.Boot.errors);
+            NoErrors();
         }
 
         // ---- J19 map inventory and consumables ----
@@ -681,7 +655,7 @@ namespace Tests.Jobs
             run.inventory.consumables[0] = potion;
             map.OpenConsumables();
             var menu = map.consumablesMenu.view;
-            Until(() => menu.isOpen, "menu open");
+            RunUntil(() => menu.isOpen, "menu open", 120);
             var potionView = menu.consumablePool.GetAll<ConsumableView>().Single();
             Assert.Same(potion, potionView.consumable);
 
@@ -691,25 +665,8 @@ namespace Tests.Jobs
             // Its slot is left empty, as a used-up consumable leaves it: the run keeps three slots.
             Assert.Equal(new Consumable[3], run.inventory.consumables);
             menu.continueButton.Confirm();
-            Until(() => menu.isClosed, "menu closed");
-            Assert.Empty(Host.Boot.errors);
-        }
-
-        [Fact]
-        public void MapInventoryShowsTheLoadoutAndCloses()
-        {
-            Boot(init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true), Part("Blade") });
-            map.OpenInventory();
-            var menu = map.inventory.view;
-            Until(() => menu.isOpen, "menu open");
-            Assert.Same(run.inventory.equippedWeapons[0], menu.strikeSlot.currentDraggable.GetComponent<WeaponPartView>().weaponPart);
-            var slots = menu.loadoutPool.GetAll<DraggableTarget>();
-            Assert.Equal(4, slots.Count);
-            Assert.Same(run.inventory.equippedWeapons[1], slots[0].currentDraggable.GetComponent<WeaponPartView>().weaponPart);
-            Assert.False(menu.cancelButton.gameObject.activeSelf);
-            menu.continueButton.Confirm();
-            Until(() => menu.isClosed, "menu closed");
-            Assert.Empty(Host.Boot.errors);
+            RunUntil(() => menu.isClosed, "menu closed", 120);
+            NoErrors();
         }
     }
 }

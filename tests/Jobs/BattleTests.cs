@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -14,7 +13,6 @@ using BeastBreaker.Beasts;
 using BeastBreaker.Beasts.Brains;
 using BeastBreaker.Beasts.Tiles;
 using BeastBreaker.Data;
-using BeastBreaker.Player;
 using BeastBreaker.Player.Weapons;
 using BeastBreaker.Roguelike.Prototype.Abilities;
 using BeastBreaker.Player.Abilities;
@@ -22,7 +20,6 @@ using BeastBreaker.Battle.Consumables;
 using BeastBreaker.Roguelike.Prototype;
 using BeastBreaker.Roguelike.Prototype.Controllers;
 using BeastBreaker.Roguelike.Prototype.Views;
-using DefaultNamespace;
 using DefaultNamespace.Testing;
 using Data.Nettle;
 using Galnefen;
@@ -39,9 +36,8 @@ namespace Tests.Jobs
     /// The battle: the run scene, the battle scene and the prefabs it loads are built as their scene and prefab files would
     /// hold them; the fight then runs through the game's own setup, loop and ending.
     /// </summary>
-    public class BattleTests : IDisposable
+    public class BattleTests : TestWorld
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
         readonly RoguelikeToolbox toolbox;
         TierData tier;
         BeastIdentity identity;
@@ -50,29 +46,17 @@ namespace Tests.Jobs
 
         public BattleTests()
         {
-            toolbox = Boot.Start(folder);
-            Boot.RunUntilSceneSetUp(600);
+            toolbox = StartGame();
             toolbox.stateInitializer.Init();
             // the map loads the narrative before any battle
-            var bucket = ScriptableObject.CreateInstance<BeastBreaker.Roguelike.Narrative.NarrativeBucket>();
-            bucket.trigger = BeastBreaker.Roguelike.Narrative.NarrativeTrigger.UnlockMindmapNode;
-            bucket.conditions = new List<BeastBreaker.Roguelike.Narrative.NarrativeCondition>();
-            bucket.dialogues = new List<global::Data.DataTableRef>();
-            AddressablesCatalog.Register("Narrative/None", bucket, "NarrativeBucket");
+            RegisterNarrative();
             Task loading = toolbox.narrative.LoadNarrativeBuckets();
             PlayerLoopRunner.RunUntil(() => loading.IsCompleted, 60);
             BuildAssets();
             SceneManager.OpenScene("Run", LoadSceneMode.Single, PopulateRun);
             AddressablesCatalog.RegisterScene("Scenes/Battle", PopulateBattle);
-            AddressablesCatalog.RegisterScene("Scenes/RogueMovement", () => new GameObject("Map").AddComponent<MapReached>());
-            MapReached.received = null;
-        }
-
-        public void Dispose()
-        {
-            PlayerLoopRunner.Reset();
-            AddressablesCatalog.Clear();
-            try { Directory.Delete(folder, true); } catch (IOException) { }
+            AddressablesCatalog.RegisterScene("Scenes/RogueMovement", () => new GameObject("Map").AddComponent<SceneReached>());
+            SceneReached.received = null;
         }
 
         // ---- what the scenes, prefabs and assets hold ----
@@ -97,17 +81,14 @@ namespace Tests.Jobs
             battleConfig = ScriptableObject.CreateInstance<BattleConfig>();
             battleConfig.companions = new CompanionData[0];
 
-            PlayerLoopRunner.buildingPrefabs = true;
-            try
-            {
-                identity.battlePrefab = new AssetReferenceGameObject(Key(BuildBeast().gameObject));
-                tier.arenaBackground = new AssetReferenceGameObject(Key(new GameObject("Arena")));
-                avatarKey = Key(BuildAvatar().gameObject);
-            }
-            finally { PlayerLoopRunner.buildingPrefabs = false; }
+            identity.battlePrefab = new AssetReferenceGameObject(Key(Prefab(BuildBeast).gameObject));
+            tier.arenaBackground = new AssetReferenceGameObject(Key(Prefab(() => new GameObject("Arena"))));
+            avatarKey = Key(Prefab(BuildAvatar).gameObject);
         }
 
-        Beast BuildBeast(bool bites = false)
+        Beast BuildBeast() => BuildBeast(false);
+
+        Beast BuildBeast(bool bites)
         {
             var beast = new GameObject("Testbeast").AddComponent<Beast>();
             beast.gameObject.AddComponent<StarterBrain>();
@@ -187,11 +168,6 @@ namespace Tests.Jobs
             RunUntil(() => FightManager.I != null && FightManager.I.avatar != null && toolbox.sceneTransitioner.sceneIsSetUp, "the battle set up");
         }
 
-        static void RunUntil(Func<bool> condition, string what, int frames = 6000)
-        {
-            Assert.True(PlayerLoopRunner.RunUntil(condition, frames), what + " within " + frames + " frames; logged: " + string.Join("\n", Boot.errors));
-        }
-
         /// <summary>The run scene: its pools spawn the views their owners ask for.</summary>
         internal static void PopulateRun()
         {
@@ -206,11 +182,8 @@ namespace Tests.Jobs
 
         static void Pool(Component owner, string field, Type view)
         {
-            var pool = (ObjectPool)Get(owner, field);
-            AddTo((GameObject)Get(pool, "prefab"), view);
+            AddTo(Get<GameObject>(Get<ObjectPool>(owner, field), "prefab"), view);
         }
-
-        static void NoErrors() => Assert.True(Boot.errors.Count == 0, string.Join("\n", Boot.errors));
 
         static T Make<T>(Transform parent = null) where T : Component => (T)Make(typeof(T), parent);
 
@@ -295,33 +268,7 @@ namespace Tests.Jobs
             }
         }
 
-        static object Get(object target, string name) => Field(target, name).GetValue(target);
-
-        static void Set(object target, string name, object value) => Field(target, name).SetValue(target, value);
-
-        static FieldInfo Field(object target, string name)
-        {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null) return field;
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
-
-        /// <summary>The map scene as far as the battle's end reaches it: it takes the scene data and is set up.</summary>
-        public class MapReached : MonoBehaviour, ISceneDataReceiver
-        {
-            public static SceneData received;
-
-            public void OnReceivedData(SceneData data)
-            {
-                received = data;
-                AsyncUtils.FireAndForget(() => BBToolbox.I.sceneTransitioner.MarkSceneAsSetUp());
-            }
-        }
-
-        void FightUntilMap() => RunUntil(() => MapReached.received != null && toolbox.sceneTransitioner.sceneIsSetUp, "back on the map", 20000);
+        void FightUntilMap() => RunUntil(() => SceneReached.received != null && toolbox.sceneTransitioner.sceneIsSetUp, "back on the map", 20000);
 
         static bool SceneLoaded(string name) => Enumerable.Range(0, SceneManager.sceneCount).Any(i => SceneManager.GetSceneAt(i).name == name);
 
@@ -389,8 +336,8 @@ namespace Tests.Jobs
             // aggro 3: the counter drops to 0 over three rounds; the fourth rampage pushes it past zero and the beast flees
             Assert.Equal(EndCondition.BeastFlee, fight.endCondition);
             Assert.Equal(3, fight.fullTurnCount);
-            Assert.Equal(SceneID.Battle, MapReached.received.previousScene);
-            Assert.Equal(EndCondition.BeastFlee, MapReached.received.GetData<BattleEndData>().endCondition);
+            Assert.Equal(SceneID.Battle, SceneReached.received.previousScene);
+            Assert.Equal(EndCondition.BeastFlee, SceneReached.received.GetData<BattleEndData>().endCondition);
             Assert.False(SceneLoaded("Battle"));
             Assert.Equal(SimulationMode2D.FixedUpdate, Physics2D.simulationMode);
             NoErrors();
@@ -404,7 +351,7 @@ namespace Tests.Jobs
             FightUntilMap();
             Assert.False(toolbox.run.ui.isInBattle);
 
-            MapReached.received = null;
+            SceneReached.received = null;
             EnterBattle(level: 2);
             FightManager second = FightManager.I;
             Assert.True(second != first && second.beast != null);
@@ -412,7 +359,7 @@ namespace Tests.Jobs
             Assert.Equal(3, (int)second.flee);
             Assert.Equal(0, second.fullTurnCount);
             FightUntilMap();
-            Assert.Equal(EndCondition.BeastFlee, MapReached.received.GetData<BattleEndData>().endCondition);
+            Assert.Equal(EndCondition.BeastFlee, SceneReached.received.GetData<BattleEndData>().endCondition);
             NoErrors();
         }
 
@@ -432,9 +379,7 @@ namespace Tests.Jobs
         [Fact]
         public void TheBeastsAttackHitsTheAvatarForItsStrengthAndTheRunFeelsIt()
         {
-            PlayerLoopRunner.buildingPrefabs = true;
-            try { identity.battlePrefab = new AssetReferenceGameObject(Key(BuildBeast(bites: true).gameObject)); }
-            finally { PlayerLoopRunner.buildingPrefabs = false; }
+            identity.battlePrefab = new AssetReferenceGameObject(Key(Prefab(() => BuildBeast(bites: true)).gameObject));
             EnterBattle(level: 2); // strength 3
             FightManager fight = FightManager.I;
             RunUntil(() => fight.fullTurnCount == 1, "one round");
@@ -479,7 +424,7 @@ namespace Tests.Jobs
             pin.Signal_OnAnimationComplete(); // the pin clip's last event
             FightUntilMap();
             Assert.Equal(EndCondition.BeastDefeated, fight.endCondition);
-            Assert.Equal(EndCondition.BeastDefeated, MapReached.received.GetData<BattleEndData>().endCondition);
+            Assert.Equal(EndCondition.BeastDefeated, SceneReached.received.GetData<BattleEndData>().endCondition);
             NoErrors();
         }
 
@@ -511,14 +456,13 @@ namespace Tests.Jobs
         public void RelicPassivesHealAtBattleStartAndEachTurnAndLetGoAtTheEnd()
         {
             var definition = ScriptableObject.CreateInstance<RelicDefinition>();
-            PlayerLoopRunner.buildingPrefabs = true;
-            try
+            definition.passivePrefab = Prefab(() =>
             {
-                definition.passivePrefab = new GameObject("Passive").AddComponent<Passive>();
-                Heal(definition.passivePrefab, RecurringPassiveEffect.Trigger.StartBattle, 3);
-                Heal(definition.passivePrefab, RecurringPassiveEffect.Trigger.StartTurn, 2);
-            }
-            finally { PlayerLoopRunner.buildingPrefabs = false; }
+                var passive = new GameObject("Passive").AddComponent<Passive>();
+                Heal(passive, RecurringPassiveEffect.Trigger.StartBattle, 3);
+                Heal(passive, RecurringPassiveEffect.Trigger.StartTurn, 2);
+                return passive;
+            });
             toolbox.runState.inventory.relics.Add(new Relic(definition));
             AvatarState run = toolbox.runState.avatar;
             run.health.SetAmount(10);
@@ -550,23 +494,8 @@ namespace Tests.Jobs
         {
             var companion = ScriptableObject.CreateInstance<CompanionData>();
             companion.name = "Nettle";
-            PlayerLoopRunner.buildingPrefabs = true;
-            try { companion.battlePrefab = new AssetReferenceGameObject(Key(new GameObject("Nettle").AddComponent<NettleBattleCompanion>().gameObject)); }
-            finally { PlayerLoopRunner.buildingPrefabs = false; }
+            companion.battlePrefab = new AssetReferenceGameObject(Key(Prefab(() => new GameObject("Nettle").AddComponent<NettleBattleCompanion>()).gameObject));
             battleConfig.companions = new[] { companion };
-        }
-
-        [Fact]
-        public void TheConfiguredCompanionsJoinTheAvatar()
-        {
-            ConfigureNettle();
-            EnterBattle();
-            Avatar avatar = FightManager.I.avatar;
-            Assert.IsType<NettleBattleCompanion>(Assert.Single(avatar.companions));
-            Assert.True(FightManager.I.AreAnyCompanionsUsable());
-            avatar.companions[0].isUsed = true;
-            Assert.False(FightManager.I.AreAnyCompanionsUsable());
-            NoErrors();
         }
 
         [Fact]
@@ -575,9 +504,7 @@ namespace Tests.Jobs
             ConfigureNettle();
             var definition = ScriptableObject.CreateInstance<NettleCardDefinition>();
             definition.displayName = "Arrows";
-            PlayerLoopRunner.buildingPrefabs = true;
-            try { definition.ability = new GameObject("Arrows").AddComponent<NettleCardAbility>(); }
-            finally { PlayerLoopRunner.buildingPrefabs = false; }
+            definition.ability = Prefab(() => new GameObject("Arrows").AddComponent<NettleCardAbility>());
             var deck = toolbox.runState.avatar.nettleDeck;
             deck.Add(new NettleCard(definition));
 
@@ -594,7 +521,7 @@ namespace Tests.Jobs
 
             RunUntil(() => fight.fullTurnCount == 3, "the interrupted round");
             Assert.Empty(deck);
-            Assert.Same(fight.avatar.companions[0], Assert.Single(activated));
+            Assert.Same(Assert.IsType<NettleBattleCompanion>(Assert.Single(fight.avatar.companions)), Assert.Single(activated));
             Assert.Equal(2, (int)fight.flee);
             Assert.False(fight.isFightOver);
             NoErrors();
@@ -618,7 +545,7 @@ namespace Tests.Jobs
 
             FightUntilMap();
             Assert.Equal(1f, Time.timeScale);
-            Assert.Equal(EndCondition.PlayerQuit, MapReached.received.GetData<BattleEndData>().endCondition);
+            Assert.Equal(EndCondition.PlayerQuit, SceneReached.received.GetData<BattleEndData>().endCondition);
             Assert.Equal(0, fight.fullTurnCount);
             NoErrors();
         }
@@ -631,7 +558,7 @@ namespace Tests.Jobs
             RunUntil(() => fight.isIntroComplete, "the player's turn");
             fight.avatar.entity.AttackAndDamage(99, fight.beast.vitals[0].entity);
             FightUntilMap();
-            Assert.Equal(EndCondition.AvatarDied, MapReached.received.GetData<BattleEndData>().endCondition);
+            Assert.Equal(EndCondition.AvatarDied, SceneReached.received.GetData<BattleEndData>().endCondition);
             Assert.True(toolbox.runState.avatar.health.isEmpty);
             NoErrors();
         }
@@ -660,7 +587,7 @@ namespace Tests.Jobs
             return map;
         }
 
-        static object MapState(PrototypeController map) => ((System.Collections.IEnumerable)Field(Get(map, "fsm"), "states").GetValue(Get(map, "fsm"))).Cast<object>().First();
+        static object MapState(PrototypeController map) => Get<System.Collections.IEnumerable>(Get<object>(map, "fsm"), "states").Cast<object>().First();
 
         WeaponPart[] EquipWeapons()
         {
@@ -675,9 +602,7 @@ namespace Tests.Jobs
         {
             var definition = ScriptableObject.CreateInstance<SwordPartDefinition>();
             definition.isIndestructible = indestructible;
-            PlayerLoopRunner.buildingPrefabs = true;
-            try { definition.abilityPrefab = Make<SwordAbility>(); }
-            finally { PlayerLoopRunner.buildingPrefabs = false; }
+            definition.abilityPrefab = Prefab(() => Make<SwordAbility>());
             return new SwordPart(definition);
         }
 

@@ -15,7 +15,6 @@ using BeastBreaker.Resources;
 using BeastBreaker.Roguelike.Prototype;
 using DefaultNamespace;
 using DefaultNamespace.Testing;
-using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -27,7 +26,7 @@ namespace Tests.Jobs
     /// J21/J24/J28 beast rules: what each brain plans, the beast's attacks (telegraph, resolve, the field they leave),
     /// part regrowth and a core's death, on a real Beast with its brain in BattleRig's fight, beside the run's HUD.
     /// </summary>
-    public class BeastTests
+    public class BeastTests : TestWorld
     {
         // arena 2000 x 1556: centre box |x| <= 500, |y| <= 389
         static readonly Vector2 West = new(-800, 0), East = new(800, 0), North = new(0, 700), South = new(0, -700), Centre = new(100, -100);
@@ -37,16 +36,14 @@ namespace Tests.Jobs
         BeastCore sideCore, vitalCore;
         Avatar avatar => BattleRig.avatar;
 
-        static void NoErrors() => Assert.True(Boot.errors.Count == 0, string.Join("\n", Boot.errors.Distinct()));
-
         /// <summary>The fight rig with the run scene (its HUD holds the beast view the regrowth and attacks pop).</summary>
-        static void Start()
+        void Start()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             RoguelikeToolbox.I.stateInitializer.Init();
             SceneManager.OpenScene("Run", LoadSceneMode.Additive, BattleTests.PopulateRun);
             BattleRig.fight.SetupView(RoguelikeToolbox.I.run.GetComponentInChildren<BeastBreaker.UI.BattleUIView>(true));
-            BattleRig.Set(BattleRig.fight, "statusFields", new List<StatusField>());
+            Set(BattleRig.fight, "statusFields", new List<StatusField>());
         }
 
         /// <summary>
@@ -57,7 +54,7 @@ namespace Tests.Jobs
 
         BeastBrain Spawn(Type brain, bool scale2StartsDead = false, Action<GameObject> addOn = null)
         {
-            Beast prefab = BattleRig.Prefab(() =>
+            Beast prefab = Prefab(() =>
             {
                 var go = new GameObject(brain.Name, typeof(Animator), brain, typeof(BeastDeathEffect), typeof(BattleTests.ClipEvents), typeof(TileAdjacencyMatrix));
                 var b = go.GetComponent<Beast>();
@@ -83,10 +80,10 @@ namespace Tests.Jobs
             });
             var tier = ScriptableObject.CreateInstance<TierData>();
             tier.sparkDrops.Add(new SparkDropData { beastClass = BeastClass.Normal });
-            BattleRig.Set(BattleRig.fight, "tierData", tier);
+            Set(BattleRig.fight, "tierData", tier);
             beast = UnityEngine.Object.Instantiate(prefab);
             beast.stats = new BeastStats(2, 3, 1, 2);
-            BattleRig.Set(BattleRig.fight, "beast", beast);
+            Set(BattleRig.fight, "beast", beast);
             beast.Setup(BeastClass.Normal);
             var scales = beast.GetComponentsInChildren<BeastScale>(true);
             scale1 = scales.Single(s => s.name == "Scale1");
@@ -109,16 +106,16 @@ namespace Tests.Jobs
         string Plan(Vector2 at)
         {
             avatar.transform.position = at;
-            BattleRig.Run(beast.PlanTurn());
+            Run(beast.PlanTurn());
             return beast.brain.plan;
         }
 
-        void Kill(BeastPart part) => BattleRig.Run(part.entity.AttackAndDamage(part.entity.health, avatar.entity));
+        void Kill(BeastPart part) => Run(part.entity.AttackAndDamage(part.entity.health, avatar.entity));
 
         /// <summary>A circle attack on the beast's first bone, fed by the side core.</summary>
         static void Attack(GameObject beast, string name, Vector2 at, float radius, StatusField field = null)
         {
-            var go = BattleRig.Child(beast.transform.GetChild(0), name, typeof(CircleCollider2D), typeof(TileShape_Circle), typeof(MeshFilter), typeof(MeshRenderer));
+            var go = Child(beast.transform.GetChild(0), name, typeof(CircleCollider2D), typeof(TileShape_Circle), typeof(MeshFilter), typeof(MeshRenderer));
             go.transform.position = at;
             go.GetComponent<CircleCollider2D>().radius = radius;
             go.GetComponent<TileShape_Circle>().radius = radius;
@@ -138,7 +135,7 @@ namespace Tests.Jobs
         {
             var weapon = ProjectileTests.SwordView();
             weapon.SetWeaponParts(new[] { new SwordPart(ProjectileTests.SwordDefinition(5)) });
-            BattleRig.Run(weapon.EquipTo(avatar));
+            Run(weapon.EquipTo(avatar));
         }
 
         // ---- brains ----
@@ -151,7 +148,7 @@ namespace Tests.Jobs
             Spawn<TestBrain>();
             Assert.Equal("AttackCenter", Plan(Centre));
             Assert.Equal("AttackLeft", Plan(East));
-            BattleRig.Run(beast.PlaySetupAnimation());
+            Run(beast.PlaySetupAnimation());
             Assert.Equal("AttackDown", Plan(North));
             Assert.Equal(Beast.State.Idle, beast.state);
 
@@ -204,7 +201,7 @@ namespace Tests.Jobs
             foreach (Vector2 at in new[] { West, West, Centre, West, West, West, West })
             {
                 plans.Add(Plan(at));
-                BattleRig.Run(beast.PlaySetupAnimation());
+                Run(beast.PlaySetupAnimation());
             }
             // the retract comes due on the third turn but waits while the avatar stands in the centre
             Assert.Equal(new[] { "AttackLeft", "AttackLeft", "AttackCenter", "HeadRetract", "AttackLeft", "AttackLeft", "HeadRetract" }, plans);
@@ -226,8 +223,8 @@ namespace Tests.Jobs
             {
                 Attack(go, "Spit", new Vector2(-500, 0), 200, ProjectileTests.FieldPrefab());
                 var transitioner = go.GetComponent<Beast>().tileTransitioner = go.AddComponent<BeastTileTransitioner>();
-                BattleRig.Set(transitioner, "delayCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
-                BattleRig.Set(transitioner, "movementCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
+                Set(transitioner, "delayCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
+                Set(transitioner, "movementCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
                 go.AddComponent<FlipConstraint>();
             });
             Wire(frog);
@@ -236,30 +233,30 @@ namespace Tests.Jobs
             frog.rightEye = scale2.tile.data;
             frog.flipConstraint = beast.GetComponent<FlipConstraint>();
             var health = vitalCore.entity.health;
-            BattleRig.Run(health.SetMax(20, ResourceMaxBehaviour.FillToMax));
+            Run(health.SetMax(20, ResourceMaxBehaviour.FillToMax));
             Assert.Equal("Spit", Plan(North));
-            BattleRig.Run(health.SetAmount(11));
+            Run(health.SetAmount(11));
             Assert.Equal("Croak", Plan(North));
             Assert.Equal("Spit", Plan(North));
-            BattleRig.Run(health.SetAmount(1));
+            Run(health.SetAmount(1));
             Assert.Equal("Croak", Plan(North));
             Assert.Equal("Spit", Plan(North));
 
             BeastAttack spit = beast.GetAttack("Spit");
             spit.Show();
             Assert.Equal(0, BattleRig.fight.statusFieldCount);
-            BattleRig.Run(spit.TriggerAttack());
+            Run(spit.TriggerAttack());
             Assert.Equal(1, BattleRig.fight.statusFieldCount);
             Assert.Equal(new[] { "HopDown", "AttackSide", "HopDown", "AttackSide" }, new[] { Plan(North), Plan(North), Plan(South), Plan(West) });
 
-            BattleRig.Run(beast.PlaySetupAnimation());
+            Run(beast.PlaySetupAnimation());
             Assert.Equal("AttackSide", frog.plan);
             Assert.True(frog.flipConstraint.data.flipHorizontally);
             Assert.True(beast.tileTransitioner.flipHorizontal);
             Assert.True(BeastBrain.HasTrigger(scale1) && BeastBrain.HasTrigger(scale2));
             Kill(sideCore);
             Plan(West);
-            BattleRig.Run(beast.PlaySetupAnimation());
+            Run(beast.PlaySetupAnimation());
             Assert.Equal("Croak", frog.plan);
             Assert.True(frog.flipConstraint.data.flipHorizontally);
             Assert.False(beast.tileTransitioner.flipHorizontal);
@@ -304,37 +301,37 @@ namespace Tests.Jobs
             Start();
             Spawn<StarterBrain>(addOn: go => Attack(go, "Bite", Vector2.zero, 300));
             BeastAttack bite = beast.GetAttack("Bite");
-            BattleRig.Run(avatar.entity.health.SetMax(20, ResourceMaxBehaviour.FillToMax));
+            Run(avatar.entity.health.SetMax(20, ResourceMaxBehaviour.FillToMax));
             Assert.Equal("AttackLeft", Plan(Vector2.zero));
-            BattleRig.Run(beast.PlaySetupAnimation());
+            Run(beast.PlaySetupAnimation());
             Assert.True(bite.isVisible);
             int health = avatar.entity.health;
-            BattleRig.Run(beast.PlayResolveAnimation());
+            Run(beast.PlayResolveAnimation());
             Assert.Equal(health - 3, (int)avatar.entity.health);
 
-            BattleRig.Run(beast.AddConditionBuildup(BeastConditionType.Weaken, 2));
+            Run(beast.AddConditionBuildup(BeastConditionType.Weaken, 2));
             Assert.True(bite.isDrained);
-            BattleRig.Run(bite.TriggerAttack());
+            Run(bite.TriggerAttack());
             Assert.Equal(health - 4, (int)avatar.entity.health);
 
             avatar.transform.position = new Vector2(0, -400);
-            BattleRig.Run(bite.TriggerAttack());
+            Run(bite.TriggerAttack());
             Assert.Equal(health - 4, (int)avatar.entity.health);
 
             avatar.transform.position = Vector2.zero;
             Kill(sideCore);
             Assert.False(bite.canAttack);
             Assert.False(bite.isVisible);
-            BattleRig.Run(bite.TriggerAttack());
+            Run(bite.TriggerAttack());
             Assert.Equal(health - 4, (int)avatar.entity.health);
-            BattleRig.Run(sideCore.entity.Resurrect());
+            Run(sideCore.entity.Resurrect());
             Assert.True(bite.isVisible);
 
             bite.Cancel();
             Assert.False(bite.isVisible);
-            BattleRig.Run(bite.TriggerAttack());
+            Run(bite.TriggerAttack());
             Assert.Equal(health - 4, (int)avatar.entity.health);
-            BattleRig.Run(bite.TriggerAttack());
+            Run(bite.TriggerAttack());
             Assert.Equal(health - 5, (int)avatar.entity.health);
             NoErrors();
         }
@@ -351,20 +348,20 @@ namespace Tests.Jobs
             Spawn<StarterBrain>(addOn: go => Attack(go, "Spit", new Vector2(-500, 0), 200, ProjectileTests.FieldPrefab()));
             BeastAttack spit = beast.GetAttack("Spit");
             Plan(West);
-            BattleRig.Run(beast.PlaySetupAnimation());
+            Run(beast.PlaySetupAnimation());
             StatusField field = UnityEngine.Object.FindObjectsOfType<StatusField>().Single();
             Assert.True(field.isPreview);
             Assert.Equal(new Vector3(-500, 0, 0), field.transform.position);
             Assert.Equal(200f, field.areaCollider.radius);
             Assert.Equal(0, BattleRig.fight.statusFieldCount);
 
-            BattleRig.Run(beast.PlayResolveAnimation());
+            Run(beast.PlayResolveAnimation());
             Assert.False(field.isPreview);
             Assert.Equal(1, BattleRig.fight.statusFieldCount);
 
             spit.Show();
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<StatusField>().Length);
-            BattleRig.Run(beast.AddConditionBuildup(BeastConditionType.Stun, 2));
+            Run(beast.AddConditionBuildup(BeastConditionType.Stun, 2));
             PlayerLoopRunner.RunFrames(2);
             Assert.False(spit.isVisible);
             Assert.Same(field, UnityEngine.Object.FindObjectsOfType<StatusField>().Single());
@@ -387,24 +384,24 @@ namespace Tests.Jobs
             int regrown = 0;
             beast.onScaleRegrow += s => regrown++;
             // the first regrowth comes before the player's first turn: a scale that starts dead stays down
-            BattleRig.Run(beast.RegrowParts());
+            Run(beast.RegrowParts());
             PlayerLoopRunner.RunFrames(5);
             Assert.False(scale2.entity.isAlive);
             Assert.Equal(0, regrown);
 
-            BattleRig.Set(BattleRig.fight, "fullTurnCount", 1);
+            Set(BattleRig.fight, "fullTurnCount", 1);
             Kill(scale1);
             Assert.Equal(2, beast.poppedScales.Count);
-            BattleRig.Run(beast.RegrowParts());
+            Run(beast.RegrowParts());
             PlayerLoopRunner.RunFrames(5);
             Assert.Equal(1, regrown);
             Assert.Single(beast.poppedScales);
             Assert.Equal(Beast.State.Idle, beast.state);
 
-            BattleRig.Run(beast.stats.defense.SetAmount(5));
-            BattleRig.Run(beast.AddConditionBuildup(BeastConditionType.Scar, 2));
+            Run(beast.stats.defense.SetAmount(5));
+            Run(beast.AddConditionBuildup(BeastConditionType.Scar, 2));
             Assert.Equal(2, (int)beast.stats.defense);
-            BattleRig.Run(beast.RegrowParts());
+            Run(beast.RegrowParts());
             PlayerLoopRunner.RunFrames(5);
             Assert.Equal(1, regrown);
             Assert.Single(beast.poppedScales);
@@ -423,21 +420,21 @@ namespace Tests.Jobs
             var onCoreDie = typeof(FightManager).GetMethod("OnBeastCoreDie", BindingFlags.Instance | BindingFlags.NonPublic);
             beast.onCoreDie += (Func<BeastCore, Task>)onCoreDie.CreateDelegate(typeof(Func<BeastCore, Task>), BattleRig.fight);
             var flee = new Resource(2, 2, true);
-            BattleRig.Set(BattleRig.fight, "flee", flee);
-            BattleRig.Run(beast.stats.defense.SetAmount(2));
-            BattleRig.Run(flee.SetAmount(0));
+            Set(BattleRig.fight, "flee", flee);
+            Run(beast.stats.defense.SetAmount(2));
+            Run(flee.SetAmount(0));
 
             Kill(sideCore);
             Assert.True(PlayerLoopRunner.RunUntil(() => (int)flee == 2, 300));
             Assert.Equal(1, (int)beast.stats.defense);
             Assert.Contains(sideCore, beast.destroyedCores);
 
-            BattleRig.Run(beast.OnCoreRegenerate(sideCore));
+            Run(beast.OnCoreRegenerate(sideCore));
             Assert.True(PlayerLoopRunner.RunUntil(() => sideCore.entity.isAlive, 60));
             Assert.Contains(sideCore, beast.allCores);
-            BattleRig.Run(beast.AddConditionBuildup(BeastConditionType.Anger, 2));
+            Run(beast.AddConditionBuildup(BeastConditionType.Anger, 2));
             Assert.Equal(3, (int)beast.stats.aggro);
-            BattleRig.Run(flee.SetAmount(0));
+            Run(flee.SetAmount(0));
             Kill(sideCore);
             Assert.True(PlayerLoopRunner.RunUntil(() => (int)flee == 3, 300));
             Assert.Equal(1, (int)beast.stats.defense);

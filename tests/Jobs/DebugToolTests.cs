@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using BeastBreaker;
 using BeastBreaker.AssetManagement;
 using BeastBreaker.Battle;
@@ -10,7 +8,6 @@ using BeastBreaker.Data;
 using BeastBreaker.DebugTools;
 using BeastBreaker.Dialogue;
 using BeastBreaker.Player.Weapons;
-using BeastBreaker.Roguelike.Narrative;
 using BeastBreaker.Roguelike.Prototype;
 using Galnefen.AssetManagement;
 using Host;
@@ -27,30 +24,20 @@ namespace Tests.Jobs
     /// J39 (the rest of the debug tools): the run's seed box, the test-setup beast picker and the IMGUI overlays (fps and
     /// resolution, sound log, in-game log, dialogue data), driven as the user would through the GUI stand-in.
     /// </summary>
-    public class DebugToolTests : IDisposable
+    public class DebugToolTests : TestWorld
     {
-        readonly string dir = Path.Combine(Path.GetTempPath(), "debug-tests-" + Guid.NewGuid().ToString("N"));
-
-        public void Dispose()
+        public override void Dispose()
         {
-            PlayerLoopRunner.Reset();
+            base.Dispose();
             Screen.SetResolution(1920, 1080, true);
-            if (Directory.Exists(dir)) Directory.Delete(dir, true);
         }
 
         static List<string> Drawn => GUI.drawn.Select(d => d.text).ToList();
 
-        static void NoErrors() => Assert.True(Boot.errors.Count == 0, string.Join("\n", Boot.errors));
-
-        /// <summary>Sets a [SerializeField] private field, as a scene would hold it.</summary>
-        static void SetField(object target, string name, object value) =>
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-
         /// <summary>The start through to the main menu, then a scene of the tool's own objects beside it.</summary>
         RoguelikeToolbox StartWith(Action populate)
         {
-            RoguelikeToolbox toolbox = Boot.Start(dir);
-            Boot.RunUntilSceneSetUp(600);
+            RoguelikeToolbox toolbox = StartGame();
             SceneManager.OpenScene("DebugOverlay", LoadSceneMode.Additive, populate);
             return toolbox;
         }
@@ -60,7 +47,7 @@ namespace Tests.Jobs
         {
             var toggle = new GameObject("Toggle").AddComponent<Toggle>();
             view = new GameObject(typeof(T).Name).AddComponent<T>();
-            SetField(view, "toggle", toggle);
+            Set(view, "toggle", toggle);
             return toggle;
         }
 
@@ -71,18 +58,12 @@ namespace Tests.Jobs
         /// </summary>
         RoguelikeToolbox StartInRunScene()
         {
-            RoguelikeToolbox toolbox = Boot.Start(dir);
-            Boot.RunUntilSceneSetUp(600);
+            RoguelikeToolbox toolbox = StartGame();
             var maps = new MapTests();
             maps.MakeActivities();
             var tier = maps.Tier("tier1");
             AddressablesCatalog.RegisterScene("Scenes/RogueMovement", () => maps.PopulateMap(new[] { tier }));
-            var bucket = ScriptableObject.CreateInstance<NarrativeBucket>();
-            bucket.trigger = NarrativeTrigger.UnlockMindmapNode;
-            bucket.nodeId = "none";
-            bucket.conditions = new List<NarrativeCondition>();
-            bucket.dialogues = new List<Data.DataTableRef>();
-            AddressablesCatalog.Register("Narrative/None", bucket, "NarrativeBucket");
+            RegisterNarrative();
             SceneManager.OpenScene("Run", LoadSceneMode.Single, maps.PopulateRun);
             PlayerLoopRunner.RunFrames(2);
             return toolbox;
@@ -142,11 +123,11 @@ namespace Tests.Jobs
             {
                 new GameObject("SwordView").AddComponent<SwordViewController>().endTurnButton = new GameObject("EndTurn").AddComponent<Galnefen.ToggleButton>();
                 var setup = new GameObject("BattleSetup").AddComponent<BattleSetup>();
-                SetField(setup, "avatarPrefab", new AssetReferenceAvatar(Guid.NewGuid().ToString("N")));
+                Set(setup, "avatarPrefab", new AssetReferenceAvatar(Guid.NewGuid().ToString("N")));
                 picker = new GameObject("TestSetup").AddComponent<TestSetup>();
-                SetField(picker, "battleSetup", setup);
-                SetField(picker, "configs", configs.ToList());
-                SetField(picker, "defaultConfig", defaultConfig);
+                Set(picker, "battleSetup", setup);
+                Set(picker, "configs", configs.ToList());
+                Set(picker, "defaultConfig", defaultConfig);
             });
             RoguelikeToolbox.I.sceneTransitioner.TransitionToScene(SceneID.Battle, new SceneData());
             Boot.RunUntilSceneSetUp(600);
@@ -156,17 +137,14 @@ namespace Tests.Jobs
         static SwordPartDefinition Sword()
         {
             var sword = ScriptableObject.CreateInstance<SwordPartDefinition>();
-            PlayerLoopRunner.buildingPrefabs = true;
-            sword.abilityPrefab = new GameObject("SwordAbility").AddComponent<BeastBreaker.Roguelike.Prototype.Abilities.SwordAbility>();
-            PlayerLoopRunner.buildingPrefabs = false;
+            sword.abilityPrefab = Prefab(() => new GameObject("SwordAbility").AddComponent<BeastBreaker.Roguelike.Prototype.Abilities.SwordAbility>());
             return sword;
         }
 
         [Fact]
         public void J39_BeastPickerSetsUpTheBattleOfThePickedBeastWithTheConfigsLoadout()
         {
-            RoguelikeToolbox toolbox = Boot.Start(dir);
-            Boot.RunUntilSceneSetUp(600);
+            RoguelikeToolbox toolbox = StartGame();
             BeastIdentity zeta = PickableBeast("Zeta"), alpha = PickableBeast("Alpha");
             SwordPartDefinition sword = Sword(), oldSword = Sword();
             var defaultConfig = ScriptableObject.CreateInstance<BattleConfig>();
@@ -206,8 +184,7 @@ namespace Tests.Jobs
         [Fact]
         public void BeastPickerReachedOtherThanFromTheMainMenuRemovesItself()
         {
-            Boot.Start(dir);
-            Boot.RunUntilSceneSetUp(600);
+            StartGame();
             TestSetup picker = null;
             AddressablesCatalog.RegisterScene("Scenes/Battle", () => picker = new GameObject("TestSetup").AddComponent<TestSetup>());
             RoguelikeToolbox.I.sceneTransitioner.TransitionToScene(SceneID.Battle, new SceneData { previousScene = SceneID.Map });

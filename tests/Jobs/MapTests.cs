@@ -11,7 +11,6 @@ using BeastBreaker.Roguelike.Prototype.Controllers;
 using BeastBreaker.Roguelike.Prototype.Views;
 using BeastBreaker.Roguelike.RogueMovement;
 using BeastBreaker.StsMapPrototype;
-using BeastBreaker.Roguelike.Narrative;
 using Data;
 using Data.Mindmap;
 using Data.ProgressionPrototype.Tilemap;
@@ -26,35 +25,15 @@ using Xunit;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// Stands for a scene the map hands over to (the pre-run menu): it records that it was reached and marks itself set up.
-    /// </summary>
-    public class SceneReached : MonoBehaviour, ISceneDataReceiver
-    {
-        public static SceneData received;
-        public void OnReceivedData(SceneData data)
-        {
-            received = data;
-            RoguelikeToolbox.I.sceneTransitioner.MarkSceneAsSetUp();
-        }
-    }
-
-    /// <summary>
     /// J5-J10, J32, J33 (map side): the run shell opens the map, which generates a tier, runs its intro, moves the avatar,
     /// spreads sand, dispatches activities and ends the run in victory, defeat or abandon.
     /// </summary>
-    public class MapTests : IDisposable
+    public class MapTests : TestWorld
     {
-        readonly string dir = Path.Combine(Path.GetTempPath(), "map-tests-" + Guid.NewGuid().ToString("N"));
         RoguelikeToolbox toolbox;
         PrototypeController map;
         RunController run;
         ActivityData spawnActivity, exitActivity, wallActivity, sandActivity, battleActivity, eliteActivity, rubbleActivity;
-
-        public void Dispose()
-        {
-            PlayerLoopRunner.Reset();
-            if (Directory.Exists(dir)) Directory.Delete(dir, true);
-        }
 
         // ---- Assets (what the project's ScriptableObject assets would hold) ----
 
@@ -178,14 +157,14 @@ namespace Tests.Jobs
         static void Pool(ObjectPool pool, Type spawned)
         {
             Component template = Make(spawned, pool.transform, new List<Type>());
-            typeof(ObjectPool).GetField("prefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pool, template.gameObject);
+            Set(pool, "prefab", template.gameObject);
         }
 
         internal void PopulateRun()
         {
             var root = new GameObject("Run");
             var ui = Make<RunUIController>(root.transform);
-            var hud = (PlayerHudView)typeof(RunUIController).GetField("playerHud", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui);
+            var hud = Get<PlayerHudView>(ui, "playerHud");
             Pool(hud.weaponPartPool, typeof(BeastBreaker.Player.Abilities.WeaponPartView));
             Pool(hud.consumableSlotPool, typeof(BeastBreaker.Battle.Consumables.ConsumableSlotView));
             run = root.AddComponent<RunController>();
@@ -204,7 +183,7 @@ namespace Tests.Jobs
             var root = new GameObject("PrototypeController");
             foreach (Type state in mapStates) Make(state, root.transform, new List<Type>());
             var rubbleView = root.GetComponentInChildren<RubbleActivityView>(true);
-            Pool((ObjectPool)typeof(RubbleActivityView).GetField("logPool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(rubbleView), typeof(RubbleActivityLogMessageView));
+            Pool(Get<ObjectPool>(rubbleView, "logPool"), typeof(RubbleActivityLogMessageView));
             map = root.AddComponent<PrototypeController>();
             map.tierData = tiers;
             map.stepSound = "event:/Map/Step";
@@ -217,7 +196,7 @@ namespace Tests.Jobs
             Pool(map.gridView.cellPool, typeof(CellView));
             var sandTiles = ScriptableObject.CreateInstance<AutoTileDefinition>();
             sandTiles.sprites = Enumerable.Range(0, 16).Select(i => new AutoTileDefinition.SpriteInfo { matrix = (TileAdjacencyMatrix)i }).ToArray();
-            typeof(AutoTileSpriteView).GetField("tile", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(map.gridView.GetComponentInChildren<AutoTileSpriteView>(true), sandTiles);
+            Set(map.gridView.GetComponentInChildren<AutoTileSpriteView>(true), "tile", sandTiles);
             map.avatarView = Make<GridAvatarView>(root.transform);
             map.cameraControls = Make<CameraControls>(root.transform);
             map.shaker = Make<ShakeController>(root.transform);
@@ -230,7 +209,7 @@ namespace Tests.Jobs
         /// </summary>
         void StartRun(string seed, params TierData[] tiers)
         {
-            toolbox = Host.Boot.Start(dir);
+            toolbox = Host.Boot.Start(folder);
             if (tiers.Length == 0)
             {
                 MakeActivities();
@@ -239,12 +218,7 @@ namespace Tests.Jobs
             AddressablesCatalog.RegisterScene("Scenes/Run", PopulateRun);
             AddressablesCatalog.RegisterScene("Scenes/RogueMovement", () => PopulateMap(tiers));
             AddressablesCatalog.RegisterScene("Scenes/PreRunMenu", () => new GameObject("PreRunMenu").AddComponent<SceneReached>());
-            var bucket = ScriptableObject.CreateInstance<NarrativeBucket>();
-            bucket.trigger = NarrativeTrigger.UnlockMindmapNode;
-            bucket.nodeId = "none";
-            bucket.conditions = new List<NarrativeCondition>();
-            bucket.dialogues = new List<DataTableRef>();
-            AddressablesCatalog.Register("Narrative/None", bucket, "NarrativeBucket");
+            RegisterNarrative();
             SceneReached.received = null;
             Host.Boot.RunUntilSceneSetUp(600);
             toolbox.sceneTransitioner.TransitionToScene(SceneID.Run, new SceneData(new LoadOptions { randomSeed = seed }));
@@ -253,14 +227,14 @@ namespace Tests.Jobs
 
         RunState runState => toolbox.gameState.runState;
 
-        Fsm<PrototypeController> Fsm => (Fsm<PrototypeController>)typeof(PrototypeController).GetField("fsm", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
+        Fsm<PrototypeController> Fsm => Get<Fsm<PrototypeController>>(map, "fsm");
 
         /// <summary>The state the map's state machine is in (the top of its stack).</summary>
         object Top()
         {
             var fsm = Fsm;
             if (fsm == null) return null;
-            var states = (IEnumerable)typeof(Fsm<PrototypeController>).GetField("states", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fsm);
+            var states = Get<IEnumerable>(fsm, "states");
             return states.Cast<object>().FirstOrDefault();
         }
 
@@ -292,7 +266,7 @@ namespace Tests.Jobs
 
         void ConfirmPopup()
         {
-            var button = (ToggleButton)typeof(PopupView).GetField("continueButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map.popupView);
+            var button = Get<ToggleButton>(map.popupView, "continueButton");
             Assert.True(PlayerLoopRunner.RunUntil(() => map.popupView.gameObject.activeSelf, 300), "no popup shown");
             button.Confirm();
         }
@@ -310,9 +284,7 @@ namespace Tests.Jobs
             Assert.False(toolbox.isInRun);
         }
 
-        static void NoErrors() => Assert.True(Host.Boot.errors.Count == 0, string.Join("\n", Host.Boot.errors));
-
-        string[] SaveFiles() => Directory.Exists(dir) ? Directory.GetFiles(dir, "*", SearchOption.AllDirectories) : new string[0];
+        string[] SaveFiles() => Directory.Exists(folder) ? Directory.GetFiles(folder, "*", SearchOption.AllDirectories) : new string[0];
 
         // ---- One test a job ----
 
@@ -327,7 +299,7 @@ namespace Tests.Jobs
             Assert.Equal("Run", SceneManager.GetActiveScene().name);
             Assert.True(run.ui.isOnMap);
             // the HUD shows the run's health and one slot view per consumable slot
-            var hud = (PlayerHudView)typeof(RunUIController).GetField("playerHud", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(run.ui);
+            var hud = Get<PlayerHudView>(run.ui, "playerHud");
             Assert.Equal(runState.inventory.consumables.Count, hud.consumableViews.Count);
             NoErrors();
         }
@@ -546,7 +518,7 @@ namespace Tests.Jobs
         [Fact]
         public void GenerationKeepsToTheSpawnRulesAndEveryOpenCellReachesTheExit()
         {
-            toolbox = Host.Boot.Start(dir);
+            toolbox = Host.Boot.Start(folder);
             MakeActivities();
             var unlocked = ScriptableObject.CreateInstance<MindmapNode>();
             unlocked.name = "unlocked";

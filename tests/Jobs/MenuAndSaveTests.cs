@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using BeastBreaker;
 using BeastBreaker.Data;
@@ -31,14 +30,11 @@ using Object = UnityEngine.Object;
 namespace Tests.Jobs
 {
     /// <summary>J34: the settings file read at the start (or written with defaults), handed to the sound buses and the game's readers.</summary>
-    public class SettingsTests : IDisposable
+    public class SettingsTests : TestWorld
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "jobs-menu-" + Guid.NewGuid().ToString("N"));
         string settingsPath => Path.Combine(folder, "settings.json");
 
         public SettingsTests() => Directory.CreateDirectory(folder);
-
-        public void Dispose() => Directory.Delete(folder, true);
 
         static float BusVolume(string path)
         {
@@ -47,7 +43,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>The game starts (its toolbox holds the settings) and a battle scene's GameManager is about.</summary>
-        void StartGame()
+        void StartWithGameManager()
         {
             Boot.Start(folder);
             new GameObject("GameManager").AddComponent<GameManager>();
@@ -59,7 +55,7 @@ namespace Tests.Jobs
         {
             File.WriteAllText(settingsPath, "{\"audio\":{\"masterLevel\":0.5,\"musicLevel\":0.25,\"sfxLevel\":0.75},\"game\":{\"shakeIntensity\":0.3,\"fastMode\":true}}");
 
-            StartGame();
+            StartWithGameManager();
 
             Assert.Equal(0.5f, BusVolume("bus:/"));
             Assert.Equal(0.25f, BusVolume("bus:/Music"));
@@ -68,7 +64,7 @@ namespace Tests.Jobs
             Assert.Equal(0.3f, settings.game.shakeIntensity);
             Assert.Equal(1f, settings.game.zoomIntensity);
             Assert.Equal(GameManager.I.fastModeSpeed, GameManager.I.projectileSpeed);
-            Assert.Empty(Boot.errors);
+            NoErrors();
         }
 
         [Fact]
@@ -77,7 +73,7 @@ namespace Tests.Jobs
             File.WriteAllText(settingsPath, "{\"audio\":{\"masterLevel\":");
             RuntimeManager.GetBus("bus:/Music").setVolume(0.1f);
 
-            StartGame();
+            StartWithGameManager();
 
             var written = JsonConvert.DeserializeObject<BBSettings>(File.ReadAllText(settingsPath));
             Assert.Equal(1f, written.audio.musicLevel);
@@ -85,7 +81,7 @@ namespace Tests.Jobs
             Assert.False(written.game.fastMode);
             Assert.Equal(1f, BusVolume("bus:/Music"));
             Assert.Equal(GameManager.I.normalModeSpeed, GameManager.I.projectileSpeed);
-            Assert.Empty(Boot.errors);
+            NoErrors();
         }
 
         [Fact]
@@ -115,9 +111,8 @@ namespace Tests.Jobs
     /// J3, J4, J35: the game started to its main menu, with the data assets, the pre-run menu scene and a
     /// run scene that the jobs reach (as the project's scenes and prefabs would hold them).
     /// </summary>
-    public class MenuAndSaveTests : IDisposable
+    public class MenuAndSaveTests : TestWorld
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "jobs-menu-" + Guid.NewGuid().ToString("N"));
         readonly RoguelikeToolbox toolbox;
         readonly SwordPartDefinition hilt;
         readonly RelicDefinition heartRelic, shopRelic, bonusRelic;
@@ -134,7 +129,6 @@ namespace Tests.Jobs
 
         public MenuAndSaveTests()
         {
-            Directory.CreateDirectory(folder);
             toolbox = Boot.Start(folder);
 
             hilt = Asset<SwordPartDefinition>("Weapons/Hilt");
@@ -152,7 +146,7 @@ namespace Tests.Jobs
             rubble.type = ActivityType.Rubble;
             sand = Asset<ActivityData>("Activities/Sand");
             sand.type = ActivityType.Sand;
-            SetField(toolbox.relicPool, "items", new[] { heartRelic, shopRelic });
+            Set(toolbox.relicPool, "items", new[] { heartRelic, shopRelic });
 
             rootNode = Node("Mindmap/Root", SetModifier<RelicSetModifier, RelicSet, RelicDefinition>(toolbox.relicPool, bonusRelic, adds: true));
             leafNode = Node("Mindmap/Leaf", SetModifier<RelicSetModifier, RelicSet, RelicDefinition>(toolbox.relicPool, shopRelic, adds: false));
@@ -163,11 +157,9 @@ namespace Tests.Jobs
 
             Starting(toolbox.stateInitializer);
             AddressablesCatalog.RegisterScene("Scenes/PreRunMenu", PopulatePreRunMenu);
-            AddressablesCatalog.RegisterScene("Scenes/Run", () => new GameObject("Run").AddComponent<SceneSetUpOnData>());
+            AddressablesCatalog.RegisterScene("Scenes/Run", () => new GameObject("Run").AddComponent<SceneReached>());
             Boot.RunUntilSceneSetUp(600);
         }
-
-        public void Dispose() => Directory.Delete(folder, true);
 
         // ---- J3: pre-run menu and mindmap unlocks ----
 
@@ -176,8 +168,8 @@ namespace Tests.Jobs
         {
             OpenPreRunMenuFromNewGame();
             Assert.Equal(1, meta.unlockPoints.amount);
-            Assert.Equal("1", Field<TMP_Text>(pointsView, "label").text);
-            Assert.True(Field<SpriteRenderer>(leafView, "unknown").enabled);
+            Assert.Equal("1", Get<TMP_Text>(pointsView, "label").text);
+            Assert.True(Get<SpriteRenderer>(leafView, "unknown").enabled);
             Assert.False(Directory.Exists(saveFolder));
 
             leafView.OnPointerClick(null);
@@ -190,9 +182,9 @@ namespace Tests.Jobs
             Assert.Equal(0, meta.unlockPoints.amount);
             Assert.Equal(new[] { rootNode }, meta.unlockedNodes);
             Assert.Contains(bonusRelic, toolbox.relicPool.allItems);
-            Assert.True(Field<SpriteRenderer>(leafView, "icon").enabled);
-            Assert.False(Field<GameObject>(rootView, "cost").activeSelf);
-            Assert.Equal("0", Field<TMP_Text>(pointsView, "label").text);
+            Assert.True(Get<SpriteRenderer>(leafView, "icon").enabled);
+            Assert.False(Get<GameObject>(rootView, "cost").activeSelf);
+            Assert.Equal("0", Get<TMP_Text>(pointsView, "label").text);
             var saved = VoSaveSystem.DeserializeSave<RoguelikePrototypeSave>(File.ReadAllText(Directory.GetFiles(saveFolder).Single()));
             Assert.Equal(SceneID.PreRunMenu, saved.scene);
             Assert.Equal(new[] { "Mindmap/Root" }, saved.metaState.unlockedNodes);
@@ -201,7 +193,7 @@ namespace Tests.Jobs
             leafView.OnPointerClick(null);
             PlayerLoopRunner.RunFrames(5);
             Assert.Equal(new[] { rootNode }, meta.unlockedNodes);
-            Assert.Empty(Boot.errors);
+            NoErrors();
         }
 
         [Fact]
@@ -247,7 +239,7 @@ namespace Tests.Jobs
             Assert.Equal((10, 6, 6, 4), (run.avatar.coins.amount, run.avatar.sparks.amount, run.avatar.resets.amount, run.avatar.weaponSlotCount.amount));
             // chance deck of size 30: 0, 3, ... 99, then 100
             Assert.Equal(Enumerable.Range(0, 34).Select(i => i * 3).Append(100), run.avatar.randomChanceDeck.items.OrderBy(x => x));
-            Assert.Empty(Boot.errors);
+            NoErrors();
         }
 
         // ---- J35: save and autosave ----
@@ -279,10 +271,10 @@ namespace Tests.Jobs
             meta.unlockedNodes.Add(rootNode);
             toolbox.gameState.narrativeState.bucketState["Narrative/WinRun"] = 1;
 
-            Await(SaveSystem.I.Autosave());
+            Run(SaveSystem.I.Autosave());
             toolbox.gameState = null;
-            var save = Await(toolbox.saveSystem.GetMostRecentLocalSave<RoguelikePrototypeSave>(SaveLocation.Local));
-            var (scene, _) = Await(SaveSystem.I.Load(save));
+            var save = Run(toolbox.saveSystem.GetMostRecentLocalSave<RoguelikePrototypeSave>(SaveLocation.Local));
+            var (scene, _) = Run(SaveSystem.I.Load(save));
 
             Assert.Equal(SceneID.MainMenu, scene);
             Assert.Equal(3, meta.unlockPoints.amount);
@@ -312,14 +304,14 @@ namespace Tests.Jobs
             Assert.Same(sand, run.sandController.sandActivity);
             Assert.Equal(3, run.sandController.numTurnsToWait);
             Assert.Equal(sandDeck, run.sandController.sandChanceDeck.deck);
-            Assert.Empty(Boot.errors);
+            NoErrors();
         }
 
         [Fact]
         public void NextAutosaveReplacesThePreviousSaveOfItsLine()
         {
-            var first = Await(SaveSystem.I.Autosave());
-            var second = Await(SaveSystem.I.Autosave());
+            var first = Run(SaveSystem.I.Autosave());
+            var second = Run(SaveSystem.I.Autosave());
 
             Assert.Equal(new[] { second.metadata.saveId + ".json" }, Directory.GetFiles(saveFolder).Select(Path.GetFileName));
             Assert.Equal((first.metadata.lineageId, first.metadata.saveId, first.metadata.saveCount + 1),
@@ -339,10 +331,10 @@ namespace Tests.Jobs
             Assert.True(PlayerLoopRunner.RunUntil(() => menuView.isOpen, 600));
 
             Assert.Equal(5, meta.unlockPoints.amount);
-            Assert.Equal("5", Field<TMP_Text>(pointsView, "label").text);
+            Assert.Equal("5", Get<TMP_Text>(pointsView, "label").text);
             var saved = VoSaveSystem.DeserializeSave<RoguelikePrototypeSave>(File.ReadAllText(Directory.GetFiles(saveFolder).Single()));
             Assert.Equal((SceneID.PreRunMenu, 5), (saved.scene, saved.metaState.unlockPoints.amount));
-            Assert.Empty(Boot.errors);
+            NoErrors();
         }
 
         // ---- the scenes and assets ----
@@ -380,11 +372,11 @@ namespace Tests.Jobs
             var points = new GameObject("Points", typeof(TextMeshProUGUI), typeof(TextView));
             points.transform.SetParent(mindmap.transform);
             pointsView = points.AddComponent<BeastBreaker.Resources.ResourceLabelView>();
-            SetField(mindmap, "pointsView", pointsView);
+            Set(mindmap, "pointsView", pointsView);
             rootView = NodeView(mindmap.transform, rootNode);
             leafView = NodeView(mindmap.transform, leafNode, rootView);
-            SetField(menu, "menuView", menuView);
-            SetField(menu, "mindmap", mindmap);
+            Set(menu, "menuView", menuView);
+            Set(menu, "mindmap", mindmap);
         }
 
         static MindmapNodeView NodeView(Transform parent, MindmapNode node, params MindmapNodeView[] required)
@@ -392,15 +384,15 @@ namespace Tests.Jobs
             var view = Child<MindmapNodeView>(parent, node.name);
             view.node = node;
             view.requiredNodes = required.ToList();
-            SetField(view, "icon", Child<SpriteRenderer>(view.transform, "Icon"));
-            SetField(view, "unknown", Child<SpriteRenderer>(view.transform, "Unknown"));
-            SetField(view, "defaultMaterial", new Material((Shader)null));
-            SetField(view, "grayscaleMaterial", new Material((Shader)null));
-            SetField(view, "cost", Child<Transform>(view.transform, "Cost").gameObject);
+            Set(view, "icon", Child<SpriteRenderer>(view.transform, "Icon"));
+            Set(view, "unknown", Child<SpriteRenderer>(view.transform, "Unknown"));
+            Set(view, "defaultMaterial", new Material((Shader)null));
+            Set(view, "grayscaleMaterial", new Material((Shader)null));
+            Set(view, "cost", Child<Transform>(view.transform, "Cost").gameObject);
             var lines = Child<ObjectPool>(view.transform, "Lines");
-            SetField(lines, "prefab", Child<LineRenderer>(lines.transform, "Line").gameObject);
-            SetField(lines, "capacity", 2);
-            SetField(view, "linePool", lines);
+            Set(lines, "prefab", Child<LineRenderer>(lines.transform, "Line").gameObject);
+            Set(lines, "capacity", 2);
+            Set(view, "linePool", lines);
             return view;
         }
 
@@ -408,9 +400,7 @@ namespace Tests.Jobs
         {
             var node = Asset<MindmapNode>(address);
             node.unlock = unlock;
-            var icon = Guid.NewGuid().ToString("N");
-            AddressablesCatalog.Register(icon, Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero));
-            node.icon = new AssetReferenceSprite(icon);
+            node.icon = Icon();
             return node;
         }
 
@@ -434,38 +424,13 @@ namespace Tests.Jobs
             return asset;
         }
 
-        static T Prefab<T>(string name, params Type[] components) where T : Component
-        {
-            PlayerLoopRunner.buildingPrefabs = true;
-            try { return new GameObject(name, components).AddComponent<T>(); }
-            finally { PlayerLoopRunner.buildingPrefabs = false; }
-        }
+        static T Prefab<T>(string name, params Type[] components) where T : Component => Prefab(() => new GameObject(name, components).AddComponent<T>());
 
         static T Child<T>(Transform parent, string name) where T : Component
         {
             var child = new GameObject(name);
             child.transform.SetParent(parent);
             return child.GetComponent<T>() ?? child.AddComponent<T>();
-        }
-
-        static T Await<T>(Task<T> task)
-        {
-            Assert.True(PlayerLoopRunner.RunUntil(() => task.IsCompleted, 600));
-            return task.GetAwaiter().GetResult();
-        }
-
-        static FieldInfo FindField(Type type, string name) =>
-            type == null ? null : type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) ?? FindField(type.BaseType, name);
-
-        static T Field<T>(object target, string name) => (T)FindField(target.GetType(), name).GetValue(target);
-
-        /// <summary>Sets a serialized field, as the editor does from a scene or asset.</summary>
-        static void SetField(object target, string name, object value) => FindField(target.GetType(), name).SetValue(target, value);
-
-        /// <summary>A scene whose own setup is another job's: it reports itself set up on its scene data.</summary>
-        class SceneSetUpOnData : MonoBehaviour, ISceneDataReceiver
-        {
-            public async void OnReceivedData(SceneData sceneData) => await BBToolbox.I.sceneTransitioner.MarkSceneAsSetUp();
         }
     }
 }

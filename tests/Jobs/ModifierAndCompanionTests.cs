@@ -8,7 +8,6 @@ using BeastBreaker.Battle.TileModifiers;
 using BeastBreaker.Beasts;
 using BeastBreaker.Beasts.Parts;
 using BeastBreaker.Data;
-using BeastBreaker.Records;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -19,20 +18,18 @@ namespace Tests.Jobs
     /// J24 tile modifiers and J29/J18 companion abilities, on the BattleRig's fight: a beast with a scale in front of a
     /// side core on one bone and a vital core on another, the modifiers and companions built as their prefabs hold them.
     /// </summary>
-    public class ModifierAndCompanionTests
+    public class ModifierAndCompanionTests : TestWorld
     {
-        static void NoErrors() => Assert.True(Boot.errors.Count == 0, string.Join("\n", Boot.errors.Distinct()));
-
         /// <summary>A modifier prefab: the component with its overlay generator and the given serialized fields.</summary>
-        static T Modifier<T>(params (string name, object value)[] fields) where T : TileModifier => BattleRig.Prefab(() =>
+        static T Modifier<T>(params (string name, object value)[] fields) where T : TileModifier => Prefab(() =>
         {
             var go = new GameObject(typeof(T).Name, typeof(MeshFilter), typeof(MeshRenderer));
             var generator = go.AddComponent<MeshGenerator>();
             generator.generateOnAwake = false;
             var modifier = go.AddComponent<T>();
             if (typeof(T).GetField("meshGenerator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
-                BattleRig.Set(modifier, "meshGenerator", generator);
-            foreach (var (name, value) in fields) BattleRig.Set(modifier, name, value);
+                Set(modifier, "meshGenerator", generator);
+            foreach (var (name, value) in fields) Set(modifier, name, value);
             return modifier;
         });
 
@@ -45,7 +42,7 @@ namespace Tests.Jobs
         [Fact]
         public void BonusTilesPayOnceAndReportTheTrigger()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Beast beast = BattleRig.SpawnBeast();
             var triggered = new List<(BeastBreakable, TileModifier)>();
             beast.onBonusTileTriggered += (part, prefab) => triggered.Add((part, prefab));
@@ -78,7 +75,7 @@ namespace Tests.Jobs
         [Fact]
         public void BonusTilesOnAPartKilledOutrightStillPay()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             BattleRig.scale.AddTileModifier(Modifier<BonusAmmoModifier>(("amount", 3)));
             BattleRig.scale.AddTileModifier(Modifier<BonusDamageVitalsModifier>(("damageAmount", 1)));
@@ -87,9 +84,9 @@ namespace Tests.Jobs
             var hammer = new GameObject("Hammer").AddComponent<BeastBreaker.Roguelike.Prototype.Abilities.HammerAbility>();
             var sword = new GameObject("Sword").AddComponent<BeastBreaker.Roguelike.Prototype.Abilities.SwordAbility>();
             BattleRig.avatar.weapon = ProjectileTests.SwordView();
-            BattleRig.Set(BattleRig.avatar.weapon, "playerAbilities", new List<BeastBreaker.Roguelike.Prototype.Abilities.Ability> { hammer, sword });
+            Set(BattleRig.avatar.weapon, "playerAbilities", new List<BeastBreaker.Roguelike.Prototype.Abilities.Ability> { hammer, sword });
             int ammo = BattleRig.avatar.ammo;
-            BattleRig.Run(BattleRig.scale.entity.Die(Avatar, false));
+            Run(BattleRig.scale.entity.Die(Avatar, false));
             PlayerLoopRunner.RunFrames(1);
             Assert.Equal(ammo + 3, (int)BattleRig.avatar.ammo);
             Assert.Equal(2, (int)hammer.inertia);
@@ -107,32 +104,32 @@ namespace Tests.Jobs
         [Fact]
         public void CrackedAndWeakPointBoostOnlyThePlayersHits()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Beast beast = BattleRig.SpawnBeast();
             var companion = new GameObject("Bowscout").AddComponent<BowscoutBattleCompanion>();
             Entity side = BattleRig.sideCore.entity, vital = BattleRig.vitalCore.entity;
-            BattleRig.Run(side.health.SetMax(6, BeastBreaker.Resources.ResourceMaxBehaviour.FillToMax));
-            BattleRig.Run(vital.health.SetMax(6, BeastBreaker.Resources.ResourceMaxBehaviour.FillToMax));
+            Run(side.health.SetMax(6, BeastBreaker.Resources.ResourceMaxBehaviour.FillToMax));
+            Run(vital.health.SetMax(6, BeastBreaker.Resources.ResourceMaxBehaviour.FillToMax));
             BattleRig.sideCore.AddTileModifier(Modifier<CrackedModifier>(("bonusDamage", 1)));
-            BattleRig.vitalCore.AddTileModifier(Modifier<WeakPointModifier>(("bonusDamage", 2), ("addWeakCondition", 2), ("crosshairPrefab", BattleRig.Prefab(() => new GameObject("Crosshair")))));
+            BattleRig.vitalCore.AddTileModifier(Modifier<WeakPointModifier>(("bonusDamage", 2), ("addWeakCondition", 2), ("crosshairPrefab", Prefab(() => new GameObject("Crosshair")))));
 
-            BattleRig.Run(side.AttackAndDamage(1, companion));
-            BattleRig.Run(vital.AttackAndDamage(1, companion));
+            Run(side.AttackAndDamage(1, companion));
+            Run(vital.AttackAndDamage(1, companion));
             Assert.Equal(5, (int)side.health);
             Assert.Equal(5, (int)vital.health);
-            BattleRig.Run(side.AttackAndDamage(1, Avatar));
-            BattleRig.Run(side.AttackAndDamage(1, Avatar));
+            Run(side.AttackAndDamage(1, Avatar));
+            Run(side.AttackAndDamage(1, Avatar));
             Assert.Equal(1, (int)side.health);
             Assert.True(BattleRig.sideCore.HasTileModifier<CrackedModifier>());
-            BattleRig.Run(side.AttackAndDamage(1, Avatar));
+            Run(side.AttackAndDamage(1, Avatar));
             Assert.False(BattleRig.sideCore.HasTileModifier<CrackedModifier>());
 
-            BattleRig.Run(vital.AttackAndDamage(1, Avatar));
+            Run(vital.AttackAndDamage(1, Avatar));
             Assert.Equal(2, (int)vital.health);
             Assert.False(BattleRig.vitalCore.HasTileModifier<WeakPointModifier>());
             Assert.True(beast.isWeakened);
             PlayerLoopRunner.RunFrames(1);
-            BattleRig.Run(vital.AttackAndDamage(1, Avatar));
+            Run(vital.AttackAndDamage(1, Avatar));
             Assert.Equal(1, (int)vital.health);
             NoErrors();
         }
@@ -144,14 +141,14 @@ namespace Tests.Jobs
         [Fact]
         public void ExplosiveTileBlastsItsSurroundingsOnlyForThePlayer()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             var explosive = Modifier<ExplosiveModifier>(("aoePrefab", BattleRig.AoePrefab(250f)), ("damage", 1));
             BattleRig.sideCore.AddTileModifier(explosive);
             BattleRig.scale.AddTileModifier(explosive);
             var companion = new GameObject("Bowscout").AddComponent<BowscoutBattleCompanion>();
 
-            BattleRig.Run(BattleRig.sideCore.entity.AttackAndDamage(1, companion));
+            Run(BattleRig.sideCore.entity.AttackAndDamage(1, companion));
             Assert.True(BattleRig.sideCore.HasTileModifier<ExplosiveModifier>());
             Assert.True(BattleRig.scale.entity.isAlive);
 
@@ -166,11 +163,11 @@ namespace Tests.Jobs
         [Fact]
         public void AcidAndDecayHurtTheirPartAfterEachRegrowth()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Beast beast = BattleRig.SpawnBeast();
             BattleRig.scale.AddTileModifier(Modifier<AcidEssenceModifier>(("damage", 1)));
             BattleRig.sideCore.AddTileModifier(Modifier<DecayModifier>(("damage", 1)));
-            BattleRig.Run(beast.RegrowParts());
+            Run(beast.RegrowParts());
             Assert.False(BattleRig.scale.entity.isAlive);
             Assert.False(BattleRig.scale.HasTileModifier<AcidEssenceModifier>());
             Assert.Equal(1, (int)BattleRig.sideCore.entity.health);
@@ -186,16 +183,16 @@ namespace Tests.Jobs
         [Fact]
         public void UnstablePartsExplodeOnDeathAndChain()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             var unstable = Modifier<UnstableModifier>(("aoePrefab", BattleRig.AoePrefab(250f)),
                 ("explodeShake", ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>()));
             BattleRig.sideCore.AddTileModifier(unstable);
             BattleRig.scale.AddTileModifier(unstable);
             var decoy = BattleRig.Target(new Vector2(150, 0), new Vector2(60, 60), GameLayer.BeastBreakable);
-            BattleRig.Run(decoy.health.SetMax(9, BeastBreaker.Resources.ResourceMaxBehaviour.FillToMax));
+            Run(decoy.health.SetMax(9, BeastBreaker.Resources.ResourceMaxBehaviour.FillToMax));
 
-            BattleRig.Run(BattleRig.sideCore.entity.AttackAndDamage(2, Avatar));
+            Run(BattleRig.sideCore.entity.AttackAndDamage(2, Avatar));
             Assert.False(BattleRig.scale.entity.isAlive);
             Assert.Equal(7, (int)decoy.health);
             Assert.Equal(0, BattleRig.sideCore.tileModifierCount);
@@ -208,18 +205,18 @@ namespace Tests.Jobs
         [Fact]
         public void StuntedPartStopsItsNeighboursRegrowing()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Beast beast = BattleRig.SpawnBeast();
             var matrix = beast.gameObject.AddComponent<BeastBreaker.Beasts.Tiles.TileAdjacencyMatrix>();
             matrix.AddAdjacency(BattleRig.scale.tile, BattleRig.sideCore.tile);
-            BattleRig.Set(beast, "tileAdjacencyMatrix", matrix);
+            Set(beast, "tileAdjacencyMatrix", matrix);
             var pool = new GameObject("Pool").AddComponent<PrefabPool>();
-            pool.prefab = BattleRig.Prefab(() => new GameObject("Particles", typeof(ParticleSystem), typeof(BeastBreaker.Battle.ParticleEffect)));
+            pool.prefab = Prefab(() => new GameObject("Particles", typeof(ParticleSystem), typeof(BeastBreaker.Battle.ParticleEffect)));
             BattleRig.sideCore.AddTileModifier(Modifier<StuntedModifier>(("particlesPool", pool)));
 
             Assert.False(Run(BattleRig.scale.TryRegrow()));
             Assert.True(Run(BattleRig.vitalCore.TryRegrow()));
-            BattleRig.Run(BattleRig.sideCore.entity.AttackAndDamage(2, Avatar));
+            Run(BattleRig.sideCore.entity.AttackAndDamage(2, Avatar));
             Assert.True(Run(BattleRig.scale.TryRegrow()));
             NoErrors();
         }
@@ -228,9 +225,9 @@ namespace Tests.Jobs
         [Fact]
         public void LootAddsMotesToItsPartsDropperAndLeavesWithIt()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
-            BattleRig.Set(BattleRig.fight, "motePrefabs", new Dictionary<Mote, GameObject> { [Mote.Howl] = ProjectileTests.MotePrefab().gameObject });
+            Set(BattleRig.fight, "motePrefabs", new Dictionary<Mote, GameObject> { [Mote.Howl] = ProjectileTests.MotePrefab().gameObject });
             var dropper = BattleRig.sideCore.gameObject.AddComponent<BeastBreaker.Pickups.MoteDropper>();
             dropper.AddMoteDrop(Mote.Howl);
             dropper.AddMoteDrop(Mote.Howl);
@@ -238,7 +235,7 @@ namespace Tests.Jobs
             BattleRig.sideCore.AddTileModifier(Modifier<LootModifier>());
             Assert.Equal(Enumerable.Repeat(Mote.Howl, 6), dropper.motesToDrop);
             BattleRig.sideCore.AddTileModifier(Modifier<FragileModifier>());
-            BattleRig.Run(BattleRig.sideCore.entity.AttackAndDamage(2, Avatar));
+            Run(BattleRig.sideCore.entity.AttackAndDamage(2, Avatar));
             Assert.Equal(0, BattleRig.sideCore.tileModifierCount);
             Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<BeastBreaker.Pickups.MotePickup>().Length);
             NoErrors();
@@ -249,10 +246,10 @@ namespace Tests.Jobs
 
         static MonoBehaviour Companion(Type type, params (string name, object value)[] fields)
         {
-            MonoBehaviour prefab = BattleRig.Prefab(() =>
+            MonoBehaviour prefab = Prefab(() =>
             {
                 var companion = (MonoBehaviour)new GameObject(type.Name).AddComponent(type);
-                foreach (var (name, value) in fields) BattleRig.Set(companion, name, value);
+                foreach (var (name, value) in fields) Set(companion, name, value);
                 return companion;
             });
             return UnityEngine.Object.Instantiate(prefab);
@@ -269,7 +266,7 @@ namespace Tests.Jobs
             return data;
         }
 
-        static GameObject Effect(string name) => BattleRig.Prefab(() => new GameObject(name));
+        static GameObject Effect(string name) => Prefab(() => new GameObject(name));
 
         static int Count(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == name + "(Clone)");
 
@@ -277,12 +274,12 @@ namespace Tests.Jobs
         [Fact]
         public void AlchemillaScansLivingCoresAndMarksEveryCore()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
-            BattleRig.Run(BattleRig.sideCore.entity.Die(Avatar, false));
+            Run(BattleRig.sideCore.entity.Die(Avatar, false));
             var alchemilla = Companion<AlchemillaBattleCompanion>(("tileModifierPrefab", Modifier<CrackedModifier>(("bonusDamage", 1))),
                 ("scanEffectPrefab", Effect("Scan")), ("postDelay", 0f));
-            BattleRig.Run(alchemilla.Execute());
+            Run(alchemilla.Execute());
             Assert.True(alchemilla.isUsed);
             Assert.Equal(1, Count("Scan"));
             Assert.False(BattleRig.sideCore.HasTileModifier<CrackedModifier>());
@@ -295,12 +292,12 @@ namespace Tests.Jobs
         [Fact]
         public void CinnabarGivesTheAvatarHerTwoStatusEffects()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             var cinnabar = Companion<CinnabarBattleCompanion>(("swarmEffect", Effect("Swarm")), ("swarmTime", 0.1f),
                 ("statusEffectPrefab1", ProjectileTests.StatusPrefab<BeastBreaker.Player.StatusEffects.DazedStatus>()), ("statusEffectValue1", 2),
                 ("statusEffectPrefab2", ProjectileTests.StatusPrefab<BeastBreaker.Player.StatusEffects.ProtectionStatus>()), ("statusEffectValue2", 3));
-            BattleRig.Run(cinnabar.Execute());
+            Run(cinnabar.Execute());
             Assert.True(cinnabar.isUsed);
             Assert.Equal(2, (int)BattleRig.avatar.GetStatusEffectOfType(typeof(BeastBreaker.Player.StatusEffects.DazedStatus)).value);
             Assert.Equal(3, (int)BattleRig.avatar.GetStatusEffectOfType(typeof(BeastBreaker.Player.StatusEffects.ProtectionStatus)).value);
@@ -312,15 +309,15 @@ namespace Tests.Jobs
         [Fact]
         public void UmbraMarksHerShareOfTheLivingScales()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             var umbra = Companion<UmbraBattleCompanion>(("tileModifierPrefab", Modifier<CrackedModifier>(("bonusDamage", 1))),
                 ("castEffectPrefab", Effect("Cast")), ("castShake", ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>()),
                 ("castDelay", 0.1f), ("postDelay", 0f), ("percentCoverage", 0.5f));
-            BattleRig.Run(umbra.Execute());
+            Run(umbra.Execute());
             Assert.Equal(0, BattleRig.scale.tileModifierCount);
-            BattleRig.Set(umbra, "percentCoverage", 1f);
-            BattleRig.Run(umbra.Execute());
+            Set(umbra, "percentCoverage", 1f);
+            Run(umbra.Execute());
             Assert.True(BattleRig.scale.HasTileModifier<CrackedModifier>());
             Assert.False(BattleRig.vitalCore.HasTileModifier<CrackedModifier>());
             NoErrors();
@@ -333,11 +330,11 @@ namespace Tests.Jobs
         [Fact]
         public void NobleBlastsSpareTheVitalCoreAndUpgradedStun()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Beast beast = BattleRig.SpawnBeast();
             beast.gameObject.AddComponent<BattleTests.ClipEvents>();
             var noble = Companion<NobleBattleCompanion>(("aoePrefab", BattleRig.AoePrefab(2000f)), ("aoeCount", 3), ("aoePreDelay", 0.05f), ("isUpgraded", true));
-            BattleRig.Run(noble.Execute());
+            Run(noble.Execute());
             Assert.False(BattleRig.scale.entity.isAlive);
             Assert.False(BattleRig.sideCore.entity.isAlive);
             Assert.Equal(1, (int)BattleRig.vitalCore.entity.health);
@@ -355,10 +352,10 @@ namespace Tests.Jobs
         [InlineData(typeof(NettleCardArrowsAbility))]
         public void ArrowVolleyHitsEachPartButFinishesNoCore(Type type)
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Beast beast = BattleRig.SpawnBeast();
             var volley = Companion(type, ("projectileData", Shots()), ("hitParticles", Effect("Hit")), ("projectileCount", 20));
-            BattleRig.Run(Execute(volley));
+            Run(Execute(volley));
             PlayerLoopRunner.RunFrames(120);
             Assert.False(BattleRig.scale.entity.isAlive);
             Assert.Equal(1, (int)BattleRig.sideCore.entity.health);
@@ -375,19 +372,19 @@ namespace Tests.Jobs
         [Fact]
         public void EchoDaggersPopScalesAndStickInTheCoreBehind()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             Projectile dagger = BattleRig.ShotPrefab();
-            BattleRig.Prefab(() => dagger.gameObject.AddComponent<BeastBreaker.Pickups.DaggerItem>());
+            Prefab(() => dagger.gameObject.AddComponent<BeastBreaker.Pickups.DaggerItem>());
             var echo = Companion<EchoBattleCompanion>(("projectileData", Shots(dagger, GameLayer.BeastScale)), ("hitParticles", Effect("Hit")),
                 ("projectileCount", 2), ("projectileBehavior", BattleRig.Behaviour()));
-            BattleRig.Run(echo.Execute());
+            Run(echo.Execute());
             Assert.False(BattleRig.scale.entity.isAlive);
             var stuck = BattleRig.sideCore.GetComponentsInChildren<BeastBreaker.Pickups.DaggerItem>();
             Assert.Equal(2, stuck.Length);
             Assert.Equal(2, (int)BattleRig.sideCore.entity.health);
 
-            BattleRig.Run(BattleRig.sideCore.entity.AttackAndDamage(2, Avatar));
+            Run(BattleRig.sideCore.entity.AttackAndDamage(2, Avatar));
             Assert.All(stuck, d => Assert.Null(d.transform.parent));
             NoErrors();
         }
@@ -396,12 +393,12 @@ namespace Tests.Jobs
         [Fact]
         public void TempestCannonsKnockOffScalesAndUpgradedScar()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Beast beast = BattleRig.SpawnBeast();
             var scale = BattleRig.Target(new Vector2(300, 233), new Vector2(80, 80), GameLayer.BeastScale);
             var tempest = Companion<TempestBattleCompanion>(("projectileData", Shots()), ("hitParticles", Effect("Hit")), ("shootParticles", Effect("Shot")),
                 ("cannonPrefab", Effect("Cannon")), ("damageChance", 1f), ("shootTime", 0.05f), ("postDelay", 0f), ("isUpgraded", true));
-            BattleRig.Run(tempest.Execute());
+            Run(tempest.Execute());
             Assert.True(PlayerLoopRunner.RunUntil(() => !scale.isAlive, 600));
             Assert.True(beast.isScarred);
             Assert.Equal(0, Count("Cannon"));
@@ -418,7 +415,7 @@ namespace Tests.Jobs
         [InlineData(typeof(NettleCardHealAbility))]
         public void ThrowsBounceUntilTheirStepsRunOut(Type type)
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             var data = Shots();
             var thrower = Companion(type, ("projectileData", type == typeof(MallowBattleCompanion) ? new[] { data } : data),
@@ -426,17 +423,11 @@ namespace Tests.Jobs
             var throws = new List<Projectile>();
             Task execute = Execute(thrower);
             Assert.True(PlayerLoopRunner.RunUntil(() => { throws.AddRange(UnityEngine.Object.FindObjectsOfType<Projectile>().Where(p => p.name == "Shot(Clone)").Except(throws)); return execute.IsCompleted; }, 3000));
-            BattleRig.Run(execute);
+            Run(execute);
             Assert.Equal(3, throws.Count);
             Assert.All(throws, p => Assert.True(p.movePath.isCompleted));
             Assert.Contains(SoundController.I.ReadLog(), e => e.text == "event:/Hit");
             NoErrors();
-        }
-
-        static T Run<T>(Task<T> task)
-        {
-            BattleRig.Run(task);
-            return task.Result;
         }
     }
 }

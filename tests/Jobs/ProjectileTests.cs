@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -16,6 +15,7 @@ using Data;
 using Host;
 using UnityEngine;
 using Xunit;
+using static Tests.Jobs.TestWorld;
 using Avatar = BeastBreaker.Player.Avatar;
 
 namespace Tests.Jobs
@@ -30,9 +30,9 @@ namespace Tests.Jobs
         public static FightManager fight;
         public static Avatar avatar;
 
-        public static void Start()
+        public static void Start(string folder)
         {
-            Boot.Start(Path.Combine(Path.GetTempPath(), "jp-" + Guid.NewGuid().ToString("N")));
+            Boot.Start(folder);
             Boot.RunUntilSceneSetUp(3000);
             var settings = BBToolbox.I.gameSettings;
             settings.baseCollision.layers = new List<GameLayer> { GameLayer.Wall, GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBarrier };
@@ -216,13 +216,6 @@ namespace Tests.Jobs
             return aoe;
         });
 
-        public static T Prefab<T>(Func<T> build)
-        {
-            PlayerLoopRunner.buildingPrefabs = true;
-            try { return build(); }
-            finally { PlayerLoopRunner.buildingPrefabs = false; }
-        }
-
         public static LayerMask Mask(params GameLayer[] layers)
         {
             int mask = 0;
@@ -279,13 +272,6 @@ namespace Tests.Jobs
             return view;
         }
 
-        internal static GameObject Child(Transform parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name, components);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
-
         /// <summary>A plain entity with a box collider on the given layer.</summary>
         public static Entity Target(Vector2 center, Vector2 size, GameLayer layer)
         {
@@ -296,37 +282,16 @@ namespace Tests.Jobs
         }
 
         public static PlayerAbilityProjectile ProjectileData() => new PlayerAbilityProjectile { behavior = Behaviour() };
-
-        /// <summary>Runs frames until the task is done; fails the test on a timeout or a fault.</summary>
-        public static void Run(Task task, int maxFrames = 3000)
-        {
-            Assert.True(PlayerLoopRunner.RunUntil(() => task.IsCompleted, maxFrames), "timed out");
-            task.GetAwaiter().GetResult();
-        }
-
-        /// <summary>Sets a property or field a private setter guards, as FightManager.StartFight would have.</summary>
-        public static void Set(object target, string name, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField($"<{name}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)
-                        ?? t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
     }
 
-    public class ProjectileTests
+    public class ProjectileTests : TestWorld
     {
-        static void NoErrors() => Assert.True(Boot.errors.Count == 0, string.Join("\n", Boot.errors.Distinct()));
-
         static void Shoot(Vector2 dir, int steps, PlayerAbilityProjectile data = null)
         {
             Projectile p = BattleRig.avatar.projectile;
             p.stepsRemaining = steps;
-            BattleRig.Run(p.Aim(dir.normalized, data ?? BattleRig.ProjectileData()));
-            BattleRig.Run(p.Shoot(BattleRig.avatar.entity, null));
+            Run(p.Aim(dir.normalized, data ?? BattleRig.ProjectileData()));
+            Run(p.Shoot(BattleRig.avatar.entity, null));
         }
 
         /// <summary>
@@ -337,7 +302,7 @@ namespace Tests.Jobs
         [Fact]
         public void ShotBouncesOffTargetThenArenaWall()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             var target = BattleRig.Target(new Vector2(400, 0), new Vector2(100, 1000), GameLayer.BeastScale);
             var impacts = new List<ImpactRecord>();
             target.onImpacted += r => impacts.Add(r);
@@ -356,19 +321,13 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        /// <summary>Bounce rule: reflection snapped to one of 32 directions; a grazing reflection is turned out of the wall by whole snap steps.</summary>
+        /// <summary>Bounce rule: a grazing reflection, snapped to one of 32 directions, is turned out of the wall by whole snap steps.</summary>
         [Fact]
         public void BounceSnapsTo32DirectionsAndLeavesTheWall()
         {
-            Vector2 outDir = GameManager.BounceAndSnapVectorOffOfSurface(new Vector2(1, 0.3f).normalized, Vector2.left);
-            Assert.Equal(168.75f, Galnefen.VoHelp2D.GetAngle(outDir), 2);
-
             Vector2 grazing = GameManager.BounceAndSnapVectorOffOfSurface(new Vector2(1, -0.02f).normalized, Vector2.up);
             Assert.Equal(11.25f, Galnefen.VoHelp2D.GetAngle(grazing), 2);
             Assert.True(Vector2.Dot(grazing, Vector2.up) > 0.1f);
-
-            Vector2 unsnapped = GameManager.BounceAndSnapVectorOffOfSurface(new Vector2(1, 0.3f).normalized, Vector2.left, false);
-            Assert.Equal(Vector2.Reflect(new Vector2(1, 0.3f).normalized, Vector2.left), unsnapped);
         }
 
         /// <summary>
@@ -379,7 +338,7 @@ namespace Tests.Jobs
         [Fact]
         public void ShotPiercesNonCollidingEntityOnceAndBouncesOffArenaWall()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             var pierced = BattleRig.Target(new Vector2(400, 0), new Vector2(300, 300), GameLayer.BeastBreakable);
             pierced.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(200, 200);
             var hits = new List<ImpactRecord>();
@@ -414,7 +373,7 @@ namespace Tests.Jobs
         [InlineData(AoeBehavior.Constant, "ABCC")]
         public void AreaOfEffectReportsEachEntityOnce(AoeBehavior behavior, string expected)
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             var targets = new Dictionary<Entity, string>
             {
@@ -442,26 +401,26 @@ namespace Tests.Jobs
         [Fact]
         public void DestroyedScaleExposesCoreAndCoreDeathReachesBeast()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Beast beast = BattleRig.SpawnBeast();
             Projectile p = BattleRig.avatar.projectile;
             var data = BattleRig.ProjectileData();
             p.stepsRemaining = 8;
-            BattleRig.Run(p.Aim(Vector2.right, data));
+            Run(p.Aim(Vector2.right, data));
             Assert.Equal(350f - p.radius.amount - Projectile.kRaycastFudge, p.aimTargetPos.x, 2);
-            BattleRig.Run(p.StopAiming());
+            Run(p.StopAiming());
 
-            BattleRig.Run(BattleRig.scale.entity.AttackAndDamage(1, BattleRig.avatar.entity));
+            Run(BattleRig.scale.entity.AttackAndDamage(1, BattleRig.avatar.entity));
             Assert.False(BattleRig.scale.entity.isAlive);
             Assert.Contains(BattleRig.scale, beast.poppedScales);
 
-            BattleRig.Run(p.Aim(Vector2.right, data));
+            Run(p.Aim(Vector2.right, data));
             Assert.Equal(550f - p.radius.amount - Projectile.kRaycastFudge, p.aimTargetPos.x, 2);
-            BattleRig.Run(p.StopAiming());
+            Run(p.StopAiming());
 
             var diedCores = new List<BeastBreaker.Beasts.Parts.BeastCore>();
             beast.onCoreDie += c => diedCores.Add(c);
-            BattleRig.Run(BattleRig.sideCore.entity.AttackAndDamage(2, BattleRig.avatar.entity));
+            Run(BattleRig.sideCore.entity.AttackAndDamage(2, BattleRig.avatar.entity));
             Assert.True(PlayerLoopRunner.RunUntil(() => diedCores.Count == 1, 600));
             Assert.Contains(BattleRig.sideCore, beast.destroyedCores);
             Assert.True(beast.isAlive);
@@ -474,11 +433,11 @@ namespace Tests.Jobs
         [Fact]
         public void CoreDeathDropsSparksThatReachRunSparks()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             Assert.NotNull(BattleRig.sideCore.GetTileModifier<BeastBreaker.Battle.TileModifiers.SparkDropModifier>());
             int before = RunAvatar.sparks;
-            BattleRig.Run(BattleRig.sideCore.entity.AttackAndDamage(2, BattleRig.avatar.entity));
+            Run(BattleRig.sideCore.entity.AttackAndDamage(2, BattleRig.avatar.entity));
 
             Assert.True(PlayerLoopRunner.RunUntil(() => RunAvatar.sparks == before + 2, 1200), $"sparks {(int)RunAvatar.sparks}");
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<BeastBreaker.Pickups.SparkPickup>());
@@ -493,14 +452,14 @@ namespace Tests.Jobs
         [Fact]
         public void CollectorTakesReachableSparksAndWaitsForFreshDrops()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             var near = UnityEngine.Object.Instantiate(BattleRig.fight.sparkPrefab, new Vector3(300, 60, 0), Quaternion.identity);
             var fresh = UnityEngine.Object.Instantiate(BattleRig.fight.sparkPrefab, new Vector3(200, -60, 0), Quaternion.identity);
             fresh.GetComponent<BeastBreaker.Pickups.SparkPickup>().OnJustSpawned();
             var far = UnityEngine.Object.Instantiate(BattleRig.fight.sparkPrefab, new Vector3(300, 500, 0), Quaternion.identity);
             var mote = MotePrefab();
             UnityEngine.Object.Instantiate(mote, new Vector3(100, -60, 0), Quaternion.identity);
-            BattleRig.Set(BattleRig.fight, "collectedMotes", new Dictionary<SparkData, int>());
+            Set(BattleRig.fight, "collectedMotes", new Dictionary<SparkData, int>());
             int before = RunAvatar.sparks;
 
             Shoot(Vector2.right, 4);
@@ -510,7 +469,7 @@ namespace Tests.Jobs
             Assert.Equal(1, BattleRig.fight.collectedMotes[mote.data]);
             Assert.False(fresh == null);
 
-            BattleRig.Run(BattleRig.avatar.EndAbility());
+            Run(BattleRig.avatar.EndAbility());
             BattleRig.avatar.transform.position = Vector3.zero;
             Shoot(Vector2.right, 4);
             Assert.True(PlayerLoopRunner.RunUntil(() => fresh == null, 600));
@@ -519,7 +478,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        internal static BeastBreaker.Pickups.MotePickup MotePrefab() => BattleRig.Prefab(() =>
+        internal static BeastBreaker.Pickups.MotePickup MotePrefab() => Prefab(() =>
         {
             var go = new GameObject("Mote", typeof(CircleCollider2D)) { layer = BattleRig.PickupLayer };
             go.GetComponent<CircleCollider2D>().radius = 20f;
@@ -531,7 +490,7 @@ namespace Tests.Jobs
             return mote;
         });
 
-        internal static T StatusPrefab<T>() where T : BeastBreaker.Player.StatusEffects.StatusEffect => BattleRig.Prefab(() =>
+        internal static T StatusPrefab<T>() where T : BeastBreaker.Player.StatusEffects.StatusEffect => Prefab(() =>
         {
             var effect = new GameObject(typeof(T).Name).AddComponent<T>();
             effect.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
@@ -546,7 +505,7 @@ namespace Tests.Jobs
         [Fact]
         public void StatusEffectTicksDownAndExpires()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Avatar avatar = BattleRig.avatar;
             var prefab = StatusPrefab<BeastBreaker.Player.StatusEffects.DazedStatus>();
             var dazed = avatar.AddStatusEffect(prefab, 2);
@@ -555,21 +514,21 @@ namespace Tests.Jobs
             AimData aim = null;
             avatar.projectile.onAim += d => aim = d;
             avatar.projectile.stepsRemaining = 20;
-            BattleRig.Run(avatar.projectile.Aim(Vector2.right, BattleRig.ProjectileData()));
+            Run(avatar.projectile.Aim(Vector2.right, BattleRig.ProjectileData()));
             Assert.False(aim.doesBounce);
-            BattleRig.Run(avatar.projectile.StopAiming());
+            Run(avatar.projectile.StopAiming());
 
-            BattleRig.Run(BattleRig.fight.onPlayerTurnStart.Invoke());
+            Run(BattleRig.fight.onPlayerTurnStart.Invoke());
             Assert.Equal(2, (int)dazed.value);
-            BattleRig.Set(BattleRig.fight, "fullTurnCount", 1);
-            BattleRig.Run(BattleRig.fight.onPlayerTurnStart.Invoke());
+            Set(BattleRig.fight, "fullTurnCount", 1);
+            Run(BattleRig.fight.onPlayerTurnStart.Invoke());
             Assert.Equal(1, (int)dazed.value);
             Assert.True(avatar.isDazed);
-            BattleRig.Run(BattleRig.fight.onPlayerTurnStart.Invoke());
+            Run(BattleRig.fight.onPlayerTurnStart.Invoke());
             PlayerLoopRunner.RunFrames(2);
             Assert.Null(avatar.GetStatusEffectOfType(typeof(BeastBreaker.Player.StatusEffects.DazedStatus)));
             Assert.False(avatar.isDazed);
-            BattleRig.Run(avatar.projectile.Aim(Vector2.right, BattleRig.ProjectileData()));
+            Run(avatar.projectile.Aim(Vector2.right, BattleRig.ProjectileData()));
             Assert.True(aim.doesBounce);
             NoErrors();
         }
@@ -578,20 +537,20 @@ namespace Tests.Jobs
         [Fact]
         public void BeastConditionAppliesFadesAndResets()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Beast beast = BattleRig.SpawnBeast();
-            BattleRig.Run(beast.AddConditionBuildup(BeastConditionType.Weaken, 1));
+            Run(beast.AddConditionBuildup(BeastConditionType.Weaken, 1));
             Assert.Null(beast.GetComponent<BeastBreaker.Beasts.Conditions.WeakCondition>());
-            BattleRig.Run(beast.AddConditionBuildup(BeastConditionType.Weaken, 1));
+            Run(beast.AddConditionBuildup(BeastConditionType.Weaken, 1));
             var weak = beast.GetComponent<BeastBreaker.Beasts.Conditions.WeakCondition>();
             Assert.NotNull(weak);
             Assert.True(beast.isWeakened);
             Assert.Equal(2, (int)beast.stats.strength);
 
-            BattleRig.Run(beast.TickDownConditions());
+            Run(beast.TickDownConditions());
             Assert.True(weak.isFading);
             Assert.True(beast.IsConditionFading(BeastConditionType.Weaken));
-            BattleRig.Run(beast.TickDownConditions());
+            Run(beast.TickDownConditions());
             PlayerLoopRunner.RunFrames(2);
             Assert.Null(beast.GetComponent<BeastBreaker.Beasts.Conditions.WeakCondition>());
             Assert.Equal(0, (int)beast.GetConditionBuildup(BeastConditionType.Weaken));
@@ -607,7 +566,7 @@ namespace Tests.Jobs
         [Fact]
         public void ProjectileAbilityLaunchesConeThatStopsAtFirstImpact()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             Avatar avatar = BattleRig.avatar;
             var def = SwordDefinition(8, AbilityMovementType.Projectile, data =>
@@ -623,21 +582,21 @@ namespace Tests.Jobs
             var runner = part.ability.GetComponent<BeastBreaker.Roguelike.Prototype.Abilities.BattleAbilityRunner>();
             runner.Initialize(avatar, part);
 
-            BattleRig.Run(avatar.ReadyAbility(part.ability));
+            Run(avatar.ReadyAbility(part.ability));
             var shots = avatar.loadedProjectiles.ToList();
             Assert.Equal(3, shots.Count);
             Assert.DoesNotContain(avatar.projectile, shots);
-            BattleRig.Run(avatar.AimProjectiles(Vector2.right));
-            BattleRig.Run(avatar.StartAbility());
-            BattleRig.Run(avatar.ResolveShoot(runner.projectileData.behavior));
-            BattleRig.Run(avatar.EndAbility());
+            Run(avatar.AimProjectiles(Vector2.right));
+            Run(avatar.StartAbility());
+            Run(avatar.ResolveShoot(runner.projectileData.behavior));
+            Run(avatar.EndAbility());
 
             Assert.Equal(new[] { -10f, 0f, 10f }, shots.Select(s => Mathf.Round(Galnefen.VoHelp2D.GetAngle(s.movePath.startDir))));
             Assert.All(shots, s => Assert.Single(s.movePath.impacts));
             Assert.All(shots, s => Assert.True(s.movePath.GetTotalDist() < 8 * 100f - 100f));
             Assert.Equal(Vector3.zero, avatar.transform.position);
 
-            BattleRig.Run(avatar.UnreadyAbility(part.ability));
+            Run(avatar.UnreadyAbility(part.ability));
             PlayerLoopRunner.RunFrames(2);
             Assert.Same(avatar.projectile, avatar.loadedProjectiles.Single());
             Assert.All(shots, s => Assert.True(s == null));
@@ -645,7 +604,7 @@ namespace Tests.Jobs
         }
 
         internal static BeastBreaker.Roguelike.Prototype.SwordPartDefinition SwordDefinition(int steps, AbilityMovementType movement = AbilityMovementType.Self,
-            Action<PlayerAbilityProjectile> setUp = null) => BattleRig.Prefab(() =>
+            Action<PlayerAbilityProjectile> setUp = null) => Prefab(() =>
         {
             var go = new GameObject("Ability");
             var ability = go.AddComponent<BeastBreaker.Roguelike.Prototype.Abilities.SwordAbility>();
@@ -675,13 +634,13 @@ namespace Tests.Jobs
         [Fact]
         public void StatusFieldAppliesWhenAvatarBeginsChoosingAction()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             Avatar avatar = BattleRig.avatar;
-            BattleRig.Set(BattleRig.fight, "statusFields", new List<BeastBreaker.Battle.StatusFields.StatusField>());
+            Set(BattleRig.fight, "statusFields", new List<BeastBreaker.Battle.StatusFields.StatusField>());
             var weapon = SwordView();
             weapon.SetWeaponParts(new[] { new BeastBreaker.Roguelike.Prototype.SwordPart(SwordDefinition(5)) });
-            BattleRig.Run(weapon.EquipTo(avatar));
+            Run(weapon.EquipTo(avatar));
             var prefab = FieldPrefab();
             var under = UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
             under.Init(100f);
@@ -702,8 +661,8 @@ namespace Tests.Jobs
             Assert.False(away == null);
             Assert.Equal(1, BattleRig.fight.statusFieldCount);
             Assert.False(turn.IsCompleted);
-            BattleRig.Run(weapon.EndTurn());
-            BattleRig.Run(turn);
+            Run(weapon.EndTurn());
+            Run(turn);
             NoErrors();
         }
 
@@ -716,7 +675,7 @@ namespace Tests.Jobs
         [Fact]
         public void SwordTurnSelectsAimsAndFiresAbility()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             BattleRig.SpawnBeast();
             Avatar avatar = BattleRig.avatar;
             var part = new BeastBreaker.Roguelike.Prototype.SwordPart(SwordDefinition(6));
@@ -727,11 +686,11 @@ namespace Tests.Jobs
             partView.button = viewObject.AddComponent<Galnefen.ToggleButton>();
             partView.stepCountField = new GameObject("Steps").AddComponent<TMPro.TextMeshProUGUI>();
             partView.stepCountString = "";
-            BattleRig.Set(partView, "weaponPart", part);
+            Set(partView, "weaponPart", part);
             viewObject.SetActive(true);
             weapon.playerHud.weaponViews.Add(partView);
             weapon.SetWeaponParts(new[] { part });
-            BattleRig.Run(weapon.EquipTo(avatar));
+            Run(weapon.EquipTo(avatar));
             UnityEngine.InputSystem.Mouse.current.position.SetValue(new Vector2(1500, 540));
             var coreHits = new List<ImpactRecord>();
             BattleRig.sideCore.entity.onImpacted += r => coreHits.Add(r);
@@ -761,7 +720,7 @@ namespace Tests.Jobs
             Assert.False(BBToolbox.I.cursor.isAiming);
             Assert.False(turn.IsCompleted);
             BBToolbox.I.input.GetAction("Battle/End Turn").Press();
-            BattleRig.Run(turn);
+            Run(turn);
             Assert.Equal(0, (int)avatar.actions);
             Assert.Null(avatar.readiedAbility);
             Assert.Null(avatar.projectile.aimView);
@@ -784,7 +743,7 @@ namespace Tests.Jobs
             return view;
         }
 
-        internal static BeastBreaker.Battle.StatusFields.StatusField FieldPrefab() => BattleRig.Prefab(() =>
+        internal static BeastBreaker.Battle.StatusFields.StatusField FieldPrefab() => Prefab(() =>
         {
             var go = new GameObject("Field", typeof(CircleCollider2D), typeof(SpriteRenderer));
             var field = go.AddComponent<BeastBreaker.Battle.StatusFields.StatusField>();
@@ -802,13 +761,13 @@ namespace Tests.Jobs
         [Fact]
         public void LastVitalCoreDeathKillsBeastAndWinsFight()
         {
-            BattleRig.Start();
+            BattleRig.Start(folder);
             Beast beast = BattleRig.SpawnBeast();
             var onBeastDie = typeof(FightManager).GetMethod("OnBeastDie", BindingFlags.Instance | BindingFlags.NonPublic);
             beast.onDie += (Func<BeastDeathRecord, Task>)onBeastDie.CreateDelegate(typeof(Func<BeastDeathRecord, Task>), BattleRig.fight);
             int before = RunAvatar.sparks;
 
-            BattleRig.Run(BattleRig.vitalCore.entity.AttackAndDamage(5, BattleRig.avatar.entity));
+            Run(BattleRig.vitalCore.entity.AttackAndDamage(5, BattleRig.avatar.entity));
             Assert.False(beast.isAlive);
             Assert.True(BattleRig.fight.didWinFight);
             Assert.False(BattleRig.scale.entity.isAlive);

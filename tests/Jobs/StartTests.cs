@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using BeastBreaker.Data;
 using BeastBreaker.Roguelike.Prototype;
 using Galnefen;
@@ -11,37 +9,31 @@ using SaveSystem = BeastBreaker.Save.SaveSystem;
 
 namespace Tests.Jobs
 {
-    public class StartTests
+    public class StartTests : TestWorld
     {
-        static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"))).FullName;
-
         static MainMenuView MainMenu() => SceneManager.GetActiveScene().GetRootGameObjects()[0].GetComponentInChildren<MainMenuView>(true);
 
         [Fact]
         public void J1_StartOpensTheMainMenuWithContinueHiddenWithoutASave()
         {
-            RoguelikeToolbox toolbox = Boot.Start(NewFolder());
-            Boot.RunUntilSceneSetUp(600);
+            RoguelikeToolbox toolbox = StartGame();
 
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             Assert.True(MainMenu().isOpen);
             Assert.False(MainMenu().continueButton.gameObject.activeSelf);
             Assert.NotNull(toolbox.gameState.runState);
-            Assert.Empty(Boot.errors);
+            NoErrors();
         }
 
         [Fact]
         public void J2_ContinueIsShownWithASaveAndLoadsItIntoTheGameState()
         {
-            string folder = NewFolder();
-            RoguelikeToolbox toolbox = Boot.Start(folder);
-            Boot.RunUntilSceneSetUp(600);
+            RoguelikeToolbox toolbox = StartGame();
             toolbox.gameState.runState.avatar.coins.SetAmount(42);
             var saving = SaveSystem.I.Autosave();
             Assert.True(PlayerLoopRunner.RunUntil(() => saving.IsCompleted, 60));
 
-            toolbox = Boot.Start(folder);
-            Boot.RunUntilSceneSetUp(600);
+            toolbox = StartGame();
             Assert.True(MainMenu().continueButton.gameObject.activeSelf);
             Assert.Equal(10, toolbox.runState.avatar.coins.amount);
 
@@ -50,7 +42,7 @@ namespace Tests.Jobs
 
             Assert.Equal(SceneID.MainMenu, toolbox.sceneTransitioner.GetCurrentSceneID());
             Assert.Equal(42, toolbox.runState.avatar.coins.amount);
-            Assert.Empty(Boot.errors);
+            NoErrors();
         }
     }
 }

@@ -241,6 +241,9 @@ namespace Tests.Jobs
                 var effect = new GameObject("Heal").AddComponent<RestoreHealthEffect>();
                 effect.transform.SetParent(ability.transform);
                 effect.amount = new AbilityVariableReference(heal);
+                var resets = new GameObject("Resets").AddComponent<RestoreResetsEffect>();
+                resets.transform.SetParent(ability.transform);
+                resets.fullRestore = true;
             });
             return consumable;
         }
@@ -651,6 +654,7 @@ namespace Tests.Jobs
         {
             Boot();
             avatar.Damage(10);
+            run.avatar.resets.Lose(2);
             var potion = new Consumable(Consumable("Potion", 4, heal: 6));
             run.inventory.consumables[0] = potion;
             map.OpenConsumables();
@@ -662,6 +666,7 @@ namespace Tests.Jobs
             // The view's use button.
             typeof(ConsumableView).GetMethod("OnUse", All).Invoke(potionView, null);
             Assert.Equal(16, avatar.health.amount);
+            Assert.Equal(run.avatar.resets.max, run.avatar.resets.amount);
             // Its slot is left empty, as a used-up consumable leaves it: the run keeps three slots.
             Assert.Equal(new Consumable[3], run.inventory.consumables);
             menu.continueButton.Confirm();

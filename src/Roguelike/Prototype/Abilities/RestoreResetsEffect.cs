@@ -23,7 +23,7 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities
         public override void Run()
         {
             // Assumes the toolbox instance and an active run exist; either being null throws here.
-            var gameState = RoguelikePrototypeToolbox.I.gameState;
+            var gameState = RoguelikeToolbox.I.gameState;
 
             if (fullRestore)
             {

@@ -87,11 +87,13 @@ namespace BeastBreaker
         public void OnEnterMap()
         {
             isOnMap = true;
+            mapHudView.Show();
         }
 
         public void OnExitMap()
         {
             isOnMap = false;
+            mapHudView.Hide();
         }
 
         public void AlignCameraToArena()

@@ -600,9 +600,13 @@ namespace Tests.Jobs
             Assert.Equal(4, menu.loadoutPool.GetAll<DraggableTarget>().Count);
             // The new part must be placed or trashed before the menu can be continued.
             Assert.False(menu.continueButton.interactable);
+            // Cancel restores the run's own list, so its listeners (the HUD) hear it.
+            int heard = 0;
+            run.inventory.equippedWeapons.onListChanged += () => heard++;
             menu.cancelButton.Confirm();
             RunUntil(() => menu.isClosed && view.isOpen, "back to the choice", 120);
             Assert.Equal(before, run.inventory.equippedWeapons.ToList());
+            Assert.True(heard > 0);
             Assert.Equal(0, done);
 
             // Again, placing the new part on the sideboard.

@@ -461,17 +461,26 @@ namespace Tests.Jobs
                 var passive = new GameObject("Passive").AddComponent<Passive>();
                 Heal(passive, RecurringPassiveEffect.Trigger.StartBattle, 3);
                 Heal(passive, RecurringPassiveEffect.Trigger.StartTurn, 2);
+                new GameObject("Charge").AddComponent<IncreaseMaxChargeEffect>().transform.SetParent(passive.transform);
+                new GameObject("LowHealth").AddComponent<LowHealthDamageMultiplierEffect>().transform.SetParent(passive.transform);
                 return passive;
             });
             toolbox.runState.inventory.relics.Add(new Relic(definition));
+            toolbox.runState.inventory.relics.Last().Equip();
             AvatarState run = toolbox.runState.avatar;
             run.health.SetAmount(10);
 
             EnterBattle();
             FightManager fight = FightManager.I;
             Assert.Equal(13, (int)run.health);
+            Assert.Equal(fight.avatar.startMaxCharge + 5, fight.avatar.charge.max);
             RunUntil(() => fight.fullTurnCount == 1, "one round");
             Assert.Equal(15, (int)run.health);
+            // Under a quarter of max health the damage bonus holds, however far health falls.
+            fight.avatar.entity.health.SetAmount(4);
+            fight.avatar.entity.health.SetAmount(3);
+            Assert.Single(run.damageModifiers.GetActiveModifiers());
+            fight.avatar.entity.health.SetAmount(15);
 
             FightUntilMap();
             int health = run.health;

@@ -298,6 +298,7 @@ namespace Tests.Jobs
             Assert.Equal(new[] { "Run", "RogueMovement" }, Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name).Where(n => n == "Run" || n == "RogueMovement"));
             Assert.Equal("Run", SceneManager.GetActiveScene().name);
             Assert.True(run.ui.isOnMap);
+            Assert.True(Get<MapHudView>(run.ui, "mapHudView").gameObject.activeSelf);
             // the HUD shows the run's health and one slot view per consumable slot
             var hud = Get<PlayerHudView>(run.ui, "playerHud");
             Assert.Equal(runState.inventory.consumables.Count, hud.consumableViews.Count);

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using BeastBreaker.Battle;
 using BeastBreaker.Resources;
 using UnityEngine;
@@ -5,20 +6,20 @@ using UnityEngine;
 namespace BeastBreaker.Roguelike.Prototype
 {
     /// <summary>
-    /// Raises the avatar's max charge while applied; Unapply lowers it by the same amount.
+    /// Raises the avatar's max charge for each battle; the battle's end lowers it by the same amount.
     /// </summary>
     public class IncreaseMaxChargeEffect : PassiveEffect
     {
         [SerializeField] int amount = 5;
-        public override void Apply()
+        public override Task OnStartBattle()
         {
-            // NoChange passes the same behaviour as in Unapply, so the two calls stay symmetric.
-            FightManager.I.avatar.charge.GainMax(amount, ResourceMaxBehaviour.NoChange);
+            // NoChange passes the same behaviour as in OnEndBattle, so the two calls stay symmetric.
+            return FightManager.I.avatar.charge.GainMax(amount, ResourceMaxBehaviour.NoChange);
         }
 
-        public override void Unapply()
+        public override Task OnEndBattle()
         {
-            FightManager.I.avatar.charge.LoseMax(amount, ResourceMaxBehaviour.NoChange);
+            return FightManager.I.avatar.charge.LoseMax(amount, ResourceMaxBehaviour.NoChange);
         }
     }
 }

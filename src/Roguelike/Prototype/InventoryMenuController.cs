@@ -62,13 +62,13 @@ namespace BeastBreaker.Roguelike.Prototype {
 
 			await view.Close();
 
-			// On cancel the snapshots replace the live lists, and NotifyChange tells listeners,
-			// since swapping the reference alone raises no change.
+			// On cancel the snapshots are copied back into the live lists, so listeners of those
+			// lists (the HUD) hear the change and stay subscribed to the run's lists.
 			if (didCancel) {
-				gameState.runState.inventory.equippedWeapons = savedEquipment;
-				gameState.runState.inventory.sideWeapons = savedSideboard;
-				gameState.runState.inventory.equippedWeapons.NotifyChange();
-				gameState.runState.inventory.sideWeapons.NotifyChange();
+				gameState.runState.inventory.equippedWeapons.Clear();
+				gameState.runState.inventory.sideWeapons.Clear();
+				gameState.runState.inventory.equippedWeapons.AddRange(savedEquipment);
+				gameState.runState.inventory.sideWeapons.AddRange(savedSideboard);
 			}
 
 			// True means the player continued; false means every change made in the menu was

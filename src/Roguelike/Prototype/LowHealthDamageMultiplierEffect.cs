@@ -39,7 +39,7 @@ namespace BeastBreaker.Roguelike.Prototype
                 runState.avatar.damageModifiers.Add(modifier);
                 Announce();
             }
-            else if (runState.avatar.damageModifiers.Has(modifier))
+            else if (record.resource.percent > healthThreshold && runState.avatar.damageModifiers.Has(modifier))
             {
                 runState.avatar.damageModifiers.Remove(modifier);
                 Announce(true);

@@ -58,14 +58,21 @@ namespace Tests.Jobs
                 BlockEffect(onStart, 2, BattleAbilityEffect.ConditionMode.Any, Pass(), Fail());
                 BlockEffect(onStart, 4, BattleAbilityEffect.ConditionMode.All);
                 BlockEffect(onStart, 8, BattleAbilityEffect.ConditionMode.All, Fail(opposite: true));
+                Child(onStart.transform, "Launch").AddComponent<BeastBreaker.Player.Abilities.Effects.PlayLaunchSoundEffect>();
             });
+            var sounds = ScriptableObject.CreateInstance<BeastBreaker.Battle.Settings.WeaponSoundSettings>();
+            Set(sounds, "swordImpact", new BeastBreaker.Battle.Settings.WeaponSoundSettings.Weapon { avatarLaunch = "event:/Launch" });
+            Resources.Add("Settings/WeaponSounds", sounds);
             var ability = part.ability;
+            Run(ability.inertia.Gain(3));
             ability.GetComponent<BattleAbilityRunner>().Initialize(avatar, part);
+            Assert.Equal((0, 5), (ability.inertia.amount, ability.inertia.max));
 
             Run(avatar.ReadyAbility(ability));
             Run(avatar.StartAbility());
             PlayerLoopRunner.RunFrames(2);
             Assert.Equal(2 + 4 + 8, avatar.entity.block.amount);
+            Assert.Contains("event:/Launch", RuntimeManager.playedEvents);
 
             // Unreadying stops the listeners: a later ability start adds nothing.
             Run(avatar.UnreadyAbility(ability));

@@ -135,7 +135,7 @@ namespace Tests.Jobs
             hilt.displayName = "Hilt";
             hilt.abilityPrefab = Prefab<SwordAbility>("HiltAbility");
             heartRelic = Asset<RelicDefinition>("Relics/Heart");
-            heartRelic.passivePrefab = Prefab<Passive>("HeartPassive", typeof(IncreaseMaxHealthEffect));
+            heartRelic.passivePrefab = Prefab<Passive>("HeartPassive", typeof(IncreaseMaxHealthEffect), typeof(IncreaseProjectileStepsEffect));
             shopRelic = Asset<RelicDefinition>("Relics/Shop");
             bonusRelic = Asset<RelicDefinition>("Relics/Bonus");
             card = Asset<NettleCardDefinition>("Cards/Arrows");
@@ -236,6 +236,7 @@ namespace Tests.Jobs
             Assert.Equal(new[] { shopRelic }, toolbox.relicPool.allItems);
             Assert.Equal("Arrows", run.avatar.nettleDeck.Single().displayName);
             Assert.Equal((25, 25), (run.avatar.health.amount, run.avatar.health.max));
+            Assert.Equal(6, run.avatar.projectileStepModifiers.Calculate(4));
             Assert.Equal((10, 6, 6, 4), (run.avatar.coins.amount, run.avatar.sparks.amount, run.avatar.resets.amount, run.avatar.weaponSlotCount.amount));
             // chance deck of size 30: 0, 3, ... 99, then 100
             Assert.Equal(Enumerable.Range(0, 34).Select(i => i * 3).Append(100), run.avatar.randomChanceDeck.items.OrderBy(x => x));

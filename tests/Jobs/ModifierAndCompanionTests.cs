@@ -213,6 +213,11 @@ namespace Tests.Jobs
             var pool = new GameObject("Pool").AddComponent<PrefabPool>();
             pool.prefab = Prefab(() => new GameObject("Particles", typeof(ParticleSystem), typeof(BeastBreaker.Battle.ParticleEffect)));
             BattleRig.sideCore.AddTileModifier(Modifier<StuntedModifier>(("particlesPool", pool)));
+            var impact = new BeastBreaker.Records.ImpactRecord(BattleRig.avatar.projectile, Vector2.zero, Vector2.up, Vector2.up, Vector2.zero, 1, false, false, false);
+            impact.AddEntity(BattleRig.sideCore.entity);
+            var stunted = new GameObject("Condition").AddComponent<BeastBreaker.Roguelike.Prototype.Abilities.Conditions.HasTileModifierCondition>();
+            stunted.modifier = TileModifierType.Stunted;
+            Assert.True(stunted.CheckCondition(new BeastBreaker.Roguelike.Prototype.Abilities.BattleAbilityConditionData(null, BattleRig.avatar.projectile, impact)));
 
             Assert.False(Run(BattleRig.scale.TryRegrow()));
             Assert.True(Run(BattleRig.vitalCore.TryRegrow()));

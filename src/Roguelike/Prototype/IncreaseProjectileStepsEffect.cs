@@ -1,8 +1,7 @@
 namespace BeastBreaker.Roguelike.Prototype
 {
     /// <summary>
-    /// Passive that scales projectile steps by multiplier itself, not 1 + multiplier; 0.5 gives
-    /// half.
+    /// Passive that scales projectile steps by 1 + multiplier; 0.5 gives 1.5 times the steps.
     /// </summary>
     public class IncreaseProjectileStepsEffect : PassiveEffect
     {
@@ -16,7 +15,7 @@ namespace BeastBreaker.Roguelike.Prototype
         public override void Apply()
         {
             // Kept so Unapply removes this exact modifier.
-            modifier = BeastBreaker.Data.AgnosticVariableModifier.Multiply(multiplier);
+            modifier = BeastBreaker.Data.AgnosticVariableModifier.Multiply(1 + multiplier);
             avatarState.projectileStepModifiers.Add(modifier);
         }
 

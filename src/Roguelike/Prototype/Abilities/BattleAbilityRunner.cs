@@ -48,7 +48,7 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities
         public PlayerAbilityProjectile projectileData;
         public ZoomBehaviour zoomBehaviourOverride;
         public List<Projectile> projectiles { get; } = new List<Projectile>();
-        public Resource inertia = new Resource(0);
+        public Resource inertia => ability.inertia;
 
         public AsyncCallback<AttackRecord> onPerformedAttack = new AsyncCallback<AttackRecord>();
         public AsyncCallback<DamageRecord> onDealtDamage = new AsyncCallback<DamageRecord>();

@@ -91,7 +91,6 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities
                 case Modifier.Block:
                     return (int)targetAvatar.entity.block;
                 case Modifier.Inertia:
-                    // Reads the Ability's own inertia, not the runner's inertia resource.
                     return (int)ability.inertia;
                 case Modifier.Charge:
                     return (int)targetAvatar.charge;

@@ -46,9 +46,8 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities.Conditions
                             return true;
                         }
                         break;
-                    // Stunted checks BonusActionModifier, the same type as BonusAction.
                     case TileModifierType.Stunted:
-                        if (breakable.HasTileModifier<BonusActionModifier>()) {
+                        if (breakable.HasTileModifier<StuntedModifier>()) {
                             return true;
                         }
                         break;

@@ -1,0 +1,314 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BeastBreaker;
+using BeastBreaker.Data;
+using BeastBreaker.Roguelike.Prototype;
+using BeastBreaker.Roguelike.Prototype.Controllers;
+using BeastBreaker.Roguelike.Prototype.Views;
+using BeastBreaker.Roguelike.RogueMovement;
+using BeastBreaker.StsMapPrototype;
+using Data;
+using Data.Mindmap;
+using Data.ProgressionPrototype.Tilemap;
+using Galnefen;
+using Galnefen.FX;
+using MapGenerator = BeastBreaker.Roguelike.RogueMovement.MapGenerator;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.Jobs
+{
+    /// <summary>
+    /// A run as the program joins it: the start, the Run scene, the map scene (RogueMovement) and the data their assets hold;
+    /// the player drives it with the input stand-in. Job tests of the map, its activities and the battle enter through it.
+    /// </summary>
+    public abstract partial class RunWorld : TestWorld
+    {
+        protected RoguelikeToolbox toolbox;
+        protected PrototypeController map;
+        protected RunController run;
+        protected ActivityData spawnActivity, exitActivity, wallActivity, sandActivity, battleActivity, eliteActivity, rubbleActivity;
+
+        // ---- Assets (what the project's ScriptableObject assets would hold) ----
+
+        internal static ActivityData Activity(ActivityType type, bool clearOnComplete = true)
+        {
+            var a = ScriptableObject.CreateInstance<ActivityData>();
+            a.name = type.ToString();
+            a.type = type;
+            a.clearOnComplete = clearOnComplete;
+            return a;
+        }
+
+        internal static MapGenerator.SpawnRule Rule(ActivityData contents, int count, int xMin, int xMax, int yMin, int yMax)
+            => new MapGenerator.SpawnRule { name = contents.name, contents = contents, count = new IntRange(count, count), xPosition = new IntRange(xMin, xMax), yPosition = new IntRange(yMin, yMax) };
+
+        internal void MakeActivities()
+        {
+            spawnActivity = Activity(ActivityType.Spawn, false);
+            exitActivity = Activity(ActivityType.Exit);
+            wallActivity = Activity(ActivityType.Wall);
+            sandActivity = Activity(ActivityType.Sand);
+            battleActivity = Activity(ActivityType.Battle);
+            eliteActivity = Activity(ActivityType.Battle);
+            eliteActivity.beastClass = BeastClass.Elite;
+            rubbleActivity = Activity(ActivityType.Rubble, false);
+        }
+
+        /// <summary>A 6x3 tier: spawn in the first column, exit in the last, a wall, battles (one elite) and rubble between.</summary>
+        internal TierData Tier(string name, float sandChanceStart = 0.15f)
+        {
+            var generator = ScriptableObject.CreateInstance<MapGenerator>();
+            generator.name = name;
+            generator.width = new IntRange(6, 6);
+            generator.height = new IntRange(3, 3);
+            generator.wall = wallActivity;
+            generator.spawnRules = new List<MapGenerator.SpawnRule>
+            {
+                Rule(spawnActivity, 1, 0, 0, 1, 1),
+                Rule(exitActivity, 1, -1, -1, 0, 2),
+                Rule(wallActivity, 1, 2, 3, 0, 2),
+                Rule(battleActivity, 2, 1, 4, 0, 2),
+                Rule(eliteActivity, 1, 1, 4, 0, 2),
+                Rule(rubbleActivity, 1, 1, 4, 0, 2),
+            };
+            generator.sandControllerConfig = new SandController.Config { sandActivity = sandActivity, sandChanceStart = sandChanceStart };
+            var tileset = ScriptableObject.CreateInstance<TilesetDefinition>();
+            var tile = ScriptableObject.CreateInstance<TileDefinition>();
+            tile.size = new Vector2Int(1, 1);
+            tileset.tiles = new[] { tile };
+            var tier = ScriptableObject.CreateInstance<TierData>();
+            tier.name = name;
+            tier.mapGenerator = generator;
+            tier.tileset = tileset;
+            tier.beasts = new[] { Beast(name + "-a"), Beast(name + "-b") };
+            tier.elites = new[] { Beast(name + "-elite") };
+            tier.bosses = new[] { Beast(name + "-boss") };
+            return tier;
+        }
+
+        internal static BeastIdentity Beast(string name)
+        {
+            var b = ScriptableObject.CreateInstance<BeastIdentity>();
+            b.name = name;
+            var table = ScriptableObject.CreateInstance<DefaultNamespace.Testing.BeastStatsTable>();
+            table.SetRows(new[] { new BeastStatProgression { id = name, str = new[] { 3 }, grw = new[] { 2 }, ram = new[] { 1 } } });
+            b.statTable = new DataTableRef { table = table, id = name };
+            return b;
+        }
+
+        // ---- Scene objects (what the Run and RogueMovement scenes would hold) ----
+
+        internal static T Make<T>(Transform parent) where T : Component => (T)Make(typeof(T), parent, new List<Type>());
+
+        internal static Component Make(Type type, Transform parent, List<Type> path)
+        {
+            var go = new GameObject(type.Name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            Component c = go.AddComponent(type);
+            path.Add(type);
+            Fill(c, c.transform, path);
+            path.RemoveAt(path.Count - 1);
+            return c;
+        }
+
+        /// <summary>
+        /// Sets the empty inspector fields of a component as a scene would hold them: objects and components (of a concrete type)
+        /// on child objects, serializable classes, empty arrays and lists. A type is not made again inside itself.
+        /// </summary>
+        internal static void Fill(object target, Transform owner, List<Type> path)
+        {
+            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.IsInitOnly || f.GetValue(target) != null && !(f.GetValue(target) is UnityEngine.Object o && !o)) continue;
+                    if (ft == typeof(GameObject))
+                    {
+                        var child = new GameObject(f.Name);
+                        child.transform.SetParent(owner, false);
+                        f.SetValue(target, child);
+                    }
+                    else if (typeof(Component).IsAssignableFrom(ft))
+                    {
+                        Type concrete = ft.IsAbstract ? ft.Assembly.GetTypes().FirstOrDefault(x => ft.IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericType) : ft;
+                        if (concrete != null && !path.Contains(concrete)) f.SetValue(target, Make(concrete, owner, path));
+                    }
+                    else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && !path.Contains(ft))
+                    {
+                        object value = Activator.CreateInstance(ft);
+                        f.SetValue(target, value);
+                        path.Add(ft);
+                        Fill(value, owner, path);
+                        path.RemoveAt(path.Count - 1);
+                    }
+                }
+        }
+
+        /// <summary>Points a pool at a template object holding the component its users spawn.</summary>
+        internal static void Pool(ObjectPool pool, Type spawned)
+        {
+            Component template = Make(spawned, pool.transform, new List<Type>());
+            Set(pool, "prefab", template.gameObject);
+        }
+
+        internal void PopulateRun()
+        {
+            var root = new GameObject("Run");
+            var ui = Make<RunUIController>(root.transform);
+            var hud = Get<PlayerHudView>(ui, "playerHud");
+            Pool(hud.weaponPartPool, typeof(BeastBreaker.Player.Abilities.WeaponPartView));
+            Pool(hud.consumableSlotPool, typeof(BeastBreaker.Battle.Consumables.ConsumableSlotView));
+            run = root.AddComponent<RunController>();
+            run.ui = ui;
+            run.camera = Make<Camera>(root.transform);
+            PopulateRunBattleViews(root);
+        }
+
+        /// <summary>The battle's views that sit in the Run scene (RunWorld.Battle.cs).</summary>
+        partial void PopulateRunBattleViews(GameObject root);
+
+        /// <summary>The activity states of the map scene, with their views and pools (RunWorld.Activities.cs).</summary>
+        partial void PopulateActivities(GameObject root);
+
+        /// <summary>The map's PostBattleState, with its view and pool (RunWorld.Battle.cs).</summary>
+        partial void PopulatePostBattle(GameObject root);
+
+        /// <summary>The scenes the map hands over to besides the pre-run menu (RunWorld.Battle.cs).</summary>
+        partial void RegisterScenes();
+
+        /// <summary>What a test's run starts with, set before the run's state is built (as the pre-run menu's choices are).</summary>
+        protected Action<PrototypeStateInitializer> startingItems;
+
+        static readonly Type[] mapStates =
+        {
+            typeof(IntroState), typeof(SpreadSandState), typeof(ChooseLocationState), typeof(PerformActivityState), typeof(PostActivityState),
+            typeof(PauseState), typeof(PlayerDefeatedState), typeof(PlayerVictoryState), typeof(RubbleState),
+        };
+
+        internal void PopulateMap(TierData[] tiers)
+        {
+            var root = new GameObject("PrototypeController");
+            foreach (Type state in mapStates) Make(state, root.transform, new List<Type>());
+            var rubbleView = root.GetComponentInChildren<RubbleActivityView>(true);
+            Pool(Get<ObjectPool>(rubbleView, "logPool"), typeof(RubbleActivityLogMessageView));
+            map = root.AddComponent<PrototypeController>();
+            map.tierData = tiers;
+            map.stepSound = "event:/Map/Step";
+            map.sandWarnSound = "event:/Map/SandWarn";
+            map.sandFillSound = "event:/Map/SandFill";
+            map.mainCanvas = Make<Canvas>(root.transform);
+            map.postBattleView = Make<PostBattleView>(root.transform);
+            map.popupView = Make<PopupView>(root.transform);
+            map.gridView = Make<GridView>(root.transform);
+            Pool(map.gridView.cellPool, typeof(CellView));
+            var sandTiles = ScriptableObject.CreateInstance<AutoTileDefinition>();
+            sandTiles.sprites = Enumerable.Range(0, 16).Select(i => new AutoTileDefinition.SpriteInfo { matrix = (TileAdjacencyMatrix)i }).ToArray();
+            Set(map.gridView.GetComponentInChildren<AutoTileSpriteView>(true), "tile", sandTiles);
+            map.avatarView = Make<GridAvatarView>(root.transform);
+            map.cameraControls = Make<CameraControls>(root.transform);
+            map.shaker = Make<ShakeController>(root.transform);
+            map.damageShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
+            map.damageShake.curve = AnimationCurve.EaseInOut(0f, 0f, 1f, 0f);
+            PopulateActivities(root);
+            PopulatePostBattle(root);
+        }
+
+        /// <summary>
+        /// The start, then the run scene as the pre-run menu opens it (J5): the run shell opens the map additively with the seed.
+        /// </summary>
+        protected void StartRun(string seed, params TierData[] tiers)
+        {
+            toolbox = Host.Boot.Start(folder);
+            if (tiers.Length == 0)
+            {
+                MakeActivities();
+                tiers = new[] { Tier("tier1") };
+            }
+            AddressablesCatalog.RegisterScene("Scenes/Run", PopulateRun);
+            AddressablesCatalog.RegisterScene("Scenes/RogueMovement", () => PopulateMap(tiers));
+            AddressablesCatalog.RegisterScene("Scenes/PreRunMenu", () => new GameObject("PreRunMenu").AddComponent<SceneReached>());
+            RegisterScenes();
+            RegisterNarrative();
+            SceneReached.received = null;
+            Host.Boot.RunUntilSceneSetUp(600);
+            if (startingItems != null)
+            {
+                startingItems(toolbox.stateInitializer);
+                toolbox.stateInitializer.Init();
+            }
+            toolbox.sceneTransitioner.TransitionToScene(SceneID.Run, new SceneData(new LoadOptions { randomSeed = seed }));
+            Assert.True(PlayerLoopRunner.RunUntil(() => map != null && Top() != null, 600), "the map scene did not start: " + string.Join("\n", Host.Boot.errors));
+        }
+
+        protected RunState runState => toolbox.gameState.runState;
+
+        protected Fsm<PrototypeController> Fsm => Get<Fsm<PrototypeController>>(map, "fsm");
+
+        /// <summary>The state the map's state machine is in (the top of its stack).</summary>
+        protected object Top()
+        {
+            var fsm = Fsm;
+            if (fsm == null) return null;
+            var states = Get<IEnumerable>(fsm, "states");
+            return states.Cast<object>().FirstOrDefault();
+        }
+
+        protected void RunUntilState<T>(int maxFrames = 900)
+            => Assert.True(PlayerLoopRunner.RunUntil(() => Top() is T, maxFrames), $"map stayed in {Top()?.GetType().Name}, expected {typeof(T).Name}: " + string.Join("\n", Host.Boot.errors));
+
+        /// <summary>Through the intro: the camera pans, then the first sand turn runs and the player may choose.</summary>
+        protected void RunIntro()
+        {
+            RunUntilState<ChooseLocationState>();
+            PlayerLoopRunner.RunFrame();
+        }
+
+        protected void Step(Vector2 direction)
+        {
+            GalnefenInput.I.GetAction("UI/Navigate").SetValue(direction);
+            PlayerLoopRunner.RunFrames(2);
+        }
+
+        protected Cell CellOf(ActivityData a) => runState.grid.cells.First(c => c.activity == a);
+
+        /// <summary>Puts the avatar next to the cell (on a side within the map) and steps onto it, as the player would.</summary>
+        protected void WalkOnto(Cell target)
+        {
+            Vector2Int side = new[] { Vector2Int.left, Vector2Int.right, Vector2Int.down, Vector2Int.up }.First(d => runState.grid.GetCell(target.coords + d) != null);
+            runState.avatarCoords = target.coords + side;
+            Step(-(Vector2)side);
+        }
+
+        protected void ConfirmPopup()
+        {
+            var button = Get<ToggleButton>(map.popupView, "continueButton");
+            Assert.True(PlayerLoopRunner.RunUntil(() => map.popupView.gameObject.activeSelf, 300), "no popup shown");
+            button.Confirm();
+        }
+
+        protected static void AssertReached(string scene)
+        {
+            Assert.True(PlayerLoopRunner.RunUntil(() => SceneReached.received != null, 600), "did not go to " + scene + ": " + string.Join("\n", Host.Boot.errors));
+            Assert.Contains(scene, Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
+        }
+
+        protected void AssertLeftForPreRunMenu()
+        {
+            AssertReached("PreRunMenu");
+            Assert.Equal("PreRunMenu", SceneManager.GetActiveScene().name);
+            Assert.False(toolbox.isInRun);
+        }
+
+        protected string[] SaveFiles() => Directory.Exists(folder) ? Directory.GetFiles(folder, "*", SearchOption.AllDirectories) : new string[0];
+
+    }
+}

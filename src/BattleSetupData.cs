@@ -24,7 +24,7 @@ namespace BeastBreaker
 		public GameObject essencePrefab;
 		public GameObject beastPrefab;
 		public ICollection<GameObject> snailCharmPrefabs;
-		public List<GameObject> companionPrefabs;
+		public ICollection<GameObject> companionPrefabs;
 		/// <summary>
 		/// Maps each Mote to the prefab spawned for it.
 		/// </summary>

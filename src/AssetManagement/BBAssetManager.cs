@@ -57,9 +57,9 @@ namespace BeastBreaker.AssetManagement
         }
 
         /// <summary>
-        /// Adds the asset to the list once it has loaded, so the list is in order of completion.
+        /// Adds the asset to the collection once it has loaded, so a list is in order of completion.
         /// </summary>
-        public async Task LoadInto<T>(AssetReference reference, List<T> list, BBAssetGroup assetGroup, string assetUsageNote = null) where T : Object
+        public async Task LoadInto<T>(AssetReference reference, ICollection<T> list, BBAssetGroup assetGroup, string assetUsageNote = null) where T : Object
         {
             list.Add(await Load<T>(reference, assetGroup, assetUsageNote));
         }

@@ -130,7 +130,6 @@ namespace UnityEngine
         public void SetTrigger(int id) => Set(id, true);
         public void SetBool(string name, bool value) => Set(StringToHash(name), value);
         public void SetBool(int id, bool value) => Set(id, value);
-        public bool GetBool(string name) => values.TryGetValue(StringToHash(name), out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => Set(StringToHash(name), value);
         public void SetFloat(int id, float value) => Set(id, value);
         public float GetFloat(string name) => values.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f;
@@ -154,12 +153,6 @@ namespace UnityEngine
                 stateTime = 0f;
             }
             if (!float.IsNegativeInfinity(normalizedTime)) stateTime = normalizedTime * (clip?.length ?? 0f);
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            float length = clip?.length ?? 0f;
-            return new AnimatorStateInfo { length = length, normalizedTime = length > 0f ? stateTime / length : 0f };
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>

@@ -34,7 +34,7 @@ namespace UnityEngine
         /// <summary>A folder of this machine for saved data; tests may point it elsewhere (for example under the temp folder).</summary>
         public static string persistentDataPath
         {
-            get => Directory.CreateDirectory(dataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "BeastBreaker")).FullName;
+            get => Directory.CreateDirectory(dataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Game")).FullName;
             set => dataPath = value;
         }
 

@@ -88,6 +88,9 @@ namespace Tests.Jobs
             avatar = UnityEngine.Object.Instantiate(AvatarPrefab());
             avatar.JoinFight();
             Set(fight, "avatar", avatar);
+            // As StartFight and the turn's start: physics stepped by script, the moved walls synced.
+            Physics2D.simulationMode = SimulationMode2D.Script;
+            Physics2D.SyncTransforms();
         }
 
         static BoxCollider2D Wall(Transform parent)
@@ -318,6 +321,38 @@ namespace Tests.Jobs
             Assert.Equal(11.25f, Galnefen.VoHelp2D.GetAngle(p.movePath.impacts[1].postImpactDir), 2);
             Assert.True(p.movePath.isCompleted);
             Assert.Equal(p.movePath.end, (Vector2)p.transform.position);
+            NoErrors();
+        }
+
+        /// <summary>
+        /// J23: a shot that pierces the scale bounces off the side core behind it where its aim preview showed, though
+        /// the scale's hit bumps the bone the core sits on: in the fight physics is stepped by script, so the core's
+        /// collider stays where physics last synced it.
+        /// </summary>
+        [Fact]
+        public void PiercingShotBouncesWhereItsPreviewShowed()
+        {
+            BattleRig.Start(folder);
+            Beast beast = BattleRig.SpawnBeast();
+            beast.gameObject.AddComponent<BattleTests.ClipEvents>();
+            Run(beast.PlaySetupAnimation());
+            Avatar avatar = BattleRig.avatar;
+            var def = SwordDefinition(6);
+            Prefab(() => Child(Child(def.abilityPrefab.transform, "OnPierce", typeof(BeastBreaker.Player.Abilities.Events.ProjectilePierceEvent)).transform, "Damage")
+                .AddComponent<BeastBreaker.Player.Abilities.Effects.DamageEffect>().damage = new BeastBreaker.Roguelike.Prototype.Abilities.AbilityVariableReference(1));
+            var part = new BeastBreaker.Roguelike.Prototype.SwordPart(def);
+            var runner = part.ability.GetComponent<BeastBreaker.Roguelike.Prototype.Abilities.BattleAbilityRunner>();
+            runner.Initialize(avatar, part);
+            var coreHits = new List<ImpactRecord>();
+            BattleRig.sideCore.entity.onImpacted += r => coreHits.Add(r);
+
+            Run(avatar.ReadyAbility(part.ability));
+            Run(avatar.AimProjectiles(Vector2.right));
+            Vector2 preview = avatar.projectile.aimView.arrow.transform.position;
+            Run(avatar.StartAbility());
+            Run(avatar.ResolveShoot(runner.projectileData.behavior));
+            Assert.InRange(Vector2.Distance(preview, coreHits[0].pos), 0f, 2f);
+            Assert.True(coreHits.Single().isBounce);
             NoErrors();
         }
 

@@ -11,8 +11,9 @@ namespace UnityEngine
 {
     /// <summary>
     /// Runs the frames of the game, as Unity's player loop does: the start program and the tests drive it.
-    /// Each frame: Time advances, queued await continuations run, Start for newly enabled behaviours, Update,
-    /// coroutines, LateUpdate, OnGUI (drawing nothing), WaitForEndOfFrame coroutines, then the objects given to
+    /// Each frame: Time advances, queued await continuations run, Start for newly enabled behaviours, the physics step
+    /// (the colliders synced to their transforms, while Physics2D.simulationMode is FixedUpdate and a fixed step is due),
+    /// Update, coroutines, LateUpdate, OnGUI (drawing nothing), WaitForEndOfFrame coroutines, then the objects given to
     /// Destroy are destroyed.
     /// </summary>
     public static class PlayerLoopRunner
@@ -51,6 +52,7 @@ namespace UnityEngine
             Time.BeginFrame(deltaTime);
             context.Pump();
             RunStarts();
+            if (Time.StepFixedTime() && Physics2D.simulationMode == SimulationMode2D.FixedUpdate) Physics2D.SyncTransforms();
             foreach (Behaviour b in enabledBehaviours.ToArray())
                 if (b.enabledState && b.started) SendMessage(b, "Update");
             ResumeCoroutines(false);
@@ -95,7 +97,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every scene and object and starts time again from zero.</summary>
+        /// <summary>Destroys every scene and object, starts time again from zero and physics again at its default FixedUpdate simulation.</summary>
         public static void Reset()
         {
             foreach (GameObject root in SceneManager.AllRootObjects().ToList()) Object.DestroyNow(root);
@@ -105,6 +107,7 @@ namespace UnityEngine
             pendingDestroys.Clear();
             context.Clear();
             Time.Reset();
+            Physics2D.simulationMode = SimulationMode2D.FixedUpdate;
         }
 
         // ---- Messages ----
@@ -229,7 +232,8 @@ namespace UnityEngine
     public static class Time
     {
         // Kept in double, as Unity does, so that many small steps add up without drift.
-        static double timeTotal, unscaledTimeTotal;
+        static double timeTotal, unscaledTimeTotal, fixedTimeTotal;
+        const double fixedDeltaTime = 0.02;   // Unity's default fixed step
         public static float time => (float)timeTotal;
         public static float deltaTime { get; private set; }
         public static float unscaledTime => (float)unscaledTimeTotal;
@@ -246,9 +250,17 @@ namespace UnityEngine
             timeTotal += (double)step * timeScale;
         }
 
+        /// <summary>Moves the fixed time on, a fixed step at a time, as far as the frame's time; true if a fixed step was due.</summary>
+        internal static bool StepFixedTime()
+        {
+            bool due = false;
+            for (; fixedTimeTotal + fixedDeltaTime <= timeTotal; due = true) fixedTimeTotal += fixedDeltaTime;
+            return due;
+        }
+
         internal static void Reset()
         {
-            timeTotal = unscaledTimeTotal = 0;
+            timeTotal = unscaledTimeTotal = fixedTimeTotal = 0;
             deltaTime = unscaledDeltaTime = 0f;
             timeScale = 1f;
             frameCount = 0;

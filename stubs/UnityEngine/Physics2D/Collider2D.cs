@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Collider2D and the box, circle, polygon and edge colliders, placed by their transforms.
+// Stand-in for the Unity engine: Collider2D and the box, circle, polygon and edge colliders, placed where their transforms were when physics last synced them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,7 +12,16 @@ namespace UnityEngine
 
         internal bool inWorld => !isDestroyed && gameObject != null && gameObject.isLive && enabled && gameObject.activeInHierarchy;
 
-        internal abstract Shape2D GetShape();
+        /// <summary>The world shape physics last saw: taken when the collider is enabled or its shape is set, and at each sync.</summary>
+        Shape2D shape;
+
+        internal Shape2D GetShape() => shape;
+
+        internal void Sync() => shape = BuildShape();
+
+        void OnEnable() => Sync();
+
+        internal abstract Shape2D BuildShape();
 
         /// <summary>A local point of the collider in world space.</summary>
         internal Vector2 ToWorld(Vector2 local) => transform.TransformPoint(local);
@@ -34,9 +43,15 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        private Vector2 m_Size = Vector2.one;
 
-        internal override Shape2D GetShape()
+        public Vector2 size
+        {
+            get => m_Size;
+            set { m_Size = value; Sync(); }
+        }
+
+        internal override Shape2D BuildShape()
         {
             Vector2 h = size * 0.5f;
             return WorldShape(new[] { new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y) } }, true);
@@ -45,9 +60,15 @@ namespace UnityEngine
 
     public class CircleCollider2D : Collider2D
     {
-        public float radius { get; set; } = 0.5f;
+        private float m_Radius = 0.5f;
 
-        internal override Shape2D GetShape()
+        public float radius
+        {
+            get => m_Radius;
+            set { m_Radius = value; Sync(); }
+        }
+
+        internal override Shape2D BuildShape()
         {
             Vector3 scale = transform.lossyScale;
             var shape = WorldShape(new[] { new[] { Vector2.zero } }, true);
@@ -71,9 +92,10 @@ namespace UnityEngine
         public void SetPath(int index, Vector2[] points)
         {
             paths[index] = (Vector2[])points.Clone();
+            Sync();
         }
 
-        internal override Shape2D GetShape() => WorldShape(paths, true);
+        internal override Shape2D BuildShape() => WorldShape(paths, true);
     }
 
     public class EdgeCollider2D : Collider2D
@@ -83,9 +105,9 @@ namespace UnityEngine
         public Vector2[] points
         {
             get => (Vector2[])m_Points.Clone();
-            set => m_Points = (Vector2[])value.Clone();
+            set { m_Points = (Vector2[])value.Clone(); Sync(); }
         }
 
-        internal override Shape2D GetShape() => WorldShape(new[] { m_Points }, false);
+        internal override Shape2D BuildShape() => WorldShape(new[] { m_Points }, false);
     }
 }

@@ -35,11 +35,14 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
 
-        /// <summary>Kept for the callers; the queries read the transforms as they are, so there is nothing to step.</summary>
+        /// <summary>While FixedUpdate, the frame loop's physics step syncs the colliders to their transforms; while Script, only SyncTransforms does.</summary>
         public static SimulationMode2D simulationMode { get; set; } = SimulationMode2D.FixedUpdate;
 
-        /// <summary>The colliders read their transforms at each query, so they are always in sync.</summary>
-        public static void SyncTransforms() { }
+        /// <summary>Each collider in the world takes its shape from its transform as it is now; the queries read the shapes last taken.</summary>
+        public static void SyncTransforms()
+        {
+            foreach (Collider2D c in InWorld(~0)) c.Sync();
+        }
 
         /// <summary>The colliders in the world, filtered by the layer mask.</summary>
         static IEnumerable<Collider2D> InWorld(int layerMask)

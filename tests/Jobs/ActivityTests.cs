@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -14,201 +13,36 @@ using Galnefen;
 using TMPro;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Tests.Jobs
 {
     /// <summary>
-    /// The map activities (J11-J17, J19): each state is entered as PerformActivityState does it, on the
-    /// map controller of a booted game, and the player's choice is made by confirming the view's buttons.
+    /// The map activities (J11-J17, J19): the run starts on a tier holding the activity, the player steps onto its cell
+    /// so PerformActivityState dispatches it, makes the choices by confirming the view's buttons, and the state hands
+    /// back to the map.
     /// </summary>
-    public class ActivityTests : TestWorld
+    public class ActivityTests : RunWorld
     {
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        RoguelikeToolbox toolbox;
-        PrototypeController map;
-        int done;
-        RunState run => toolbox.gameState.runState;
-        AvatarState avatar => run.avatar;
+        AvatarState avatar => runState.avatar;
 
-        // ---- the game and its map scene ----
+        // ---- the run and its map ----
 
-        /// <summary>Boots the game (its toolbox starts a run's state), then builds the map scene's controller with its states.</summary>
-        void Boot(Action<PrototypeStateInitializer> startingItems = null)
+        /// <summary>
+        /// Starts a run on a tier of the spawn, the exit and the given activities between them (one cell each; an activity
+        /// named twice gets two cells), with no sand for the turns a test takes; then runs the intro.
+        /// </summary>
+        void StartAt(string seed, params ActivityData[] activities)
         {
-            toolbox = Host.Boot.Start(folder);
-            RegisterNarrative();
-            Host.Boot.RunUntilSceneSetUp(600);
-            if (startingItems != null)
-            {
-                startingItems(toolbox.stateInitializer);
-                toolbox.stateInitializer.Init();
-            }
-            // The run's menus are screen-space canvases: screen points are canvas points.
-            toolbox.run = Prefab<BeastBreaker.RunController>();
-            var prefab = Prefab<PrototypeController>(MapScene, fill: false);
-            UnityEngine.SceneManagement.SceneManager.OpenScene("Scenes/RogueMovement", UnityEngine.SceneManagement.LoadSceneMode.Additive, () => map = Object.Instantiate(prefab));
-            // What OnReceivedData does once the map is built: the controller's state machine starts.
-            Set(map, "fsm", new BeastBreaker.Roguelike.Prototype.Fsm<PrototypeController>(map));
-        }
-
-        void MapScene(PrototypeController controller)
-        {
-            foreach (var state in new[] { typeof(RestState), typeof(ShopState), typeof(SmithState), typeof(RubbleState), typeof(NewRelicState),
-                typeof(NewAbilityState), typeof(NewEnhancementState), typeof(OpenInventoryState), typeof(OpenConsumablesState), typeof(SpreadSandState) })
-            {
-                var go = new GameObject(state.Name);
-                go.transform.SetParent(controller.transform);
-                Fill(go.AddComponent(state), 0);
-            }
-            controller.avatarView = Child<GridAvatarView>(controller, "Avatar");
-            controller.inventory = Child<InventoryMenuController>(controller, "Inventory");
-            controller.inventory.view = Child<InventoryMenuView>(controller.inventory, "InventoryView");
-            Fill(controller.inventory.view, 0);
-            var view = controller.inventory.view;
-            view.gameObject.SetActive(false);
-            // Laid out apart: loadout left, new parts in the middle, sideboard right, trash below.
-            view.strikeSlot = Target(view, DragTargetType.Loadout);
-            view.strikeSlot.transform.localPosition = new Vector3(-2000, 0);
-            view.loadoutPool = PrefabPool(view, Target(null, DragTargetType.Loadout).gameObject, new Vector3(-1000, 0));
-            view.sidePool = PrefabPool(view, Target(null, DragTargetType.Sideboard).gameObject, new Vector3(1000, 0));
-            view.newPartPool = PrefabPool(view, Target(null, DragTargetType.NewAbility).gameObject, Vector3.zero);
-            // Trash targets are of a fourth kind, which the code names nowhere.
-            view.trashPool = PrefabPool(view, Target(null, (DragTargetType)3).gameObject, new Vector3(0, -1000));
-            view.weaponPool = PrefabPool(view, Prefab<WeaponPartView>(w => Size(w.gameObject.AddComponent<Draggable>())).gameObject, Vector3.zero);
-
-            controller.consumablesMenu = Child<ConsumablesMenuController>(controller, "Consumables");
-            var menu = controller.consumablesMenu.view = Child<ConsumablesMenuView>(controller.consumablesMenu, "ConsumablesView");
-            Fill(menu, 0);
-            menu.gameObject.SetActive(false);
-            menu.inventoryPool = PrefabPool(menu, Prefab<ConsumableDragTarget>(t => t.targetType = ConsumableDragTarget.DragTargetType.Inventory).gameObject);
-            menu.newConsumablePool = PrefabPool(menu, Prefab<ConsumableDragTarget>(t => t.targetType = ConsumableDragTarget.DragTargetType.NewConsumable).gameObject);
-            menu.trashPool = PrefabPool(menu, Prefab<ConsumableDragTarget>(t => t.targetType = ConsumableDragTarget.DragTargetType.Trash).gameObject);
-            menu.consumablePool = PrefabPool(menu, Prefab<ConsumableView>().gameObject);
-
-            // The views of the activity states, closed until their state opens them; list items come from their pools.
-            var shop = State<ShopState, ShopActivityView>(controller);
-            Set(shop, "purchasePanelPool", ObjectPool(shop, Prefab<PurchasePanelView>().gameObject));
-            var smith = State<SmithState, SmithActivityView>(controller);
-            Set(smith, "smithPanelPool", ObjectPool(smith, Prefab<SmithPanelView>().gameObject));
-            var rubble = State<RubbleState, RubbleActivityView>(controller);
-            Set(rubble, "logPool", ObjectPool(rubble, Prefab<RubbleActivityLogMessageView>().gameObject));
-            var relic = State<NewRelicState, RelicActivityView>(controller);
-            Set(relic, "chooseRelicViewPool", ObjectPool(relic, Prefab<ChooseRelicView>().gameObject));
-            Set(relic, "minorRelicActivity", Activity(ActivityType.MinorRelic));
-            Set(relic, "majorRelicActivity", Activity(ActivityType.MajorRelic));
-            State<RestState, RestActivityView>(controller);
-            State<NewAbilityState, NewAbilityActivityView>(controller);
-            State<NewEnhancementState, NewEnhancementActivityView>(controller);
-        }
-
-        static TView State<TState, TView>(PrototypeController controller) where TView : OpenCloseView
-        {
-            var view = Get<TView>(controller.GetComponentInChildren<TState>(), "view");
-            view.gameObject.SetActive(false);
-            return view;
-        }
-
-        static DraggableTarget Target(Component parent, DragTargetType type)
-        {
-            var target = parent == null ? Prefab<DraggableTarget>() : Child<DraggableTarget>(parent, "StrikeSlot");
-            target.targetType = type;
-            target.slotLookup = new DraggableTarget.SlotNameSprite[0];
-            return Size(target);
-        }
-
-        static T Size<T>(T component) where T : Component
-        {
-            ((RectTransform)component.transform).sizeDelta = new Vector2(100, 100);
-            return component;
-        }
-
-        static global::PrefabPool PrefabPool(Component parent, GameObject prefab, Vector3 position = default)
-        {
-            var pool = Child<global::PrefabPool>(parent, prefab.name + "Pool");
-            pool.transform.localPosition = position;
-            pool.prefab = prefab;
-            return pool;
-        }
-
-        static ObjectPool ObjectPool(Component parent, GameObject prefab)
-        {
-            var pool = Child<ObjectPool>(parent, prefab.name + "Pool");
-            Set(pool, "prefab", prefab);
-            Set(pool, "isSceneObject", false);
-            return pool;
-        }
-
-        /// <summary>Builds as a prefab asset holds it: T on a root, each empty object field of the game's components filled with a child holding that component.</summary>
-        static T Prefab<T>(Action<T> setup = null, bool fill = true) where T : Component
-        {
-            bool building = PlayerLoopRunner.buildingPrefabs;
-            PlayerLoopRunner.buildingPrefabs = true;
-            try
-            {
-                var component = new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
-                if (fill) Fill(component, 0);
-                setup?.Invoke(component);
-                // The editor fills [Cached] fields when the prefab is saved.
-                foreach (var behaviour in component.GetComponentsInChildren<MonoBehaviour>(true))
-                    Galnefen.Attributes.CachedAttribute.Fill(behaviour);
-                return component;
-            }
-            finally
-            {
-                PlayerLoopRunner.buildingPrefabs = building;
-            }
-        }
-
-        static T Child<T>(Component parent, string name) where T : Component
-        {
-            var child = new GameObject(name, typeof(RectTransform)).AddComponent<T>();
-            child.transform.SetParent(parent.transform);
-            return child;
-        }
-
-        static void Fill(Component component, int depth)
-        {
-            if (component.GetType().Assembly != typeof(RoguelikeToolbox).Assembly || depth > 4) return;
-            for (var type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-                foreach (var field in type.GetFields(All | BindingFlags.DeclaredOnly))
-                {
-                    var fieldType = field.FieldType;
-                    if (fieldType == typeof(BeastBreaker.Resources.ResourceView))
-                        fieldType = typeof(BeastBreaker.Resources.ResourceTextView);
-                    if (fieldType.IsAbstract)
-                        fieldType = fieldType.Assembly.GetTypes().Concat(component.GetType().Assembly.GetTypes()).FirstOrDefault(t => field.FieldType.IsAssignableFrom(t) && !t.IsAbstract) ?? fieldType;
-                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || field.Name.ToLower().Contains("prefab") || field.GetValue(component) as Object != null
-                        || fieldType.IsAbstract || fieldType == typeof(ToggleButtonGroup) || fieldType == typeof(ObjectPool) || fieldType == typeof(global::PrefabPool) || fieldType == typeof(Camera) || fieldType == typeof(RectTransform))
-                        continue;
-                    if (fieldType == typeof(Canvas) && field.IsDefined(typeof(Galnefen.Attributes.CachedAttribute)))
-                        field.SetValue(component, component.gameObject.AddComponent<Canvas>());
-                    else if (fieldType == typeof(GameObject) || fieldType == typeof(Transform))
-                    {
-                        var go = new GameObject(field.Name, typeof(RectTransform));
-                        go.transform.SetParent(component.transform);
-                        field.SetValue(component, fieldType == typeof(GameObject) ? go : go.transform);
-                    }
-                    else if (typeof(Component).IsAssignableFrom(fieldType))
-                    {
-                        var go = new GameObject(field.Name, typeof(RectTransform));
-                        go.transform.SetParent(component.transform);
-                        var child = go.AddComponent(fieldType);
-                        field.SetValue(component, child);
-                        Fill(child, depth + 1);
-                    }
-                }
+            MakeActivities();
+            TierData tier = Tier("tier1");
+            tier.mapGenerator.spawnRules = tier.mapGenerator.spawnRules.Take(2).Concat(activities.GroupBy(a => a).Select(g => Rule(g.Key, g.Count(), 1, 4, 0, 2))).ToList();
+            tier.mapGenerator.sandControllerConfig.numTurnsToWait = 100;
+            StartRun(seed, tier);
+            RunIntro();
         }
 
         // ---- data, as the game's assets hold it ----
-
-        static ActivityData Activity(ActivityType type)
-        {
-            var activity = ScriptableObject.CreateInstance<ActivityData>();
-            activity.type = type;
-            activity.name = type.ToString();
-            return activity;
-        }
 
         static NettleCardDefinition Card(string name)
         {
@@ -235,7 +69,7 @@ namespace Tests.Jobs
             consumable.name = consumable.displayName = name;
             consumable.shopCost = cost;
             consumable.icon = Icon();
-            consumable.ability = Prefab<ConsumableAbility>(ability =>
+            consumable.ability = UiPrefab<ConsumableAbility>(ability =>
             {
                 ability.gameObject.AddComponent<MapAbilityRunner>();
                 var effect = new GameObject("Heal").AddComponent<RestoreHealthEffect>();
@@ -255,7 +89,7 @@ namespace Tests.Jobs
             part.name = part.displayName = name;
             part.slot = hilt ? SwordPartSlot.Hilt : (SwordPartSlot)2;
             part.icon = Icon();
-            part.abilityPrefab = Prefab<SwordAbility>();
+            part.abilityPrefab = UiPrefab<SwordAbility>();
             return part;
         }
 
@@ -264,16 +98,18 @@ namespace Tests.Jobs
             var enhancement = ScriptableObject.CreateInstance<EnhancementDefinition>();
             enhancement.name = enhancement.displayName = name;
             enhancement.icon = Icon();
-            enhancement.behaviorPrefab = Prefab<EnhancementBehavior>();
+            enhancement.behaviorPrefab = UiPrefab<EnhancementBehavior>();
             return enhancement;
         }
 
         // ---- driving ----
 
-        void Done() => done++;
-
-        /// <summary>The hand-over PerformActivityState makes; the test then calls Init as it does.</summary>
-        TState Enter<TState>() where TState : MonoBehaviourFsmState<PrototypeController> => map.GoToState<TState>();
+        /// <summary>Steps onto the activity's cell; PerformActivityState hands over to the state, whose view opens.</summary>
+        TView Visit<TState, TView>(ActivityData activity) where TView : OpenCloseView
+        {
+            WalkOnto(CellOf(activity));
+            return Open<TView>(map.GetComponentInChildren<TState>());
+        }
 
         /// <summary>Runs frames until the state's view is open (its intro narrative and loads finished).</summary>
         static TView Open<TView>(object state) where TView : OpenCloseView
@@ -284,12 +120,12 @@ namespace Tests.Jobs
             return view;
         }
 
-        /// <summary>The player's drag of an item with the pointer, dropped at a canvas point.</summary>
-        static void Drag(Draggable draggable, Vector2 to)
+        /// <summary>The player's drag of an item with the pointer, dropped on a point of the menu; the pointer is on the run's camera screen.</summary>
+        void Drag(Draggable draggable, Vector3 to)
         {
-            var pointer = new UnityEngine.EventSystems.PointerEventData(null) { position = draggable.transform.position };
+            var pointer = new UnityEngine.EventSystems.PointerEventData(null) { position = run.camera.WorldToScreenPoint(draggable.transform.position) };
             draggable.OnPointerDown(pointer);
-            pointer.position = to;
+            pointer.position = run.camera.WorldToScreenPoint(to);
             draggable.OnDrag(pointer);
             draggable.OnPointerUp(pointer);
         }
@@ -299,17 +135,20 @@ namespace Tests.Jobs
 
         static string Text(object owner, string field) => Get<TMP_Text>(owner, field).text;
 
+        /// <summary>The map HUD's buttons (in the Run scene) open the map's inventory and consumables menus.</summary>
+        MapHudView hud => Get<MapHudView>(run.ui, "mapHudView");
+
         // ---- J11 rest ----
 
         [Fact]
         public void RestHealsAThirdOfMaxRoundedUpThenContinues()
         {
-            Boot();
+            var rest = Activity(ActivityType.Rest);
+            StartAt("rest", rest);
             toolbox.cardPool.Add(Card("Arrows"));
             toolbox.cardPool.Add(Card("Heal"));
             avatar.Damage(12);
-            Enter<RestState>().Init(Done);
-            var view = Open<RestActivityView>(map.GetComponentInChildren<RestState>());
+            var view = Visit<RestState, RestActivityView>(rest);
 
             Assert.Equal("Restore 33% of max health", Text(view, "restoreHealthExplanationText"));
             Assert.Equal("(8 health -> 15 health)", Text(view, "restoreHealthEffectText"));
@@ -320,27 +159,29 @@ namespace Tests.Jobs
             Click(view, "restoreHealthButton");
             Assert.Equal(15, avatar.health.amount);
             Click(view, "continueButton");
-            Assert.Equal(1, done);
+            RunUntilState<ChooseLocationState>();
+            Assert.DoesNotContain(runState.grid.cells, c => c.activity == rest);
             NoErrors();
         }
 
         [Fact]
         public void RestAtFullHealthOffersFiveMaxHealthAndHealCapsAtMax()
         {
-            Boot();
+            var rest = Activity(ActivityType.Rest);
+            StartAt("rest-max", rest, rest);
             toolbox.cardPool.Add(Card("Arrows"));
             toolbox.cardPool.Add(Card("Heal"));
-            Enter<RestState>().Init(Done);
-            var view = Open<RestActivityView>(map.GetComponentInChildren<RestState>());
+            var view = Visit<RestState, RestActivityView>(rest);
             Assert.False(Get<Transform>(view, "restoreHealthChoice").gameObject.activeSelf);
             Assert.Equal("(20 max health -> 25 max health)", Text(view, "gainMaxHealthEffectText"));
             Click(view, "gainMaxHealthButton");
             Assert.Equal((25, 25), (avatar.health.amount, avatar.health.max));
+            Click(view, "continueButton");
+            RunUntilState<ChooseLocationState>();
 
-            // One short of max: the preview and the heal stop at max.
+            // One short of max, at the second rest site: the preview and the heal stop at max.
             avatar.Damage(1);
-            Enter<RestState>().Init(Done);
-            view = Open<RestActivityView>(map.GetComponentInChildren<RestState>());
+            view = Visit<RestState, RestActivityView>(rest);
             Assert.Equal("(24 health -> 25 health)", Text(view, "restoreHealthEffectText"));
             Click(view, "restoreHealthButton");
             Assert.Equal(25, avatar.health.amount);
@@ -350,11 +191,11 @@ namespace Tests.Jobs
         [Fact]
         public void RestCardChoiceAddsThePickedCommonCardOnly()
         {
-            Boot();
+            var rest = Activity(ActivityType.Rest);
+            StartAt("rest-card", rest);
             toolbox.cardPool.Add(Card("Arrows"));
             toolbox.cardPool.Add(Card("Heal"));
-            Enter<RestState>().Init(Done);
-            var view = Open<RestActivityView>(map.GetComponentInChildren<RestState>());
+            var view = Visit<RestState, RestActivityView>(rest);
             var cardB = Get<NettleDeckCardView>(view, "nettleCardB");
             cardB.toggleButton.Confirm();
 
@@ -368,22 +209,23 @@ namespace Tests.Jobs
         [Fact]
         public void RestChoiceStaysMadeAfterTheMapInventoryIsViewed()
         {
-            Boot(init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true), Part("Blade") });
+            var rest = Activity(ActivityType.Rest);
+            startingItems = init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true), Part("Blade") };
+            StartAt("rest-inventory", rest);
             toolbox.cardPool.Add(Card("Arrows"));
             toolbox.cardPool.Add(Card("Heal"));
             avatar.Damage(5);
-            Enter<RestState>().Init(Done);
-            var view = Open<RestActivityView>(map.GetComponentInChildren<RestState>());
+            var view = Visit<RestState, RestActivityView>(rest);
             Get<NettleDeckCardView>(view, "nettleCardA").toggleButton.Confirm();
 
             // The map HUD's inventory button shows the loadout; the menu's continue: the rest site opens again.
-            map.OpenInventory();
+            Click(hud, "inventoryButton");
             var menu = map.inventory.view;
             RunUntil(() => menu.isOpen, "menu open", 120);
-            Assert.Same(run.inventory.equippedWeapons[0], menu.strikeSlot.currentDraggable.GetComponent<WeaponPartView>().weaponPart);
+            Assert.Same(runState.inventory.equippedWeapons[0], menu.strikeSlot.currentDraggable.GetComponent<WeaponPartView>().weaponPart);
             var slots = menu.loadoutPool.GetAll<DraggableTarget>();
             Assert.Equal(4, slots.Count);
-            Assert.Same(run.inventory.equippedWeapons[1], slots[0].currentDraggable.GetComponent<WeaponPartView>().weaponPart);
+            Assert.Same(runState.inventory.equippedWeapons[1], slots[0].currentDraggable.GetComponent<WeaponPartView>().weaponPart);
             Assert.False(menu.cancelButton.gameObject.activeSelf);
             menu.continueButton.Confirm();
             RunUntil(() => menu.isClosed && view.isOpen, "back to the rest site", 120);
@@ -391,22 +233,22 @@ namespace Tests.Jobs
             Get<NettleDeckCardView>(view, "nettleCardB").toggleButton.Confirm();
             Assert.Equal((15, 1), (avatar.health.amount, avatar.nettleDeck.Count));
             Click(view, "continueButton");
-            Assert.Equal(1, done);
+            RunUntilState<ChooseLocationState>();
             NoErrors();
         }
 
         // ---- J12 shop ----
 
         [Fact]
-        public void ShopSellsARelicForCoinsAndEquipsIt()
+        public void ShopSellsARelicForCoinsAndTheNextShopShowsItsOwnItems()
         {
-            Boot();
+            var shop = Activity(ActivityType.Shop);
+            StartAt("shop", shop, shop);
             var cheap = Relic("Cheap", RelicRarity.Minor, 4);
             toolbox.relicPool.Add(cheap);
             toolbox.relicPool.Add(Relic("Dear", RelicRarity.Minor, 15));
             toolbox.relicPool.Add(Relic("Major", RelicRarity.Major, 1));
-            Enter<ShopState>().Init(null, Done);
-            var view = Open<ShopActivityView>(map.GetComponentInChildren<ShopState>());
+            var view = Visit<ShopState, ShopActivityView>(shop);
             var panels = Get<List<PurchasePanelView>>(view, "relicPanels");
 
             Assert.Equal(new[] { "Cheap", "Dear" }, panels.Select(p => p.relic.displayName).OrderBy(n => n));
@@ -417,36 +259,46 @@ namespace Tests.Jobs
 
             Click(panels.Single(p => p.relic.displayName == "Cheap"), "purchaseButton");
             Assert.Equal(6, (int)avatar.coins);
-            Assert.Equal("Cheap", Assert.Single(run.inventory.relics).displayName);
+            Assert.Equal("Cheap", Assert.Single(runState.inventory.relics).displayName);
             Assert.DoesNotContain(cheap, toolbox.relicPool.allItems);
             Assert.Single(panels);
             Click(view, "continueButton");
-            Assert.Equal(1, done);
+            RunUntilState<ChooseLocationState>();
+
+            // The next shop's consumable comes on the panel the sold relic left: it shows the consumable and its price.
+            toolbox.consumablePool.Add(Consumable("Potion", 3));
+            view = Visit<ShopState, ShopActivityView>(shop);
+            var potion = Assert.Single(Get<List<PurchasePanelView>>(view, "consumablePanels"));
+            Assert.Equal(("Potion", "$3", false), (potion.consumable.displayName, Text(potion, "costText"), Get<RelicView>(potion, "relicView").gameObject.activeSelf));
+            Click(potion, "purchaseButton");
+            Assert.Equal(3, (int)avatar.coins);
+            Assert.Equal("Potion", runState.inventory.consumables[0].displayName);
+            Click(view, "continueButton");
+            RunUntilState<ChooseLocationState>();
             NoErrors();
         }
 
         [Fact]
         public void ShopConsumableNeedsCoinsAndAFreeSlot()
         {
-            Boot();
+            var shop = Activity(ActivityType.Shop);
+            StartAt("shop-slots", shop);
             toolbox.consumablePool.Add(Consumable("Potion", 4));
             toolbox.consumablePool.Add(Consumable("Elixir", 11));
-            Enter<ShopState>().Init(null, Done);
-            var view = Open<ShopActivityView>(map.GetComponentInChildren<ShopState>());
+            var view = Visit<ShopState, ShopActivityView>(shop);
             var panels = Get<List<PurchasePanelView>>(view, "consumablePanels");
             PurchasePanelView Panel(string name) => panels.Single(p => p.consumable.displayName == name);
 
             Click(Panel("Elixir"), "purchaseButton");
             Assert.Equal(10, (int)avatar.coins);
-            var potion = Panel("Potion");
-            Click(potion, "purchaseButton");
+            Click(Panel("Potion"), "purchaseButton");
             Assert.Equal(6, (int)avatar.coins);
-            Assert.Equal("Potion", run.inventory.consumables[0].displayName);
+            Assert.Equal("Potion", runState.inventory.consumables[0].displayName);
 
             // With every consumable slot taken the offer stays shut, whatever the coins.
             avatar.coins.Gain(20);
-            run.inventory.consumables[1] = new Consumable(Consumable("A", 1));
-            run.inventory.consumables[2] = new Consumable(Consumable("B", 1));
+            runState.inventory.consumables[1] = new Consumable(Consumable("A", 1));
+            runState.inventory.consumables[2] = new Consumable(Consumable("B", 1));
             avatar.coins.Gain(1);
             Click(Panel("Elixir"), "purchaseButton");
             Assert.Equal(27, (int)avatar.coins);
@@ -458,11 +310,12 @@ namespace Tests.Jobs
         [Fact]
         public void SmithRepairsAndUpgradesForSparks()
         {
-            Boot(init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true), Part("Blade") });
-            var part = run.inventory.equippedWeapons[1];
+            var smith = Activity(ActivityType.Smith);
+            startingItems = init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true), Part("Blade") };
+            StartAt("smith", smith);
+            var part = runState.inventory.equippedWeapons[1];
             part.LoseDurability(2);
-            Enter<SmithState>().Init(Done);
-            var view = Open<SmithActivityView>(map.GetComponentInChildren<SmithState>());
+            var view = Visit<SmithState, SmithActivityView>(smith);
             var panel = Assert.Single(Get<List<SmithPanelView>>(view, "panels"));
 
             Assert.Same(part, panel.weaponPart);
@@ -472,18 +325,19 @@ namespace Tests.Jobs
             Click(panel, "upgradeButton");
             Assert.Equal((3, 4, true, 0), (part.durability.amount, part.durability.max, part.isUpgraded, (int)avatar.sparks));
             Click(view, "continueButton");
-            Assert.Equal(1, done);
+            RunUntilState<ChooseLocationState>();
             NoErrors();
         }
 
         [Fact]
         public void SmithRefusesWithoutSparksAtFullDurabilityOrOnceUpgraded()
         {
-            Boot(init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true), Part("Blade") });
-            var part = run.inventory.equippedWeapons[1];
+            var smith = Activity(ActivityType.Smith);
+            startingItems = init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true), Part("Blade") };
+            StartAt("smith-refuse", smith);
+            var part = runState.inventory.equippedWeapons[1];
             avatar.sparks.Lose(2);
-            Enter<SmithState>().Init(Done);
-            var panel = Get<List<SmithPanelView>>(Open<SmithActivityView>(map.GetComponentInChildren<SmithState>()), "panels")[0];
+            var panel = Get<List<SmithPanelView>>(Visit<SmithState, SmithActivityView>(smith), "panels")[0];
 
             Click(panel, "upgradeButton");
             Click(panel, "repairButton");
@@ -499,24 +353,28 @@ namespace Tests.Jobs
         // ---- J14 rubble ----
 
         [Fact]
-        public void RubbleGivesFiveCoinsThenClearsAtFourteen()
+        public void RubbleGivesFiveCoinsThenClearsAtFourteenAndEachDigIsRecorded()
         {
-            Boot();
-            var cell = new Cell { coords = Vector2Int.zero, activity = Activity(ActivityType.Rubble) };
-            run.grid = new CityMap { width = 1, height = 1, cells = new List<Cell> { cell } };
-            run.sandController = new SandController { numTurnsToWait = 100, sandChanceDeck = new Deck<float>(1) };
+            var rubble = Activity(ActivityType.Rubble, clearOnComplete: false);
+            StartAt("rubble", rubble);
             Set(map.GetComponentInChildren<RubbleState>(), "techAmountDeck", new[] { 9 });
+            var cell = CellOf(rubble);
 
-            Enter<RubbleState>().Init(Done);
-            PlayerLoopRunner.RunFrames(2);
-            Assert.Equal((1, 15, 5), (done, (int)avatar.coins, cell.GetActivityState<RubbleActivityState>().techCollected));
-            Assert.NotNull(cell.activity);
+            WalkOnto(cell);
+            RunUntil(() => avatar.coins == 15, "the first dig", 300);
+            RunUntilState<ChooseLocationState>();
+            Assert.Equal(5, cell.GetActivityState<RubbleActivityState>().techCollected);
+            Assert.Same(rubble, cell.activity);
 
-            Enter<RubbleState>().Init(Done);
-            PlayerLoopRunner.RunFrames(2);
-            Assert.Equal((2, 24), (done, (int)avatar.coins));
+            // Off the heap, then onto it again.
+            Step(VoHelp2D.orthDirs.First(d => runState.grid.GetCell(cell.coords + d) is Cell c && c.activity == null));
+            RunUntil(() => runState.avatarCoords != cell.coords, "off the heap", 300);
+            RunUntilState<ChooseLocationState>();
+            WalkOnto(cell);
+            RunUntil(() => avatar.coins == 24, "the second dig", 300);
+            RunUntilState<ChooseLocationState>();
             Assert.Null(cell.activity);
-            PlayerLoopRunner.RunFrames(60);
+            Assert.Equal(new[] { ActivityType.Rubble, ActivityType.Rubble }, runState.activitiesPerformed);
             NoErrors();
         }
 
@@ -525,37 +383,37 @@ namespace Tests.Jobs
         [Fact]
         public void RelicRewardOffersOneRarityAndEquipsTheChoice()
         {
-            Boot();
+            var reward = Activity(ActivityType.MajorRelic);
+            StartAt("relic", reward);
             toolbox.relicPool.Add(Relic("Minor", RelicRarity.Minor));
             toolbox.relicPool.Add(Relic("MajorA", RelicRarity.Major));
             toolbox.relicPool.Add(Relic("MajorB", RelicRarity.Major));
             toolbox.relicPool.Add(Relic("MajorC", RelicRarity.Major));
-            Enter<NewRelicState>().Init(RelicRarity.Major, Done);
-            var view = Open<RelicActivityView>(map.GetComponentInChildren<NewRelicState>());
+            var view = Visit<NewRelicState, RelicActivityView>(reward);
             var choices = Get<List<ChooseRelicView>>(view, "views");
 
             Assert.Equal(2, choices.Count);
             Assert.All(choices, c => Assert.Equal(RelicRarity.Major, c.relic.rarity));
             var chosen = choices[1].relic;
             Click(choices[1], "chooseButton");
-            Assert.Same(chosen, Assert.Single(run.inventory.relics));
+            Assert.Same(chosen, Assert.Single(runState.inventory.relics));
             Assert.DoesNotContain(chosen.definition, toolbox.relicPool.allItems);
-            Assert.Equal(1, done);
+            RunUntilState<ChooseLocationState>();
             NoErrors();
         }
 
         [Fact]
         public void RelicRewardSkipAddsNothing()
         {
-            Boot();
+            var reward = Activity(ActivityType.MinorRelic);
+            StartAt("relic-skip", reward);
             toolbox.relicPool.Add(Relic("Minor", RelicRarity.Minor));
-            Enter<NewRelicState>().Init(RelicRarity.Minor, Done);
-            var view = Open<RelicActivityView>(map.GetComponentInChildren<NewRelicState>());
+            var view = Visit<NewRelicState, RelicActivityView>(reward);
 
             view.skipButton.Confirm();
-            Assert.Empty(run.inventory.relics);
+            Assert.Empty(runState.inventory.relics);
             Assert.Single(toolbox.relicPool.allItems);
-            Assert.Equal(1, done);
+            RunUntilState<ChooseLocationState>();
             NoErrors();
         }
 
@@ -564,33 +422,34 @@ namespace Tests.Jobs
         [Fact]
         public void NewAbilityGoesIntoTheFirstFreeSlot()
         {
-            Boot(init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true) });
+            var ability = Activity(ActivityType.Ability);
+            startingItems = init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true) };
+            StartAt("ability", ability);
             toolbox.weaponPool.Add(Part("Blade"));
             toolbox.weaponPool.Add(Part("Edge"));
-            Enter<NewAbilityState>().Init(BeastBreaker.Data.WeaponRarity.Common, null, Done);
-            var view = Open<NewAbilityActivityView>(map.GetComponentInChildren<NewAbilityState>());
+            var view = Visit<NewAbilityState, NewAbilityActivityView>(ability);
 
             var offered = view.view2.weaponPart;
             view.chooseButton2.Confirm();
-            Assert.Same(offered, run.inventory.equippedWeapons[1]);
-            Assert.Equal(1, done);
+            Assert.Same(offered, runState.inventory.equippedWeapons[1]);
+            RunUntilState<ChooseLocationState>();
             NoErrors();
         }
 
         [Fact]
         public void NewAbilityWithFullSlotsResolvesThroughTheInventory()
         {
-            Boot(init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true), Part("A"), Part("B"), Part("C"), Part("D") });
-            var before = run.inventory.equippedWeapons.ToList();
+            var ability = Activity(ActivityType.Ability);
+            startingItems = init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true), Part("A"), Part("B"), Part("C"), Part("D") };
+            StartAt("ability-full", ability);
+            var before = runState.inventory.equippedWeapons.ToList();
             foreach (var part in before.Skip(1))
                 toolbox.weaponPool.Add((SwordPartDefinition)part.definition);
             toolbox.weaponPool.Add(Part("New"));
             toolbox.weaponPool.Add(Part("Other"));
-            var state = Enter<NewAbilityState>();
-            state.Init(BeastBreaker.Data.WeaponRarity.Common, null, Done);
-            var view = Open<NewAbilityActivityView>(state);
+            var view = Visit<NewAbilityState, NewAbilityActivityView>(ability);
             // Parts not owned come first.
-            Assert.DoesNotContain(new[] { view.view1.weaponPart, view.view2.weaponPart }, p => run.DoesOwnWeapon(p.definition));
+            Assert.DoesNotContain(new[] { view.view1.weaponPart, view.view2.weaponPart }, p => runState.DoesOwnWeapon(p.definition));
 
             view.chooseButton1.Confirm();
             var menu = map.inventory.view;
@@ -602,12 +461,12 @@ namespace Tests.Jobs
             Assert.False(menu.continueButton.interactable);
             // Cancel restores the run's own list, so its listeners (the HUD) hear it.
             int heard = 0;
-            run.inventory.equippedWeapons.onListChanged += () => heard++;
+            runState.inventory.equippedWeapons.onListChanged += () => heard++;
             menu.cancelButton.Confirm();
             RunUntil(() => menu.isClosed && view.isOpen, "back to the choice", 120);
-            Assert.Equal(before, run.inventory.equippedWeapons.ToList());
+            Assert.Equal(before, runState.inventory.equippedWeapons.ToList());
             Assert.True(heard > 0);
-            Assert.Equal(0, done);
+            Assert.IsType<NewAbilityState>(Top());
 
             // Again, placing the new part on the sideboard.
             view.chooseButton1.Confirm();
@@ -615,9 +474,9 @@ namespace Tests.Jobs
             Drag(menu.newPartPool.GetAll<DraggableTarget>().Single().currentDraggable, menu.sidePool.transform.position);
             Assert.True(menu.continueButton.interactable);
             menu.continueButton.Confirm();
-            RunUntil(() => done == 1, "done", 120);
-            Assert.Same(newPart, run.inventory.sideWeapons[0]);
-            Assert.Equal(before, run.inventory.equippedWeapons.ToList());
+            RunUntilState<ChooseLocationState>();
+            Assert.Same(newPart, runState.inventory.sideWeapons[0]);
+            Assert.Equal(before, runState.inventory.equippedWeapons.ToList());
             Assert.Null(view.view2.weaponPart.baseAbility);
             NoErrors();
         }
@@ -627,54 +486,60 @@ namespace Tests.Jobs
         [Fact]
         public void EnhancementPrefersUnownedAndEquipsOnTheHilt()
         {
-            Boot(init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true) });
-            var hilt = run.inventory.equippedWeapons[0];
+            var enhancement = Activity(ActivityType.Enhancement);
+            startingItems = init => init.startingWeapons = new List<SwordPartDefinition> { Part("Hilt", hilt: true) };
+            StartAt("enhancement", enhancement);
+            var hilt = runState.inventory.equippedWeapons[0];
             foreach (var name in new[] { "A", "B", "C" })
             {
                 var owned = Enhancement(name);
-                run.inventory.enhancements.Add(new BeastBreaker.Roguelike.Prototype.Enhancement(owned));
+                runState.inventory.enhancements.Add(new BeastBreaker.Roguelike.Prototype.Enhancement(owned));
                 toolbox.enhancementPool.Add(owned);
             }
             toolbox.enhancementPool.Add(Enhancement("New"));
             toolbox.enhancementPool.Add(Enhancement("Other"));
-            Enter<NewEnhancementState>().Init(null, Done);
-            var view = Open<NewEnhancementActivityView>(map.GetComponentInChildren<NewEnhancementState>());
+            var view = Visit<NewEnhancementState, NewEnhancementActivityView>(enhancement);
 
             Assert.Equal(new[] { "New", "Other" }, new[] { view.view1.nameText.text, view.view2.nameText.text }.OrderBy(n => n));
             view.chooseButton2.Confirm();
-            var chosen = run.inventory.enhancements.Last();
+            var chosen = runState.inventory.enhancements.Last();
             Assert.Equal(view.view2.nameText.text, chosen.displayName);
             Assert.Same(hilt, chosen.weaponPart);
             Assert.Contains(chosen, hilt.enhancements);
             Assert.Same(chosen, chosen.behavior.enhancement);
-            Assert.Equal(1, done);
+            RunUntilState<ChooseLocationState>();
             NoErrors();
         }
 
         // ---- J19 map inventory and consumables ----
 
         [Fact]
-        public void MapConsumableUseRunsItsMapAbility()
+        public void MapConsumablesMenuShowsEverySlotAndAUseRunsItsMapAbility()
         {
-            Boot();
+            StartAt("consumables");
             avatar.Damage(10);
-            run.avatar.resets.Lose(2);
+            avatar.resets.Lose(2);
+            // The run carries three consumables, one in each of its slots.
             var potion = new Consumable(Consumable("Potion", 4, heal: 6));
-            run.inventory.consumables[0] = potion;
-            map.OpenConsumables();
+            runState.inventory.consumables[0] = new Consumable(Consumable("Tonic", 4));
+            runState.inventory.consumables[1] = new Consumable(Consumable("Salve", 4));
+            runState.inventory.consumables[2] = potion;
+            Click(hud, "consumablesButton");
             var menu = map.consumablesMenu.view;
             RunUntil(() => menu.isOpen, "menu open", 120);
-            var potionView = menu.consumablePool.GetAll<ConsumableView>().Single();
-            Assert.Same(potion, potionView.consumable);
+            Assert.Equal(3, menu.inventoryPool.GetAll<ConsumableDragTarget>().Count);
+            var potionView = menu.consumablePool.GetAll<ConsumableView>().Single(v => v.consumable == potion);
 
             // The view's use button.
             typeof(ConsumableView).GetMethod("OnUse", All).Invoke(potionView, null);
             Assert.Equal(16, avatar.health.amount);
-            Assert.Equal(run.avatar.resets.max, run.avatar.resets.amount);
+            Assert.Equal(avatar.resets.max, avatar.resets.amount);
             // Its slot is left empty, as a used-up consumable leaves it: the run keeps three slots.
-            Assert.Equal(new Consumable[3], run.inventory.consumables);
+            Assert.Equal(3, runState.inventory.consumables.Count);
+            Assert.Null(runState.inventory.consumables[2]);
             menu.continueButton.Confirm();
-            RunUntil(() => menu.isClosed, "menu closed", 120);
+            RunUntilState<ChooseLocationState>();
+            Assert.True(menu.isClosed);
             NoErrors();
         }
     }

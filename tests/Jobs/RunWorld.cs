@@ -167,6 +167,8 @@ namespace Tests.Jobs
             var hud = Get<PlayerHudView>(ui, "playerHud");
             Pool(hud.weaponPartPool, typeof(BeastBreaker.Player.Abilities.WeaponPartView));
             Pool(hud.consumableSlotPool, typeof(BeastBreaker.Battle.Consumables.ConsumableSlotView));
+            Pool(Get<ObjectPool>(ui.GetComponentInChildren<RelicListView>(true), "viewPool"), typeof(RelicView));
+            Get<BeastBreaker.Resources.ResourceLabelView>(Get<CommonInfoView>(ui, "commonInfo"), "sparks").gameObject.AddComponent<CanvasPopper>();
             run = root.AddComponent<RunController>();
             run.ui = ui;
             run.camera = Make<Camera>(root.transform);

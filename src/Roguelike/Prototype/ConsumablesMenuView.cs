@@ -80,9 +80,8 @@ namespace BeastBreaker.Roguelike.Prototype
       trashPool.DespawnAll();
       newConsumablePool.DespawnAll();
 
-      // Always exactly two inventory slots; inventory entries beyond index 1 are not shown, and
-      // null entries leave an empty slot.
-      for (int index = 0; index < 2; ++index)
+      // One inventory slot per slot of the run; null entries leave an empty slot.
+      for (int index = 0; index < gameState.runState.inventory.consumables.Count; ++index)
       {
         var target = inventoryPool.Spawn<ConsumableDragTarget>();
         if (index < gameState.runState.inventory.consumables.Count && gameState.runState.inventory.consumables[index] != null)

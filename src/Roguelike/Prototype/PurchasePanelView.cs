@@ -34,16 +34,18 @@ namespace BeastBreaker.Roguelike.Prototype {
 		}
 
 		/// <summary>
-		/// Setting one item type doesn't clear the other; if a relic is set it takes priority in
-		/// RefreshUI.
+		/// Setting one item type clears the other, so a pooled panel shows only the item it was
+		/// last given.
 		/// </summary>
 		public void SetPurchasableItem(Consumable consumable) {
 			this.consumable = consumable;
+			this.relic = null;
 			RefreshUI();
 		}
 
 		public void SetPurchasableItem(Relic relic) {
 			this.relic = relic;
+			this.consumable = null;
 			RefreshUI();
 		}
 

@@ -122,6 +122,7 @@ namespace BeastBreaker.Roguelike.Prototype
             var panel = consumablePanels.Find(x => x.consumable == consumable);
             if (panel != null)
             {
+                panel.onPurchase = null;
                 consumablePanels.Remove(panel);
                 purchasePanelPool.Despawn(panel);
             }
@@ -132,6 +133,7 @@ namespace BeastBreaker.Roguelike.Prototype
             var panel = relicPanels.Find(x => x.relic == relic);
             if (panel != null)
             {
+                panel.onPurchase = null;
                 relicPanels.Remove(panel);
                 purchasePanelPool.Despawn(panel);
             }

@@ -96,12 +96,12 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers
 
         private void OnContinue()
         {
+            doneCallback();
+
             // Example: 5 on the first dig plus later draws that reach 14 clears the rubble. Below
             // 14 it stays so it can be dug again.
             if (hasHitThreshold)
                 this.context.runState.curCell.ClearActivity();
-
-            doneCallback();
         }
     }
 }

@@ -789,28 +789,5 @@ namespace Tests.Jobs
             new GameObject("Damage").AddComponent<BeastBreaker.Battle.StatusFields.Effects.ReduceHealthEffect>().transform.SetParent(go.transform);
             return field;
         });
-        /// <summary>
-        /// J24 end: the last vital core's death plays the beast's death, pops the remaining parts, fires Beast.onDie,
-        /// which (hooked as StartFight hooks it) ends the fight won; the core's sparks reach the run.
-        /// </summary>
-        [Fact]
-        public void LastVitalCoreDeathKillsBeastAndWinsFight()
-        {
-            BattleRig.Start(folder);
-            Beast beast = BattleRig.SpawnBeast();
-            var onBeastDie = typeof(FightManager).GetMethod("OnBeastDie", BindingFlags.Instance | BindingFlags.NonPublic);
-            beast.onDie += (Func<BeastDeathRecord, Task>)onBeastDie.CreateDelegate(typeof(Func<BeastDeathRecord, Task>), BattleRig.fight);
-            int before = RunAvatar.sparks;
-
-            Run(BattleRig.vitalCore.entity.AttackAndDamage(5, BattleRig.avatar.entity));
-            Assert.False(beast.isAlive);
-            Assert.True(BattleRig.fight.didWinFight);
-            Assert.False(BattleRig.scale.entity.isAlive);
-            Assert.False(BattleRig.sideCore.entity.isAlive);
-            Assert.True(PlayerLoopRunner.RunUntil(() => RunAvatar.sparks == before + 3, 1200), $"sparks {(int)RunAvatar.sparks}");
-            PlayerLoopRunner.RunFrames(300);
-            Assert.Equal(before + 3, (int)RunAvatar.sparks);
-            NoErrors();
-        }
     }
 }

@@ -1,25 +1,21 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using BeastBreaker;
 using BeastBreaker.Data;
 using BeastBreaker.Roguelike.Prototype;
 using BeastBreaker.Roguelike.Prototype.Controllers;
-using BeastBreaker.Roguelike.Prototype.Views;
 using BeastBreaker.Roguelike.RogueMovement;
-using BeastBreaker.StsMapPrototype;
 using Data;
 using Data.Mindmap;
-using Data.ProgressionPrototype.Tilemap;
 using Galnefen;
-using Galnefen.FX;
 using MapGenerator = BeastBreaker.Roguelike.RogueMovement.MapGenerator;
+using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Jobs
@@ -85,18 +81,30 @@ namespace Tests.Jobs
             Assert.Equal(start, runState.avatarCoords);
             Assert.IsType<ChooseLocationState>(Top());
 
-            Cell wall = runState.grid.cells.First(c => c.isWall);
-            runState.avatarCoords = wall.coords + Vector2Int.left;
-            Step(Vector2.right);
-            Assert.Equal(wall.coords + Vector2Int.left, runState.avatarCoords);
-
-            runState.avatarCoords = start;
+            // a click on the cell to the right: over a graphic of the HUD the click is the HUD's, then on the cell itself the avatar moves there
             runState.grid.GetCell(start + Vector2Int.right).ClearActivity();
-            Step(Vector2.right);
+            Vector2 onRight = Camera.main.WorldToScreenPoint(map.avatarView.transform.position + Vector3.right);
+            var hud = Get<MapHudView>(run.ui, "mapHudView");
+            hud.gameObject.AddComponent<GraphicRaycaster>();
+            GameObject icon = Child(hud.transform, "Icon", typeof(Image));
+            icon.transform.position = onRight;
+            Click(onRight);
+            Assert.Equal(start, runState.avatarCoords);
+            icon.SetActive(false);
+            Click(onRight);
             Assert.Equal(start + Vector2Int.right, runState.avatarCoords);
             Assert.Contains(FMODUnity.RuntimeManager.playedEvents, e => e == map.stepSound);
             RunUntilState<ChooseLocationState>();
             Assert.Equal(1, runState.sandController.numTurns);
+
+            // walked beside a wall, a step into it goes nowhere
+            Cell wall = runState.grid.cells.First(c => c.isWall);
+            Vector2Int fromWall = VoHelp2D.orthDirs.First(d => runState.grid.GetCell(wall.coords + d) is Cell c && c.activity == null);
+            WalkOnto(runState.grid.GetCell(wall.coords + fromWall));
+            RunUntilState<ChooseLocationState>();
+            Step(-fromWall);
+            Assert.Equal(wall.coords + fromWall, runState.avatarCoords);
+            Assert.IsType<ChooseLocationState>(Top());
             NoErrors();
         }
 
@@ -137,32 +145,40 @@ namespace Tests.Jobs
         [Fact]
         public void J8_SandWarnsTheSpawnThenFillsWarnedCellsAndBuriesThePlayer()
         {
-            MakeActivities();
-            StartRun("sand", Tier("tier1", sandChanceStart: 1f));
+            StartRun("sand");
             RunIntro();
             SandController sand = runState.sandController;
             Cell spawn = runState.grid.cells.Single(c => c.activityType == ActivityType.Spawn);
+            IEnumerable<Cell> Around() => VoHelp2D.orthDirs.Select(d => runState.grid.GetCell(runState.avatarCoords + d)).Where(c => c != null);
+            // a turn: a step onto the open cell beside the avatar nearest the spawn
+            void Turn()
+            {
+                Step(Around().Where(c => c.activity == null && !c.isWarning).OrderBy(c => ((Vector2)(c.coords - spawn.coords)).sqrMagnitude).First().coords - runState.avatarCoords);
+                RunUntilState<ChooseLocationState>();
+            }
 
-            sand.Spread(map);
-            sand.Spread(map);
+            Turn();
+            Turn();
             Assert.Equal(sand.numTurnsToWait, sand.numTurns);
             Assert.True(spawn.isWarning);
             Assert.Contains(FMODUnity.RuntimeManager.playedEvents, e => e == map.sandWarnSound);
 
-            // the player stands on the warned cell when the next turn's sand fills it: buried, 5 damage
-            int health = runState.avatar.health;
-            runState.avatarCoords = spawn.coords;
-            map.GoToState<SpreadSandState>().Init(map.OnNextTurn);
-            RunUntilState<PauseState>();
+            // the sand spreads by chance: turns beside it until a cell beside the avatar is warned, then the avatar steps onto it and
+            // stands there when the next turn's sand fills it: buried, 5 damage
+            Cell warned;
+            while ((warned = Around().FirstOrDefault(c => c.isWarning)) == null)
+            {
+                Assert.True(sand.numTurns < 20, "no cell beside the avatar was warned");
+                Turn();
+            }
             Assert.True(spawn.isSand);
-            Assert.False(spawn.isWarning);
+            int health = runState.avatar.health;
+            Step(warned.coords - runState.avatarCoords);
+            RunUntilState<PauseState>();
+            Assert.True(warned.isSand);
+            Assert.False(warned.isWarning);
             Assert.Equal(health - map.damagePerSand, runState.avatar.health);
             RunUntilState<ChooseLocationState>();
-
-            // a buried player without the health for it loses the run
-            runState.avatar.health.SetAmount(map.damagePerSand);
-            map.OnPlayerBuried();
-            RunUntilState<PlayerDefeatedState>();
             NoErrors();
         }
 
@@ -170,7 +186,8 @@ namespace Tests.Jobs
         public void J9_ExitLeadsToTheNextTierAndThePastLastTierWinsAnUnlockPoint()
         {
             MakeActivities();
-            StartRun("exit", Tier("tier1"), Tier("tier2"));
+            // a seed whose two maps leave an open way to the exit
+            StartRun("exit-3", Tier("tier1"), Tier("tier2"));
             RunIntro();
             runState.avatar.health.SetAmount(3);
             int points = toolbox.metaState.unlockPoints;
@@ -203,11 +220,12 @@ namespace Tests.Jobs
 
             WalkOnto(rubble);
             Assert.True(PlayerLoopRunner.RunUntil(() => runState.avatar.coins > coins, 300), "rubble was not dug");
+            int turns = runState.sandController.numTurns;
             RunUntilState<ChooseLocationState>();
             Assert.Equal(coins + 5, runState.avatar.coins.amount);
             Assert.Contains(ActivityType.Rubble, runState.activitiesPerformed);
             Assert.Same(rubbleActivity, rubble.activity);
-            Assert.Equal(1, runState.sandController.numTurns);
+            Assert.Equal(turns + 1, runState.sandController.numTurns);
             Assert.NotEmpty(SaveFiles());
             NoErrors();
         }
@@ -217,9 +235,26 @@ namespace Tests.Jobs
         {
             StartRun("defeat");
             RunIntro();
+            Cell spawn = runState.grid.cells.Single(c => c.activityType == ActivityType.Spawn);
+            Vector2Int off = VoHelp2D.orthDirs.First(d => runState.grid.GetCell(spawn.coords + d) is Cell c && c.activity == null);
 
-            map.OnPlayerTrapped();
+            // off the spawn and back while the sand comes: the spawn is warned on the second turn and fills on the third, the fourth
+            // step is onto its sand, and a buried player without the health for it loses the run
+            for (int turn = 1; turn <= 3; turn++)
+            {
+                Step(turn % 2 == 1 ? off : -off);
+                RunUntilState<ChooseLocationState>();
+            }
+            Assert.True(spawn.isSand);
+            runState.avatar.health.SetAmount(map.damagePerSand);
+            Step(-off);
             RunUntilState<PlayerDefeatedState>();
+            Assert.True(PlayerLoopRunner.RunUntil(() => map.popupView.gameObject.activeSelf, 300), "no popup shown");
+            Assert.Equal(("Game Over", "The howling sandstorm swallows the city...\nWas this really how it ended?", "Replay the Memory"),
+                (Get<TMP_Text>(map.popupView, "titleText").text, Get<TMP_Text>(map.popupView, "bodyText").text, Get<TMP_Text>(map.popupView, "buttonText").text));
+
+            // the turns saved already: the save after the button is the button's
+            foreach (string file in SaveFiles()) File.Delete(file);
             ConfirmPopup();
             AssertLeftForPreRunMenu();
             Assert.NotEmpty(SaveFiles());
@@ -248,16 +283,9 @@ namespace Tests.Jobs
         [Fact]
         public void SameSeedGivesTheSameMapAndBeasts()
         {
-            string Layout()
-            {
-                StartRun("same-seed");
-                string s = string.Join(";", runState.grid.cells.Select(c => $"{c.activityType}:{c.GetActivityState<BattleActivityState>()?.beast?.name}"));
-                PlayerLoopRunner.Reset();
-                map = null;
-                return s;
-            }
-
-            Assert.Equal(Layout(), Layout());
+            // recorded in an earlier run of the program: the typed seed gives this map and these beasts in every run
+            StartRun("same-seed");
+            Assert.Equal("None:;None:;Battle:tier1-a;Wall:;None:;Exit:;Spawn:;None:;None:;Battle:tier1-b;None:;None:;None:;Battle:tier1-elite;Rubble:;None:;None:;None:", string.Join(";", runState.grid.cells.Select(c => $"{c.activityType}:{c.GetActivityState<BattleActivityState>()?.beast?.name}")));
         }
 
         [Fact]

@@ -19,6 +19,8 @@ using Galnefen.FX;
 using MapGenerator = BeastBreaker.Roguelike.RogueMovement.MapGenerator;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -210,11 +212,17 @@ namespace Tests.Jobs
             map.popupView = Make<PopupView>(root.transform);
             map.gridView = Make<GridView>(root.transform);
             Pool(map.gridView.cellPool, typeof(CellView));
+            // the cell's collider for pointer events, over its tile (the view sits at the tile's corner)
+            Child(Get<GameObject>(map.gridView.cellPool, "prefab").transform, "Collider", typeof(BoxCollider2D)).transform.localPosition = new Vector3(0.5f, 0.5f);
             var sandTiles = ScriptableObject.CreateInstance<AutoTileDefinition>();
             sandTiles.sprites = Enumerable.Range(0, 16).Select(i => new AutoTileDefinition.SpriteInfo { matrix = (TileAdjacencyMatrix)i }).ToArray();
             Set(map.gridView.GetComponentInChildren<AutoTileSpriteView>(true), "tile", sandTiles);
             map.avatarView = Make<GridAvatarView>(root.transform);
             map.cameraControls = Make<CameraControls>(root.transform);
+            // the map's camera moves with the controls and finds the cells under the pointer
+            map.cameraControls.gameObject.AddComponent<Camera>().tag = "MainCamera";
+            map.cameraControls.gameObject.AddComponent<Physics2DRaycaster>();
+            Make<EventSystem>(root.transform);
             map.shaker = Make<ShakeController>(root.transform);
             map.damageShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
             map.damageShake.curve = AnimationCurve.EaseInOut(0f, 0f, 1f, 0f);
@@ -280,12 +288,44 @@ namespace Tests.Jobs
 
         protected Cell CellOf(ActivityData a) => runState.grid.cells.First(c => c.activity == a);
 
-        /// <summary>Puts the avatar next to the cell (on a side within the map) and steps onto it, as the player would.</summary>
+        /// <summary>
+        /// Walks the avatar onto the cell with the input's steps, as the player would: a turn a step, over open cells (nothing on them,
+        /// no warning), the shortest route as the map stands at each step.
+        /// </summary>
         protected void WalkOnto(Cell target)
         {
-            Vector2Int side = new[] { Vector2Int.left, Vector2Int.right, Vector2Int.down, Vector2Int.up }.First(d => runState.grid.GetCell(target.coords + d) != null);
-            runState.avatarCoords = target.coords + side;
-            Step(-(Vector2)side);
+            while (true)
+            {
+                // the steps from each cell to the target over open cells
+                var steps = new Dictionary<Vector2Int, int> { [target.coords] = 0 };
+                var next = new Queue<Vector2Int>(new[] { target.coords });
+                while (next.Count > 0)
+                {
+                    Vector2Int at = next.Dequeue();
+                    foreach (Vector2Int d in VoHelp2D.orthDirs)
+                        if (runState.grid.GetCell(at + d) is Cell c && !steps.ContainsKey(c.coords) && (c.coords == runState.avatarCoords || (c.activity == null || c.activityType == ActivityType.Spawn) && !c.isWarning))
+                        {
+                            steps[c.coords] = steps[at] + 1;
+                            next.Enqueue(c.coords);
+                        }
+                }
+                Assert.True(steps.ContainsKey(runState.avatarCoords), $"no open route from {runState.avatarCoords} to {target.coords} past " + string.Join(", ", runState.grid.cells.Where(c => c.activity != null || c.isWarning).Select(c => $"{(c.isWarning ? "warning" : c.activityType.ToString())} {c.coords}")));
+                Vector2Int to = VoHelp2D.orthDirs.Select(d => runState.avatarCoords + d).Where(steps.ContainsKey).OrderBy(c => steps[c]).First();
+                Step(to - runState.avatarCoords);
+                if (to == target.coords) return;
+                Assert.Equal(to, runState.avatarCoords);
+                RunUntilState<ChooseLocationState>();
+            }
+        }
+
+        /// <summary>A click of the mouse (press, then release) at the screen point.</summary>
+        protected static void Click(Vector2 screenPoint)
+        {
+            Mouse.current.position.SetValue(screenPoint);
+            Mouse.current.leftButton.Press();
+            PlayerLoopRunner.RunFrames(2);
+            Mouse.current.leftButton.Release();
+            PlayerLoopRunner.RunFrames(2);
         }
 
         protected void ConfirmPopup()
@@ -306,6 +346,13 @@ namespace Tests.Jobs
             AssertReached("PreRunMenu");
             Assert.Equal("PreRunMenu", SceneManager.GetActiveScene().name);
             Assert.False(toolbox.isInRun);
+        }
+
+        /// <summary>The mouse is the process's own: it leaves the map with the test, so no later test's map finds a cell under it.</summary>
+        public override void Dispose()
+        {
+            Mouse.current.position.SetValue(Vector2.zero);
+            base.Dispose();
         }
 
         protected string[] SaveFiles() => Directory.Exists(folder) ? Directory.GetFiles(folder, "*", SearchOption.AllDirectories) : new string[0];

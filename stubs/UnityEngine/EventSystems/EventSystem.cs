@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.EventSystems (the event system, its pointer data, the graphic raycast and the handler interfaces).
+// Stand-in for the Unity engine: UnityEngine.EventSystems (the event system, its pointer data, the raycast through every raycaster and the handler interfaces).
 // Pointer events are not dispatched here: whoever drives the input calls the handlers.
 using System.Collections.Generic;
 using System.Linq;
@@ -49,9 +49,6 @@ namespace UnityEngine.EventSystems
         /// <summary>The last enabled event system.</summary>
         public static EventSystem current => systems.LastOrDefault();
 
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-
         void OnEnable() => systems.Add(this);
         void OnDisable() => systems.Remove(this);
 
@@ -63,7 +60,7 @@ namespace UnityEngine.EventSystems
                 if (raycaster.isActiveAndEnabled) raycaster.Raycast(eventData, raycastResults);
         }
 
-        /// <summary>Whether the mouse is over a raycast target of the UI.</summary>
+        /// <summary>Whether the mouse is over anything a raycaster finds: a graphic of the UI, or a 2D collider through a Physics2DRaycaster.</summary>
         public bool IsPointerOverGameObject()
         {
             var hits = new List<RaycastResult>();

@@ -9,7 +9,8 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
+        /// <summary>Unity makes this the event system's selected object; nothing here reads the selection.</summary>
+        public virtual void Select() { }
     }
 
     public class Button : Selectable

@@ -255,7 +255,7 @@ namespace Galnefen
             }
             var hits = new List<RaycastResult>();
             eventSystem.RaycastAll(new PointerEventData(eventSystem) { position = screenPosition }, hits);
-            return hits.Count > 0;
+            return hits.Any(hit => hit.gameObject.GetComponentInParent<Canvas>() != null);
         }
 
         void Update()

@@ -70,9 +70,9 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers
             if (string.IsNullOrEmpty(seed))
                 seed = LoadOptions.GetRandomSeed();
             this.runState.seed = seed;
-            // string.GetHashCode is not guaranteed to be the same across runtimes, so the same
-            // seed string may not give the same map on every platform.
-            UnityEngine.Random.InitState(seed.GetHashCode());
+            // A hash of the seed's characters, the same in every run (string.GetHashCode changes
+            // from one run of the program to the next on .NET).
+            UnityEngine.Random.InitState(seed.Aggregate(17, (int hash, char c) => hash * 31 + c));
             RoguelikeToolbox.I.errorManager.AddDebugInfo("Seed", seed);
 
             // A run state that already has a grid, for example after a battle or a load, keeps its

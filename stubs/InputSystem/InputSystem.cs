@@ -148,7 +148,7 @@ namespace UnityEngine.InputSystem
 
     public sealed class Mouse
     {
-        public static Mouse current { get; } = new Mouse();
+        public static Mouse current { get; internal set; } = new Mouse();
 
         /// <summary>In screen pixels.</summary>
         public Vector2Control position { get; } = new Vector2Control();

@@ -350,14 +350,6 @@ namespace Tests.Jobs
             Assert.False(toolbox.isInRun);
         }
 
-        /// <summary>The mouse is the process's own: it leaves the map with the test, so no later test's map finds a cell under it.</summary>
-        public override void Dispose()
-        {
-            Mouse.current.position.SetValue(Vector2.zero);
-            base.Dispose();
-        }
-
         protected string[] SaveFiles() => Directory.Exists(folder) ? Directory.GetFiles(folder, "*", SearchOption.AllDirectories) : new string[0];
-
     }
 }

@@ -97,7 +97,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every scene and object, starts time again from zero and physics again at its default FixedUpdate simulation.</summary>
+        /// <summary>Destroys every scene and object, starts time again from zero, physics again at its default FixedUpdate simulation and the mouse again untouched.</summary>
         public static void Reset()
         {
             foreach (GameObject root in SceneManager.AllRootObjects().ToList()) Object.DestroyNow(root);
@@ -107,6 +107,7 @@ namespace UnityEngine
             pendingDestroys.Clear();
             context.Clear();
             Time.Reset();
+            InputSystem.Mouse.current = new InputSystem.Mouse();
             Physics2D.simulationMode = SimulationMode2D.FixedUpdate;
         }
 

@@ -459,7 +459,7 @@ namespace BeastBreaker.Beasts
                 tileTransitioner.SetState(BeastTileTransitioner.TransitionState.Setup);
             }
             
-            var stunCondition = gameObject.AddComponent(GetConditionComponentType(BeastConditionType.Stun)) as BeastCondition;
+            var stunCondition = gameObject.GetComponent(GetConditionComponentType(BeastConditionType.Stun)) as BeastCondition;
             if (stunCondition != null)
             {
                 await stunCondition.RemoveCondition();

@@ -72,6 +72,7 @@ namespace FMOD.Studio
         public void getVolume(out float volume) => volume = isValid() ? state.volume : 0f;
         public void set3DAttributes(ATTRIBUTES_3D attributes) { if (isValid()) state.attributes = attributes; }
         public void setParameterByName(string name, float value, bool ignoreseekspeed = false) { if (isValid()) state.parameters[name] = value; }
+        public void getParameterByName(string name, out float value) => value = isValid() && state.parameters.TryGetValue(name, out float set) ? set : 0f;
     }
 
     /// <summary>A handle to a mixer bus; copies share the same bus.</summary>

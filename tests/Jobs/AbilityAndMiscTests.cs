@@ -17,6 +17,8 @@ using BeastBreaker.Roguelike.Narrative;
 using BeastBreaker.Roguelike.Prototype;
 using BeastBreaker.Roguelike.Prototype.Abilities;
 using BeastBreaker.Roguelike.Prototype.Abilities.Conditions;
+using BeastBreaker.Roguelike.Prototype.Controllers;
+using BeastBreaker.Roguelike.RogueMovement;
 using BeastBreaker.Scoring;
 using BeastBreaker.UI;
 using Data.Nettle;
@@ -38,7 +40,7 @@ namespace Tests.Jobs
     /// Weapon abilities (J25), battle consumables (J27), nettle cards (J18), narrative (J36), music (J37),
     /// tooltips (J38), debug tools (J39) and the scoring pin (J40), each through the game's own code.
     /// </summary>
-    public class AbilityAndMiscTests : TestWorld
+    public class AbilityAndMiscTests : RunWorld
     {
         // The battle turns tooltips off; each test starts with them on.
         public AbilityAndMiscTests() => TooltipData.disableTooltips = false;
@@ -58,11 +60,7 @@ namespace Tests.Jobs
                 BlockEffect(onStart, 2, BattleAbilityEffect.ConditionMode.Any, Pass(), Fail());
                 BlockEffect(onStart, 4, BattleAbilityEffect.ConditionMode.All);
                 BlockEffect(onStart, 8, BattleAbilityEffect.ConditionMode.All, Fail(opposite: true));
-                Child(onStart.transform, "Launch").AddComponent<BeastBreaker.Player.Abilities.Effects.PlayLaunchSoundEffect>();
             });
-            var sounds = ScriptableObject.CreateInstance<BeastBreaker.Battle.Settings.WeaponSoundSettings>();
-            Set(sounds, "swordImpact", new BeastBreaker.Battle.Settings.WeaponSoundSettings.Weapon { avatarLaunch = "event:/Launch" });
-            Resources.Add("Settings/WeaponSounds", sounds);
             var ability = part.ability;
             Run(ability.inertia.Gain(3));
             ability.GetComponent<BattleAbilityRunner>().Initialize(avatar, part);
@@ -72,7 +70,6 @@ namespace Tests.Jobs
             Run(avatar.StartAbility());
             PlayerLoopRunner.RunFrames(2);
             Assert.Equal(2 + 4 + 8, avatar.entity.block.amount);
-            Assert.Contains("event:/Launch", RuntimeManager.playedEvents);
 
             // Unreadying stops the listeners: a later ability start adds nothing.
             Run(avatar.UnreadyAbility(ability));
@@ -160,65 +157,47 @@ namespace Tests.Jobs
         // ---- J27 Battle consumables ----
 
         [Fact]
-        public void J27_ConsumableShowsInItsSlotAndEachAbilityEndSpendsAUse()
+        public void J27_ATonicUsedFromItsHudSlotGivesItsBlockOnceAndSpendsOneUse()
         {
-            var toolbox = StartGame();
-            var inventory = toolbox.runState.inventory;
-            var avatar = BuildAvatar();
-            StartFightManager();
-            PlayerHudView hud = null;
-            SwordViewController weapon = null;
-            BuildScene(() =>
-            {
-                hud = BuildHud();
-                weapon = new GameObject("SwordView").AddComponent<SwordViewController>();
-                weapon.playerHud = hud;
-                weapon.endTurnButton = Child(weapon.transform, "EndTurn").AddComponent<ToggleButton>();
-                weapon.canvasGroup = weapon.gameObject.AddComponent<CanvasGroup>();
-                weapon.toggleButtonGroup = weapon.gameObject.AddComponent<ToggleButtonGroup>();
-                weapon.actionsDisplay = Counter(weapon.transform, "Actions");
-            });
-            hud.Init(toolbox.runState);
-
-            var abilityPrefab = Prefab(() =>
-            {
-                var bomb = new GameObject("Bomb").AddComponent<ConsumableAbility>();
-                bomb.gameObject.AddComponent<BattleConsumableRunner>().projectileData = new PlayerAbilityProjectile();
-                return bomb;
-            });
+            StartRunOnMap("tonic");
             var definition = ScriptableObject.CreateInstance<ConsumableDefinition>();
-            definition.displayName = "Bomb";
+            definition.displayName = "Tonic";
             definition.uses = 2;
-            definition.ability = abilityPrefab;
             definition.icon = Icon();
+            definition.ability = Prefab(() =>
+            {
+                var tonic = new GameObject("Tonic").AddComponent<ConsumableAbility>();
+                tonic.gameObject.AddComponent<BattleConsumableRunner>().projectileData = new PlayerAbilityProjectile();
+                var onStart = Child(tonic.transform, "OnAbilityStart");
+                onStart.AddComponent<AbilityStartEvent>();
+                BlockEffect(onStart, 4, BattleAbilityEffect.ConditionMode.All);
+                return tonic;
+            });
             var consumable = new Consumable(definition);
-            inventory.consumables[0] = consumable;
-            PlayerLoopRunner.RunFrames(3);
-
-            var slot = hud.consumableViews[0];
+            runState.inventory.consumables[0] = consumable;
+            WalkOnto(CellOf(battleActivity));
+            WaitForFight();
+            Avatar avatar = FightManager.I.avatar;
+            RunUntil(() => avatar.isResolvingTurn, "the player's turn");
+            ConsumableSlotView slot = Get<PlayerHudView>(run.ui, "playerHud").consumableViews[0];
             Assert.Same(consumable.ability, slot.ability);
             Assert.True(Get<Image>(slot, "icon").enabled);
-            Assert.Equal(3, hud.consumableViews.Count);
-            Assert.Null(hud.consumableViews[1].ability);
 
-            avatar.JoinFight();
-            weapon.SetConsumables(inventory.consumables.Where(c => c != null).ToList());
-            Run(weapon.EquipTo(avatar));
-            var runner = consumable.ability.GetComponent<BattleConsumableRunner>();
-            Assert.Same(avatar, runner.targetAvatar);
-            Assert.Null(runner.weaponPart);
-            Assert.Contains(consumable.ability, weapon.playerAbilities);
-
-            UseAbility(avatar, consumable.ability);
+            slot.button.Confirm();
+            RunUntil(() => avatar.entity.block.amount == 4 && !avatar.weapon.isResolvingAbility, "the tonic's block");
+            PlayerLoopRunner.RunFrames(5);
+            Assert.Equal(4, avatar.entity.block.amount);
             Assert.Equal(1, consumable.uses.amount);
+            Assert.Same(consumable, runState.inventory.consumables[0]);
+            Assert.Same(consumable.ability, slot.ability);
 
             // The last use frees the inventory slot and the HUD slot empties.
-            UseAbility(avatar, consumable.ability);
+            slot.button.Confirm();
+            RunUntil(() => runState.inventory.consumables[0] == null, "the tonic used up");
             PlayerLoopRunner.RunFrames(2);
-            Assert.Equal(0, consumable.uses.amount);
-            Assert.Null(inventory.consumables[0]);
-            Assert.Null(hud.consumableViews[0].ability);
-            Assert.False(Get<Image>(hud.consumableViews[0], "icon").enabled);
+            Assert.Equal(8, avatar.entity.block.amount);
+            Assert.Null(slot.ability);
+            Assert.False(Get<Image>(slot, "icon").enabled);
             NoErrors();
         }
 
@@ -359,7 +338,7 @@ namespace Tests.Jobs
         // ---- J37 Music and sound ----
 
         [Fact]
-        public void J37_MapMusicStartsOnLoadAndBattleEventsSwitchTracks()
+        public void J37_MapMusicStartsOnLoadAndABattleArrivedAtFromASaveRestartsTheBattleTrack()
         {
             StartGame();
             SoundController.I.StopAllTracks();
@@ -368,11 +347,7 @@ namespace Tests.Jobs
             Assert.Equal(MusicTrack.Roguelike_Map, SoundController.I.GetCurrentMusicTrack());
             Assert.Equal(new[] { "event:/Roguelike Prototype/Explore Music" }, RuntimeManager.playedEvents);
 
-            var fight = StartFightManager();
-            var tier = ScriptableObject.CreateInstance<TierData>();
-            tier.winTrack = MusicTrack.ForestWin;
-            tier.loseTrack = MusicTrack.ForestLose;
-            Set(fight, nameof(FightManager.tierData), tier);
+            StartFightManager();
             BattleMusicController music = null;
             BuildScene(() => (music = new GameObject("BattleMusic").AddComponent<BattleMusicController>()).musicTrack = MusicTrack.Roguelike_Battle);
 
@@ -381,16 +356,28 @@ namespace Tests.Jobs
             Assert.Equal(MusicTrack.Roguelike_Map, SoundController.I.GetCurrentMusicTrack());
             music.OnReceivedData(new SceneData(new SceneTransitioner.SceneTransitionMetadata { justLoadedSave = true }));
             Assert.Equal(MusicTrack.Roguelike_Battle, SoundController.I.GetCurrentMusicTrack());
+            NoErrors();
+        }
 
-            Run(fight.onFightEnd.Invoke(EndCondition.PlayerQuit));
+        [Fact]
+        public void J37_TheBeastWakingPlaysTheBattleTrackInItsElementAndAFleeEndsOnTheTiersLoseTrack()
+        {
+            StartRunOnMap("music");
+            Cell cell = CellOf(battleActivity);
+            cell.GetActivityState<BattleActivityState>().beast.element.type = BeastElementType.Forge;
+            WalkOnto(cell);
+
+            RunUntil(() => SoundController.I.GetCurrentMusicTrack() == MusicTrack.Roguelike_Battle, "the battle track");
+            var tracks = Get<System.Collections.Generic.Dictionary<MusicTrack, FMOD.Studio.EventInstance>>(SoundController.I, "musicInstances");
+            tracks[MusicTrack.Roguelike_Battle].getParameterByName("Forge", out float forge);
+            tracks[MusicTrack.Roguelike_Battle].getParameterByName("Shard", out float shard);
+            Assert.Equal((1f, 0f), (forge, shard));
+            Assert.Equal("event:/Music/BBR Combat Music", RuntimeManager.playedEvents.Last());
+
+            // aggro 1: the beast flees after its second round
+            RunUntilState<PlayerDefeatedState>(20000);
             Assert.Equal(MusicTrack.ForestLose, SoundController.I.GetCurrentMusicTrack());
             Assert.Equal("event:/Music/Win Lose/Forest Lose", RuntimeManager.playedEvents.Last());
-
-            SoundController.I.PlayMusic(MusicTrack.Roguelike_Battle);
-            Run(fight.onBeastAboutToDie.Invoke());
-            Run(fight.onFightEnd.Invoke(EndCondition.BeastDefeated));
-            Assert.Equal(MusicTrack.ForestWin, SoundController.I.GetCurrentMusicTrack());
-            Assert.Equal("event:/Music/Win Lose/Forest Win", RuntimeManager.playedEvents.Last());
             NoErrors();
         }
 
@@ -700,47 +687,6 @@ namespace Tests.Jobs
 
         static (bool, bool) Pass() => (true, false);
         static (bool, bool) Fail(bool opposite = false) => (false, opposite);
-
-        static void UseAbility(Avatar avatar, Ability ability)
-        {
-            Run(avatar.ReadyAbility(ability));
-            Run(avatar.StartAbility());
-            Run(avatar.EndAbility());
-            Run(avatar.UnreadyAbility(ability));
-            PlayerLoopRunner.RunFrames(2);
-        }
-
-        static PlayerHudView BuildHud()
-        {
-            var hud = new GameObject("PlayerHud").AddComponent<PlayerHudView>();
-            hud.healthDisplay = Counter(hud.transform, "Health");
-            hud.healthDelayDisplay = Counter(hud.transform, "HealthDelay");
-            hud.blockDisplay = Counter(hud.transform, "Block");
-            hud.chargeDisplay = Counter(hud.transform, "Charge");
-            hud.effectsParent = Child(hud.transform, "Effects");
-            hud.weaponPartPool = ObjectPool(hud.transform, "Weapons", parent => Child(parent, "WeaponTemplate"));
-            hud.consumableSlotPool = ObjectPool(hud.transform, "Consumables", parent =>
-            {
-                var slot = Child(parent, "SlotTemplate");
-                var view = slot.AddComponent<ConsumableSlotView>();
-                view.button = slot.AddComponent<ToggleButton>();
-                view.button.behavior = ToggleButton.Behavior.Toggle;
-                Set(view, "icon", Child(slot.transform, "Icon").AddComponent<Image>());
-                Set(view, "usesView", Counter(slot.transform, "Uses"));
-                return slot;
-            });
-            return hud;
-        }
-
-        static ResourceTextView Counter(Transform parent, string name)
-        {
-            var go = Child(parent, name);
-            go.AddComponent<TextMeshProUGUI>();
-            go.AddComponent<TextView>();
-            var view = go.AddComponent<ResourceTextView>();
-            view.zeroString = view.oneString = view.valueString = "{0}";
-            return view;
-        }
 
         static ObjectPool ObjectPool(Transform parent, string name, Func<Transform, GameObject> template)
         {

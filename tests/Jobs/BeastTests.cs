@@ -26,7 +26,7 @@ namespace Tests.Jobs
     /// J21/J24/J28 beast rules: what each brain plans, the beast's attacks (telegraph, resolve, the field they leave),
     /// part regrowth and a core's death, on a real Beast with its brain in BattleRig's fight, beside the run's HUD.
     /// </summary>
-    public class BeastTests : TestWorld
+    public class BeastTests : RunWorld
     {
         // arena 2000 x 1556: centre box |x| <= 500, |y| <= 389
         static readonly Vector2 West = new(-800, 0), East = new(800, 0), North = new(0, 700), South = new(0, -700), Centre = new(100, -100);
@@ -41,7 +41,7 @@ namespace Tests.Jobs
         {
             BattleRig.Start(folder);
             RoguelikeToolbox.I.stateInitializer.Init();
-            SceneManager.OpenScene("Run", LoadSceneMode.Additive, BattleTests.PopulateRun);
+            SceneManager.OpenScene("Run", LoadSceneMode.Additive, PopulateRun);
             BattleRig.fight.SetupView(RoguelikeToolbox.I.run.GetComponentInChildren<BeastBreaker.UI.BattleUIView>(true));
             Set(BattleRig.fight, "statusFields", new List<StatusField>());
         }
@@ -56,7 +56,7 @@ namespace Tests.Jobs
         {
             Beast prefab = Prefab(() =>
             {
-                var go = new GameObject(brain.Name, typeof(Animator), brain, typeof(BeastDeathEffect), typeof(BattleTests.ClipEvents), typeof(TileAdjacencyMatrix));
+                var go = new GameObject(brain.Name, typeof(Animator), brain, typeof(BeastDeathEffect), typeof(ClipEvents), typeof(TileAdjacencyMatrix));
                 var b = go.GetComponent<Beast>();
                 var table = ScriptableObject.CreateInstance<BeastStatsTable>();
                 table.SetRows(new DataTableRow[] { new BeastStatProgression { id = "b", str = new[] { 3 }, grw = new[] { 1 }, ram = new[] { 2 },
@@ -150,7 +150,7 @@ namespace Tests.Jobs
             Assert.Equal("AttackLeft", Plan(East));
             Run(beast.PlaySetupAnimation());
             Assert.Equal("AttackDown", Plan(North));
-            Assert.Equal(Beast.State.Idle, beast.state);
+            Assert.Equal(BeastBreaker.Beasts.Beast.State.Idle, beast.state);
 
             Spawn<PunchBrain>();
             Assert.Equal(new[] { "AttackLeft", "AttackRight", "AttackDown", "AttackUp" }, new[] { Plan(West), Plan(East), Plan(South), Plan(North) });
@@ -396,7 +396,7 @@ namespace Tests.Jobs
             PlayerLoopRunner.RunFrames(5);
             Assert.Equal(1, regrown);
             Assert.Single(beast.poppedScales);
-            Assert.Equal(Beast.State.Idle, beast.state);
+            Assert.Equal(BeastBreaker.Beasts.Beast.State.Idle, beast.state);
 
             Run(beast.stats.defense.SetAmount(5));
             Run(beast.AddConditionBuildup(BeastConditionType.Scar, 2));

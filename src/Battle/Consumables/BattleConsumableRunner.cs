@@ -14,14 +14,5 @@ namespace BeastBreaker.Battle.Consumables {
             base.Awake();
             consumableAbility = GetComponent<ConsumableAbility>();
         }
-
-        /// <summary>
-        /// Each finished ability spends one use of the consumable; the loss runs without being
-        /// awaited.
-        /// </summary>
-        protected override void OnAvatarAbilityEnd(Ability ability) {
-            base.OnAvatarAbilityEnd(ability);
-            AsyncUtils.FireAndForget(() => consumableAbility.consumable.uses.Lose(1));
-        }
     }
 }

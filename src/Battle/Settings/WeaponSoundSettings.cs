@@ -39,7 +39,6 @@ namespace BeastBreaker.Battle.Settings
             
             switch (movementType)
             {
-                case AbilityMovementType.Self:
                 case AbilityMovementType.Player:
                     // An unmapped weapon type gives a null weapon here, and reading its field then
                     // throws.

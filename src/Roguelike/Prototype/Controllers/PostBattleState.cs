@@ -24,7 +24,7 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers
             RunState runState = RoguelikeToolbox.I.gameState.runState;
             // A fleeing beast also counts as a loss, not only an empty health bar or a dead
             // avatar.
-            if (runState.avatar.health.isEmpty || this.endCondition == EndCondition.AvatarDied || this.endCondition == EndCondition.BeastFlee)
+            if (runState.avatar.health.isEmpty || this.endCondition == EndCondition.AvatarDied || this.endCondition == EndCondition.BeastFlee || this.endCondition == EndCondition.PlayerQuit)
             {
                 this.context.OnPlayerDefeated();
                 return;

@@ -1,0 +1,297 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Battle;
+using BeastBreaker;
+using BeastBreaker.AssetManagement;
+using BeastBreaker.Arenas.Interactables;
+using BeastBreaker.Battle;
+using BeastBreaker.Beasts;
+using BeastBreaker.Beasts.Brains;
+using BeastBreaker.Beasts.Tiles;
+using BeastBreaker.Data;
+using BeastBreaker.Player;
+using BeastBreaker.Player.Abilities;
+using BeastBreaker.Player.Weapons;
+using BeastBreaker.Roguelike.Prototype;
+using BeastBreaker.Roguelike.Prototype.Controllers;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Avatar = BeastBreaker.Player.Avatar;
+
+namespace Tests.Jobs
+{
+    /// <summary>
+    /// The battle as the run reaches it: the Run scene's battle views, the Battle scene that BattleSetup builds the fight in,
+    /// the prefabs and assets it loads (the avatar, the beasts, the arena), and the map's PostBattleState.
+    /// </summary>
+    public abstract partial class RunWorld
+    {
+        /// <summary>The Battle scene's BattleSetup config (it lends the fight its companions).</summary>
+        protected BattleConfig battleConfig;
+        string avatarKey;
+
+        partial void PopulateRunBattleViews(GameObject root)
+        {
+            // the battle view and the alerts as the battle's objects hold them (the beast's stats on labels, the alerts' curves)
+            foreach (string field in new[] { "battleView", "alerts" })
+            {
+                Component filled = Get<Component>(run.ui, field);
+                UnityEngine.Object.DestroyImmediate(filled.gameObject);
+                Set(run.ui, field, Build(filled.GetType(), run.ui.transform));
+            }
+            // the HUD's battle counters that have no max show on labels
+            var hud = Get<PlayerHudView>(run.ui, "playerHud");
+            UnityEngine.Object.DestroyImmediate(hud.blockDisplay.gameObject);
+            UnityEngine.Object.DestroyImmediate(hud.chargePerTurnDisplay.gameObject);
+            hud.blockDisplay = Build<BeastBreaker.Resources.ResourceLabelView>(hud.transform);
+            hud.chargePerTurnDisplay = Build<BeastBreaker.Resources.ResourceLabelView>(hud.transform);
+            // the HUD's ability slots are toggles
+            foreach (ObjectPool slots in new[] { hud.weaponPartPool, hud.consumableSlotPool })
+                Get<GameObject>(slots, "prefab").GetComponent<AbilityToggle>().button.behavior = Galnefen.ToggleButton.Behavior.Toggle;
+            // the sword view sits beside the run's HUD and shows the abilities in its slots
+            var sword = Child(root.transform, "SwordView").AddComponent<SwordViewController>();
+            sword.playerHud = hud;
+            Fill(sword, 2);
+            Pool(Get<ObjectPool>(run.ui.nettleDeckMenu, "cardPool"), typeof(NettleDeckCardView));
+            foreach (RelicListView relics in root.GetComponentsInChildren<RelicListView>(true))
+                Pool(Get<ObjectPool>(relics, "viewPool"), typeof(RelicView));
+        }
+
+        partial void PopulatePostBattle(GameObject root)
+        {
+            var state = Child(root.transform, "PostBattleState").AddComponent<PostBattleState>();
+            Set(state, "view", map.postBattleView);
+            Pool(Get<ObjectPool>(map.postBattleView, "weaponPool"), typeof(WeaponPartView));
+            // the tiers' beasts and arenas, as their assets hold them for the battle
+            foreach (TierData tier in map.tierData.Where(t => t.arenaBackground == null))
+            {
+                ArmTier(tier);
+                foreach (BeastIdentity beast in tier.beasts.Concat(tier.elites).Concat(tier.bosses))
+                    ArmBeast(beast);
+            }
+        }
+
+        partial void RegisterScenes() => RegisterBattle();
+
+        /// <summary>The start and the run's map, with no sand (the walk to a battle cell must not bury it), through the intro.</summary>
+        protected void StartRunOnMap(string seed)
+        {
+            MakeActivities();
+            StartRun(seed, Tier("tier1", sandChanceStart: 0f));
+            RunIntro();
+        }
+
+        protected void WaitForFight() => RunUntil(() => FightManager.I != null && FightManager.I.avatar != null && toolbox.sceneTransitioner.sceneIsSetUp, "the battle set up");
+
+        // ---- what the battle's prefabs and assets hold ----
+
+        internal static string Key(UnityEngine.Object asset)
+        {
+            string key = Guid.NewGuid().ToString("N");
+            AddressablesCatalog.Register(key, asset);
+            return key;
+        }
+
+        /// <summary>A tier's battle assets: its arena, its music and a spark drop for each beast class.</summary>
+        internal static void ArmTier(TierData tier)
+        {
+            tier.arenaBackground = new AssetReferenceGameObject(Key(Prefab(() => new GameObject("Arena"))));
+            tier.winTrack = MusicTrack.ForestWin;
+            tier.loseTrack = MusicTrack.ForestLose;
+            foreach (BeastClass beastClass in Enum.GetValues(typeof(BeastClass)))
+                tier.sparkDrops.Add(new SparkDropData { beastClass = beastClass });
+        }
+
+        /// <summary>A beast's battle prefab (its identity's) and its element.</summary>
+        internal static void ArmBeast(BeastIdentity identity, bool bites = false)
+        {
+            identity.displayName ??= identity.name;
+            identity.element ??= ScriptableObject.CreateInstance<BeastElement>();
+            identity.battlePrefab = new AssetReferenceGameObject(Key(Prefab(() => BuildBeast(identity, bites)).gameObject));
+        }
+
+        static Beast BuildBeast(BeastIdentity identity, bool bites)
+        {
+            var beast = new GameObject(identity.name).AddComponent<Beast>();
+            beast.gameObject.AddComponent<StarterBrain>();
+            beast.gameObject.AddComponent<ClipEvents>();
+            beast.identity = identity;
+            var vital = new GameObject("Heart").AddComponent<TileData>();
+            vital.gameObject.AddComponent<Entity>();
+            vital.transform.SetParent(beast.transform);
+            beast.vitals = new List<TileData> { vital };
+            new GameObject("Spawn").AddComponent<AvatarSpawnZone>().transform.SetParent(beast.transform);
+            if (bites)
+            {
+                // an attack reaching over the whole arena, which its resolve clip triggers
+                var bite = new GameObject("Bite");
+                bite.transform.SetParent(beast.transform);
+                bite.AddComponent<CircleCollider2D>().radius = 1e6f;
+                bite.AddComponent<TileShape_Circle>();
+                bite.AddComponent<BeastAttack>().attackingTiles = new List<TileData>();
+                beast.soundEvents = new[] { new Beast.SoundEvent { name = "Attack", eventId = "event:/Beast/Bite" } };
+            }
+            Fill(beast, 2);
+            UnityEngine.Object.DestroyImmediate(beast.tileTransitioner);
+            return beast;
+        }
+
+        static Avatar BuildAvatar()
+        {
+            var avatar = (Avatar)Build(typeof(Avatar), null);
+            avatar.gameObject.AddComponent<BeastBreaker.Pickups.PickupCollector>();
+            avatar.indicatorView.gameObject.AddComponent<SpriteRenderer>();
+            avatar.GetComponent<Projectile>().aimViewPrefab = Prefab(() =>
+            {
+                var aim = Build<AimView>();
+                aim.linePool.prefab.AddComponent<LineRenderer>();
+                aim.linePool.prefab.AddComponent<AimLine>();
+                return aim;
+            });
+            return avatar;
+        }
+
+        /// <summary>Registers the Battle scene and the avatar prefab its BattleSetup loads.</summary>
+        protected void RegisterBattle()
+        {
+            avatarKey = Key(Prefab(BuildAvatar).gameObject);
+            battleConfig = ScriptableObject.CreateInstance<BattleConfig>();
+            battleConfig.companions = new CompanionData[0];
+            AddressablesCatalog.RegisterScene("Scenes/Battle", PopulateBattle);
+        }
+
+        void PopulateBattle()
+        {
+            Build<GameManager>();
+            // the scoring screen's view sits on its controller's object
+            var fight = new GameObject("FightManager").AddComponent<FightManager>();
+            var scoring = new GameObject("Scoring");
+            scoring.transform.SetParent(fight.transform);
+            AddTo(scoring, typeof(BeastBreaker.Scoring.ScoringScreenView));
+            fight.scoringController = (BeastBreaker.Scoring.ScoringScreenController)AddTo(scoring, typeof(BeastBreaker.Scoring.ScoringScreenController));
+            Fill(fight, 2);
+            var setup = new GameObject("BattleSetup").AddComponent<BattleSetup>();
+            Set(setup, "avatarPrefab", new AssetReferenceAvatar(avatarKey));
+            Set(setup, "tempConfig", battleConfig);
+            new GameObject("Sync").AddComponent<RoguelikeProtoStateSync>();
+            new GameObject("Pause").AddComponent<BattlePauseController>();
+            new GameObject("Music").AddComponent<BattleMusicController>().musicTrack = MusicTrack.Roguelike_Battle;
+        }
+
+        // ---- what a battle scene or prefab holds ----
+
+        internal static T Build<T>(Transform parent = null) where T : Component => (T)Build(typeof(T), parent);
+
+        internal static Component Build(Type type, Transform parent)
+        {
+            var go = new GameObject(type.Name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            return AddTo(go, type);
+        }
+
+        static Component AddTo(GameObject go, Type type)
+        {
+            if (type == typeof(BeastBreaker.Resources.ResourceView))
+                type = typeof(BeastBreaker.Resources.ResourceLabelView);
+            if (type == typeof(BeastBreaker.Battle.TileModifiers.TileModifier))
+                type = typeof(BeastBreaker.Battle.TileModifiers.SparkDropModifier);
+            if (type.IsAbstract)
+                type = type.Assembly.GetTypes().Concat(typeof(FightManager).Assembly.GetTypes()).First(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters);
+            Component component = go.GetComponent(type) ?? go.AddComponent(type);
+            if (type.Assembly == typeof(FightManager).Assembly && go.GetComponent<CanvasGroup>() == null) go.AddComponent<CanvasGroup>();
+            if (component is Renderer renderer) renderer.sharedMaterial = new Material((Shader)null);
+            Fill(component, 2);
+            return component;
+        }
+
+        /// <summary>
+        /// What a battle scene or prefab holds in the game's own components: a serialized reference left empty points at the
+        /// object of that type above it, else gets an object of its own below the component; a [Cached] one is found
+        /// where the game looks, else put on the component's object. Lists, arrays, strings and serializable classes (depth levels
+        /// down) are never null, as Unity's serializer makes them.
+        /// </summary>
+        internal static void Fill(object target, int depth)
+        {
+            var owner = target as Component;
+            for (Type type = target.GetType(); type != null && type.Assembly == typeof(FightManager).Assembly; type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool cached = field.IsDefined(typeof(Galnefen.Attributes.CachedAttribute));
+                    if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || cached || field.IsDefined(typeof(SerializeField))) || field.GetValue(target) != null)
+                        continue;
+                    Type fieldType = field.FieldType;
+                    object value = null;
+                    if (typeof(Component).IsAssignableFrom(fieldType) || fieldType == typeof(GameObject))
+                    {
+                        if (owner == null) continue;
+                        if (cached)
+                            value = owner.GetComponentInChildren(fieldType, true) ?? owner.GetComponentInParent(fieldType) ?? AddTo(owner.gameObject, fieldType);
+                        else if (fieldType.Assembly == typeof(FightManager).Assembly)
+                            value = owner.GetComponentInParent(fieldType);
+                        if (value == null)
+                        {
+                            if (typeof(Transform).IsAssignableFrom(fieldType) || fieldType == typeof(GameObject))
+                            {
+                                var go = new GameObject(field.Name);
+                                go.transform.SetParent(owner.transform, false);
+                                value = fieldType == typeof(GameObject) ? go : fieldType == typeof(RectTransform) ? go.AddComponent<RectTransform>() : go.transform;
+                            }
+                            else value = Build(fieldType, owner.transform);
+                        }
+                    }
+                    else if (depth <= 0) continue;
+                    else if (typeof(ScriptableObject).IsAssignableFrom(fieldType))
+                    {
+                        if (!fieldType.IsAbstract)
+                        {
+                            value = ScriptableObject.CreateInstance(fieldType);
+                            Fill(value, depth - 1);
+                        }
+                    }
+                    else if (fieldType == typeof(string)) value = "";
+                    else if (fieldType == typeof(AnimationCurve)) value = new AnimationCurve();
+                    else if (fieldType.IsArray) value = Array.CreateInstance(fieldType.GetElementType(), 0);
+                    else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(fieldType);
+                    else if (fieldType.IsClass && !fieldType.IsAbstract && fieldType.IsSerializable && !typeof(Delegate).IsAssignableFrom(fieldType) && !typeof(UnityEngine.Object).IsAssignableFrom(fieldType) && fieldType.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        value = Activator.CreateInstance(fieldType);
+                        Fill(value, depth - 1);
+                    }
+                    if (value != null) field.SetValue(target, value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The beast's animation clips: the clip the beast waits on (set-up, resolve, stun or rampage) sends its signal event once.
+        /// </summary>
+        public class ClipEvents : MonoBehaviour
+        {
+            static readonly FieldInfo waiting = typeof(Beast).GetField("waitingForSignal", BindingFlags.Instance | BindingFlags.NonPublic);
+            string sent;
+
+            void Update()
+            {
+                Beast beast = GetComponent<Beast>();
+                string signal = waiting.GetValue(beast).ToString();
+                if (signal == sent) return;
+                sent = signal;
+                string method = signal == "Setup" ? "Signal_TurnSetUp" : signal == "Resolve" ? "Signal_TurnResolved" : signal == "Stun" ? "Signal_StunnedSetup" : signal == "Rampage" ? "Signal_RampageFinished" : null;
+                if (method == null) return;
+                if (signal == "Resolve")
+                    foreach (BeastAttack attack in GetComponentsInChildren<BeastAttack>())
+                        Send(beast, "Signal_TriggerAttack", attack.name);
+                Send(beast, method, null);
+            }
+
+            static void Send(Beast beast, string method, string parameter)
+            {
+                MethodInfo info = typeof(Beast).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic);
+                info.Invoke(beast, info.GetParameters().Length == 1 ? new object[] { new AnimationEvent { stringParameter = parameter } } : new object[0]);
+            }
+        }
+    }
+}

@@ -411,7 +411,7 @@ namespace Tests.Jobs
         [Fact]
         public void J31_AfterAWonBattleTheMapShowsTheRewardWearsTheSwordsAndClearsTheCell()
         {
-            var (swords, cell, fight) = WalkIntoBattleWithSwords("won");
+            var (swords, cell, fight) = WalkIntoBattleWithSwords("won-2");
             TileData heart = fight.beast.vitals[0];
             heart.entity.health.SetAmount(1);
             heart.entity.AttackAndDamage(5, fight.avatar.entity);
@@ -439,7 +439,7 @@ namespace Tests.Jobs
         [Fact]
         public void J33_AbandoningFromThePauseMenuLosesTheFightAndTheMapCountsItAsADefeat()
         {
-            var (swords, cell, fight) = WalkIntoBattleWithSwords("abandon");
+            var (swords, cell, fight) = WalkIntoBattleWithSwords("abandon-2");
             GalnefenInput.I.GetAction("UI/Menu").Press();
             GalnefenInput.I.GetAction("UI/Menu").Release();
             RunUntil(() => PauseMenuController.isActive, "the pause menu");

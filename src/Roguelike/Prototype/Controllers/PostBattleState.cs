@@ -22,7 +22,7 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers
         public override void Enter()
         {
             RunState runState = RoguelikeToolbox.I.gameState.runState;
-            // A fleeing beast also counts as a loss, not only an empty health bar or a dead
+            // A fleeing beast or a quit also counts as a loss, not only an empty health bar or a dead
             // avatar.
             if (runState.avatar.health.isEmpty || this.endCondition == EndCondition.AvatarDied || this.endCondition == EndCondition.BeastFlee || this.endCondition == EndCondition.PlayerQuit)
             {

@@ -12,6 +12,7 @@ using BeastBreaker.Records;
 using DefaultNamespace;
 using DefaultNamespace.Testing;
 using Data;
+using Galnefen;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -57,16 +58,7 @@ namespace Tests.Jobs
             fight.arena.leftWall = Wall(fight.arena.transform);
             fight.arena.rightWall = Wall(fight.arena.transform);
             fight.effects = new GameObject("Effects").AddComponent<BattleEffects>();
-            fight.effects.coreVortexPrefabPool = ParticlePool(fight.effects.transform);
-            fight.effects.coreExplosionPrefabPool = ParticlePool(fight.effects.transform);
-            fight.effects.tileSparklesPrefabPool = ParticlePool(fight.effects.transform);
-            fight.effects.omnidirectionalTileSparklesPrefabPool = ParticlePool(fight.effects.transform);
-            fight.effects.tileAfterImagePrefabPool = Child(fight.effects.transform, "AfterImages").AddComponent<PrefabPool>();
-            fight.effects.tileAfterImagePrefabPool.prefab = MeshTemplate<BeastBreaker.Beasts.Tiles.TileAfterImage>(fight.effects.transform);
-            fight.effects.shatteredTileFragmentPrefabPool = Child(fight.effects.transform, "Fragments").AddComponent<PrefabPool>();
-            fight.effects.shatteredTileFragmentPrefabPool.prefab = MeshTemplate<BeastBreaker.Beasts.Tiles.ShatteredTileFragment>(fight.effects.transform);
-            fight.effects.vitalCoreVortexPrefabPool = ParticlePool(fight.effects.transform);
-            fight.effects.vitalCoreExplosionPrefabPool = ParticlePool(fight.effects.transform);
+            ArmEffects(fight.effects);
             fight.effects.coreExplosionShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
             fight.effects.vitalCoreVortexShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
             fight.effects.vitalCoreExplosionShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
@@ -91,6 +83,21 @@ namespace Tests.Jobs
             // As StartFight and the turn's start: physics stepped by script, the moved walls synced.
             Physics2D.simulationMode = SimulationMode2D.Script;
             Physics2D.SyncTransforms();
+        }
+
+        /// <summary>The battle effects' pools as the Battle scene holds them: particle effects, tile after-images and shattered fragments.</summary>
+        internal static void ArmEffects(BattleEffects effects)
+        {
+            effects.coreVortexPrefabPool = ParticlePool(effects.transform);
+            effects.coreExplosionPrefabPool = ParticlePool(effects.transform);
+            effects.tileSparklesPrefabPool = ParticlePool(effects.transform);
+            effects.omnidirectionalTileSparklesPrefabPool = ParticlePool(effects.transform);
+            effects.tileAfterImagePrefabPool = Child(effects.transform, "AfterImages").AddComponent<PrefabPool>();
+            effects.tileAfterImagePrefabPool.prefab = MeshTemplate<BeastBreaker.Beasts.Tiles.TileAfterImage>(effects.transform);
+            effects.shatteredTileFragmentPrefabPool = Child(effects.transform, "Fragments").AddComponent<PrefabPool>();
+            effects.shatteredTileFragmentPrefabPool.prefab = MeshTemplate<BeastBreaker.Beasts.Tiles.ShatteredTileFragment>(effects.transform);
+            effects.vitalCoreVortexPrefabPool = ParticlePool(effects.transform);
+            effects.vitalCoreExplosionPrefabPool = ParticlePool(effects.transform);
         }
 
         static BoxCollider2D Wall(Transform parent)
@@ -287,8 +294,145 @@ namespace Tests.Jobs
         public static PlayerAbilityProjectile ProjectileData() => new PlayerAbilityProjectile { behavior = Behaviour() };
     }
 
-    public class ProjectileTests : TestWorld
+    public class ProjectileTests : RunWorld
     {
+        /// <summary>The run starts with the sword; the player walks onto a battle cell and the fight reaches the player's turn.</summary>
+        Avatar WalkIntoFight(string seed, BeastBreaker.Roguelike.Prototype.SwordPartDefinition sword, bool armoured = false)
+        {
+            startingItems = init => init.startingWeapons = new List<BeastBreaker.Roguelike.Prototype.SwordPartDefinition> { sword };
+            StartRunOnMap(seed);
+            BeastBreaker.Roguelike.RogueMovement.Cell cell = CellOf(battleActivity);
+            if (armoured) ArmBeast(cell.GetActivityState<BeastBreaker.Roguelike.Prototype.Controllers.BattleActivityState>().beast, armoured: true);
+            WalkOnto(cell);
+            WaitForFight();
+            Avatar avatar = FightManager.I.avatar;
+            RunUntil(() => avatar.isResolvingTurn, "the player's turn");
+            return avatar;
+        }
+
+        static void Press(string action)
+        {
+            GalnefenInput.I.GetAction(action).Press();
+            GalnefenInput.I.GetAction(action).Release();
+        }
+
+        /// <summary>The mouse over the world point.</summary>
+        static void Point(Vector2 world) => UnityEngine.InputSystem.Mouse.current.position.SetValue(WorldCamera.I.GetScreenPos(world));
+
+        /// <summary>The fighting beast's scale and the vital core behind it.</summary>
+        static (BeastBreaker.Beasts.Parts.BeastScale, BeastBreaker.Beasts.Parts.BeastCore) Parts() =>
+            (FightManager.I.beast.GetComponentInChildren<BeastBreaker.Beasts.Parts.BeastScale>(), FightManager.I.beast.GetComponentInChildren<BeastBreaker.Beasts.Parts.BeastCore>());
+
+        /// <summary>
+        /// J22: in the fight, hotkey 1 readies the sword's ability and the mouse aims it: the aim view marks the end of its
+        /// six steps toward the pointer; Use Ability launches the avatar there and spends an action.
+        /// </summary>
+        [Fact]
+        public void J22_TheHotkeyReadiesTheSwordTheMouseAimsItAndUseAbilityLaunchesTheAvatarWhereTheAimShowed()
+        {
+            Avatar avatar = WalkIntoFight("won-2", SwordDefinition(6));
+            Vector2 start = avatar.transform.position;
+            Point(new Vector2(1000, 300));
+            Press("Battle/Ability Hotkey 1");
+            RunUntil(() => avatar.isAiming, "the aim");
+            Assert.Same(runState.inventory.equippedWeapons[0].ability, avatar.readiedAbility);
+            Assert.True(BBToolbox.I.cursor.isAiming);
+            Vector2 end = avatar.projectile.aimView.noBounceDisplay.transform.position;
+            Assert.Equal(600f, Vector2.Distance(start, end), 1);
+            Assert.Equal(Vector2.Angle(Vector2.right, new Vector2(1000, 300) - start), Vector2.Angle(Vector2.right, end - start), 1);
+
+            Press("Battle/Use Ability");
+            RunUntil(() => avatar.readiedAbility == null, "the launch");
+            Assert.InRange(Vector2.Distance(end, avatar.transform.position), 0f, 2f);
+            Assert.Equal(1, (int)avatar.actions);
+            Assert.False(BBToolbox.I.cursor.isAiming);
+            Press("Battle/End Turn");
+            RunUntil(() => !avatar.isResolvingTurn, "the turn's end");
+            Assert.Equal(0, (int)avatar.actions);
+            NoErrors();
+        }
+
+        /// <summary>
+        /// J23: the sword's shot drops scales from its collision and bursts at each impact: aimed at the beast, it pierces the
+        /// scale, bounces off the core behind it where and as the aim's arrow showed, and its bursts hit both (the scale breaks,
+        /// the core loses one); then the avatar collides with scales again.
+        /// </summary>
+        [Fact]
+        public void J23_TheShotPiercesTheScaleBouncesOffTheCoreAsItsAimShowedAndItsBurstsHitBoth()
+        {
+            var sword = SwordDefinition(6, setUp: data =>
+            {
+                data.isAoe = true;
+                data.aoeData = new AoeData(BattleRig.AoePrefab(100f), AoeBehavior.EveryBounce);
+            });
+            Prefab(() => Child(Child(sword.abilityPrefab.transform, "OnAoeOverlap", typeof(BeastBreaker.Player.Abilities.Events.ProjectileAoeOverlapEvent)).transform, "Damage")
+                .AddComponent<BeastBreaker.Player.Abilities.Effects.DamageEffect>().damage = new BeastBreaker.Roguelike.Prototype.Abilities.AbilityVariableReference(1));
+            Avatar avatar = WalkIntoFight("won-2", sword, armoured: true);
+            var (scale, core) = Parts();
+            var scaleHits = new List<ImpactRecord>();
+            scale.entity.onImpacted += r => scaleHits.Add(r);
+            var coreHits = new List<ImpactRecord>();
+            core.entity.onImpacted += r => coreHits.Add(r);
+
+            Point(core.transform.position + new Vector3(0, 30));
+            Press("Battle/Ability Hotkey 1");
+            RunUntil(() => avatar.isAiming, "the aim");
+            Transform arrow = avatar.projectile.aimView.arrow.transform;
+            Vector2 bounceAt = arrow.position, bounceDir = arrow.up;
+            Press("Battle/Use Ability");
+            RunUntil(() => avatar.readiedAbility == null, "the shot");
+
+            Assert.True(scaleHits.First().isPierce);
+            ImpactRecord bounce = coreHits.First(h => h.isBounce);
+            Assert.InRange(Vector2.Distance(bounceAt, bounce.pos), 0f, 2f);
+            Assert.InRange(Vector2.Angle(bounceDir, bounce.postImpactDir), 0f, 0.01f);
+            Assert.False(scale.entity.isAlive);
+            Assert.Equal(1, (int)core.entity.health);
+            Assert.NotEqual(0, avatar.projectile.collision.layerMask.value & 1 << (int)GameLayer.BeastScale);
+            NoErrors();
+        }
+
+        /// <summary>
+        /// J24: the sword's shot bounces off what it strikes and damages it: the first, aimed at the core, stops at the scale
+        /// in front of it and breaks it (the beast counts it popped); the next aim reaches the core, and that shot kills the
+        /// beast's last vital core, whose loot modifier acts and goes, and which wins the fight: the map shows what the battle won.
+        /// </summary>
+        [Fact]
+        public void J24_AShotBreaksTheScaleTheNextReachesTheCoreBehindAndTheLastVitalCoresDeathWinsTheFight()
+        {
+            var sword = SwordDefinition(6, setUp: data => data.doesModifyCollision = false);
+            Prefab(() => Child(Child(sword.abilityPrefab.transform, "OnImpact", typeof(BeastBreaker.Player.Abilities.Events.ProjectileImpactEvent)).transform, "Damage")
+                .AddComponent<BeastBreaker.Player.Abilities.Effects.DamageEffect>().damage = new BeastBreaker.Roguelike.Prototype.Abilities.AbilityVariableReference(2));
+            Avatar avatar = WalkIntoFight("won-2", sword, armoured: true);
+            FightManager fight = FightManager.I;
+            var (scale, core) = Parts();
+            float reach = avatar.projectile.radius.amount + Projectile.kRaycastFudge;
+
+            Point(core.transform.position);
+            Press("Battle/Ability Hotkey 1");
+            RunUntil(() => avatar.isAiming, "the first aim");
+            Assert.Equal(350f - reach, avatar.projectile.aimView.arrow.transform.position.x, 1);
+            Press("Battle/Use Ability");
+            RunUntil(() => avatar.readiedAbility == null, "the first shot");
+            Assert.False(scale.entity.isAlive);
+            Assert.Contains(scale, fight.beast.poppedScales);
+
+            Point(core.transform.position);
+            Press("Battle/Ability Hotkey 1");
+            RunUntil(() => avatar.isAiming, "the second aim");
+            Assert.Equal(550f - reach, avatar.projectile.aimView.arrow.transform.position.x, 1);
+            Assert.True(core.HasTileModifier<BeastBreaker.Battle.TileModifiers.SparkDropModifier>());
+            Press("Battle/Use Ability");
+            var pin = fight.scoringController.GetComponentInChildren<BeastBreaker.Scoring.ScoringPinView>(true);
+            RunUntil(() => pin.isPlaying, "the win pin");
+            pin.Signal_OnAnimationComplete(); // the pin clip's last event
+            RunUntilState<BeastBreaker.Roguelike.Prototype.Controllers.PostBattleState>(20000);
+            Assert.False(core.entity.isAlive);
+            Assert.Equal(0, core.tileModifierCount);
+            Assert.Equal(EndCondition.BeastDefeated, fight.endCondition);
+            NoErrors();
+        }
+
         static void Shoot(Vector2 dir, int steps, PlayerAbilityProjectile data = null)
         {
             Projectile p = BattleRig.avatar.projectile;
@@ -298,7 +442,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// J23: a shot aimed into a target bounces off it (the impact reaches the target's Impact), then off the
+        /// Bounce rule: a shot aimed into a target bounces off it (the impact reaches the target's Impact), then off the
         /// arena wall. The first bounce keeps the aim's unsnapped reflection, so the path matches the preview; the
         /// later one is snapped to the 32 directions.
         /// </summary>
@@ -426,39 +570,6 @@ namespace Tests.Jobs
 
             Assert.Equal(1, p.movePath.bounceCount);
             Assert.Equal(expected, string.Concat(overlaps.Select(e => targets[e]).OrderBy(n => n)));
-            NoErrors();
-        }
-
-        /// <summary>
-        /// J24: the shot stops at the scale; the scale's death (BeastScale → Beast.OnScaleDestroyed) takes its
-        /// collider away, so the next aim reaches the core behind it; the core's death reaches Beast.OnCoreDie.
-        /// </summary>
-        [Fact]
-        public void DestroyedScaleExposesCoreAndCoreDeathReachesBeast()
-        {
-            BattleRig.Start(folder);
-            Beast beast = BattleRig.SpawnBeast();
-            Projectile p = BattleRig.avatar.projectile;
-            var data = BattleRig.ProjectileData();
-            p.stepsRemaining = 8;
-            Run(p.Aim(Vector2.right, data));
-            Assert.Equal(350f - p.radius.amount - Projectile.kRaycastFudge, p.aimTargetPos.x, 2);
-            Run(p.StopAiming());
-
-            Run(BattleRig.scale.entity.AttackAndDamage(1, BattleRig.avatar.entity));
-            Assert.False(BattleRig.scale.entity.isAlive);
-            Assert.Contains(BattleRig.scale, beast.poppedScales);
-
-            Run(p.Aim(Vector2.right, data));
-            Assert.Equal(550f - p.radius.amount - Projectile.kRaycastFudge, p.aimTargetPos.x, 2);
-            Run(p.StopAiming());
-
-            var diedCores = new List<BeastBreaker.Beasts.Parts.BeastCore>();
-            beast.onCoreDie += c => diedCores.Add(c);
-            Run(BattleRig.sideCore.entity.AttackAndDamage(2, BattleRig.avatar.entity));
-            Assert.True(PlayerLoopRunner.RunUntil(() => diedCores.Count == 1, 600));
-            Assert.Contains(BattleRig.sideCore, beast.destroyedCores);
-            Assert.True(beast.isAlive);
             NoErrors();
         }
 
@@ -698,67 +809,6 @@ namespace Tests.Jobs
             Assert.False(turn.IsCompleted);
             Run(weapon.EndTurn());
             Run(turn);
-            NoErrors();
-        }
-
-        /// <summary>
-        /// J22 through the sword's turn: hotkey 1 selects the part's ability, readying it (its collision modifier
-        /// drops scales from the shot's collision); the mouse aims it right (aim view and aiming cursor show a
-        /// bounce off the core behind the scale); Use Ability fires it (an action is paid, the shot pierces the scale
-        /// and bounces off the core, the ability is unreadied and the collision restored); End Turn ends the turn.
-        /// </summary>
-        [Fact]
-        public void SwordTurnSelectsAimsAndFiresAbility()
-        {
-            BattleRig.Start(folder);
-            BattleRig.SpawnBeast();
-            Avatar avatar = BattleRig.avatar;
-            var part = new BeastBreaker.Roguelike.Prototype.SwordPart(SwordDefinition(6));
-            var weapon = SwordView();
-            var viewObject = new GameObject("PartView");
-            viewObject.SetActive(false);
-            var partView = viewObject.AddComponent<BeastBreaker.Player.Abilities.WeaponPartView>();
-            partView.button = viewObject.AddComponent<Galnefen.ToggleButton>();
-            partView.stepCountField = new GameObject("Steps").AddComponent<TMPro.TextMeshProUGUI>();
-            partView.stepCountString = "";
-            Set(partView, "weaponPart", part);
-            viewObject.SetActive(true);
-            weapon.playerHud.weaponViews.Add(partView);
-            weapon.SetWeaponParts(new[] { part });
-            Run(weapon.EquipTo(avatar));
-            UnityEngine.InputSystem.Mouse.current.position.SetValue(new Vector2(1500, 540));
-            var coreHits = new List<ImpactRecord>();
-            BattleRig.sideCore.entity.onImpacted += r => coreHits.Add(r);
-            var scaleHits = new List<ImpactRecord>();
-            BattleRig.scale.entity.onImpacted += r => scaleHits.Add(r);
-            int scaleBit = 1 << (int)GameLayer.BeastScale;
-            Assert.NotEqual(0, avatar.projectile.collision.layerMask.value & scaleBit);
-
-            Task turn = avatar.ResolveTurn();
-            PlayerLoopRunner.RunFrames(3);
-            Assert.Equal(2, (int)avatar.actions);
-            BBToolbox.I.input.GetAction("Battle/Ability Hotkey 1").Press();
-            PlayerLoopRunner.RunFrames(3);
-            Assert.Same(part.ability, avatar.readiedAbility);
-            Assert.Equal(0, avatar.projectile.collision.layerMask.value & scaleBit);
-            Assert.True(avatar.isAiming);
-            Assert.True(BBToolbox.I.cursor.isAiming);
-            Assert.True(avatar.projectile.aimView.arrow.activeSelf);
-            Assert.Equal(new Vector2(550f - 50f - Projectile.kRaycastFudge, 0f), (Vector2)avatar.projectile.aimView.arrow.transform.position);
-
-            BBToolbox.I.input.GetAction("Battle/Use Ability").Press();
-            Assert.True(PlayerLoopRunner.RunUntil(() => coreHits.Count == 1 && avatar.readiedAbility == null, 1200));
-            Assert.Equal(1, (int)avatar.actions);
-            Assert.True(coreHits.Single().isBounce);
-            Assert.True(scaleHits.Count >= 1 && scaleHits.All(h => h.isPierce));
-            Assert.NotEqual(0, avatar.projectile.collision.layerMask.value & scaleBit);
-            Assert.False(BBToolbox.I.cursor.isAiming);
-            Assert.False(turn.IsCompleted);
-            BBToolbox.I.input.GetAction("Battle/End Turn").Press();
-            Run(turn);
-            Assert.Equal(0, (int)avatar.actions);
-            Assert.Null(avatar.readiedAbility);
-            Assert.Null(avatar.projectile.aimView);
             NoErrors();
         }
 

@@ -104,23 +104,37 @@ namespace Tests.Jobs
                 tier.sparkDrops.Add(new SparkDropData { beastClass = beastClass });
         }
 
-        /// <summary>A beast's battle prefab (its identity's) and its element.</summary>
-        internal static void ArmBeast(BeastIdentity identity, bool bites = false)
+        /// <summary>A beast's battle prefab (its identity's) and its element; an armoured beast holds a scale in front of its vital core.</summary>
+        internal static void ArmBeast(BeastIdentity identity, bool bites = false, bool armoured = false)
         {
             identity.displayName ??= identity.name;
             identity.element ??= ScriptableObject.CreateInstance<BeastElement>();
-            identity.battlePrefab = new AssetReferenceGameObject(Key(Prefab(() => BuildBeast(identity, bites)).gameObject));
+            identity.battlePrefab = new AssetReferenceGameObject(Key(Prefab(() => BuildBeast(identity, bites, armoured)).gameObject));
         }
 
-        static Beast BuildBeast(BeastIdentity identity, bool bites)
+        static Beast BuildBeast(BeastIdentity identity, bool bites, bool armoured)
         {
             var beast = new GameObject(identity.name).AddComponent<Beast>();
             beast.gameObject.AddComponent<StarterBrain>();
             beast.gameObject.AddComponent<ClipEvents>();
             beast.identity = identity;
-            var vital = new GameObject("Heart").AddComponent<TileData>();
-            vital.gameObject.AddComponent<Entity>();
-            vital.transform.SetParent(beast.transform);
+            TileData vital;
+            if (armoured)
+            {
+                // on one bone a scale (x 400) in front of the vital core (x 600), whose health the level keeps; the death effect plays
+                // the beast's death from its last vital core
+                identity.statTable.Get<BeastStatProgression>().vitalHealthMod = new[] { 1f };
+                beast.gameObject.AddComponent<BeastDeathEffect>();
+                Transform bone = BattleRig.Bone(beast.transform);
+                BattleRig.Part<BeastBreaker.Beasts.Parts.BeastScale>(bone, "Scale", GameLayer.BeastScale, new Vector2(400, 0), new Vector2(100, 400), 1, false);
+                vital = BattleRig.Part<BeastBreaker.Beasts.Parts.BeastCore>(bone, "Core", GameLayer.BeastCore, new Vector2(600, 0), new Vector2(100, 100), 2, true).GetComponent<TileData>();
+            }
+            else
+            {
+                vital = new GameObject("Heart").AddComponent<TileData>();
+                vital.gameObject.AddComponent<Entity>();
+                vital.transform.SetParent(beast.transform);
+            }
             beast.vitals = new List<TileData> { vital };
             new GameObject("Spawn").AddComponent<AvatarSpawnZone>().transform.SetParent(beast.transform);
             if (bites)
@@ -157,6 +171,9 @@ namespace Tests.Jobs
         protected void RegisterBattle()
         {
             avatarKey = Key(Prefab(BuildAvatar).gameObject);
+            // the game settings' collision, as their asset holds it: shots bounce off walls, scales, cores and barriers and hit what they pierce
+            BBToolbox.I.gameSettings.baseCollision.layers = new List<GameLayer> { GameLayer.Wall, GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBarrier };
+            BBToolbox.I.gameSettings.damageCollisionMask = BattleRig.Mask(GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBreakable);
             battleConfig = ScriptableObject.CreateInstance<BattleConfig>();
             battleConfig.companions = new CompanionData[0];
             AddressablesCatalog.RegisterScene("Scenes/Battle", PopulateBattle);
@@ -172,12 +189,16 @@ namespace Tests.Jobs
             AddTo(scoring, typeof(BeastBreaker.Scoring.ScoringScreenView));
             fight.scoringController = (BeastBreaker.Scoring.ScoringScreenController)AddTo(scoring, typeof(BeastBreaker.Scoring.ScoringScreenController));
             Fill(fight, 2);
+            // the loot modifier draws its overlay with a mesh generator on its own object
+            fight.lootModifier.gameObject.AddComponent<MeshGenerator>();
+            BattleRig.ArmEffects(fight.effects);
             var setup = new GameObject("BattleSetup").AddComponent<BattleSetup>();
             Set(setup, "avatarPrefab", new AssetReferenceAvatar(avatarKey));
             Set(setup, "tempConfig", battleConfig);
             new GameObject("Sync").AddComponent<RoguelikeProtoStateSync>();
             new GameObject("Pause").AddComponent<BattlePauseController>();
             new GameObject("Music").AddComponent<BattleMusicController>().musicTrack = MusicTrack.Roguelike_Battle;
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
         }
 
         // ---- what a battle scene or prefab holds ----

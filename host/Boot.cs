@@ -116,7 +116,10 @@ namespace Host
             }
 
             var gameSettings = ScriptableObject.CreateInstance<GameSettings>();
-            gameSettings.baseCollision = new CollisionModifier { layers = new List<GameLayer>() };
+            // Shots bounce off walls, scales, cores and barriers and hit what they pierce; the avatar is kept out of walls, scales and cores.
+            gameSettings.baseCollision = new CollisionModifier { layers = new List<GameLayer> { GameLayer.Wall, GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBarrier } };
+            gameSettings.damageCollisionMask = LayerMask.GetMask("BeastScale", "BeastCore", "BeastBreakable");
+            gameSettings.avatarCollisionMask = LayerMask.GetMask("Wall", "BeastScale", "BeastCore");
             var visualSettings = ScriptableObject.CreateInstance<VisualSettings>();
             visualSettings.varPositiveColor = Color.green;
             visualSettings.varNegativeColor = Color.red;

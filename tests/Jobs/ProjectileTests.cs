@@ -36,9 +36,6 @@ namespace Tests.Jobs
             Boot.Start(folder);
             Boot.RunUntilSceneSetUp(3000);
             var settings = BBToolbox.I.gameSettings;
-            settings.baseCollision.layers = new List<GameLayer> { GameLayer.Wall, GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBarrier };
-            settings.damageCollisionMask = Mask(GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBreakable);
-            settings.avatarCollisionMask = Mask(GameLayer.Wall, GameLayer.BeastScale, GameLayer.BeastCore);
             settings.stepSize = 100f;
 
             var gm = new GameObject("GameManager");
@@ -225,13 +222,6 @@ namespace Tests.Jobs
             aoe.effects = Child(go.transform, "Effects");
             return aoe;
         });
-
-        public static LayerMask Mask(params GameLayer[] layers)
-        {
-            int mask = 0;
-            foreach (GameLayer l in layers) mask |= 1 << (int)l;
-            return new LayerMask { value = mask };
-        }
 
         public static ProjectileBehaviour Behaviour()
         {

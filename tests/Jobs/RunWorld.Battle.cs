@@ -171,9 +171,6 @@ namespace Tests.Jobs
         protected void RegisterBattle()
         {
             avatarKey = Key(Prefab(BuildAvatar).gameObject);
-            // the game settings' collision, as their asset holds it: shots bounce off walls, scales, cores and barriers and hit what they pierce
-            BBToolbox.I.gameSettings.baseCollision.layers = new List<GameLayer> { GameLayer.Wall, GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBarrier };
-            BBToolbox.I.gameSettings.damageCollisionMask = BattleRig.Mask(GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBreakable);
             battleConfig = ScriptableObject.CreateInstance<BattleConfig>();
             battleConfig.companions = new CompanionData[0];
             AddressablesCatalog.RegisterScene("Scenes/Battle", PopulateBattle);

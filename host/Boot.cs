@@ -120,6 +120,8 @@ namespace Host
             gameSettings.baseCollision = new CollisionModifier { layers = new List<GameLayer> { GameLayer.Wall, GameLayer.BeastScale, GameLayer.BeastCore, GameLayer.BeastBarrier } };
             gameSettings.damageCollisionMask = LayerMask.GetMask("BeastScale", "BeastCore", "BeastBreakable");
             gameSettings.avatarCollisionMask = LayerMask.GetMask("Wall", "BeastScale", "BeastCore");
+            // The weapon sound settings asset, under Resources where SettingsManager loads it; it maps no sounds here.
+            Resources.Add(string.Format(SettingsManager.path, "WeaponSounds"), ScriptableObject.CreateInstance<BeastBreaker.Battle.Settings.WeaponSoundSettings>());
             var visualSettings = ScriptableObject.CreateInstance<VisualSettings>();
             visualSettings.varPositiveColor = Color.green;
             visualSettings.varNegativeColor = Color.red;

@@ -60,6 +60,8 @@ namespace Tests.Jobs
                 BlockEffect(onStart, 2, BattleAbilityEffect.ConditionMode.Any, Pass(), Fail());
                 BlockEffect(onStart, 4, BattleAbilityEffect.ConditionMode.All);
                 BlockEffect(onStart, 8, BattleAbilityEffect.ConditionMode.All, Fail(opposite: true));
+                // a Self ability has no launch sound: the effect reads the sound settings and plays nothing
+                Child(onStart.transform, "Sound").AddComponent<BeastBreaker.Player.Abilities.Effects.PlayLaunchSoundEffect>();
             });
             var ability = part.ability;
             Run(ability.inertia.Gain(3));

@@ -34,19 +34,7 @@ namespace Tests.Jobs
 
         partial void PopulateRunBattleViews(GameObject root)
         {
-            // the battle view and the alerts as the battle's objects hold them (the beast's stats on labels, the alerts' curves)
-            foreach (string field in new[] { "battleView", "alerts" })
-            {
-                Component filled = Get<Component>(run.ui, field);
-                UnityEngine.Object.DestroyImmediate(filled.gameObject);
-                Set(run.ui, field, Build(filled.GetType(), run.ui.transform));
-            }
-            // the HUD's battle counters that have no max show on labels
             var hud = Get<PlayerHudView>(run.ui, "playerHud");
-            UnityEngine.Object.DestroyImmediate(hud.blockDisplay.gameObject);
-            UnityEngine.Object.DestroyImmediate(hud.chargePerTurnDisplay.gameObject);
-            hud.blockDisplay = Build<BeastBreaker.Resources.ResourceLabelView>(hud.transform);
-            hud.chargePerTurnDisplay = Build<BeastBreaker.Resources.ResourceLabelView>(hud.transform);
             // the HUD's ability slots are toggles
             foreach (ObjectPool slots in new[] { hud.weaponPartPool, hud.consumableSlotPool })
                 Get<GameObject>(slots, "prefab").GetComponent<AbilityToggle>().button.behavior = Galnefen.ToggleButton.Behavior.Toggle;
@@ -54,9 +42,6 @@ namespace Tests.Jobs
             var sword = Child(root.transform, "SwordView").AddComponent<SwordViewController>();
             sword.playerHud = hud;
             Fill(sword, 2);
-            Pool(Get<ObjectPool>(run.ui.nettleDeckMenu, "cardPool"), typeof(NettleDeckCardView));
-            foreach (RelicListView relics in root.GetComponentsInChildren<RelicListView>(true))
-                Pool(Get<ObjectPool>(relics, "viewPool"), typeof(RelicView));
         }
 
         partial void PopulatePostBattle(GameObject root)

@@ -164,17 +164,15 @@ namespace Tests.Jobs
 
         internal void PopulateRun()
         {
-            var root = new GameObject("Run");
-            var ui = Make<RunUIController>(root.transform);
-            var hud = Get<PlayerHudView>(ui, "playerHud");
+            run = Build<RunController>();
+            var hud = Get<PlayerHudView>(run.ui, "playerHud");
             Pool(hud.weaponPartPool, typeof(BeastBreaker.Player.Abilities.WeaponPartView));
             Pool(hud.consumableSlotPool, typeof(BeastBreaker.Battle.Consumables.ConsumableSlotView));
-            Pool(Get<ObjectPool>(ui.GetComponentInChildren<RelicListView>(true), "viewPool"), typeof(RelicView));
-            Get<BeastBreaker.Resources.ResourceLabelView>(Get<CommonInfoView>(ui, "commonInfo"), "sparks").gameObject.AddComponent<CanvasPopper>();
-            run = root.AddComponent<RunController>();
-            run.ui = ui;
-            run.camera = Make<Camera>(root.transform);
-            PopulateRunBattleViews(root);
+            Pool(Get<ObjectPool>(run.ui.nettleDeckMenu, "cardPool"), typeof(NettleDeckCardView));
+            foreach (RelicListView relics in run.GetComponentsInChildren<RelicListView>(true))
+                Pool(Get<ObjectPool>(relics, "viewPool"), typeof(RelicView));
+            Get<BeastBreaker.Resources.ResourceLabelView>(Get<CommonInfoView>(run.ui, "commonInfo"), "sparks").gameObject.AddComponent<CanvasPopper>();
+            PopulateRunBattleViews(run.gameObject);
         }
 
         /// <summary>The battle's views that sit in the Run scene (RunWorld.Battle.cs).</summary>

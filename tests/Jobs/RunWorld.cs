@@ -12,7 +12,6 @@ using BeastBreaker.Roguelike.Prototype.Views;
 using BeastBreaker.Roguelike.RogueMovement;
 using BeastBreaker.StsMapPrototype;
 using Data;
-using Data.Mindmap;
 using Data.ProgressionPrototype.Tilemap;
 using Galnefen;
 using Galnefen.FX;
@@ -107,58 +106,93 @@ namespace Tests.Jobs
 
         // ---- Scene objects (what the Run and RogueMovement scenes would hold) ----
 
-        internal static T Make<T>(Transform parent) where T : Component => (T)Make(typeof(T), parent, new List<Type>());
+        internal static T Build<T>(Transform parent = null) where T : Component => (T)Build(typeof(T), parent);
 
-        internal static Component Make(Type type, Transform parent, List<Type> path)
+        internal static Component Build(Type type, Transform parent)
         {
             var go = new GameObject(type.Name);
             if (parent != null) go.transform.SetParent(parent, false);
-            Component c = go.AddComponent(type);
-            path.Add(type);
-            Fill(c, c.transform, path);
-            path.RemoveAt(path.Count - 1);
-            return c;
+            return AddTo(go, type);
+        }
+
+        static Component AddTo(GameObject go, Type type)
+        {
+            if (type == typeof(BeastBreaker.Resources.ResourceView))
+                type = typeof(BeastBreaker.Resources.ResourceLabelView);
+            if (type == typeof(BeastBreaker.Battle.TileModifiers.TileModifier))
+                type = typeof(BeastBreaker.Battle.TileModifiers.SparkDropModifier);
+            if (type.IsAbstract)
+                type = type.Assembly.GetTypes().Concat(typeof(FightManager).Assembly.GetTypes()).First(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters);
+            Component component = go.GetComponent(type) ?? go.AddComponent(type);
+            if (type.Assembly == typeof(FightManager).Assembly && go.GetComponent<CanvasGroup>() == null) go.AddComponent<CanvasGroup>();
+            if (component is Renderer renderer) renderer.sharedMaterial = new Material((Shader)null);
+            Fill(component, 2);
+            return component;
         }
 
         /// <summary>
-        /// Sets the empty inspector fields of a component as a scene would hold them: objects and components (of a concrete type)
-        /// on child objects, serializable classes, empty arrays and lists. A type is not made again inside itself.
+        /// What a scene or prefab holds in the game's own components: a serialized reference left empty points at the
+        /// object of that type above it, else gets an object of its own below the component; a [Cached] one is found
+        /// where the game looks, else put on the component's object. Lists, arrays, strings and serializable classes (depth levels
+        /// down) are never null, as Unity's serializer makes them.
         /// </summary>
-        internal static void Fill(object target, Transform owner, List<Type> path)
+        internal static void Fill(object target, int depth)
         {
-            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            var owner = target as Component;
+            for (Type type = target.GetType(); type != null && type.Assembly == typeof(FightManager).Assembly; type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    Type ft = f.FieldType;
-                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.IsInitOnly || f.GetValue(target) != null && !(f.GetValue(target) is UnityEngine.Object o && !o)) continue;
-                    if (ft == typeof(GameObject))
+                    bool cached = field.IsDefined(typeof(Galnefen.Attributes.CachedAttribute));
+                    if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || cached || field.IsDefined(typeof(SerializeField))) || field.GetValue(target) != null)
+                        continue;
+                    Type fieldType = field.FieldType;
+                    object value = null;
+                    if (typeof(Component).IsAssignableFrom(fieldType) || fieldType == typeof(GameObject))
                     {
-                        var child = new GameObject(f.Name);
-                        child.transform.SetParent(owner, false);
-                        f.SetValue(target, child);
+                        if (owner == null) continue;
+                        if (cached)
+                            value = owner.GetComponentInChildren(fieldType, true) ?? owner.GetComponentInParent(fieldType) ?? AddTo(owner.gameObject, fieldType);
+                        else if (fieldType.Assembly == typeof(FightManager).Assembly)
+                            value = owner.GetComponentInParent(fieldType);
+                        if (value == null)
+                        {
+                            if (typeof(Transform).IsAssignableFrom(fieldType) || fieldType == typeof(GameObject))
+                            {
+                                var go = new GameObject(field.Name);
+                                go.transform.SetParent(owner.transform, false);
+                                value = fieldType == typeof(GameObject) ? go : fieldType == typeof(RectTransform) ? go.AddComponent<RectTransform>() : go.transform;
+                            }
+                            else value = Build(fieldType, owner.transform);
+                        }
                     }
-                    else if (typeof(Component).IsAssignableFrom(ft))
+                    else if (depth <= 0) continue;
+                    else if (typeof(ScriptableObject).IsAssignableFrom(fieldType))
                     {
-                        Type concrete = ft.IsAbstract ? ft.Assembly.GetTypes().FirstOrDefault(x => ft.IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericType) : ft;
-                        if (concrete != null && !path.Contains(concrete)) f.SetValue(target, Make(concrete, owner, path));
+                        if (!fieldType.IsAbstract)
+                        {
+                            value = ScriptableObject.CreateInstance(fieldType);
+                            Fill(value, depth - 1);
+                        }
                     }
-                    else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
-                    else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && !path.Contains(ft))
+                    else if (fieldType == typeof(string)) value = "";
+                    else if (fieldType == typeof(AnimationCurve)) value = new AnimationCurve();
+                    else if (fieldType.IsArray) value = Array.CreateInstance(fieldType.GetElementType(), 0);
+                    else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(fieldType);
+                    else if (fieldType.IsClass && !fieldType.IsAbstract && fieldType.IsSerializable && !typeof(Delegate).IsAssignableFrom(fieldType) && !typeof(UnityEngine.Object).IsAssignableFrom(fieldType) && fieldType.GetConstructor(Type.EmptyTypes) != null)
                     {
-                        object value = Activator.CreateInstance(ft);
-                        f.SetValue(target, value);
-                        path.Add(ft);
-                        Fill(value, owner, path);
-                        path.RemoveAt(path.Count - 1);
+                        value = Activator.CreateInstance(fieldType);
+                        Fill(value, depth - 1);
                     }
+                    if (value != null) field.SetValue(target, value);
                 }
+            }
         }
 
         /// <summary>Points a pool at a template object holding the component its users spawn.</summary>
         internal static void Pool(ObjectPool pool, Type spawned)
         {
-            Component template = Make(spawned, pool.transform, new List<Type>());
+            Component template = Build(spawned, pool.transform);
             Set(pool, "prefab", template.gameObject);
         }
 
@@ -199,7 +233,7 @@ namespace Tests.Jobs
         internal void PopulateMap(TierData[] tiers)
         {
             var root = new GameObject("PrototypeController");
-            foreach (Type state in mapStates) Make(state, root.transform, new List<Type>());
+            foreach (Type state in mapStates) Build(state, root.transform);
             var rubbleView = root.GetComponentInChildren<RubbleActivityView>(true);
             Pool(Get<ObjectPool>(rubbleView, "logPool"), typeof(RubbleActivityLogMessageView));
             map = root.AddComponent<PrototypeController>();
@@ -207,23 +241,23 @@ namespace Tests.Jobs
             map.stepSound = "event:/Map/Step";
             map.sandWarnSound = "event:/Map/SandWarn";
             map.sandFillSound = "event:/Map/SandFill";
-            map.mainCanvas = Make<Canvas>(root.transform);
-            map.postBattleView = Make<PostBattleView>(root.transform);
-            map.popupView = Make<PopupView>(root.transform);
-            map.gridView = Make<GridView>(root.transform);
+            map.mainCanvas = Build<Canvas>(root.transform);
+            map.postBattleView = Build<PostBattleView>(root.transform);
+            map.popupView = Build<PopupView>(root.transform);
+            map.gridView = Build<GridView>(root.transform);
             Pool(map.gridView.cellPool, typeof(CellView));
             // the cell's collider for pointer events, over its tile (the view sits at the tile's corner)
             Child(Get<GameObject>(map.gridView.cellPool, "prefab").transform, "Collider", typeof(BoxCollider2D)).transform.localPosition = new Vector3(0.5f, 0.5f);
             var sandTiles = ScriptableObject.CreateInstance<AutoTileDefinition>();
             sandTiles.sprites = Enumerable.Range(0, 16).Select(i => new AutoTileDefinition.SpriteInfo { matrix = (TileAdjacencyMatrix)i }).ToArray();
             Set(map.gridView.GetComponentInChildren<AutoTileSpriteView>(true), "tile", sandTiles);
-            map.avatarView = Make<GridAvatarView>(root.transform);
-            map.cameraControls = Make<CameraControls>(root.transform);
+            map.avatarView = Build<GridAvatarView>(root.transform);
+            map.cameraControls = Build<CameraControls>(root.transform);
             // the map's camera moves with the controls and finds the cells under the pointer
             map.cameraControls.gameObject.AddComponent<Camera>().tag = "MainCamera";
             map.cameraControls.gameObject.AddComponent<Physics2DRaycaster>();
-            Make<EventSystem>(root.transform);
-            map.shaker = Make<ShakeController>(root.transform);
+            Build<EventSystem>(root.transform);
+            map.shaker = Build<ShakeController>(root.transform);
             map.damageShake = ScriptableObject.CreateInstance<Galnefen.FX.ShakeDefinition>();
             map.damageShake.curve = AnimationCurve.EaseInOut(0f, 0f, 1f, 0f);
             PopulateActivities(root);

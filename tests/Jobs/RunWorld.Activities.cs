@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using BeastBreaker;
 using BeastBreaker.Player.Abilities;
 using BeastBreaker.Roguelike.Prototype;
 using BeastBreaker.Roguelike.Prototype.Controllers;
 using Galnefen;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace Tests.Jobs
 {
@@ -26,11 +24,11 @@ namespace Tests.Jobs
         partial void PopulateActivities(GameObject root)
         {
             foreach (Type state in activityStates)
-                FillUi(Ui<RectTransform>(root.transform, state.Name).gameObject.AddComponent(state), 0);
+                Fill(Ui<RectTransform>(root.transform, state.Name).gameObject.AddComponent(state), 2);
 
             map.inventory = Ui<InventoryMenuController>(root.transform, "Inventory");
             var view = map.inventory.view = Ui<InventoryMenuView>(map.inventory.transform, "InventoryView");
-            FillUi(view, 0);
+            Fill(view, 2);
             view.gameObject.SetActive(false);
             // Laid out apart: loadout left, new parts in the middle, sideboard right, trash below.
             view.strikeSlot = Target(view.transform, DragTargetType.Loadout);
@@ -44,7 +42,7 @@ namespace Tests.Jobs
 
             map.consumablesMenu = Ui<ConsumablesMenuController>(root.transform, "Consumables");
             var menu = map.consumablesMenu.view = Ui<ConsumablesMenuView>(map.consumablesMenu.transform, "ConsumablesView");
-            FillUi(menu, 0);
+            Fill(menu, 2);
             menu.gameObject.SetActive(false);
             menu.inventoryPool = PrefabPool(menu, UiPrefab<ConsumableDragTarget>(t => t.targetType = ConsumableDragTarget.DragTargetType.Inventory).gameObject);
             menu.newConsumablePool = PrefabPool(menu, UiPrefab<ConsumableDragTarget>(t => t.targetType = ConsumableDragTarget.DragTargetType.NewConsumable).gameObject);
@@ -75,7 +73,7 @@ namespace Tests.Jobs
         static DraggableTarget Target(Transform parent, DragTargetType type)
         {
             var target = parent == null ? UiPrefab<DraggableTarget>() : Ui<DraggableTarget>(parent, "StrikeSlot");
-            FillUi(target, 0);
+            Fill(target, 2);
             target.targetType = type;
             target.slotLookup = new DraggableTarget.SlotNameSprite[0];
             return Size(target);
@@ -107,7 +105,7 @@ namespace Tests.Jobs
         internal static T UiPrefab<T>(Action<T> setup = null) where T : Component => Prefab(() =>
         {
             var component = new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
-            FillUi(component, 0);
+            Fill(component, 2);
             setup?.Invoke(component);
             // The editor fills [Cached] fields when the prefab is saved.
             foreach (var behaviour in component.GetComponentsInChildren<MonoBehaviour>(true))
@@ -120,40 +118,6 @@ namespace Tests.Jobs
             var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent);
             return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
-        /// <summary>
-        /// Sets the empty inspector fields of a UI component (to a depth of four) as the scene or prefab holds them: each object
-        /// on a child with a RectTransform; pools, prefabs, cameras and button groups are set by their owners.
-        /// </summary>
-        static void FillUi(Component component, int depth)
-        {
-            if (component.GetType().Assembly != typeof(RoguelikeToolbox).Assembly || depth > 4) return;
-            for (var type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    var fieldType = field.FieldType;
-                    if (fieldType == typeof(BeastBreaker.Resources.ResourceView))
-                        fieldType = typeof(BeastBreaker.Resources.ResourceTextView);
-                    if (fieldType.IsAbstract)
-                        fieldType = fieldType.Assembly.GetTypes().Concat(component.GetType().Assembly.GetTypes()).FirstOrDefault(t => field.FieldType.IsAssignableFrom(t) && !t.IsAbstract) ?? fieldType;
-                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || field.Name.ToLower().Contains("prefab") || field.GetValue(component) as Object != null
-                        || fieldType.IsAbstract || fieldType == typeof(ToggleButtonGroup) || fieldType == typeof(ObjectPool) || fieldType == typeof(global::PrefabPool) || fieldType == typeof(Camera) || fieldType == typeof(RectTransform))
-                        continue;
-                    if (fieldType == typeof(Canvas) && field.IsDefined(typeof(Galnefen.Attributes.CachedAttribute)))
-                        field.SetValue(component, component.gameObject.AddComponent<Canvas>());
-                    else if (fieldType == typeof(GameObject) || fieldType == typeof(Transform))
-                    {
-                        var go = Ui<RectTransform>(component.transform, field.Name).gameObject;
-                        field.SetValue(component, fieldType == typeof(GameObject) ? go : go.transform);
-                    }
-                    else if (typeof(Component).IsAssignableFrom(fieldType))
-                    {
-                        var child = Ui<RectTransform>(component.transform, field.Name).gameObject.AddComponent(fieldType);
-                        field.SetValue(component, child);
-                        FillUi(child, depth + 1);
-                    }
-                }
         }
     }
 }

@@ -24,9 +24,9 @@ namespace BeastBreaker.Animation
 		public void ProcessAnimation(AnimationStream stream)
 		{
 			var w = jobWeight.Get(stream);
-			// The weight is never blended. Any non-negative weight, including 0, fully overwrites
+			// The weight is never blended. Any positive weight fully overwrites
 			// x and y scale with plus or minus 1.
-			if (w < 0f) return;
+			if (w <= 0f) return;
 
 			// Could be better to do rotation instead of scale, but I'll keep it simple for now and assume they always use scale.
 			if(transformOne.IsValid(stream))

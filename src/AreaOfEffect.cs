@@ -90,6 +90,7 @@ namespace BeastBreaker
 
             ContactFilter2D filter = new ContactFilter2D
             {
+                useLayerMask = true,
                 layerMask = BBToolbox.I.gameSettings.damageCollisionMask,
             };
 

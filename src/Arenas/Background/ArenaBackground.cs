@@ -52,8 +52,8 @@ namespace BeastBreaker.Arenas.Background
 
             var cameraSize = Camera.main.orthographicSize;
             var aspect = (float)Screen.width / Screen.height;
-            // orthographicSize is half the view height, so this measures the half-extents.
-            var fullHeight = cameraSize;
+            // orthographicSize is half the view height, so it is doubled to measure the full extents.
+            var fullHeight = cameraSize * 2f;
             var fullWidth = fullHeight * aspect;
 
             var findX = fullWidth / spriteW;

@@ -18,7 +18,7 @@ namespace BeastBreaker.AssetManagement {
         /// than the GameObject.
         /// </summary>
         public AsyncOperationHandle<T> InstantiateAsync(Vector3 position, Quaternion rotation, Transform parent = null) {
-            AsyncOperationHandle<GameObject> instantiateOp = base.InstantiateAsync(position, Quaternion.identity, parent);
+            AsyncOperationHandle<GameObject> instantiateOp = base.InstantiateAsync(position, rotation, parent);
             return Addressables.ResourceManager.CreateChainOperation<T, GameObject>(instantiateOp, GameObjectReady);
         }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using BeastBreaker.AssetManagement;
 using BeastBreaker.Beasts;
@@ -64,8 +65,8 @@ namespace BeastBreaker.Battle
 
                 // After the fight, the current track is captured unless the first effect of the
                 // script's first line plays its own music; only the first line and first effect
-                // are read, so both must exist.
-                if (FightManager.I.isFightOver && data.data.lines[0].effects[0].type != DialogueEffectType.PlayMusic)
+                // are read, and a first line with no effects counts as not playing music.
+                if (FightManager.I.isFightOver && (!data.data.lines[0].effects.Any() || data.data.lines[0].effects[0].type != DialogueEffectType.PlayMusic))
                 {
                     currentTrack = SoundController.I.GetCurrentMusicTrack();
 

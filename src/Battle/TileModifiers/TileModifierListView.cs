@@ -31,6 +31,7 @@ namespace BeastBreaker.Battle.TileModifiers
 
       // despawn all
       modifierPool.DespawnAll();
+      views.Clear();
       
       // set active views to started
       foreach(var type in beast.GetAllActiveTileModifierTypes())

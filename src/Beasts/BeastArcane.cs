@@ -67,9 +67,9 @@ namespace BeastBreaker.Beasts
         {
             foreach(var kvp in cores)
             {
-                // Indexes scales by the core's glyph id, so a glyph with cores but no scales
-                // throws here.
-                int numScalesAlive = scales[kvp.Key].Count(IsScaleAlive);
+                // Looks up scales by the core's glyph id; a glyph with cores but no scales counts
+                // as zero scales alive.
+                int numScalesAlive = scales.TryGetValue(kvp.Key, out var glyphScales) ? glyphScales.Count(IsScaleAlive) : 0;
                 // Set isInvulnerable to true if numScalesAlive is over zero
                 foreach (var core in kvp.Value)
                 {

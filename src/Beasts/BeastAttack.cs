@@ -265,8 +265,8 @@ namespace BeastBreaker.Beasts
                 meshGenerator.meshRenderer.enabled = true;
             }
 
-            if (attackType == AttackType.StatusField && canAttack) {
-                // Each Show call creates a new preview instance.
+            if (attackType == AttackType.StatusField && canAttack && statusFieldPreview == null) {
+                // A preview instance is created only when none exists yet.
                 statusFieldPreview = Instantiate(statusFieldPrefab, circleShape.GetCenter(), Quaternion.identity);
                 statusFieldPreview.Init(circleShape.radius);
             }
@@ -278,7 +278,7 @@ namespace BeastBreaker.Beasts
             }
 
             if (statusFieldPreview != null) {
-                Destroy(statusFieldPreview);
+                Destroy(statusFieldPreview.gameObject);
                 statusFieldPreview = null;
             }
         }

@@ -53,6 +53,7 @@ namespace BeastBreaker.Beasts
         /// </summary>
         public async Task Die(Records.DeathRecord record) {
             foreach(var bone in linkedBones) {
+                if(bone == this) continue;
                 await bone.Die(record);
 
                 ExecuteOnChildComponents<BeastCore>(bone, core => {

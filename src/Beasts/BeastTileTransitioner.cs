@@ -124,6 +124,7 @@ namespace BeastBreaker.Beasts
                 {
                     x.startPosition = x.transform.position;
                     x.startRotation = x.transform.rotation;
+                    x.startScale    = x.transform.localScale;
                     if (newState == TransitionState.PostSetup)
                     {
                         x.startScale = new Vector3(x.originalLocalScale.x * (flipHorizontal ? -1f : 1f), x.originalLocalScale.y * (flipVertical ? -1f : 1f), x.originalLocalScale.z); 

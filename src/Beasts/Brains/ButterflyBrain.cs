@@ -38,7 +38,7 @@ namespace BeastBreaker.Beasts.Brains
             else if( ( IsAvatarInArea( Arenas.ArenaArea.SouthQuadrant ) || IsAvatarInArea( Arenas.ArenaArea.EastQuadrant ) ) &&
                      IsBeastPartAlive( WingTopRightCore ) )
             {
-                plan = "AttackBotRight";
+                plan = "AttackTopRight";
             }
             else
             {

@@ -59,9 +59,9 @@ namespace BeastBreaker.Beasts
                 return;
             }
 
-            // A reused crack keeps the position it was first spawned at; only new instances are
-            // placed at the impact, 50 units back along the normal.
+            // Both new and reused cracks are placed at the impact, 50 units back along the normal.
             var crack = freeCracks.Count > 0 ? freeCracks.Dequeue() : Instantiate(crackPrefab, record.impact.pos - record.impact.normalDir * 50, Quaternion.identity, transform);
+            crack.transform.position = record.impact.pos - record.impact.normalDir * 50;
             var scale = transform.localScale;
             
             // Divides by this transform's scale so the crack keeps the prefab's scale in world

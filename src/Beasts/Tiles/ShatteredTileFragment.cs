@@ -60,6 +60,8 @@ namespace BeastBreaker.Beasts.Tiles
         private float preFadeDuration;
         private float fadeDuration;
 
+        private Mesh ownedMesh;
+
         /// <summary>
         /// Defaults only; Show overwrites velocity, friction and both durations each time a pooled
         /// fragment is reused.
@@ -108,6 +110,10 @@ namespace BeastBreaker.Beasts.Tiles
             transform.rotation = Quaternion.identity;
             transform.localScale = Vector3.one;
 
+            if (ownedMesh != null && ownedMesh != mesh) {
+                Destroy(ownedMesh);
+            }
+            ownedMesh = mesh;
             meshFilter.mesh = mesh;
 
             this.velocity = velocity;
@@ -255,13 +261,23 @@ namespace BeastBreaker.Beasts.Tiles
                     sparkles.transform.eulerAngles = new Vector3(0f, 0f, impactRecord.preImpactAngle - 90f);
                 }
                 sparkles.transform.localScale = Vector3.one;
-                // The handler clears itself so it cannot pile up across reuses. It always despawns
-                // to tileSparklesPrefabPool, even for the omnidirectional kind.
+                // The handler clears itself so it cannot pile up across reuses. It despawns
+                // to the same pool the sparkles were spawned from.
                 sparkles.onFinish += () => {
                     sparkles.onFinish = null;
-                    VoSingleton<FightManager>.I.effects.tileSparklesPrefabPool.Despawn(sparkles);
+                    if (damageRecord is { flavor: DamageFlavor.Pop } || damageRecord is { flavor: DamageFlavor.LastVitalCoreDeath }) {
+                        VoSingleton<FightManager>.I.effects.omnidirectionalTileSparklesPrefabPool.Despawn(sparkles);
+                    } else {
+                        VoSingleton<FightManager>.I.effects.tileSparklesPrefabPool.Despawn(sparkles);
+                    }
                 };
                 sparkles.Play();
+            }
+        }
+
+        private void OnDestroy() {
+            if (ownedMesh != null) {
+                Destroy(ownedMesh);
             }
         }
 

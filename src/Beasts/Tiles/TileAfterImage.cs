@@ -19,6 +19,8 @@ namespace BeastBreaker.Beasts.Tiles
         private float fadeTime;
         private bool isFading;
 
+        private Mesh afterImageMesh;
+
         private void Awake() {
 
             meshFilter = GetComponent<MeshFilter>();
@@ -48,10 +50,13 @@ namespace BeastBreaker.Beasts.Tiles
 
         private void OnDestroy() {
             Destroy(meshRenderer.material);
+            if (afterImageMesh != null) {
+                Destroy(afterImageMesh);
+            }
         }
 
         /// <summary>
-        /// Copies the tile's world pose and a fresh mesh, so later changes to the tile do not
+        /// Copies the tile's world pose and its mesh data, so later changes to the tile do not
         /// affect the image. It stays fully visible until StartFading.
         /// </summary>
         public void Show(Tile tile) {
@@ -65,7 +70,12 @@ namespace BeastBreaker.Beasts.Tiles
 
             // Only vertices, normals and triangles are copied; UVs and other channels are not
             // carried over.
-            var mesh = new Mesh();
+            if (afterImageMesh == null) {
+                afterImageMesh = new Mesh();
+            } else {
+                afterImageMesh.Clear();
+            }
+            var mesh = afterImageMesh;
             mesh.vertices = tile.innerTile.meshFilter.mesh.vertices;
             mesh.normals = tile.innerTile.meshFilter.mesh.normals;
             mesh.triangles = tile.innerTile.meshFilter.mesh.triangles;

@@ -28,6 +28,13 @@ namespace UnityEngine
         internal Mesh Duplicate() => new Mesh { name = name, vertexArray = vertexArray, normalArray = normalArray, triangleArray = triangleArray,
             colorArray = colorArray, uvArray = uvArray, uv3Array = uv3Array, uv4Array = uv4Array, uv5Array = uv5Array, bounds = bounds };
 
+        public void Clear()
+        {
+            vertexArray = new Vector3[0]; normalArray = new Vector3[0]; triangleArray = new int[0]; colorArray = new Color[0];
+            uvArray = uv3Array = uv4Array = uv5Array = new Vector2[0];
+            bounds = default;
+        }
+
         public void RecalculateBounds()
         {
             if (vertexArray.Length == 0) { bounds = default; return; }

@@ -65,7 +65,12 @@ namespace BeastBreaker.Beasts.Tiles
         {
             int pathCount = 1;  // Has at least one
 
-            if (exteriorIndexEnd > exteriorIndexStart)
+            if (exteriorIndexStart == 0 && exteriorIndexEnd == GetPath().Count)
+            {
+                // Full exterior mortar is split into two halves
+                pathCount++;
+            }
+            else if (exteriorIndexEnd > exteriorIndexStart)
             {
                 List<Vector2> path = GetPath();
                 if (exteriorIndexStart > 0)

@@ -16,6 +16,8 @@ namespace BeastBreaker.Beasts.Tiles
         public TriggerEventType triggerEvent;
         public Func<Task> callback;
 
+        bool triggered;
+
         public Tile tile { get; private set; }
         public Entity entity { get; private set; }
         public Beast beast { get; private set; }
@@ -29,6 +31,7 @@ namespace BeastBreaker.Beasts.Tiles
             tile = beastPart.tile;
             entity = beastPart.entity;
             beast = beastPart.beast;
+            triggered = false;
             entity.onImpacted += OnImpacted;
             entity.onAttacked += OnAttacked;
             entity.onDamaged += OnDamaged;
@@ -88,13 +91,19 @@ namespace BeastBreaker.Beasts.Tiles
                 return;
             }
 
+            if (triggered)
+            {
+                return;
+            }
+            triggered = true;
+
             if (triggerEvent == TriggerEventType.CustomCallback)
             {
                 // Throws if CustomCallback is chosen but no callback was assigned.
                 await callback();
             }
 
-            // Removal comes after the callback completes, so a trigger fires only once per attach.
+            // Removal comes after the callback completes; the triggered flag keeps a trigger to once per attach.
             beastPart.RemoveTileModifier(this);
         }
     }

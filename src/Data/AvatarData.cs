@@ -225,9 +225,11 @@ namespace BeastBreaker.Data
             {
                 locationName = VoHelp.PickRandomFromArray(biomeData.locationNames);
                 // Seeding from the name makes the same location name always map to the same pin.
-                // This also reseeds the global Random for every later caller.
+                // The global Random state is restored afterwards, so later picks stay random.
+                Random.State previousState = Random.state;
                 Random.InitState(locationName.GetHashCode());
                 pinIndex = Random.Range(0, biomeData.locationCount);
+                Random.state = previousState;
                 
                 debugIndex++;
                 // Throws after 1000 tries, for example when every pin in the biome is taken.

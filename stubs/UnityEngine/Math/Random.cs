@@ -20,6 +20,18 @@ namespace UnityEngine
             s3 = SplitMix(ref x);
         }
 
+        /// <summary>The generator's four state words, to save and restore.</summary>
+        public struct State
+        {
+            internal uint s0, s1, s2, s3;
+        }
+
+        public static State state
+        {
+            get => new State { s0 = s0, s1 = s1, s2 = s2, s3 = s3 };
+            set { s0 = value.s0; s1 = value.s1; s2 = value.s2; s3 = value.s3; }
+        }
+
         private static uint SplitMix(ref ulong x)
         {
             ulong z = x += 0x9E3779B97F4A7C15UL;

@@ -11,6 +11,7 @@ namespace BeastBreaker.Data.AvatarEquipment {
             for (int i = 0; i < weapons.Length; i++) {
                 if (weapons[i] == null) {
                     weapons[i] = weapon;
+                    break;
                 }
             }
         }

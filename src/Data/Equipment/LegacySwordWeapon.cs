@@ -10,8 +10,8 @@ namespace BeastBreaker.Data.Equipment
         /// </summary>
         public override bool ConflictsWith(LegacyWeapon weapon)
         {
-            // Only handles the case where a is a part; a pair of two components falls through to
-            // false and so never conflicts.
+            // Handles the case where a is a part, and a pair of two components, which conflicts
+            // only when both are the same component type.
             bool Compare(LegacyWeapon a, LegacyWeapon b)
             {
                 if (a is LegacySwordShieldPart partA)
@@ -41,6 +41,10 @@ namespace BeastBreaker.Data.Equipment
                                 break;
                         }
                     }
+                }
+                else if (a is LegacySwordShieldComponent compA && b is LegacySwordShieldComponent otherComp)
+                {
+                    return compA.compType == otherComp.compType;
                 }
 
                 return false;

@@ -8,7 +8,7 @@ namespace Data.Nettle
 {
 	[System.Serializable]
 	[GeneratePropertyBag]
-	public class NettleDeckSave : DeckSave<NettleCardSave>, ISaveData
+	public partial class NettleDeckSave : DeckSave<NettleCardSave>, ISaveData
 	{
 		/// <summary>
 		/// Maps this save data back to the deck type that loads it.

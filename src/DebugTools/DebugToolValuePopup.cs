@@ -109,10 +109,11 @@ public class DebugToolValuePopup : MonoBehaviour {
 		if (string.IsNullOrEmpty(valueString)) return;
 
 		if (int.TryParse(valueString, out int value)) {
-			// Resolve before clearing and hiding so Hide finds no promise to reject.
-			promise.Resolve(value);
+			// Clear and hide before resolving so Hide finds no promise to reject.
+			Promise<int> resolved = promise;
 			promise = null;
 			Hide();
+			resolved.Resolve(value);
 		} else {
 			Debug.LogError("Failed to parse string \"" + valueString + "\"!");
 		}

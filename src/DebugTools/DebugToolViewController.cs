@@ -63,7 +63,7 @@ public class DebugToolViewController : MonoBehaviour {
 		}
 
 		// Balances the disable request added when a toggle tool became active.
-		GalnefenInput.I.RemoveDisableRequest();
+		if (activeTool != null) GalnefenInput.I.RemoveDisableRequest();
 		ToggleButtonGroup.UnregisterPendingFocus(toggleButtonGroup);
 	}
 
@@ -151,7 +151,10 @@ public class DebugToolViewController : MonoBehaviour {
 			foreach (var otherToolView in toolViews) {
 				if (otherToolView != toolView) {
 					otherToolView.SetIsOn(false);
-					if (otherToolView.tool == activeTool) activeTool = null;
+					if (otherToolView.tool == activeTool) {
+						activeTool = null;
+						GalnefenInput.I.RemoveDisableRequest();
+					}
 				}
 			}
 		} else if (toolView.tool == activeTool) {

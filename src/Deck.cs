@@ -201,6 +201,13 @@ namespace BeastBreaker
             {
                 index--; // hold so that you don't loop back ! Pointer index may never resolve otherwise.
             }
+
+            // The pile is used up once the pointer passes the last card, so it reshuffles.
+            if (index >= deck.Count)
+            {
+                Shuffle();
+                index = 0;
+            }
         }
 
 

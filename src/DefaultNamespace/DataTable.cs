@@ -144,6 +144,7 @@ namespace DefaultNamespace
         public override void SetRows(IEnumerable<DataTableRow> rows)
         {
             this.rows.Clear();
+            rowLookup = null;
             foreach (var row in rows)
             {
                 // A row that is not a T is stored as null.

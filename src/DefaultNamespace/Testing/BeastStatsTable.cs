@@ -64,8 +64,10 @@ namespace DefaultNamespace.Testing
                             AddValueToList(payload["STR"]?.ToString(), ref strList, level);
                             AddValueToList(payload["GRW"]?.ToString(), ref grwList, level);
                             AddValueToList(payload["RAM"]?.ToString(), ref ramList, level);
-                            AddValueToList(payload["Vital Health"]?.ToString(), ref vitalHealthModList, level);
-                            AddValueToList(payload["Core Health"]?.ToString(), ref coreHealthModList, level);
+                            // The string conversion writes numeric cells in the invariant culture, which
+                            // AddValueToList parses.
+                            AddValueToList((string)payload["Vital Health"], ref vitalHealthModList, level);
+                            AddValueToList((string)payload["Core Health"], ref coreHealthModList, level);
                         }
                         catch
                         {
@@ -115,8 +117,8 @@ namespace DefaultNamespace.Testing
         
         private void AddValueToList(string floatString, ref List<float> list, int atLevel)
         {
-            // Parsed with the current culture's decimal separator.
-            float value = float.Parse(floatString);
+            // Parsed with the invariant culture's decimal separator.
+            float value = float.Parse(floatString, System.Globalization.CultureInfo.InvariantCulture);
             
             if (atLevel < list.Count)
             {

@@ -182,7 +182,7 @@ namespace BeastBreaker.Dialogue
 			transform.localScale = new Vector3(isFacingRight ? 1 : -1, 1, 1);
 			offset.transform.localScale = new Vector3
 			(
-				(isFacingRight ? 1 : -1) * scale,
+				scale,
 				Mathf.Sign(offset.transform.localScale.y) * scale,
 				Mathf.Sign(offset.transform.localScale.z) * scale
 			);

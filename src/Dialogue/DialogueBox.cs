@@ -105,8 +105,8 @@ namespace BeastBreaker.Dialogue
 					for(int revealedTexts = 0; revealedTexts < 1; ++revealedTexts) // Trying really hard to make the small codebase make things moving faster if TEXT_SCROLL_SPEED becomes really fast. Jank Citation needed
 					{
 						// Indexes plainText with the visible count, so plainText must line up with
-						// TextMeshPro's character count. Tags and any markup not stripped by
-						// SetText would shift it.
+						// TextMeshPro's character count. SetText builds it from TextMeshPro's
+						// parsed characters for that reason.
 						char currentChar = plainText[dialogueText.maxVisibleCharacters];
 						dialogueText.maxVisibleCharacters++;
 						SoundController.I.PlayOneShot(textTone);
@@ -160,25 +160,6 @@ namespace BeastBreaker.Dialogue
 		public async Task SetText(string localizedTextKey)
 		{
 			string localizedText = await Localizer.GetString(localizedTextKey);
-			plainText = "";
-			bool isParsingTag = false;
-			for(int i = 0; i < localizedText.Length; i++)
-			{
-				// Everything between '<' and '>' is dropped, so a literal '<' in the text hides
-				// the characters up to the next '>'.
-				if(localizedText[i].Equals('<'))
-				{
-					isParsingTag = true;
-				}
-				else if(localizedText[i].Equals('>'))
-				{
-					isParsingTag = false;
-				}
-				else if(!isParsingTag)
-				{
-					plainText += localizedText[i].ToString();
-				}
-			}
 
 			dialogueText.text = localizedText;
 			
@@ -201,6 +182,12 @@ namespace BeastBreaker.Dialogue
 			dialogueTextTransform.offsetMax = new Vector2(dialogueTextTransform.offsetMax.x, (boxHeight - textHeight) / -2);
 
 			numCharacters = dialogueText.textInfo.characterCount;
+			System.Text.StringBuilder renderedText = new System.Text.StringBuilder(numCharacters);
+			for(int i = 0; i < numCharacters; i++)
+			{
+				renderedText.Append(dialogueText.textInfo.characterInfo[i].character);
+			}
+			plainText = renderedText.ToString();
 			// Hides all characters so ResolveTextLine can reveal them one at a time.
 			dialogueText.maxVisibleCharacters = 0;
 		}

@@ -14,6 +14,11 @@ namespace TMPro
 
     public class TMP_FontAsset : ScriptableObject { }
 
+    public struct TMP_CharacterInfo
+    {
+        public char character;
+    }
+
     public struct TMP_LinkInfo
     {
         internal string id;
@@ -25,6 +30,7 @@ namespace TMPro
         /// <summary>The characters left once the rich-text tags are taken out.</summary>
         public int characterCount;
         public int lineCount;
+        public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
     }
 
@@ -101,7 +107,8 @@ namespace TMPro
             }
             int lineCount = plain.Length == 0 ? 0 : lines.Count;
             size = new Vector2(lineCount == 0 ? 0f : lines.Max() * advance, lineCount * unitsPerEm);
-            return new TMP_TextInfo { characterCount = plain.Length, lineCount = lineCount, linkInfo = links };
+            return new TMP_TextInfo { characterCount = plain.Length, lineCount = lineCount,
+                characterInfo = plain.Select(c => new TMP_CharacterInfo { character = c }).ToArray(), linkInfo = links };
         }
     }
 

@@ -121,9 +121,9 @@ namespace BeastBreaker.Dialogue {
             ui.SetActive(false);
             
             try {
-                // The background is looked up with the full "Conversations/" address rather than
-                // the typed id; with no metadata for it, the result is DialogueBackground.None.
-                await dialogueOverlay.PlayConversation(address, GetBackground(address), false);
+                // The background is looked up with the typed id rather than the full
+                // "Conversations/" address; with no metadata for it, the result is DialogueBackground.None.
+                await dialogueOverlay.PlayConversation(address, GetBackground(convoId), false);
             } catch (BBAssetManager.AssetLoadException) {
                 Debug.LogWarning($"\"{address}\" is not a valid conversation address");
             }

@@ -312,7 +312,7 @@ namespace BeastBreaker.Dialogue
 				}
 				else
 				{
-					if (rightActor == null)
+					if (leftActor == null)
 					{
 						side = DialogueSideOfScreen.Left;
 					}

@@ -253,7 +253,7 @@ namespace BeastBreaker
 		public static async Task StartTurnForTeam(EntityTeam team)
 		{
 			// Each fighter's turn start is awaited in sequence, not in parallel.
-			IEnumerable<Entity> es = allEntities.Where(e => e.team == team);
+			IEnumerable<Entity> es = allEntities.Where(e => e.team == team).ToList();
 
 			foreach( Entity e in es )
 				await e.StartTurn();
@@ -261,7 +261,7 @@ namespace BeastBreaker
 
 		public static async Task EndTurnForTeam(EntityTeam team)
 		{
-			IEnumerable<Entity> es = allEntities.Where(e => e.team == team);
+			IEnumerable<Entity> es = allEntities.Where(e => e.team == team).ToList();
 
 			foreach( Entity e in es )
 				await e.EndTurn();

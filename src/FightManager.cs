@@ -580,8 +580,8 @@ namespace BeastBreaker
             bool didCompanionActivate = false;
 
             // Both a fallen avatar and a quit end in a rampage animation, since the player-quit
-            // branch of the loop also routes here, but the flee counter is still decremented
-            // afterwards only if the beast is alive and calm.
+            // branch of the loop also routes here, but the flee counter is decremented
+            // afterwards only while the fight is on and the beast is alive and calm.
             if (endCondition == EndCondition.AvatarDied || endCondition == EndCondition.PlayerQuit)
             {
                 await beast.PlayRampageAnimation();
@@ -601,10 +601,10 @@ namespace BeastBreaker
                 }
             }
 
-            // The counter drops by one each round while the beast is alive and calm, except on a
+            // The counter drops by one each round while the fight is on and the beast is alive and calm, except on a
             // round where a nettle interrupt already reset it. Starting from aggro 3, this gives
             // rounds of 2, 1, 0, and pushing it to zero raises onPushedZero.
-            if (beast.isAlive && !beast.isAngry && !didCompanionActivate)
+            if (!isFightOver && beast.isAlive && !beast.isAngry && !didCompanionActivate)
             {
                 await flee.Lose(1);
             }

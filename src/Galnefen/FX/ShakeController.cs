@@ -73,14 +73,14 @@ namespace Galnefen.FX
 				Debug.LogWarning("WARNING: The shake '" + shakeDef.name + "' begins at too high of an intensity! " +
 				                 "Make sure the curve starts around 0", shakeDef);
 			
-			StartCoroutine(ShakeCo(shakeDef, direction));
+			StartCoroutine(ShakeCo(shakeDef, direction, magnitude));
 		}
 	
-		private IEnumerator ShakeCo(ShakeDefinition shakeDef, Vector2 direction)
+		private IEnumerator ShakeCo(ShakeDefinition shakeDef, Vector2 direction, float magnitude)
 		{
 			// Fixed when the shake starts, so setting changes do not affect a shake already
 			// running.
-			float useAmplitude = shakeDef.amplitude * GetTotalMultiplier();
+			float useAmplitude = shakeDef.amplitude * GetTotalMultiplier() * magnitude;
 
 			Vector3 offset = new Vector3();
 		

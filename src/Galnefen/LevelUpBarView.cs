@@ -265,8 +265,6 @@ namespace Galnefen
 
                 LevelUpValues newValues = SetValue(newXp, lastValues.level + 1);
 
-                animator.SetFloat(PROGRESS_HASH, progress);
-
                 // Is level up running; ending the xp for current level manually
                 if (newValues.level == lastValues.level + 1)
                 {
@@ -276,6 +274,12 @@ namespace Galnefen
                     // This is mostly for audio and the level increasing while the level up graphic is going
                     // Notable that's not always the case though, so you should be careful using blocking
                     await PlayLevelUpAnimation();
+                    
+                    if (currentId != animId)
+                    {
+                        // New Animation Started
+                        return;
+                    }
                     
                     // Force max XP for level interval
                     SetValue(GetXPForLevel(newValues.level));
@@ -366,6 +370,12 @@ namespace Galnefen
                     
                     // Play the level up graphic and use it to block *everything*
                     await PlayLevelUpAnimation();
+                    
+                    if (currentId != animId)
+                    {
+                        // New Animation Started
+                        return;
+                    }
                     
                     // Force max XP for level interval
                     SetValue(GetXPForLevel(newValues.level));

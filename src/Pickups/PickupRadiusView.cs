@@ -30,9 +30,9 @@ namespace BeastBreaker.Pickups
 
         private void OnDestroy()
         {
-            // Only unsubscribes while the fight singleton and avatar still exist, since
+            // Only unsubscribes while the toolbox still exists, since
             // avatarState is reached through the toolbox.
-            if (FightManager.I != null && FightManager.I.avatar != null)
+            if (RoguelikeToolbox.I != null)
             {
                 avatarState.pickupRadiusModifiers.onChange -= OnPickupRadiusModifiersChanged;
             }

@@ -87,34 +87,34 @@ namespace BeastBreaker.Player.Abilities.Effects
                 }
             }
 
-            // Parent fallbacks overwrite the serialized field, so after one failed lookup the
-            // setting stays None for every later execution too.
-            switch (parent)
+            // Parent fallbacks apply to this execution only; the serialized field is left as set.
+            var trueParent = parent;
+            switch (trueParent)
             {
                 case ParticleEffectParent.Avatar:
                     if (FightManager.I.avatar == null)
                     {
                         Debug.LogWarning("SpawnParticlesEffect: Particle effect parent is \"Avatar\" but avatar is null");
-                        parent = ParticleEffectParent.None;
+                        trueParent = ParticleEffectParent.None;
                     }
                     break;
                 case ParticleEffectParent.Projectile:
                     if (projectile == null)
                     {
                         Debug.LogWarning("SpawnParticlesEffect: Particle effect parent is \"Projectile\" but projectile is null");
-                        parent = ParticleEffectParent.None;
+                        trueParent = ParticleEffectParent.None;
                     }
                     break;
                 case ParticleEffectParent.HitEntity:
                     if (impact == null)
                     {
                         Debug.LogWarning("SpawnParticlesEffect: Particle effect parent is \"HitEntity\" but impact is null");
-                        parent = ParticleEffectParent.None;
+                        trueParent = ParticleEffectParent.None;
                     }
                     else if (impact.hitEntities.Count == 0)
                     {
                         Debug.LogWarning("SpawnParticlesEffect: Particle effect parent is \"HitEntity\" but no entities were hit");
-                        parent = ParticleEffectParent.None;
+                        trueParent = ParticleEffectParent.None;
                     }
                     break;
             }
@@ -123,10 +123,12 @@ namespace BeastBreaker.Player.Abilities.Effects
             {
                 case ParticleEffectPosition.Avatar:
                     // Unlike the other positions, Avatar has no further fallback; a null avatar
-                    // still reaches the position step below.
+                    // returns the effect to the pool and skips this execution.
                     if (FightManager.I.avatar == null)
                     {
                         Debug.LogWarning("SpawnParticlesEffect: Particle effect position is \"Avatar\" but avatar is null");
+                        particleEffectPool.Despawn(particleEffect);
+                        return;
                     }
                     break;
                 case ParticleEffectPosition.Projectile:
@@ -157,43 +159,43 @@ namespace BeastBreaker.Player.Abilities.Effects
                     break;
             }
 
-            // Rotation fallbacks also overwrite the serialized field and persist across
-            // executions.
-            switch (rotation)
+            // Rotation fallbacks also apply to this execution only.
+            var trueRotation = rotation;
+            switch (trueRotation)
             {
                 case ParticleEffectRotation.ProjectileMoveDir:
                     if (projectile == null)
                     {
                         Debug.LogWarning("SpawnParticlesEffect: Particle effect rotation is \"ProjectileMoveDir\" but projectile is null");
-                        rotation = ParticleEffectRotation.None;
+                        trueRotation = ParticleEffectRotation.None;
                     }
                     break;
                 case ParticleEffectRotation.ProjectileMoveDirPreImpact:
                     if (impact == null)
                     {
                         Debug.LogWarning("SpawnParticlesEffect: Particle effect rotation is \"ProjectileMoveDirPreImpact\" but impact is null");
-                        rotation = ParticleEffectRotation.None;
+                        trueRotation = ParticleEffectRotation.None;
                     }
                     break;
                 case ParticleEffectRotation.ProjectileMoveDirPostImpact:
                     if (impact == null)
                     {
                         Debug.LogWarning("SpawnParticlesEffect: Particle effect rotation is \"ProjectileMoveDirPostImpact\" but impact is null");
-                        rotation = ParticleEffectRotation.None;
+                        trueRotation = ParticleEffectRotation.None;
                     }
                     break;
                 case ParticleEffectRotation.AngleOfImpact:
                     if (impact == null)
                     {
                         Debug.LogWarning("SpawnParticlesEffect: Particle effect rotation is \"AngleOfImpact\" but impact is null");
-                        rotation = ParticleEffectRotation.None;
+                        trueRotation = ParticleEffectRotation.None;
                     }
                     break;
             }
 
             // Parenting happens before scale and position are set, because SetParent keeps world
             // transform and a reused pooled instance may carry a stale scale.
-            switch (parent)
+            switch (trueParent)
             {
                 case ParticleEffectParent.Avatar:
                     particleEffect.transform.SetParent(FightManager.I.avatar.transform);
@@ -238,7 +240,7 @@ namespace BeastBreaker.Player.Abilities.Effects
                     break;
             }
 
-            switch (rotation)
+            switch (trueRotation)
             {
                 case ParticleEffectRotation.ProjectileMoveDir:
                     // Angles subtract 90 degrees so an effect authored pointing up faces along the

@@ -9,7 +9,7 @@ namespace BeastBreaker.Player.Abilities.Effects
     public class WrapArenaEffect : BattleAbilityEffect, IProjectileImpact
     {
         /// <summary>
-        /// A far lookahead point tells which arena edge the projectile is heading past.
+        /// How far ahead the path is checked for the arena edge the projectile crosses first.
         /// </summary>
         private const float LOOKAHEAD_DIST = 500f;
         
@@ -21,16 +21,18 @@ namespace BeastBreaker.Player.Abilities.Effects
 
             var arena = FightManager.I.arena;
             var pos = (Vector2)projectile.transform.position;
-            var targetPos = pos + projectile.moveDir * LOOKAHEAD_DIST;
+            var dir = projectile.moveDir;
+            float tx = dir.x > 0 ? (arena.right - pos.x) / dir.x : dir.x < 0 ? (arena.left - pos.x) / dir.x : float.PositiveInfinity;
+            float ty = dir.y > 0 ? (arena.top - pos.y) / dir.y : dir.y < 0 ? (arena.bottom - pos.y) / dir.y : float.PositiveInfinity;
 
             // Mirroring through zero assumes the arena is centered on the origin, e.g. x 4.5
             // becomes -4.5 on the opposite side.
-            if (targetPos.x > arena.right || targetPos.x < arena.left)
+            if (tx <= ty && tx <= LOOKAHEAD_DIST)
             {
                 pos.x *= -1;
             }
 
-            if (targetPos.y > arena.top || targetPos.y < arena.bottom)
+            if (ty <= tx && ty <= LOOKAHEAD_DIST)
             {
                 pos.y *= -1;
             }

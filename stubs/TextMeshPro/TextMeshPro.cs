@@ -31,6 +31,7 @@ namespace TMPro
         public int characterCount;
         public int lineCount;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
+        public int linkCount;
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
     }
 
@@ -107,7 +108,7 @@ namespace TMPro
             }
             int lineCount = plain.Length == 0 ? 0 : lines.Count;
             size = new Vector2(lineCount == 0 ? 0f : lines.Max() * advance, lineCount * unitsPerEm);
-            return new TMP_TextInfo { characterCount = plain.Length, lineCount = lineCount,
+            return new TMP_TextInfo { characterCount = plain.Length, lineCount = lineCount, linkCount = links.Length,
                 characterInfo = plain.Select(c => new TMP_CharacterInfo { character = c }).ToArray(), linkInfo = links };
         }
     }

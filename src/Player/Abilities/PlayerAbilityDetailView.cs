@@ -57,6 +57,8 @@ namespace BeastBreaker.Player.Abilities
         [Header( "Popup" )]
         public PrefabPool keyworkPool;
 
+        private int setDataVersion;
+
         void Awake()
         {
             hoverPopup = GetComponent<HoverPopup>();
@@ -78,6 +80,7 @@ namespace BeastBreaker.Player.Abilities
         {
             // SingleOrDefault throws if two owned weapons share this ability; no match means the
             // ability is shown without enhancement data.
+            int version = ++setDataVersion;
             WeaponPart weaponPart = RoguelikeToolbox.I.gameState.runState.ownedWeapons.SingleOrDefault( w => w.ability == ability );
             ClearAbility();
             this.ability = ability;
@@ -126,6 +129,10 @@ namespace BeastBreaker.Player.Abilities
                     // Each view is awaited in turn, so the triggers fill in one after another
                     // instead of in parallel.
                     await view.Refresh( ability, trigger, triggers[trigger].ToArray() );
+                    if( version != setDataVersion )
+                    {
+                        return;
+                    }
                     views.Add( view );
                 }
             }
@@ -221,9 +228,13 @@ namespace BeastBreaker.Player.Abilities
             // Link info in the trigger texts is only reliable once TextMeshPro has laid them out,
             // which takes these two frame waits.
             await Await.NextUpdate();
+            if( version != setDataVersion )
+            {
+                return;
+            }
 
             // Keyword view
-            foreach( var linkID in views.SelectMany( x => x.descriptionText.text.textInfo.linkInfo ).Select( x => x.GetLinkID() ).Distinct() )
+            foreach( var linkID in views.SelectMany( x => x.descriptionText.text.textInfo.linkInfo.Take( x.descriptionText.text.textInfo.linkCount ) ).Select( x => x.GetLinkID() ).Distinct() )
             {
                 var data = RoguelikeToolbox.I.tooltips.GetTooltip( linkID );
                 if( data == null )

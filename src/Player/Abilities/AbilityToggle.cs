@@ -93,7 +93,8 @@ namespace BeastBreaker.Player.Abilities
         }
 
         /// <summary>
-        /// The popup is created once and reused; later calls only summon it again.
+        /// The popup is created once and reused; each call fills it from the current ability and
+        /// summons it again.
         /// </summary>
         protected void SpawnPopup()
         {
@@ -112,8 +113,8 @@ namespace BeastBreaker.Player.Abilities
             {
                 popup = Instantiate(popupPrefab, hoverAttachPoint, false);
                 popup.hoverPopup.AttachTo(hoverAttachPoint);
-                popup.SetData(ability);
             }
+            popup.SetData(ability);
             
             popup.hoverPopup.Summon();
 

@@ -162,6 +162,7 @@ namespace BeastBreaker.Player.Abilities
             if (ability.usesInertia)
             {
                 hammerInertiaView.SetResource(ability.inertia);
+                hammerInertiaView.gameObject.SetActive(true);
                 ability.inertia.onGain += OnGainCombo;
                 ability.inertia.onFirstGain += OnActivateCombo;
                 ability.inertia.onBecomeZero += OnDeactivateCombo;
@@ -294,8 +295,8 @@ namespace BeastBreaker.Player.Abilities
             {
                 popup = Instantiate(popupPrefab, hoverAttachPoint, false);
                 popup.hoverPopup.AttachTo(hoverAttachPoint);
-                popup.SetData(ability, true, false);
             }
+            popup.SetData(ability, true, false);
 
             popup.hoverPopup.Summon();
             onShowTooltip?.Invoke();

@@ -58,7 +58,7 @@ namespace BeastBreaker.Player.Abilities
 
         // Backing fields
         public WeaponPart weaponPart { get; private set; }
-        public override Ability ability => weaponPart.ability;
+        public override Ability ability => weaponPart?.ability;
 
         // Cached fields
         BBAbilityRunner abilityRunner;
@@ -134,6 +134,7 @@ namespace BeastBreaker.Player.Abilities
             if( ability.usesInertia )
             {
                 hammerInertiaView.SetResource( ability.inertia );
+                hammerInertiaView.gameObject.SetActive( true );
                 // These three handlers are removed in Clear only when the ability is a
                 // HammerAbility, so the unsubscribe depends on that type check matching whatever
                 // sets usesInertia.

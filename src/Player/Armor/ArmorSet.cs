@@ -17,6 +17,10 @@ namespace BeastBreaker.Player.Armor
         private readonly List<SnailCharm> snails = new List<SnailCharm>();
 
         private ArmorEffect[] effects;
+
+        private bool effectsStarted;
+
+        private int startedSnails;
         
         private void Awake()
         {
@@ -31,15 +35,19 @@ namespace BeastBreaker.Player.Armor
             // the effects.
             transform.SetParent(avatar.transform);
             
-            foreach (var effect in effects)
+            if (!effectsStarted)
             {
-                effect.avatar = avatar;
-                effect.StartListeners();
+                foreach (var effect in effects)
+                {
+                    effect.avatar = avatar;
+                    effect.StartListeners();
+                }
+                effectsStarted = true;
             }
             
-            foreach (var snail in snails)
+            for (; startedSnails < snails.Count; startedSnails++)
             {
-                snail.StartListeners(avatar);
+                snails[startedSnails].StartListeners(avatar);
             }
         }
         

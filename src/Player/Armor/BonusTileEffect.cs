@@ -51,9 +51,9 @@ namespace BeastBreaker.Player.Armor
                 // Popped scales and scales that already carry any modifier are excluded.
                 available.RemoveWhere(x => x.tileModifierCount > 0);
                 
-                // available shrinks each pass, so with 3 free scales and amount 5 the loop stops
-                // after 2 picks.
-                for (int i = 0; i < amount && i < available.Count; i++)
+                // available shrinks each pass, so the loop stops after amount picks or once no
+                // free scale remains.
+                for (int i = 0; i < amount && available.Count > 0; i++)
                 {
                     var scale = available.PickRandom();
                     available.Remove(scale);

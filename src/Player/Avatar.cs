@@ -262,9 +262,12 @@ namespace BeastBreaker.Player
                 readiedAbility = null;
                 readiedAbilityRunner = null;
                 await onAbilityUnready.Invoke(ability);
-                ability.GetComponent<BattleAbilityRunner>().StopListeners();
+                if (runner != null)
+                {
+                    runner.StopListeners();
 
-                RemoveAbilityCollision(runner);
+                    RemoveAbilityCollision(runner);
+                }
             }
         }
         private void ApplyAbilityCollision(BattleAbilityRunner runner)

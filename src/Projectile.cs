@@ -229,7 +229,7 @@ namespace BeastBreaker
                 aimData.end = raycastHit.centroid + raycastHit.normal * kRaycastFudge;
                 // steps is a distance (step count times stepSize), not a count. This is the length
                 // still left after the first contact.
-                aimData.remainingDist = steps - raycastHit.distance;
+                aimData.remainingDist = steps - (raycastHit.centroid - aimData.start).magnitude;
 
                 if(this.disabledArenaBounce && raycastHit.collider.CompareTag("Arena"))
                 {

@@ -188,8 +188,11 @@ namespace BeastBreaker.Rendering
 			if (innerRenderer.sharedMaterial.HasTexture(Texture))
 			{
 				var texture = innerRenderer.sharedMaterial.GetTexture(Texture) as Texture2D;
-				w = texture.width;
-				h = texture.height;
+				if (texture != null)
+				{
+					w = texture.width;
+					h = texture.height;
+				}
 			}
 
 			innerGenerator.useUvRect = true;

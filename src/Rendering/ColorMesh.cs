@@ -107,18 +107,30 @@ namespace BeastBreaker.Rendering
 			for (var i = 0; i < cnt; ++i)
 			{
 				// Each vertex is normalised into the mesh bounds, 0..1 on each axis. The corners
-				// are then blended bilinearly: x chooses between the right and left colours, and y
+				// are then blended bilinearly: x chooses between the left and right colours, and y
 				// between the bottom and top.
 				var point = (Vector2)VoHelp.Delerp(min, max, colorMesh.vertices[i]);
-				var colA = Color.Lerp(trColor, tlColor, point.x);
-				var colB = Color.Lerp(brColor, blColor, point.x);
+				var colA = Color.Lerp(tlColor, trColor, point.x);
+				var colB = Color.Lerp(blColor, brColor, point.x);
 				colors[i] = Color.Lerp(colB, colA, point.y);
 			}
 			colorMesh.colors = colors;
 			colorMesh.UploadMeshData(true);
 			// In play, colours go through an extra vertex stream, so the shared mesh stays
 			// untouched.
+			Mesh oldStream = meshRenderer.additionalVertexStreams;
 			meshRenderer.additionalVertexStreams = colorMesh;
+			if (oldStream != null && oldStream != colorMesh)
+			{
+				if (Application.isPlaying)
+				{
+					Destroy(oldStream);
+				}
+				else
+				{
+					DestroyImmediate(oldStream);
+				}
+			}
 
 			if (!Application.isPlaying)
 			{

@@ -221,13 +221,16 @@ namespace BeastBreaker.Resources
 			switch (changeBehaviour)
 			{
 				case ResourceMaxBehaviour.NoChange:
-					if (amount > max && canGoPastMax == false)
+					if (hasMax && amount > max && canGoPastMax == false)
 					{
 						await SetAmount(max);
 					}
 					break;
 				case ResourceMaxBehaviour.FillToMax:
-					await SetAmount(max);
+					if (hasMax)
+					{
+						await SetAmount(max);
+					}
 					break;
 				case ResourceMaxBehaviour.GainDifference:
 					// Only growth adds to the amount. Example: max 10 to 15 with amount 8 calls
@@ -238,7 +241,7 @@ namespace BeastBreaker.Resources
 					{
 						await Gain(diff);
 					}
-					else if (amount > max && canGoPastMax == false)
+					else if (hasMax && amount > max && canGoPastMax == false)
 					{
 						await SetAmount(max);
 					}
@@ -261,7 +264,7 @@ namespace BeastBreaker.Resources
 		/// <returns>An awaitable task.</returns>
 		public async System.Threading.Tasks.Task FillToMax()
 		{
-			if (canGoPastMax && amount > max)
+			if (!hasMax || (canGoPastMax && amount > max))
 			{
 				return;
 			}

@@ -162,7 +162,8 @@ namespace BeastBreaker.Resources
                 StopListening();
 
             this.resource = resource;
-            StartListening();
+            if( isActiveAndEnabled )
+                StartListening();
             UpdateInstant();
 
             label?.SetResource(resource);

@@ -167,7 +167,8 @@ namespace BeastBreaker.Resources
                 StopListening();
 
             this.resource = resource;
-            StartListening();
+            if( autoActivate || isActiveAndEnabled )
+                StartListening();
 
             RefreshString();
         }
@@ -188,6 +189,7 @@ namespace BeastBreaker.Resources
         {
             ClearResource();
             localizedText.SetString("?");
+            label.text = "?";
         }
     }
 }

@@ -89,7 +89,8 @@ namespace BeastBreaker.Resources
                 StopListening();
 
             this.resource = resource;
-            StartListening();
+            if( isActiveAndEnabled )
+                StartListening();
 
             UpdateDisplay();
         }

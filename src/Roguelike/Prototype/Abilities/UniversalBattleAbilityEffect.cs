@@ -49,6 +49,7 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities
             BreakableBreak,
             TileDestroyed,
             PerformedAttack,
+            ProjectileStartMove,
         }
 
         /// <summary>
@@ -93,7 +94,7 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities
             => await Execute(PlayerAbilityTrigger.ProjectileAoeSpawn, projectile, aoe.impact, null, aoe);
 
         public async Task OnProjectileStartMove(Projectile projectile)
-            => await Execute(PlayerAbilityTrigger.ProjectileEndMove, projectile);
+            => await Execute(PlayerAbilityTrigger.ProjectileStartMove, projectile);
 
         /// <summary>
         /// Triggers when an Projectile's main movement stops. Effect runs before

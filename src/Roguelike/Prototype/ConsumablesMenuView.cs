@@ -155,6 +155,7 @@ namespace BeastBreaker.Roguelike.Prototype
         consumableView.onMoveConsumables = null;
         consumableView.ReleaseTarget();
         consumablePool.Despawn(consumableView);
+        Reevaluate();
       }
     }
 

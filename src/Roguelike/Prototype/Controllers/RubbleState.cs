@@ -47,7 +47,7 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers
         public void Init(Action doneCallback)
         {
             // With no deck set in the inspector, each later dig draws 1 to 4.
-            this.deck = new VoDeck<int>(this.techAmountDeck ?? new int[] { 1, 2, 3, 4 }, 1);
+            this.deck = new VoDeck<int>(this.techAmountDeck == null || this.techAmountDeck.Length == 0 ? new int[] { 1, 2, 3, 4 } : this.techAmountDeck, 1);
             this.doneCallback = doneCallback;
             this.view.ClearLog();
 

@@ -89,7 +89,7 @@ namespace BeastBreaker.Roguelike.Prototype
     void UpdateDrag(Vector2 pointerPosition)
     {
       var relativePointerPosition = GetRelativePointerPos(pointerPosition);
-      var relativePointerPositionInCurrentTargetSpace = transform.parent.InverseTransformPoint(relativePointerPosition);
+      var relativePointerPositionInCurrentTargetSpace = currentDragTarget.rectTransform.TransformPoint(relativePointerPosition);
       transform.localPosition = relativePointerPosition + dragOffset;
 
       var checkList = DraggableTarget.activeTargets;

@@ -65,8 +65,7 @@ namespace BeastBreaker.Roguelike.Prototype
 
     public void Init(string slotName)
     {
-      // This clears the parameter, so validSlot, the label and the icon lookup always get null.
-      slotName = null;
+      // The slot name drives validSlot, the label and the icon lookup.
       validSlot = slotName;
       this.slotName.text = validSlot;
 
@@ -84,7 +83,10 @@ namespace BeastBreaker.Roguelike.Prototype
       {
         var oldDragTarget = draggable.currentDragTarget;
         if (oldDragTarget == null)
+        {
           Debug.LogError("Trying to swap targets, but the new part does not have a target to swap to.", draggable);
+          return;
+        }
         oldDragTarget.HoldDraggable(currentDraggable, false);
       }
       else

@@ -87,10 +87,9 @@ namespace BeastBreaker.UI.WeaponSelection
                 if (altTarget == null)
                 {
                     Debug.LogError("Trying to swap targets, but the new part does not have a target to swap to.", partView);
+                    return;
                 }
 
-                // If the incoming part has no slot, this logs an error, and then the call on a
-                // null target throws.
                 altTarget.HoldWeapon(currentPartView, false);
             }
             else if (partView.currentDragTarget != null)

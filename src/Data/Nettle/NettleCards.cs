@@ -77,7 +77,7 @@ namespace Data.Nettle
 		{
 			if (ability != null)
 			{
-				GameObject.Destroy(ability);
+				GameObject.Destroy(ability.gameObject);
 			}
 		}
 	}

@@ -83,7 +83,7 @@ namespace BeastBreaker.Roguelike.Prototype
         {
             if (behavior != null)
             {
-                UnityEngine.Object.Destroy(behavior);
+                UnityEngine.Object.Destroy(behavior.gameObject);
                 behavior = null;
             }
         }

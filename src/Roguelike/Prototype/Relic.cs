@@ -97,7 +97,7 @@ namespace BeastBreaker.Roguelike.Prototype
         {
             if (passiveEffect != null)
             {
-                Object.Destroy(passiveEffect);
+                Object.Destroy(passiveEffect.gameObject);
                 passiveEffect = null;
             }
         }

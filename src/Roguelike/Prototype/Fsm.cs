@@ -81,9 +81,9 @@ namespace BeastBreaker.Roguelike.Prototype
                 oldState.Cleanup();
             }
 
-            // The revealed state is queued, so on the next Update it is pushed again and entered
-            // again, appearing twice on the stack.
-            if (states.TryPeek(out var newState))
+            // The revealed state is taken off and queued, so on the next Update it is pushed back
+            // and entered again, appearing once on the stack.
+            if (states.TryPop(out var newState))
             {
                 this.newState = newState;
             }

@@ -71,9 +71,9 @@ namespace BeastBreaker.Roguelike.Prototype
                 Initialize();
             }
 
-            // Counts every object the pool owns plus the new one; with capacity 3 and 3 owned,
+            // Counts active objects plus the new one; with capacity 3 and 3 active,
             // Spawn returns null.
-            if (poolType == ObjectPoolType.Fixed && (activeObjects.Count + inactiveObjects.Count + 1) > capacity)
+            if (poolType == ObjectPoolType.Fixed && (activeObjects.Count + 1) > capacity)
             {
                 Debug.LogError("Tried to spawn object but pool is already at capacity!", gameObject);
                 return null;

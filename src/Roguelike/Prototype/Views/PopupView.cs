@@ -41,14 +41,15 @@ namespace BeastBreaker.Roguelike.Prototype.Views
 
         /// <summary>
         /// Hides before invoking the callback, so the callback can show this popup again with new
-        /// data. data is cleared afterwards, so a callback that calls Show(newData) would have that
-        /// data cleared too.
+        /// data. data is cleared before the callback runs, so data set by a callback that calls
+        /// Show(newData) is kept.
         /// </summary>
         private void OnContinueClicked()
         {
             Hide();
-            data.callback?.Invoke();
+            var callback = data.callback;
             data = null;
+            callback?.Invoke();
         }
     }
 }

@@ -66,6 +66,7 @@ namespace BeastBreaker.Roguelike.RogueMovement
             // Tile art is shown only on walls even when a tile is set.
             tileView.gameObject.SetActive(cell.isWall);
             tileView.SetTile(cell.tile);
+            if (!cell.isWall) tileView.gameObject.SetActive(false);
             warningView.SetActive(cell.isWarning);
             sandView.SetVisible(cell.isSand);
 

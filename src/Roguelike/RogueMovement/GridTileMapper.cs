@@ -58,6 +58,7 @@ namespace BeastBreaker.Roguelike.RogueMovement
                 // Options that don't fit are dropped before any tile is placed.
                 cell.options.RemoveAll(x => x.IsValidPosition(grid, cell.cell.coords) == false);
             }
+            allCells.RemoveAll(x => x.options.Count == 0);
 
 
             while (allCells.Count > 0)

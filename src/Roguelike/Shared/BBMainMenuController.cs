@@ -68,7 +68,7 @@ namespace BeastBreaker.Roguelike.Shared
             await RoguelikeToolbox.I.narrative.HideNettle();
 
             // Continue is shown only when a local save exists.
-            var save = await RoguelikeToolbox.I.saveSystem.GetMostRecentLocalSave<BBSave>(Galnefen.SaveSystem.SaveLocation.Local);
+            var save = await RoguelikeToolbox.I.saveSystem.GetMostRecentLocalSave<RoguelikePrototypeSave>(Galnefen.SaveSystem.SaveLocation.Local);
             view.ShowContinueButton(save != null);
 
             isSetup = true;

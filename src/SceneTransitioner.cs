@@ -95,9 +95,8 @@ namespace BeastBreaker
 		}
 
 		/// <summary>
-		/// Caller-facing entry point. Input is disabled at the start and re-enabled only after the
-		/// transition finishes normally; a timeout throws first, so the disable request is never
-		/// removed.
+		/// Caller-facing entry point. Input is disabled at the start and re-enabled when the
+		/// transition finishes, fails or times out.
 		/// </summary>
 		public async void TransitionToScene(SceneID sceneID, SceneData sceneData, 
 			bool immediate = false, LoadSceneMode sceneMode = LoadSceneMode.Single)
@@ -124,7 +123,14 @@ namespace BeastBreaker
 			// we need to wait until they cancel, hence this await
 			if (transitionTask != null && !immediate)
 			{
-				await transitionTask;
+				try
+				{
+					await transitionTask;
+				}
+				catch (SceneTransitionException e)
+				{
+					Logger.LogWarning(e.Message, LogFilter.SceneTransitioner, this);
+				}
 			}
 
 			transitionTask = ActuallyTransitionToScene(sceneID, sceneData, immediate, sceneMode);
@@ -134,7 +140,15 @@ namespace BeastBreaker
 			Task completedTask = await Task.WhenAny(transitionTask, Task.Delay(Mathf.FloorToInt(SCENE_TRANSITION_TIMEOUT_SECONDS * 1000)));
 			if (startedTask == completedTask)
 			{
-				await transitionTask;
+				try
+				{
+					await transitionTask;
+				}
+				catch
+				{
+					GalnefenInput.I.RemoveDisableRequest();
+					throw;
+				}
 			}
 			else
 			{
@@ -143,6 +157,7 @@ namespace BeastBreaker
 				// synchronization context rather than any caller.
 				Logger.Log(BBAssetManager.I.GetAssetStatusDebugString(), LogFilter.SceneTransitioner, this);
 				await Await.Seconds(0.25f);
+				GalnefenInput.I.RemoveDisableRequest();
 				throw new SceneTransitionException($"Scene transition exceeded {SCENE_TRANSITION_TIMEOUT_SECONDS:N2} second timeout");
 			}
 			GalnefenInput.I.RemoveDisableRequest();

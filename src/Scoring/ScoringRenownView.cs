@@ -130,6 +130,7 @@ namespace BeastBreaker.Scoring
 
 					await Await.Seconds(bounceTime);
 					await Await.Seconds(equipmentBounceDelay);
+					if (cancellationToken.IsCancellationRequested) return;
 				}
 			}
 			
@@ -139,6 +140,7 @@ namespace BeastBreaker.Scoring
 				noRenownBonusText.gameObject.SetActive(true);
 				BounceNoRenown();
 				await Await.Seconds(bounceTime);
+				if (cancellationToken.IsCancellationRequested) return;
 			}
 
 			await levelUpBar.AnimateToNewValue(avatarData.renownExp + (int)gainedRenown);

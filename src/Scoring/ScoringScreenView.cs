@@ -55,7 +55,7 @@ void Update() {
     if (confirm || cancel) {
         if (pinView.isPlaying || animationCanceller != null) {
             Advance();
-        } else {
+        } else if (continueButton.interactable) {
             Continue();
         }
     }

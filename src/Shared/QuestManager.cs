@@ -70,7 +70,8 @@ namespace BeastBreaker.Shared {
                     var quest = GetQuest(evt.id);
                     // A null result from GetQuest makes AddQuestExpedition log an error and
                     // return.
-                    UncompleteQuest(quest);
+                    if (quest != null)
+                        UncompleteQuest(quest);
                     AddQuestExpedition(quest);
                 }
             }

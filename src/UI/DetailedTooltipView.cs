@@ -21,6 +21,7 @@ namespace BeastBreaker.UI
     public class DetailedTooltipView : UnityEngine.MonoBehaviour
     {
         HashSet<string> linkIds = new HashSet<string>();
+        private int showVersion;
 
         public HoverPopup hoverPopup { get; private set; }
         public TooltipDetail details { get; private set; }
@@ -45,14 +46,15 @@ namespace BeastBreaker.UI
         }
 
         /// <summary>
-        /// Async void: a later Show or Clear can run while this one waits two frames, so keyword
-        /// views may be spawned for the newer details.
+        /// Async void: a later Show or Clear can run while this one waits two frames; the earlier
+        /// call then stops without spawning keyword views.
         /// </summary>
         public async void Show(TooltipDetail details)
         {
             // Resets details and despawns keyword views left from the previous tooltip before the
             // new content is built.
             Clear();
+            var version = showVersion;
 
             this.details = details;
 
@@ -97,9 +99,12 @@ namespace BeastBreaker.UI
             await Await.NextUpdate();
             await Await.NextUpdate();
 
+            if (version != showVersion)
+                return;
+
             // Distinct keeps a keyword that is linked in several sections from getting more than
             // one view.
-            foreach (var linkID in sectionViews.SelectMany(x => x.descriptionText.text.textInfo.linkInfo).Select(x => x.GetLinkID()).Distinct())
+            foreach (var linkID in sectionViews.SelectMany(x => x.descriptionText.text.textInfo.linkInfo.Take(x.descriptionText.text.textInfo.linkCount)).Select(x => x.GetLinkID()).Distinct())
             {
                 var tooltip = RoguelikeToolbox.I.tooltips.GetTooltip(linkID);
 
@@ -121,6 +126,7 @@ namespace BeastBreaker.UI
         public void Clear()
         {
             details = null;
+            showVersion++;
 
             keywordPool.DespawnAll();
         }

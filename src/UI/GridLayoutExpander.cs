@@ -56,12 +56,12 @@ namespace BeastBreaker.UI
                 return;
             }
 
-            // If the padded width is below minWidth, columns is 0 and the division gives infinity;
-            // Mathf.Max then keeps that infinite width.
-            var columns = (int)Mathf.Floor(actualWidth / minWidth);
+            // If the padded width is below minWidth, one column is still kept, so the cell
+            // width falls back to minWidth.
+            var columns = Mathf.Max(1, (int)Mathf.Floor(actualWidth / minWidth));
             var width = Mathf.Max(actualWidth / columns, minWidth);
 
-            var actualColumns = (int)Mathf.Floor(actualWidth / width);
+            var actualColumns = Mathf.Max(1, (int)Mathf.Floor(actualWidth / width));
 
             // Takes the total spacing between columns out of the cell widths, spread evenly over
             // every cell.

@@ -47,6 +47,7 @@ namespace BeastBreaker.UI {
 
 		public async Task Resolve(LegacyArmorSetData equipment, bool isUpgraded)
 		{
+			didContinue = false;
 			view.SetArmor(equipment, isUpgraded);
 
 			// Open is started but awaited only after Focus, so focusing happens on the next update
@@ -54,8 +55,8 @@ namespace BeastBreaker.UI {
 			var openTask = view.Open();
 			await view.Focus();
 			await openTask;
-			// didContinue is never reset, so a second Resolve on the same instance returns as soon
-			// as the view closes.
+			// didContinue is reset at the start of each Resolve, so every pass waits for a fresh
+			// continue.
 			await Await.Until(() => didContinue);
 			await view.Close();
 
@@ -64,6 +65,7 @@ namespace BeastBreaker.UI {
 		
 		public async Task Resolve(WeaponPart weaponPart)
 		{
+			didContinue = false;
 			view.SetWeaponPart(weaponPart);
 
 			var openTask = view.Open();

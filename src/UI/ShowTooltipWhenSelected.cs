@@ -54,7 +54,7 @@ namespace BeastBreaker.UI
             // interactable while it is showing.
             if(selected)
             {
-                if(TooltipData.disableTooltips || !button.interactable)
+                if(TooltipData.disableTooltips || (button != null && !button.interactable))
                 {
                     OnDeselected();
                 }
@@ -108,7 +108,7 @@ namespace BeastBreaker.UI
                 return;
             }
 
-            if(!button.interactable)
+            if(button != null && !button.interactable)
             {
                 return;
             }

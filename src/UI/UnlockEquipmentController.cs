@@ -46,6 +46,7 @@ namespace BeastBreaker.UI {
 		public async Task PlayFanfare(LegacyEquipment equipment, bool didUpgrade)
 		{
 			this.didUpgrade = didUpgrade;
+			didContinue = false;
 
 			view.SetEquipment(equipment, didUpgrade);
 			// Focus is taken before opening so input reaches the fanfare during its open

@@ -177,7 +177,7 @@ namespace BeastBreaker.UI.WeaponSelection
         private void UpdateDrag(Vector2 pointerPosition)
         {
             var relativePos = GetRelativePointerPos(pointerPosition);
-            var relativeToParentSpace = transform.parent.InverseTransformPoint(relativePos);
+            var relativeToParentSpace = transform.parent.TransformPoint(relativePos);
             // The localPosition of this view is set from slot-local pointer coordinates, which
             // matches because the slot is its parent.
             transform.localPosition = relativePos + dragOffset;

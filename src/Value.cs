@@ -97,9 +97,9 @@ namespace BeastBreaker
 
 		public static bool operator ==(Value<T> lhs, Value<T> rhs)
 		{
-			// Two null references compare as not equal here, because a null left side always gives
-			// false.
-			return lhs?.Equals(rhs) ?? false;
+			// Two null references compare as equal here, because a null left side equals only a
+			// null right side.
+			return ReferenceEquals(lhs, null) ? ReferenceEquals(rhs, null) : lhs.Equals(rhs);
 		}
 
 		public static bool operator !=(Value<T> lhs, Value<T> rhs)

@@ -63,12 +63,12 @@ public class VoMesh : MonoBehaviour
     }
 
     void OnValidate() {
-        // Edit mode only. Disabled or inactive objects are skipped because a coroutine can't start
-        // on them.
+        // Edit mode only. Inactive objects are skipped because a coroutine can't start on them;
+        // disabled components are skipped unless auto-disable turned them off.
         if (Application.isPlaying) {
             return;
         }
-        if (!enabled){ 
+        if (!enabled && !autoDisable){ 
             return;
         }
         if (!gameObject.activeInHierarchy) {

@@ -458,6 +458,22 @@ namespace Tests.Jobs
             NoErrors();
         }
 
+        /// <summary>J22: the aim preview's remainder past the bounce ends where the shot, once bounced, comes to rest.</summary>
+        [Fact]
+        public void ShotComesToRestWhereItsAimPreviewEnded()
+        {
+            BattleRig.Start(folder);
+            BattleRig.Target(new Vector2(400, 0), new Vector2(100, 1000), GameLayer.BeastScale);
+            Projectile p = BattleRig.avatar.projectile;
+            AimData aim = null;
+            p.onAim += d => aim = d;
+            Shoot(new Vector2(1, 0.2f), 6);
+
+            Assert.Equal(1, p.movePath.bounceCount);
+            Assert.InRange(Vector2.Distance(aim.end + aim.endDir * aim.remainingDist, p.transform.position), 0f, 2f);
+            NoErrors();
+        }
+
         /// <summary>
         /// J23: a shot that pierces the scale bounces off the side core behind it where its aim preview showed, though
         /// the scale's hit bumps the bone the core sits on: in the fight physics is stepped by script, so the core's
@@ -560,6 +576,25 @@ namespace Tests.Jobs
 
             Assert.Equal(1, p.movePath.bounceCount);
             Assert.Equal(expected, string.Concat(overlaps.Select(e => targets[e]).OrderBy(n => n)));
+            NoErrors();
+        }
+
+        /// <summary>AoE rules: the area of effect reports only entities on the damage layers, not a barrier it covers.</summary>
+        [Fact]
+        public void AreaOfEffectLeavesOutEntitiesOffTheDamageLayers()
+        {
+            BattleRig.Start(folder);
+            BattleRig.SpawnBeast();
+            Entity breakable = BattleRig.Target(new Vector2(0, 150), new Vector2(60, 60), GameLayer.BeastBreakable);
+            BattleRig.Target(new Vector2(0, -150), new Vector2(60, 60), GameLayer.BeastBarrier);
+            BattleRig.avatar.transform.position = new Vector2(-100, 0);
+            Projectile p = BattleRig.avatar.projectile;
+            p.aoeData = new AoeData(BattleRig.AoePrefab(250f), AoeBehavior.StartOfMove);
+            var overlaps = new List<Entity>();
+            p.onAoeOverlap += (proj, list) => overlaps.AddRange(list);
+            Shoot(Vector2.left, 15);
+
+            Assert.Same(breakable, overlaps.Single());
             NoErrors();
         }
 

@@ -173,6 +173,7 @@ namespace Tests.Jobs
         [InlineData(typeof(TutorialBrain), 800f, 0f, "TutPose", "SideAttack")]
         [InlineData(typeof(CrabBrain), -800f, -300f, "AttackBotLeft", "AttackLeft")]
         [InlineData(typeof(ButterflyBrain), 0f, 700f, "AttackBottom", "AttackAll")]
+        [InlineData(typeof(ButterflyBrain), 800f, -300f, "AttackTopRight", "AttackAll")]
         [InlineData(typeof(OctopusBrain), 800f, 0f, "AttackRight", "AttackBackup")]
         [InlineData(typeof(RiggedSharkBrain), 800f, 0f, "Tail Strike", "Cross Attack")]
         public void PartBrainsChangeAttackOnceTheirCoreIsBroken(Type brain, float x, float y, string whole, string broken)
@@ -285,6 +286,56 @@ namespace Tests.Jobs
             // one core left: its quadrant is enough, and the attack variant is a coin flip
             Assert.StartsWith("RightCoreAttack", Plan(North));
             Assert.Equal("SpinAttack", Plan(West));
+            NoErrors();
+        }
+
+        /// <summary>A bone linked to itself (as Bump allows) dies with its last core, without dying again and again.</summary>
+        [Fact]
+        public void SelfLinkedBoneDiesWithItsLastCore()
+        {
+            Start();
+            Spawn<StarterBrain>(addOn: go =>
+            {
+                var bone = go.transform.GetChild(0).GetComponent<BeastBone>();
+                bone.linkedBones.Add(bone);
+            });
+            Kill(sideCore);
+            Assert.True(PlayerLoopRunner.RunUntil(() => beast.destroyedCores.Contains(sideCore), 300));
+            NoErrors();
+        }
+
+        /// <summary>
+        /// An arcane beast keeps a core invulnerable while a scale of its glyph stands; a core whose glyph no scale
+        /// carries stays open to damage, and the other glyph's core opens once its scale is broken.
+        /// </summary>
+        [Fact]
+        public void ArcaneCoreWithoutScalesOfItsGlyphStaysVulnerable()
+        {
+            Start();
+            Spawn<StarterBrain>(addOn: go =>
+            {
+                var glyphs = ScriptableObject.CreateInstance<ArcaneGlyphsData>();
+                glyphs.glyphs = new[] { new ArcaneGlyphsData.GlyphData { id = "s" }, new ArcaneGlyphsData.GlyphData { id = "v" } };
+                foreach (var part in go.GetComponentsInChildren<BeastPart>())
+                {
+                    if (part.name == "Scale2") continue;
+                    var glyph = part.gameObject.AddComponent<GlyphTile>();
+                    glyph.arcaneGlyphsData = glyphs;
+                    glyph.glyphId = part.name == "VitalCore" ? "v" : "s";
+                    if (part is BeastCore core)
+                    {
+                        core.healthDisplay = Child(part.transform, "Health").AddComponent<BeastHealthDisplay>();
+                        core.healthDisplay.text = Child(core.healthDisplay.transform, "Text").AddComponent<TMPro.TextMeshPro>();
+                        core.healthDisplay.glyph = Child(core.healthDisplay.transform, "Glyph").AddComponent<UnityEngine.UI.Image>();
+                        core.healthDisplay.vital = Child(core.healthDisplay.transform, "Vital").AddComponent<UnityEngine.UI.Image>();
+                    }
+                }
+                go.AddComponent<BeastArcane>();
+            });
+            Assert.True(sideCore.entity.isInvulnerable);
+            Assert.False(vitalCore.entity.isInvulnerable);
+            Kill(scale1);
+            Assert.False(sideCore.entity.isInvulnerable);
             NoErrors();
         }
 

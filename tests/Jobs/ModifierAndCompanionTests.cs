@@ -246,6 +246,27 @@ namespace Tests.Jobs
             NoErrors();
         }
 
+        /// <summary>
+        /// A brain's trigger (as the frog's eyes) fires once per attach: two hits in flight together, as a volley's arrows,
+        /// run its callback once, and it leaves the part.
+        /// </summary>
+        [Fact]
+        public void TriggerFiresOnceForHitsLandingTogether()
+        {
+            BattleRig.Start(folder);
+            BattleRig.SpawnBeast();
+            int fired = 0;
+            BeastBreaker.Beasts.Brains.BeastBrain.AddTrigger(BattleRig.sideCore, async () => {
+                fired++;
+                await UnityAsync.Await.Seconds(0.5f);
+            }, null, BeastBreaker.Beasts.Tiles.TriggerCondition.OnDamage, false);
+
+            Run(Task.WhenAll(BattleRig.sideCore.entity.AttackAndDamage(1, Avatar), BattleRig.sideCore.entity.AttackAndDamage(1, Avatar)));
+            Assert.Equal(1, fired);
+            Assert.False(BattleRig.sideCore.HasTileModifier<BeastBreaker.Beasts.Tiles.TriggerTile>());
+            NoErrors();
+        }
+
         /// <summary>A companion (or nettle card ability) as Avatar.AddCompanion makes it: its prefab, with the given serialized fields, instantiated.</summary>
         static T Companion<T>(params (string name, object value)[] fields) where T : MonoBehaviour => (T)Companion(typeof(T), fields);
 

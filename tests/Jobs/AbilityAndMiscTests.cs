@@ -507,50 +507,7 @@ namespace Tests.Jobs
             PlayerLoopRunner.RunFrames(2);
             Assert.Equal(3, avatar.entity.health.amount);
 
-            PlayerLoopRunner.buildingPrefabs = true;
-            var panel = new GameObject("DebugPanel", typeof(RectTransform), typeof(Canvas)).AddComponent<DebugToolViewController>();
-            var button = Child(panel.transform, "ToolButton").AddComponent<DebugToolView>();
-            Set(button, "nameLabel", button.gameObject.AddComponent<Text>());
-            Set(button, "toggleButton", button.gameObject.AddComponent<ToggleButton>());
-            Set(panel, "buttonPrefab", button);
-            Set(panel, "buttonParent", Child(panel.transform, "Tools").AddComponent<RectTransform>());
-            var popup = Child(panel.transform, "ValuePopup").AddComponent<DebugToolValuePopup>();
-            var field = Child(popup.transform, "Input").AddComponent<InputField>();
-            Set(popup, "input", field);
-            Set(popup, "window", popup.gameObject.AddComponent<RectTransform>());
-            var ok = Child(popup.transform, "Ok").AddComponent<ToggleButton>();
-            Set(popup, "toggleButton", ok);
-            Set(popup, "toggleButtonGroup", popup.gameObject.AddComponent<ToggleButtonGroup>());
-            Set(popup, "incrementKey", new UnityEngine.InputSystem.InputAction("Increment"));
-            Set(popup, "decrementKey", new UnityEngine.InputSystem.InputAction("Decrement"));
-            Set(panel, "valuePopup", popup);
-            var choice = Child(panel.transform, "ChoicePopup").AddComponent<DebugToolChoicePopup>();
-            Set(choice, "buttonParent", choice.gameObject.AddComponent<RectTransform>());
-            Set(choice, "window", choice.transform as RectTransform);
-            Set(choice, "buttonPrefab", Child(choice.transform, "Choice").AddComponent<ToggleButton>());
-            Set(choice, "toggleButtonGroup", choice.gameObject.AddComponent<ToggleButtonGroup>());
-            Set(panel, "choicePopup", choice);
-            Set(panel, "toggleButtonGroup", panel.gameObject.AddComponent<ToggleButtonGroup>());
-            var cursor = Child(panel.transform, "Cursor").AddComponent<GamepadCursor>();
-            foreach (var part in new[] { "hand", "reticle", "reticleDisabled" }) Set(cursor, part, Child(cursor.transform, part));
-            Set(panel, "cursor", cursor);
-            Set(panel, "clickAction", new UnityEngine.InputSystem.InputAction("Click"));
-            Set(panel, "cancelAction", new UnityEngine.InputSystem.InputAction("Cancel"));
-            PlayerLoopRunner.buildingPrefabs = false;
-
-            var key = new UnityEngine.InputSystem.InputAction("Debug");
-            BattleDebugTools tools = null;
-            BuildScene(() =>
-            {
-                tools = new GameObject("BattleDebugTools").AddComponent<BattleDebugTools>();
-                Set(tools, "viewControllerPrefab", panel);
-                Set(tools, "debugKey", key);
-            });
-
-            key.Press();
-            key.Release();
-            PlayerLoopRunner.RunFrame();
-            var views = tools.GetComponentsInChildren<DebugToolView>().Where(v => v.gameObject.activeSelf).ToList();
+            var views = OpenDebugTools(out var tools, out var key);
             Assert.Equal(18, views.Count);
             Assert.Equal("Instant Win", views[0].tool.name);
 
@@ -567,6 +524,23 @@ namespace Tests.Jobs
             key.Press();
             PlayerLoopRunner.RunFrame();
             Assert.Null(tools.GetComponentInChildren<DebugToolViewController>());
+            NoErrors();
+        }
+
+        [Fact]
+        public void J39_TurningOnASecondToggleToolAndThenOffLeavesGameInputEnabled()
+        {
+            StartGame();
+            var views = OpenDebugTools(out _, out _);
+            ToggleButton Button(string name) => Get<ToggleButton>(views.Single(v => v.tool.name == name), "toggleButton");
+
+            // Move Avatar on, then Kill Beast Tile on (turning Move Avatar off), then Kill Beast Tile off.
+            Button("Move Avatar").Confirm();
+            Button("Kill Beast Tile").Confirm();
+            Assert.True(GalnefenInput.I.isDisabled);
+            Button("Kill Beast Tile").Confirm();
+            PlayerLoopRunner.RunFrame();
+            Assert.False(GalnefenInput.I.isDisabled);
             NoErrors();
         }
 
@@ -612,6 +586,61 @@ namespace Tests.Jobs
         }
 
         // ---- Building blocks: what the scenes and prefabs would hold ----
+
+        /// <summary>The debug tool panel prefab: tool button, value and choice popups, cursor.</summary>
+        /// <summary>The battle's debug tools with their panel, opened with the debug key; the tool views it shows.</summary>
+        static System.Collections.Generic.List<DebugToolView> OpenDebugTools(out BattleDebugTools tools, out UnityEngine.InputSystem.InputAction key)
+        {
+            var panel = BuildDebugPanel();
+            var debugKey = key = new UnityEngine.InputSystem.InputAction("Debug");
+            BattleDebugTools built = null;
+            BuildScene(() =>
+            {
+                built = new GameObject("BattleDebugTools").AddComponent<BattleDebugTools>();
+                Set(built, "viewControllerPrefab", panel);
+                Set(built, "debugKey", debugKey);
+            });
+            tools = built;
+            key.Press();
+            key.Release();
+            PlayerLoopRunner.RunFrame();
+            return tools.GetComponentsInChildren<DebugToolView>().Where(v => v.gameObject.activeSelf).ToList();
+        }
+
+        static DebugToolViewController BuildDebugPanel()
+        {
+            PlayerLoopRunner.buildingPrefabs = true;
+            var panel = new GameObject("DebugPanel", typeof(RectTransform), typeof(Canvas)).AddComponent<DebugToolViewController>();
+            var button = Child(panel.transform, "ToolButton").AddComponent<DebugToolView>();
+            Set(button, "nameLabel", button.gameObject.AddComponent<Text>());
+            Set(button, "toggleButton", button.gameObject.AddComponent<ToggleButton>());
+            Set(panel, "buttonPrefab", button);
+            Set(panel, "buttonParent", Child(panel.transform, "Tools").AddComponent<RectTransform>());
+            var popup = Child(panel.transform, "ValuePopup").AddComponent<DebugToolValuePopup>();
+            var field = Child(popup.transform, "Input").AddComponent<InputField>();
+            Set(popup, "input", field);
+            Set(popup, "window", popup.gameObject.AddComponent<RectTransform>());
+            var ok = Child(popup.transform, "Ok").AddComponent<ToggleButton>();
+            Set(popup, "toggleButton", ok);
+            Set(popup, "toggleButtonGroup", popup.gameObject.AddComponent<ToggleButtonGroup>());
+            Set(popup, "incrementKey", new UnityEngine.InputSystem.InputAction("Increment"));
+            Set(popup, "decrementKey", new UnityEngine.InputSystem.InputAction("Decrement"));
+            Set(panel, "valuePopup", popup);
+            var choice = Child(panel.transform, "ChoicePopup").AddComponent<DebugToolChoicePopup>();
+            Set(choice, "buttonParent", choice.gameObject.AddComponent<RectTransform>());
+            Set(choice, "window", choice.transform as RectTransform);
+            Set(choice, "buttonPrefab", Child(choice.transform, "Choice").AddComponent<ToggleButton>());
+            Set(choice, "toggleButtonGroup", choice.gameObject.AddComponent<ToggleButtonGroup>());
+            Set(panel, "choicePopup", choice);
+            Set(panel, "toggleButtonGroup", panel.gameObject.AddComponent<ToggleButtonGroup>());
+            var cursor = Child(panel.transform, "Cursor").AddComponent<GamepadCursor>();
+            foreach (var part in new[] { "hand", "reticle", "reticleDisabled" }) Set(cursor, part, Child(cursor.transform, part));
+            Set(panel, "cursor", cursor);
+            Set(panel, "clickAction", new UnityEngine.InputSystem.InputAction("Click"));
+            Set(panel, "cancelAction", new UnityEngine.InputSystem.InputAction("Cancel"));
+            PlayerLoopRunner.buildingPrefabs = false;
+            return panel;
+        }
 
         static void BuildScene(Action populate) => SceneManager.OpenScene("Test" + Guid.NewGuid().ToString("N"), LoadSceneMode.Additive, populate);
 

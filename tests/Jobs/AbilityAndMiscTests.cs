@@ -284,6 +284,23 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public void J36_ALineWithALiteralLessThanSignIsRevealedWhole()
+        {
+            var toolbox = StartGame();
+            var box = BuildDialogueBox(toolbox.narrative.view);
+            var table = ScriptableObject.CreateInstance<DefaultNamespace.Testing.DialogueDataTable>();
+            table.SetRows(new[] { Dialogue("sum", "Two < three.") });
+            Bucket("Sum", NarrativeTrigger.StartRun, 0, RepeatBehavior.RepeatLast, table, "sum");
+
+            var play = toolbox.narrative.PlayRunStart();
+            Assert.True(PlayerLoopRunner.RunUntil(() => box.isWaitingToAdvance, 600));
+            Assert.Equal("Two < three.".Length, Get<TMP_Text>(box, "dialogueText").maxVisibleCharacters);
+            Press("UI/Submit");
+            Assert.True(PlayerLoopRunner.RunUntil(() => play.IsCompleted, 300));
+            NoErrors();
+        }
+
+        [Fact]
         public void J36_RepeatBehaviourDecidesTheDialogueAfterTheLast()
         {
             var narrative = StartGame().narrative;
@@ -444,6 +461,31 @@ namespace Tests.Jobs
             icon.OnPointerEnter(null);
             TooltipData.disableTooltips = false;
             Assert.False(icon.isVisible);
+            NoErrors();
+        }
+
+        [Fact]
+        public void J38_HoverShowsTheTooltipOfAnElementWithoutAToggleButton()
+        {
+            StartGame();
+            var tooltipPrefab = TooltipPrefab("Tooltip");
+
+            ShowTooltipWhenSelected icon = null;
+            BuildScene(() =>
+            {
+                var go = new GameObject("Status");
+                icon = go.AddComponent<ShowTooltipWhenSelected>();
+                Set(icon, "tooltipPrefab", tooltipPrefab);
+                Set(icon, "tooltipAnchor", Child(go.transform, "Anchor").AddComponent<RectTransform>());
+                icon.defaultTooltip = ScriptableObject.CreateInstance<TooltipData>();
+                icon.defaultTooltip.details = new TooltipDetail("Burning", "Takes damage each turn.");
+            });
+            PlayerLoopRunner.RunFrames(2);
+
+            icon.OnPointerEnter(null);
+            PlayerLoopRunner.RunFrames(3);
+            Assert.True(icon.isVisible);
+            Assert.Equal("Burning", icon.GetComponentInChildren<DetailedTooltipView>().details.title);
             NoErrors();
         }
 

@@ -203,6 +203,29 @@ namespace Tests.Jobs
             NoErrors();
         }
 
+        /// <summary>
+        /// J27: a consumable whose ability runs only on the map (no battle runner) can be readied in battle and put
+        /// back: unreadying it clears the readied ability without error.
+        /// </summary>
+        [Fact]
+        public void J27_AMapOnlyConsumableReadiedInBattleIsUnreadiedCleanly()
+        {
+            StartGame();
+            var avatar = BuildAvatar();
+            ConsumableAbility salve = null;
+            BuildScene(() =>
+            {
+                salve = new GameObject("Salve").AddComponent<ConsumableAbility>();
+                salve.gameObject.AddComponent<MapAbilityRunner>();
+            });
+
+            Run(avatar.ReadyAbility(salve));
+            Assert.Same(salve, avatar.readiedAbility);
+            Run(avatar.UnreadyAbility(salve));
+            Assert.Null(avatar.readiedAbility);
+            NoErrors();
+        }
+
         // ---- J18 Nettle cards ----
 
         [Fact]

@@ -506,6 +506,33 @@ namespace Tests.Jobs
             NoErrors();
         }
 
+        /// <summary>
+        /// J25 wrap effect: a shot that meets the right wall near the top comes back in at the left wall at the same
+        /// height, not mirrored through the centre to the bottom left.
+        /// </summary>
+        [Fact]
+        public void WrapArenaEffectWrapsToTheWallOppositeTheOneHit()
+        {
+            BattleRig.Start(folder);
+            Avatar avatar = BattleRig.avatar;
+            var def = SwordDefinition(13);
+            Prefab(() => Child(Child(def.abilityPrefab.transform, "OnImpact", typeof(BeastBreaker.Player.Abilities.Events.ProjectileImpactEvent)).transform, "Wrap")
+                .AddComponent<BeastBreaker.Player.Abilities.Effects.WrapArenaEffect>());
+            var part = new BeastBreaker.Roguelike.Prototype.SwordPart(def);
+            var runner = part.ability.GetComponent<BeastBreaker.Roguelike.Prototype.Abilities.BattleAbilityRunner>();
+            runner.Initialize(avatar, part);
+            var wrappedTo = new List<Vector2>();
+            avatar.projectile.onImpact += (proj, r, path) => { if (r.didHitArena) wrappedTo.Add(proj.transform.position); };
+
+            Run(avatar.ReadyAbility(part.ability));
+            Run(avatar.AimProjectiles(new Vector2(1, 0.7f).normalized));
+            Run(avatar.StartAbility());
+            Run(avatar.ResolveShoot(runner.projectileData.behavior));
+            Assert.InRange(wrappedTo[0].x, -1000f, -900f);
+            Assert.InRange(wrappedTo[0].y, 600f, 778f);
+            NoErrors();
+        }
+
         /// <summary>Bounce rule: a grazing reflection, snapped to one of 32 directions, is turned out of the wall by whole snap steps.</summary>
         [Fact]
         public void BounceSnapsTo32DirectionsAndLeavesTheWall()

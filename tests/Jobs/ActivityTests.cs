@@ -378,6 +378,28 @@ namespace Tests.Jobs
             NoErrors();
         }
 
+        [Fact]
+        public void RubbleWithNoDeckSetInTheInspectorGivesOneToFourOnALaterDig()
+        {
+            var rubble = Activity(ActivityType.Rubble, clearOnComplete: false);
+            StartAt("rubble-no-deck", rubble);
+            var cell = CellOf(rubble);
+
+            WalkOnto(cell);
+            RunUntil(() => avatar.coins == 15, "the first dig", 300);
+            RunUntilState<ChooseLocationState>();
+            Step(VoHelp2D.orthDirs.First(d => runState.grid.GetCell(cell.coords + d) is Cell c && c.activity == null));
+            RunUntil(() => runState.avatarCoords != cell.coords, "off the heap", 300);
+            RunUntilState<ChooseLocationState>();
+            WalkOnto(cell);
+            RunUntil(() => runState.activitiesPerformed.Count == 2, "the second dig", 300);
+            RunUntilState<ChooseLocationState>();
+            // The inspector's empty deck falls back to 1 to 4.
+            Assert.InRange(avatar.coins.amount, 16, 19);
+            Assert.Same(rubble, cell.activity);
+            NoErrors();
+        }
+
         // ---- J15 relic reward ----
 
         [Fact]

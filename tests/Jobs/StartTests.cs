@@ -3,6 +3,7 @@ using BeastBreaker.Roguelike.Prototype;
 using Galnefen;
 using Host;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
 using Xunit;
 using SaveSystem = BeastBreaker.Save.SaveSystem;
@@ -43,6 +44,22 @@ namespace Tests.Jobs
             Assert.Equal(SceneID.MainMenu, toolbox.sceneTransitioner.GetCurrentSceneID());
             Assert.Equal(42, toolbox.runState.avatar.coins.amount);
             NoErrors();
+        }
+
+        [Fact]
+        public void J1_ATransitionStartedWhileAnotherLoadsReachesItsSceneAndGivesInputBack()
+        {
+            RoguelikeToolbox toolbox = StartGame();
+            RunUntil(() => !GalnefenInput.I.isDisabled, "the start's transition ended");
+            AddressablesCatalog.RegisterScene("Scenes/PreRunMenu", () => new GameObject("PreRunMenu").AddComponent<SceneReached>());
+
+            toolbox.sceneTransitioner.TransitionToScene(SceneID.PreRunMenu);
+            toolbox.GotoMainMenu();
+            Boot.RunUntilSceneSetUp(600);
+            RunUntil(() => !GalnefenInput.I.isDisabled, "input came back");
+
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.True(MainMenu().isOpen);
         }
     }
 }

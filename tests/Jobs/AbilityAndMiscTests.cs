@@ -37,18 +37,18 @@ using Boot = Host.Boot;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// Weapon abilities (J25), battle consumables (J27), nettle cards (J18), narrative (J36), music (J37),
-    /// tooltips (J38), debug tools (J39) and the scoring pin (J40), each through the game's own code.
+    /// Weapon abilities, battle consumables, nettle cards, narrative, music,
+    /// tooltips, debug tools and the scoring pin, each through the game's own code.
     /// </summary>
     public class AbilityAndMiscTests : RunWorld
     {
         // The battle turns tooltips off; each test starts with them on.
         public AbilityAndMiscTests() => TooltipData.disableTooltips = false;
 
-        // ---- J25 Weapon abilities ----
+        // ---- Weapon abilities ----
 
         [Fact]
-        public void J25_AbilityStartRunsOnlyTheEffectsWhoseConditionsPass()
+        public void AbilityStartRunsOnlyTheEffectsWhoseConditionsPass()
         {
             StartGame();
             var avatar = BuildAvatar();
@@ -83,7 +83,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J25_ProjectileAbilityLoadsOneProjectilePerWholeChargeStepInACone()
+        public void ProjectileAbilityLoadsOneProjectilePerWholeChargeStepInACone()
         {
             StartGame();
             var avatar = BuildAvatar();
@@ -117,7 +117,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J25_OnlyAttacksThatLandReachTheAttackAndDamageEvents()
+        public void OnlyAttacksThatLandReachTheAttackAndDamageEvents()
         {
             StartGame();
             var avatar = BuildAvatar();
@@ -156,10 +156,10 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J27 Battle consumables ----
+        // ---- Battle consumables ----
 
         [Fact]
-        public void J27_ATonicUsedFromItsHudSlotGivesItsBlockOnceAndSpendsOneUse()
+        public void ATonicUsedFromItsHudSlotGivesItsBlockOnceAndSpendsOneUse()
         {
             StartRunOnMap("tonic");
             var definition = ScriptableObject.CreateInstance<ConsumableDefinition>();
@@ -204,11 +204,11 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// J27: a consumable whose ability runs only on the map (no battle runner) can be readied in battle and put
+        /// A consumable whose ability runs only on the map (no battle runner) can be readied in battle and put
         /// back: unreadying it clears the readied ability without error.
         /// </summary>
         [Fact]
-        public void J27_AMapOnlyConsumableReadiedInBattleIsUnreadiedCleanly()
+        public void AMapOnlyConsumableReadiedInBattleIsUnreadiedCleanly()
         {
             StartGame();
             var avatar = BuildAvatar();
@@ -226,10 +226,10 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J18 Nettle cards ----
+        // ---- Nettle cards ----
 
         [Fact]
-        public void J18_NettleDeckCountsCardsAndPickingOneReturnsIt()
+        public void NettleDeckCountsCardsAndPickingOneReturnsIt()
         {
             var toolbox = StartGame();
             var deck = toolbox.runState.avatar.nettleDeck;
@@ -275,10 +275,10 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J36 Narrative ----
+        // ---- Narrative ----
 
         [Fact]
-        public void J36_TriggerPlaysTheFirstMatchingBucketsNextDialogueUntilItRunsOut()
+        public void TriggerPlaysTheFirstMatchingBucketsNextDialogueUntilItRunsOut()
         {
             var toolbox = StartGame();
             var box = BuildDialogueBox(toolbox.narrative.view);
@@ -307,7 +307,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J36_ALineWithALiteralLessThanSignIsRevealedWhole()
+        public void ALineWithALiteralLessThanSignIsRevealedWhole()
         {
             var toolbox = StartGame();
             var box = BuildDialogueBox(toolbox.narrative.view);
@@ -324,7 +324,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J36_RepeatBehaviourDecidesTheDialogueAfterTheLast()
+        public void RepeatBehaviourDecidesTheDialogueAfterTheLast()
         {
             var narrative = StartGame().narrative;
             var table = ScriptableObject.CreateInstance<DefaultNamespace.Testing.DialogueDataTable>();
@@ -339,7 +339,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J36_ActivityAndBeastTriggersMatchTheirParametersAndConditions()
+        public void ActivityAndBeastTriggersMatchTheirParametersAndConditions()
         {
             var toolbox = StartGame();
             var box = BuildDialogueBox(toolbox.narrative.view);
@@ -377,10 +377,10 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J37 Music and sound ----
+        // ---- Music and sound ----
 
         [Fact]
-        public void J37_MapMusicStartsOnLoadAndABattleArrivedAtFromASaveRestartsTheBattleTrack()
+        public void MapMusicStartsOnLoadAndABattleArrivedAtFromASaveRestartsTheBattleTrack()
         {
             StartGame();
             SoundController.I.StopAllTracks();
@@ -402,7 +402,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J37_TheBeastWakingPlaysTheBattleTrackInItsElementAndAFleeEndsOnTheTiersLoseTrack()
+        public void TheBeastWakingPlaysTheBattleTrackInItsElementAndAFleeEndsOnTheTiersLoseTrack()
         {
             StartRunOnMap("music");
             Cell cell = CellOf(battleActivity);
@@ -424,7 +424,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J37_PlayingTheSameTrackKeepsItAndAnotherTrackStopsIt()
+        public void PlayingTheSameTrackKeepsItAndAnotherTrackStopsIt()
         {
             StartGame();
             SoundController.I.StopAllTracks();
@@ -444,10 +444,10 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J38 Tooltips ----
+        // ---- Tooltips ----
 
         [Fact]
-        public void J38_HoverShowsTheDetailedTooltipWithItsKeywordsAndLeavingRemovesIt()
+        public void HoverShowsTheDetailedTooltipWithItsKeywordsAndLeavingRemovesIt()
         {
             StartGame();
             var tooltipPrefab = TooltipPrefab("Tooltip");
@@ -488,7 +488,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J38_HoverShowsTheTooltipOfAnElementWithoutAToggleButton()
+        public void HoverShowsTheTooltipOfAnElementWithoutAToggleButton()
         {
             StartGame();
             var tooltipPrefab = TooltipPrefab("Tooltip");
@@ -513,7 +513,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J38_RelicIconOpensItsTooltipOnTheSideThatStaysOnScreen()
+        public void RelicIconOpensItsTooltipOnTheSideThatStaysOnScreen()
         {
             StartGame();
             var sides = new[] { "left", "right", "top", "bottom" };
@@ -560,10 +560,10 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J39 Debug tools ----
+        // ---- Debug tools ----
 
         [Fact]
-        public void J39_DebugKeyTogglesTheToolPanelAndAValueToolSetsAvatarHealth()
+        public void DebugKeyTogglesTheToolPanelAndAValueToolSetsAvatarHealth()
         {
             StartGame();
             var fight = StartFightManager();
@@ -593,7 +593,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J39_TurningOnASecondToggleToolAndThenOffLeavesGameInputEnabled()
+        public void TurningOnASecondToggleToolAndThenOffLeavesGameInputEnabled()
         {
             StartGame();
             var views = OpenDebugTools(out _, out _);
@@ -609,10 +609,10 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J40 Scoring screen ----
+        // ---- Scoring screen ----
 
         [Fact]
-        public void J40_WinPinWaitsForTheConfirmPressThenTheScreenFades()
+        public void WinPinWaitsForTheConfirmPressThenTheScreenFades()
         {
             StartGame();
             ScoringScreenController controller = null;

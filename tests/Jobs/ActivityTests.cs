@@ -17,7 +17,7 @@ using Xunit;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// The map activities (J11-J17, J19): the run starts on a tier holding the activity, the player steps onto its cell
+    /// The map activities: the run starts on a tier holding the activity, the player steps onto its cell
     /// so PerformActivityState dispatches it, makes the choices by confirming the view's buttons, and the state hands
     /// back to the map.
     /// </summary>
@@ -138,7 +138,7 @@ namespace Tests.Jobs
         /// <summary>The map HUD's buttons (in the Run scene) open the map's inventory and consumables menus.</summary>
         MapHudView hud => Get<MapHudView>(run.ui, "mapHudView");
 
-        // ---- J11 rest ----
+        // ---- Rest ----
 
         [Fact]
         public void RestHealsAThirdOfMaxRoundedUpThenContinues()
@@ -237,7 +237,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J12 shop ----
+        // ---- Shop ----
 
         [Fact]
         public void ShopSellsARelicForCoinsAndTheNextShopShowsItsOwnItems()
@@ -305,7 +305,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J13 smith ----
+        // ---- Smith ----
 
         [Fact]
         public void SmithRepairsAndUpgradesForSparks()
@@ -350,7 +350,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J14 rubble ----
+        // ---- Rubble ----
 
         [Fact]
         public void RubbleGivesFiveCoinsThenClearsAtFourteenAndEachDigIsRecorded()
@@ -400,7 +400,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J15 relic reward ----
+        // ---- Relic reward ----
 
         [Fact]
         public void RelicRewardOffersOneRarityAndEquipsTheChoice()
@@ -439,7 +439,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J16 new ability ----
+        // ---- New ability ----
 
         [Fact]
         public void NewAbilityGoesIntoTheFirstFreeSlot()
@@ -503,7 +503,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J17 enhancement ----
+        // ---- Enhancement ----
 
         [Fact]
         public void EnhancementPrefersUnownedAndEquipsOnTheHilt()
@@ -533,7 +533,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J19 map inventory and consumables ----
+        // ---- Map inventory and consumables ----
 
         [Fact]
         public void MapConsumablesMenuShowsEverySlotAndAUseRunsItsMapAbility()

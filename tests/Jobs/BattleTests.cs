@@ -88,10 +88,10 @@ namespace Tests.Jobs
 
         static bool SceneLoaded(string name) => Enumerable.Range(0, SceneManager.sceneCount).Any(i => SceneManager.GetSceneAt(i).name == name);
 
-        // ---- J20 enter battle ----
+        // ---- Enter battle ----
 
         [Fact]
-        public void J20_SteppingOntoABattleCellLoadsTheFightWithTheCellsBeastAtItsColumnsLevel()
+        public void SteppingOntoABattleCellLoadsTheFightWithTheCellsBeastAtItsColumnsLevel()
         {
             StartRunOnMap("battle");
             Cell cell = runState.grid.cells.Where(c => c.activity == battleActivity).OrderBy(c => c.coords.x).Last();
@@ -119,7 +119,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J21 battle loop, J31 battle end → map ----
+        // ---- Battle loop, battle end → map ----
 
         [Fact]
         public void ACalmBeastCountsDownItsRampageEachRoundAndFleesBackToTheMap()
@@ -276,7 +276,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J26 relic passives ----
+        // ---- Relic passives ----
 
         [Fact]
         public void RelicPassivesHealAtBattleStartAndEachTurnAndLetGoAtTheEnd()
@@ -324,7 +324,7 @@ namespace Tests.Jobs
             Set(heal, "amount", amount);
         }
 
-        // ---- J29 companions ----
+        // ---- Companions ----
 
         void ConfigureNettle()
         {
@@ -378,7 +378,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J31 battle end → map, J33 abandon in battle ----
+        // ---- Battle end → map, abandon in battle ----
 
         /// <summary>The run starts with two swords, one of them indestructible; the player walks onto a battle cell.</summary>
         (WeaponPart[] swords, Cell cell, FightManager fight) WalkIntoBattleWithSwords(string seed)
@@ -409,7 +409,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J31_AfterAWonBattleTheMapShowsTheRewardWearsTheSwordsAndClearsTheCell()
+        public void AfterAWonBattleTheMapShowsTheRewardWearsTheSwordsAndClearsTheCell()
         {
             var (swords, cell, fight) = WalkIntoBattleWithSwords("won-2");
             TileData heart = fight.beast.vitals[0];
@@ -437,7 +437,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J33_AbandoningFromThePauseMenuLosesTheFightAndTheMapCountsItAsADefeat()
+        public void AbandoningFromThePauseMenuLosesTheFightAndTheMapCountsItAsADefeat()
         {
             var (swords, cell, fight) = WalkIntoBattleWithSwords("abandon-2");
             GalnefenInput.I.GetAction("UI/Menu").Press();

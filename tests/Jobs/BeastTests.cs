@@ -23,7 +23,7 @@ using Avatar = BeastBreaker.Player.Avatar;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// J21/J24/J28 beast rules: what each brain plans, the beast's attacks (telegraph, resolve, the field they leave),
+    /// Beast rules: what each brain plans, the beast's attacks (telegraph, resolve, the field they leave),
     /// part regrowth and a core's death, on a real Beast with its brain in BattleRig's fight, beside the run's HUD.
     /// </summary>
     public class BeastTests : RunWorld

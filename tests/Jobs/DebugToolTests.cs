@@ -21,7 +21,7 @@ using Xunit;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// J39 (the rest of the debug tools): the run's seed box, the test-setup beast picker and the IMGUI overlays (fps and
+    /// The rest of the debug tools: the run's seed box, the test-setup beast picker and the IMGUI overlays (fps and
     /// resolution, sound log, in-game log, dialogue data), driven as the user would through the GUI stand-in.
     /// </summary>
     public class DebugToolTests : TestWorld
@@ -70,7 +70,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J39_SeedBoxStartsTheMapWithTheTypedSeedAndThenHides()
+        public void SeedBoxStartsTheMapWithTheTypedSeedAndThenHides()
         {
             RoguelikeToolbox toolbox = StartInRunScene();
             Assert.Contains("Start", Drawn);
@@ -142,7 +142,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J39_BeastPickerSetsUpTheBattleOfThePickedBeastWithTheConfigsLoadout()
+        public void BeastPickerSetsUpTheBattleOfThePickedBeastWithTheConfigsLoadout()
         {
             RoguelikeToolbox toolbox = StartGame();
             BeastIdentity zeta = PickableBeast("Zeta"), alpha = PickableBeast("Alpha");
@@ -197,7 +197,7 @@ namespace Tests.Jobs
         // ---- Overlays ----
 
         [Fact]
-        public void J39_FpsViewShowsTheFrameRateAndTheResolutionAfterAChange()
+        public void FpsViewShowsTheFrameRateAndTheResolutionAfterAChange()
         {
             TMP_Text text = null;
             StartWith(() => text = new GameObject("Fps", typeof(TextMeshProUGUI)).AddComponent<DebugFpsResolutionView>().GetComponent<TMP_Text>());
@@ -211,7 +211,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J39_SoundLogShowsPlayedSoundsNewestFirstWhileToggledOn()
+        public void SoundLogShowsPlayedSoundsNewestFirstWhileToggledOn()
         {
             SoundLogView view = null;
             Toggle toggle = null;
@@ -232,7 +232,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J39_InGameLogShowsLoggedMessagesColouredByType()
+        public void InGameLogShowsLoggedMessagesColouredByType()
         {
             PlayerLoopRunner.Reset();
             SceneManager.OpenScene("DebugOverlay", LoadSceneMode.Single, () => new GameObject("Log").AddComponent<InGameLogView>());
@@ -272,7 +272,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J39_DialogueDataViewShowsEventsCompanionsAndStoryPhases()
+        public void DialogueDataViewShowsEventsCompanionsAndStoryPhases()
         {
             DialogueDataView view = null;
             Toggle toggle = null;

@@ -21,7 +21,7 @@ using Xunit;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// J5-J10, J32, J33 (map side): the run shell opens the map, which generates a tier, runs its intro, moves the avatar,
+    /// The map side of a run: the run shell opens the map, which generates a tier, runs its intro, moves the avatar,
     /// spreads sand, dispatches activities and ends the run in victory, defeat or abandon.
     /// </summary>
     public class MapTests : RunWorld
@@ -29,7 +29,7 @@ namespace Tests.Jobs
         // ---- One test a job ----
 
         [Fact]
-        public void J5_RunShellBindsHudAndOpensTheMapAdditively()
+        public void RunShellBindsHudAndOpensTheMapAdditively()
         {
             StartRun("shell");
 
@@ -46,7 +46,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J6_MapGeneratesFromTheTierAndIntroHandsOverToThePlayer()
+        public void MapGeneratesFromTheTierAndIntroHandsOverToThePlayer()
         {
             StartRun("tier-intro");
 
@@ -71,7 +71,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J7_MovingStepsOntoOpenCellsAndNotIntoWallsOrOffTheMap()
+        public void MovingStepsOntoOpenCellsAndNotIntoWallsOrOffTheMap()
         {
             StartRun("move");
             RunIntro();
@@ -143,7 +143,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J8_SandWarnsTheSpawnThenFillsWarnedCellsAndBuriesThePlayer()
+        public void SandWarnsTheSpawnThenFillsWarnedCellsAndBuriesThePlayer()
         {
             StartRun("sand");
             RunIntro();
@@ -183,7 +183,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J9_ExitLeadsToTheNextTierAndThePastLastTierWinsAnUnlockPoint()
+        public void ExitLeadsToTheNextTierAndThePastLastTierWinsAnUnlockPoint()
         {
             MakeActivities();
             // a seed whose two maps leave an open way to the exit
@@ -211,7 +211,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J10_ActivityRunsItsStateThenSandSpreadsAndTheTurnIsSaved()
+        public void ActivityRunsItsStateThenSandSpreadsAndTheTurnIsSaved()
         {
             StartRun("rubble");
             RunIntro();
@@ -231,7 +231,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J32_DefeatShowsGameOverThenSavesAndGoesToThePreRunMenu()
+        public void DefeatShowsGameOverThenSavesAndGoesToThePreRunMenu()
         {
             StartRun("defeat");
             RunIntro();
@@ -262,7 +262,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J33_AbandonFromTheMapPauseMenuGoesToThePreRunMenu()
+        public void AbandonFromTheMapPauseMenuGoesToThePreRunMenu()
         {
             StartRun("abandon");
             RunIntro();

@@ -29,7 +29,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests.Jobs
 {
-    /// <summary>J34: the settings file read at the start (or written with defaults), handed to the sound buses and the game's readers.</summary>
+    /// <summary>The settings file read at the start (or written with defaults), handed to the sound buses and the game's readers.</summary>
     public class SettingsTests : TestWorld
     {
         string settingsPath => Path.Combine(folder, "settings.json");
@@ -108,7 +108,7 @@ namespace Tests.Jobs
     }
 
     /// <summary>
-    /// J3, J4, J35: the game started to its main menu, with the data assets, the pre-run menu scene and a
+    /// The game started to its main menu, with the data assets, the pre-run menu scene and a
     /// run scene that the jobs reach (as the project's scenes and prefabs would hold them).
     /// </summary>
     public class MenuAndSaveTests : TestWorld
@@ -161,7 +161,7 @@ namespace Tests.Jobs
             Boot.RunUntilSceneSetUp(600);
         }
 
-        // ---- J3: pre-run menu and mindmap unlocks ----
+        // ---- Pre-run menu and mindmap unlocks ----
 
         [Fact]
         public void MindmapUnlockSpendsPointChangesPoolRevealsNodeAndAutosaves()
@@ -212,7 +212,7 @@ namespace Tests.Jobs
             Assert.Equal(2, meta.unlockedNodes.Count);
         }
 
-        // ---- J4: start a run ----
+        // ---- Start a run ----
 
         [Fact]
         public void StartRunBuildsStartingStateAndOpensRunScene()
@@ -243,7 +243,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        // ---- J35: save and autosave ----
+        // ---- Save and autosave ----
 
         [Fact]
         public void AutosaveThenLoadGivesTheSameState()

@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// J24 tile modifiers and J29/J18 companion abilities, on the BattleRig's fight: a beast with a scale in front of a
+    /// Tile modifiers and companion abilities, on the BattleRig's fight: a beast with a scale in front of a
     /// side core on one bone and a vital core on another, the modifiers and companions built as their prefabs hold them.
     /// </summary>
     public class ModifierAndCompanionTests : TestWorld
@@ -296,7 +296,7 @@ namespace Tests.Jobs
 
         static int Count(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == name + "(Clone)");
 
-        /// <summary>J29 Alchemilla: a scan effect on each living core, then her modifier on each of the beast's cores (a destroyed one is no longer among them).</summary>
+        /// <summary>Alchemilla: a scan effect on each living core, then her modifier on each of the beast's cores (a destroyed one is no longer among them).</summary>
         [Fact]
         public void AlchemillaScansLivingCoresAndMarksEveryCore()
         {
@@ -314,7 +314,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        /// <summary>J29 Cinnabar: after the swarm, both her status effects land on the avatar with their values.</summary>
+        /// <summary>Cinnabar: after the swarm, both her status effects land on the avatar with their values.</summary>
         [Fact]
         public void CinnabarGivesTheAvatarHerTwoStatusEffects()
         {
@@ -331,7 +331,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        /// <summary>J29 Umbra: her modifier goes on the rounded-down share of the living scales: none of one at a half, the one at full.</summary>
+        /// <summary>Umbra: her modifier goes on the rounded-down share of the living scales: none of one at a half, the one at full.</summary>
         [Fact]
         public void UmbraMarksHerShareOfTheLivingScales()
         {
@@ -350,7 +350,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// J29 Noble: her ring of blasts hits everything they cover for 4 but leaves a vital core on 1 health; upgraded,
+        /// Noble: her ring of blasts hits everything they cover for 4 but leaves a vital core on 1 health; upgraded,
         /// she stuns the beast.
         /// </summary>
         [Fact]
@@ -370,7 +370,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// J29 Bowscout and J18 the nettle arrows card: a ring of arrows from the arena's edges, each hitting what it meets
+        /// Bowscout and the nettle arrows card: a ring of arrows from the arena's edges, each hitting what it meets
         /// for 1; a core already down to 1 health is passed over, so the volley pops the scale but finishes no core.
         /// </summary>
         [Theory]
@@ -392,7 +392,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// J29 Echo: her daggers fly in from the edges through the scales, popping them, and stick in the first living part
+        /// Echo: her daggers fly in from the edges through the scales, popping them, and stick in the first living part
         /// they meet, which carries them until it dies.
         /// </summary>
         [Fact]
@@ -415,7 +415,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        /// <summary>J29 Tempest: two cannons fire across the arena from its top corners; a hit knocks off the scale in the way; upgraded, she scars the beast.</summary>
+        /// <summary>Tempest: two cannons fire across the arena from its top corners; a hit knocks off the scale in the way; upgraded, she scars the beast.</summary>
         [Fact]
         public void TempestCannonsKnockOffScalesAndUpgradedScar()
         {
@@ -432,7 +432,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// J29 Poppy and Mallow, J18 the nettle heal card: a few throws from the edges that bounce (each bounce a sound) until
+        /// Poppy and Mallow, and the nettle heal card: a few throws from the edges that bounce (each bounce a sound) until
         /// their steps run out; the ability ends when every throw has landed.
         /// </summary>
         [Theory]

@@ -314,11 +314,11 @@ namespace Tests.Jobs
             (FightManager.I.beast.GetComponentInChildren<BeastBreaker.Beasts.Parts.BeastScale>(), FightManager.I.beast.GetComponentInChildren<BeastBreaker.Beasts.Parts.BeastCore>());
 
         /// <summary>
-        /// J22: in the fight, hotkey 1 readies the sword's ability and the mouse aims it: the aim view marks the end of its
+        /// In the fight, hotkey 1 readies the sword's ability and the mouse aims it: the aim view marks the end of its
         /// six steps toward the pointer; Use Ability launches the avatar there and spends an action.
         /// </summary>
         [Fact]
-        public void J22_TheHotkeyReadiesTheSwordTheMouseAimsItAndUseAbilityLaunchesTheAvatarWhereTheAimShowed()
+        public void TheHotkeyReadiesTheSwordTheMouseAimsItAndUseAbilityLaunchesTheAvatarWhereTheAimShowed()
         {
             Avatar avatar = WalkIntoFight("won-2", SwordDefinition(6));
             Vector2 start = avatar.transform.position;
@@ -343,12 +343,12 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// J23: the sword's shot drops scales from its collision and bursts at each impact: aimed at the beast, it pierces the
+        /// The sword's shot drops scales from its collision and bursts at each impact: aimed at the beast, it pierces the
         /// scale, bounces off the core behind it where and as the aim's arrow showed, and its bursts hit both (the scale breaks,
         /// the core loses one); then the avatar collides with scales again.
         /// </summary>
         [Fact]
-        public void J23_TheShotPiercesTheScaleBouncesOffTheCoreAsItsAimShowedAndItsBurstsHitBoth()
+        public void TheShotPiercesTheScaleBouncesOffTheCoreAsItsAimShowedAndItsBurstsHitBoth()
         {
             var sword = SwordDefinition(6, setUp: data =>
             {
@@ -383,12 +383,12 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// J24: the sword's shot bounces off what it strikes and damages it: the first, aimed at the core, stops at the scale
+        /// The sword's shot bounces off what it strikes and damages it: the first, aimed at the core, stops at the scale
         /// in front of it and breaks it (the beast counts it popped); the next aim reaches the core, and that shot kills the
         /// beast's last vital core, whose loot modifier acts and goes, and which wins the fight: the map shows what the battle won.
         /// </summary>
         [Fact]
-        public void J24_AShotBreaksTheScaleTheNextReachesTheCoreBehindAndTheLastVitalCoresDeathWinsTheFight()
+        public void AShotBreaksTheScaleTheNextReachesTheCoreBehindAndTheLastVitalCoresDeathWinsTheFight()
         {
             var sword = SwordDefinition(6, setUp: data => data.doesModifyCollision = false);
             Prefab(() => Child(Child(sword.abilityPrefab.transform, "OnImpact", typeof(BeastBreaker.Player.Abilities.Events.ProjectileImpactEvent)).transform, "Damage")
@@ -458,7 +458,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        /// <summary>J22: the aim preview's remainder past the bounce ends where the shot, once bounced, comes to rest.</summary>
+        /// <summary>The aim preview's remainder past the bounce ends where the shot, once bounced, comes to rest.</summary>
         [Fact]
         public void ShotComesToRestWhereItsAimPreviewEnded()
         {
@@ -475,7 +475,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// J23: a shot that pierces the scale bounces off the side core behind it where its aim preview showed, though
+        /// A shot that pierces the scale bounces off the side core behind it where its aim preview showed, though
         /// the scale's hit bumps the bone the core sits on: in the fight physics is stepped by script, so the core's
         /// collider stays where physics last synced it.
         /// </summary>
@@ -507,7 +507,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// J25 wrap effect: a shot that meets the right wall near the top comes back in at the left wall at the same
+        /// Wrap effect: a shot that meets the right wall near the top comes back in at the left wall at the same
         /// height, not mirrored through the centre to the bottom left.
         /// </summary>
         [Fact]
@@ -627,7 +627,7 @@ namespace Tests.Jobs
 
         static BeastBreaker.Roguelike.Prototype.AvatarState RunAvatar => BeastBreaker.Roguelike.Prototype.RoguelikeToolbox.I.gameState.runState.avatar;
 
-        /// <summary>J30: a side core dies, its SparkDropModifier drops its sparks, and the core's death collects them into the run's sparks.</summary>
+        /// <summary>A side core dies, its SparkDropModifier drops its sparks, and the core's death collects them into the run's sparks.</summary>
         [Fact]
         public void CoreDeathDropsSparksThatReachRunSparks()
         {
@@ -697,7 +697,7 @@ namespace Tests.Jobs
         });
 
         /// <summary>
-        /// J28 status effects: Dazed stops the aim from bouncing; it keeps its value on the first turn, loses one a
+        /// Status effects: Dazed stops the aim from bouncing; it keeps its value on the first turn, loses one a
         /// player turn after, and is removed at zero, which lifts the daze. A duplicate only raises the value (Reset).
         /// </summary>
         [Fact]
@@ -731,7 +731,7 @@ namespace Tests.Jobs
             NoErrors();
         }
 
-        /// <summary>J28 beast conditions: a full buildup adds the condition and its instant effect; it fades after one tick and is removed after two, resetting the buildup.</summary>
+        /// <summary>Beast conditions: a full buildup adds the condition and its instant effect; it fades after one tick and is removed after two, resetting the buildup.</summary>
         [Fact]
         public void BeastConditionAppliesFadesAndResets()
         {
@@ -825,7 +825,7 @@ namespace Tests.Jobs
             return def;
         });
         /// <summary>
-        /// J28 status fields, through the turn: the equipped sword's ResolveTurn starts choosing an action, which
+        /// Status fields, through the turn: the equipped sword's ResolveTurn starts choosing an action, which
         /// applies an active field under the avatar (its effect runs, the field goes); a preview field and a field
         /// elsewhere stay.
         /// </summary>

@@ -265,7 +265,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// The start, then the run scene as the pre-run menu opens it (J5): the run shell opens the map additively with the seed.
+        /// The start, then the run scene as the pre-run menu opens it: the run shell opens the map additively with the seed.
         /// </summary>
         protected void StartRun(string seed, params TierData[] tiers)
         {

@@ -15,7 +15,7 @@ namespace Tests.Jobs
         static MainMenuView MainMenu() => SceneManager.GetActiveScene().GetRootGameObjects()[0].GetComponentInChildren<MainMenuView>(true);
 
         [Fact]
-        public void J1_StartOpensTheMainMenuWithContinueHiddenWithoutASave()
+        public void StartOpensTheMainMenuWithContinueHiddenWithoutASave()
         {
             RoguelikeToolbox toolbox = StartGame();
 
@@ -27,7 +27,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J2_ContinueIsShownWithASaveAndLoadsItIntoTheGameState()
+        public void ContinueIsShownWithASaveAndLoadsItIntoTheGameState()
         {
             RoguelikeToolbox toolbox = StartGame();
             toolbox.gameState.runState.avatar.coins.SetAmount(42);
@@ -47,7 +47,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void J1_ATransitionStartedWhileAnotherLoadsReachesItsSceneAndGivesInputBack()
+        public void ATransitionStartedWhileAnotherLoadsReachesItsSceneAndGivesInputBack()
         {
             RoguelikeToolbox toolbox = StartGame();
             RunUntil(() => !GalnefenInput.I.isDisabled, "the start's transition ended");

@@ -92,10 +92,10 @@ namespace BeastBreaker
 		public bool isProjectile  { get { return projectile != null; } }
 
 		public bool isBeastComponent { get { return isBeastScale || isBeastCore || isBeastBarrier; } }
-		public bool isBeastScale     { get { return gameObject.layer == 13; } }
-		public bool isBeastBreakable { get { return gameObject.layer == 17; } }
-		public bool isBeastCore      { get { return gameObject.layer == 12; } }
-		public bool isBeastBarrier   { get { return gameObject.layer == 10; } }
+		public bool isBeastScale     { get { return gameObject.layer == (int)GameLayer.BeastScale; } }
+		public bool isBeastBreakable { get { return gameObject.layer == (int)GameLayer.BeastBreakable; } }
+		public bool isBeastCore      { get { return gameObject.layer == (int)GameLayer.BeastCore; } }
+		public bool isBeastBarrier   { get { return gameObject.layer == (int)GameLayer.BeastBarrier; } }
 		#endregion
 
 		#region IDamageDealer Implementation

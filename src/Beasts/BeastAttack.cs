@@ -123,7 +123,7 @@ namespace BeastBreaker.Beasts
         public List<Entity> attackingEntities => attackingTiles.Select(t => t.entity).ToList();
 
         private void Reset() {
-            gameObject.layer = 9; // Avatar attacks layer
+            gameObject.layer = (int)GameLayer.DamageZone;
             
             GetComponent<TileShape>().hasMortar = false;
         }

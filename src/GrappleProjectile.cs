@@ -61,7 +61,7 @@ namespace BeastBreaker
             // Tweens the shooter to the path end at retractSpeed, e.g. 500 units at 100 per second
             // takes 5 seconds; pickups are tried at every step along the way.
             await DOTween.To(
-                () => (Vector3)shooterTrans.position,
+                () => shooterTrans.position,
                 async p => {
                     shooterTrans.position = p;
                     await pickupCollector.TryPickup();

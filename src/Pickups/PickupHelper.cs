@@ -15,7 +15,7 @@ namespace BeastBreaker.Pickups
 
             // Normalized, so every pickup lands at exactly the rolled scatter distance, never
             // nearer.
-            var scatterVector = (Vector2) UnityEngine.Random.insideUnitCircle.normalized;
+            var scatterVector = UnityEngine.Random.insideUnitCircle.normalized;
             var pickupPos     = originPos + scatterVector * scatterDistance.Range();
             var rotation      = angleRandomize.Range();
             var arenaBounds = FightManager.I.arena.bounds;

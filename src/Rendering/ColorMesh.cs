@@ -109,7 +109,7 @@ namespace BeastBreaker.Rendering
 				// Each vertex is normalised into the mesh bounds, 0..1 on each axis. The corners
 				// are then blended bilinearly: x chooses between the left and right colours, and y
 				// between the bottom and top.
-				var point = (Vector2)VoHelp.Delerp(min, max, colorMesh.vertices[i]);
+				var point = VoHelp.Delerp(min, max, colorMesh.vertices[i]);
 				var colA = Color.Lerp(tlColor, trColor, point.x);
 				var colB = Color.Lerp(blColor, brColor, point.x);
 				colors[i] = Color.Lerp(colB, colA, point.y);

@@ -72,7 +72,7 @@ namespace BeastBreaker.Battle.TileModifiers
       // Each new view resorts the shared toggle group so the list order stays consistent.
       views.Add(modifier.GetType(), view);
 
-      (view.button.group as ToggleButtonGroup).BuildSortedToggleList(null);
+      view.button.group.BuildSortedToggleList(null);
     }
 
     // when a TileModifier is removed from the beast

@@ -29,7 +29,7 @@ namespace BeastBreaker.Roguelike.Prototype
 
         public ConsumableAbility ability;
 
-        public string assetName => ((UnityEngine.Object) definition).name;
+        public string assetName => definition.name;
 
         public string displayName => definition.displayName;
         public UnityEngine.AddressableAssets.AssetReferenceSprite icon => definition.icon;

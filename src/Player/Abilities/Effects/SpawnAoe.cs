@@ -31,12 +31,12 @@ namespace BeastBreaker.Player.Abilities.Effects
         public async Task OnAbilityStart()
         {
             // At the start there is no impact, so the hero's projectile's current heading is used.
-            await FlashAoe(targetAvatar.projectile, (Vector2)targetAvatar.projectile.moveDir);
+            await FlashAoe(targetAvatar.projectile, targetAvatar.projectile.moveDir);
         }
 
         public async Task OnProjectileEndMove(Projectile projectile, MovePath path)
         {
-            await FlashAoe(projectile, (Vector2)projectile.moveDir);
+            await FlashAoe(projectile, projectile.moveDir);
         }
 
         public async Task OnProjectilePierce(Projectile projectile, ImpactRecord impact, MovePath path)

@@ -34,7 +34,7 @@ namespace BeastBreaker.Roguelike.Prototype.Mindmap{
             icon.enabled = isVisible;
             icon.material = isUnlocked ? defaultMaterial : grayscaleMaterial;
             cost.SetActive(isVisible && !isUnlocked);
-            BBToolbox.I.assetManager.Load<Sprite>((AssetReference)node.icon, BeastBreaker.AssetManagement.BBAssetGroup.Global, x => {
+            BBToolbox.I.assetManager.Load<Sprite>(node.icon, BeastBreaker.AssetManagement.BBAssetGroup.Global, x => {
                 icon.sprite = x;
             });
             // Lines are respawned on every Init so repeated refreshes never stack duplicates.

@@ -89,7 +89,7 @@ namespace BeastBreaker.Roguelike.Prototype
     void UpdateDrag(Vector2 pointerPosition)
     {
       var relativePointerPosition = GetRelativePointerPos(pointerPosition);
-      var relativePointerPositionInCurrentTargetSpace = currentDragTarget.rectTransform.TransformPoint(relativePointerPosition);
+      var pointerWorldPosition = currentDragTarget.rectTransform.TransformPoint(relativePointerPosition);
       transform.localPosition = relativePointerPosition + dragOffset;
 
       var checkList = DraggableTarget.activeTargets;
@@ -106,7 +106,7 @@ namespace BeastBreaker.Roguelike.Prototype
             continue;
 
           // found one that works, now comparing to find the closest
-          var distance = (target.rectTransform.position - relativePointerPositionInCurrentTargetSpace).sqrMagnitude;
+          var distance = (target.rectTransform.position - pointerWorldPosition).sqrMagnitude;
           if (distance < closestDistance)
           {
             closestTarget = target;

@@ -177,7 +177,7 @@ namespace BeastBreaker.UI.WeaponSelection
         private void UpdateDrag(Vector2 pointerPosition)
         {
             var relativePos = GetRelativePointerPos(pointerPosition);
-            var relativeToParentSpace = transform.parent.TransformPoint(relativePos);
+            var pointerWorldPosition = transform.parent.TransformPoint(relativePos);
             // The localPosition of this view is set from slot-local pointer coordinates, which
             // matches because the slot is its parent.
             transform.localPosition = relativePos + dragOffset;
@@ -197,7 +197,7 @@ namespace BeastBreaker.UI.WeaponSelection
                         continue;
                     }
                     // Of all overlapping allowed targets, the closest one wins.
-                    var sqrDist = (target.rectTransform.position - relativeToParentSpace).sqrMagnitude;
+                    var sqrDist = (target.rectTransform.position - pointerWorldPosition).sqrMagnitude;
                     if (sqrDist < least)
                     {
                         newTarget = target;

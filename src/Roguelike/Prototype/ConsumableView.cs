@@ -150,16 +150,16 @@ namespace BeastBreaker.Roguelike.Prototype
       }
       else
       {
-        var tmp = currentDragTarget;
-        var tmp2 = dragTarget;
+        var originTarget = currentDragTarget;
+        var dropTarget = dragTarget;
         // Read before HoldConsumable, which swaps the held item into the old slot.
-        var tmpC = dragTarget.consumable;
+        var displacedConsumable = dragTarget.consumable;
 
         dragTarget.HoldConsumable(this);
 
         // The displaced item (possibly null) and its new slot go first, then this item and the
         // slot it was dropped on.
-        onMoveConsumables?.Invoke(tmpC, consumable, tmp, tmp2);
+        onMoveConsumables?.Invoke(displacedConsumable, consumable, originTarget, dropTarget);
       }
 
       ClearTarget();

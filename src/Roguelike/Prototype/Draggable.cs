@@ -135,16 +135,16 @@ namespace BeastBreaker.Roguelike.Prototype
       }
       else
       {
-        var tmp = currentDragTarget;
-        var tmp2 = dragTarget;
+        var originTarget = currentDragTarget;
+        var dropTarget = dragTarget;
         // Captured before HoldDraggable swaps it back into the origin slot.
-        var tmpC = dragTarget.currentDraggable;
+        var displacedDraggable = dragTarget.currentDraggable;
 
         dragTarget.HoldDraggable(this);
 
         // Arguments are the displaced draggable (possibly null) with its old slot, then this
         // draggable with the slot it was dropped on.
-        onMoveDraggable?.Invoke(tmpC, tmp, this, tmp2);
+        onMoveDraggable?.Invoke(displacedDraggable, originTarget, this, dropTarget);
       }
 
       ClearTarget();

@@ -246,12 +246,13 @@ namespace BeastBreaker.Beasts.Tiles
             }
 
             if (impactRecord is not null) {
-                ParticleEffect sparkles;
+                PrefabPool sparklesPool;
                 if (damageRecord is { flavor: DamageFlavor.Pop } || damageRecord is { flavor: DamageFlavor.LastVitalCoreDeath }) {
-                    sparkles = VoSingleton<FightManager>.I.effects.omnidirectionalTileSparklesPrefabPool.Spawn<ParticleEffect>();
+                    sparklesPool = VoSingleton<FightManager>.I.effects.omnidirectionalTileSparklesPrefabPool;
                 } else {
-                    sparkles = VoSingleton<FightManager>.I.effects.tileSparklesPrefabPool.Spawn<ParticleEffect>();
+                    sparklesPool = VoSingleton<FightManager>.I.effects.tileSparklesPrefabPool;
                 }
+                ParticleEffect sparkles = sparklesPool.Spawn<ParticleEffect>();
                 sparkles.transform.SetParent(null);
                 sparkles.transform.position = center;
                 if (impactRecord.isAreaOfEffect) {
@@ -265,11 +266,7 @@ namespace BeastBreaker.Beasts.Tiles
                 // to the same pool the sparkles were spawned from.
                 sparkles.onFinish += () => {
                     sparkles.onFinish = null;
-                    if (damageRecord is { flavor: DamageFlavor.Pop } || damageRecord is { flavor: DamageFlavor.LastVitalCoreDeath }) {
-                        VoSingleton<FightManager>.I.effects.omnidirectionalTileSparklesPrefabPool.Despawn(sparkles);
-                    } else {
-                        VoSingleton<FightManager>.I.effects.tileSparklesPrefabPool.Despawn(sparkles);
-                    }
+                    sparklesPool.Despawn(sparkles);
                 };
                 sparkles.Play();
             }

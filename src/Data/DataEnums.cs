@@ -82,7 +82,8 @@ namespace BeastBreaker.Data
 
     public enum WeaponRarity
     {
-        Common
+        Common,
+        Rare
     }
 
     /// <summary>

@@ -459,6 +459,24 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public void RareAbilityOffersRareParts()
+        {
+            var ability = Activity(ActivityType.RareAbility);
+            StartAt("rare-ability", ability);
+            toolbox.weaponPool.Add(Part("Blade"));
+            foreach (var name in new[] { "Rare Blade", "Rare Edge" })
+            {
+                var part = Part(name);
+                part.rarity = BeastBreaker.Data.WeaponRarity.Rare;
+                toolbox.weaponPool.Add(part);
+            }
+            var view = Visit<NewAbilityState, NewAbilityActivityView>(ability);
+
+            Assert.All(new[] { view.view1.weaponPart, view.view2.weaponPart }, part => Assert.Equal(BeastBreaker.Data.WeaponRarity.Rare, part.rarity));
+            NoErrors();
+        }
+
+        [Fact]
         public void NewAbilityWithFullSlotsResolvesThroughTheInventory()
         {
             var ability = Activity(ActivityType.Ability);

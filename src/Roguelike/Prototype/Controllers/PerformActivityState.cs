@@ -57,10 +57,7 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers
                     GoToNextState();
                     break;
                 case ActivityType.RareAbility:
-                    // Under this case the type is always RareAbility, so the comparison is never
-                    // true and this path always asks for a Major relic.
-                    var relicRarity = this.context.runState.curCell.activity.type == ActivityType.MinorRelic ? Data.RelicRarity.Minor : Data.RelicRarity.Major;
-                    this.context.GoToState<NewRelicState>().Init(relicRarity, GoToNextState);
+                    this.context.GoToState<NewAbilityState>().Init(BeastBreaker.Data.WeaponRarity.Rare, npcName, GoToNextState);
                     break;
                 case ActivityType.MinorRelic:
                     this.context.GoToState<NewRelicState>().Init(Data.RelicRarity.Minor, GoToNextState);

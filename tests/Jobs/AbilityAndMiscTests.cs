@@ -60,6 +60,11 @@ namespace Tests.Jobs
                 BlockEffect(onStart, 2, BattleAbilityEffect.ConditionMode.Any, Pass(), Fail());
                 BlockEffect(onStart, 4, BattleAbilityEffect.ConditionMode.All);
                 BlockEffect(onStart, 8, BattleAbilityEffect.ConditionMode.All, Fail(opposite: true));
+                // a block condition holds the effect back at ability start, where there is no projectile
+                BlockEffect(onStart, 16, BattleAbilityEffect.ConditionMode.All);
+                var blockAbove = onStart.transform.Find("Block16").gameObject.AddComponent<BlockAmountCondition>();
+                blockAbove.comparison = BattleAbilityCondition.CompareOp.Greater;
+                blockAbove.threshold = 100;
                 // a Self ability has no launch sound: the effect reads the sound settings and plays nothing
                 Child(onStart.transform, "Sound").AddComponent<BeastBreaker.Player.Abilities.Effects.PlayLaunchSoundEffect>();
             });

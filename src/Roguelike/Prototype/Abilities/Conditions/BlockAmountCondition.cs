@@ -9,11 +9,6 @@ namespace BeastBreaker.Roguelike.Prototype.Abilities.Conditions
 
         protected override bool EvaluateCondition(BattleAbilityConditionData conditionData)
         {
-            // No projectile passes, before opposite is applied.
-            if (conditionData.projectile == null)
-            {
-                return true;
-            }
             return Compare(comparison, targetAvatar.entity.block, threshold);
         }
     }

@@ -17,11 +17,7 @@ namespace BeastBreaker.Roguelike.Prototype.Controllers {
 		
 		private RunState runState => RoguelikeToolbox.I.runState;
 		
-		/// <summary>
-		/// Constructor parameters on a MonoBehaviour are not used when the component is created by
-		/// the engine.
-		/// </summary>
-		public NewNettleCardState(NettleCardRarity rarity, Action doneCallback) {
+		public void Init(NettleCardRarity rarity, Action doneCallback) {
 			this.doneCallback = doneCallback;
 			
 			var cards = RoguelikeToolbox.I.cardPool.allItems

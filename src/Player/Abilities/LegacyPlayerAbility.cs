@@ -149,6 +149,9 @@ namespace BeastBreaker.Player.Abilities
                 case ProjectileRepeatMode.Fixed:
                     projectileCount = projectileData.repeatCount;
                     break;
+                case ProjectileRepeatMode.Variable:
+                    projectileCount = projectileData.repeatVariable.currentValue;
+                    break;
                 case ProjectileRepeatMode.Actions:
                     projectileCount = targetAvatar.actions;
                     break;
